@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Text = UnityEngine.UI.Text;
+
+public enum ButtonSeType
+{
+    None,
+    SELECT, // デフォルトのボタン音　選択音
+    TITLE,  // バトルボタン
+    CLOSE,  // キャンセル、クローズ、戻る
+}

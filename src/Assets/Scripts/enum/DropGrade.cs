@@ -1,0 +1,5 @@
+public enum DropGrade {
+	Common = 1,			// コモン
+	Uncommon,			// アンコモン
+	Rare,				// レア
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public abstract class CmpHuntingPartyFormationButton : MonoBehaviour
+{
+    public abstract void TapFomationButton( int _nowParty );
+
+}
