@@ -127,7 +127,7 @@ public class CmpStageItem : MonoBehaviour
 				if(areaData == null)
 					continue;
 
-				if(areaData.status_ >= StatusType.Play)
+				if(areaData.status_ >= HuntingStage.STATUS.Play)
 					count++;
 			}
 			if(count == _itemData.area_.Length)

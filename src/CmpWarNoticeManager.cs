@@ -21,6 +21,7 @@ public class CmpWarNoticeManager : MonoBehaviour
 	public enum Type
 	{
 		Lose = 0,
+		Gameover = Lose,
 		Escape = 1,
 		Timeup = 2,
 		Clear = 3,

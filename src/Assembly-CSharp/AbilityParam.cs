@@ -23,6 +23,7 @@ namespace AbilityParam
 		HEIGHT3 = 2,
 		WIDTH3 = 3,
 		CROSS = 4,
+		SELF = 5,		///< 使用者自身(対象指定なし)
 	}
 
 	public enum ABILITY_RIFLE_RANGE : int

@@ -106,6 +106,7 @@ namespace Battle
 		Move = 0,
 		Attack = 1,
 		Lost = 2,
+		Wait = Move,
 	}
 
 	public enum UnitDirection : int
@@ -120,6 +121,7 @@ namespace Battle
 	{
 		Normal = 0,
 		Large = 1,
+		Small = Normal,
 	}
 
 	/// <summary>
@@ -141,5 +143,6 @@ namespace Battle
 	{
 		Party = 0,
 		Enemy = 1,
+		eParty = Party,
 	}
 }

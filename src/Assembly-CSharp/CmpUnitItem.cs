@@ -96,7 +96,7 @@ public class CmpUnitItem : CmpUnitScrollViewItem
 		string text = ((int)_unit.master_.rarity_ < 4) ? string.Empty : "2";
 		this.sprite_unitImg_.transform.Find("Piece" + text).GetComponent<UI2DSprite>().sprite2D = _piece;
 		this.sprite_rarity_.spriteName = "lea_" + ((int)(_unit.master_.rarity_ + 1)).ToString();
-		if (_unit.color_ != null && _unit.color_.Length > 0 && _unit.color_[0] != eUnitAttribute.ATTRIBUTE0)
+		if (_unit.color_ != null && _unit.color_.Length > 0 && _unit.color_[0] != 0)
 		{
 			this.sprite_unitImg_.transform.Find("Attribute").GetComponent<UISprite>().spriteName = CmpUnitStrengthenExeUnitSceneMain.GetAttributeSpriteName(_unit.color_);
 		}

@@ -85,6 +85,7 @@ public enum TutorialState
     State_19,
     State_20,
     End,
+    State_ResourceFormation = State_20,	///< 編成画面(HuntingPartyScene)のチュートリアル
 }
 
 /// <summary>

@@ -23,6 +23,8 @@ namespace HuntingStage
 	{
 		Friend = 0,
 		Mercenary = 1,
+		FRIEND = Friend,		///< フレンド
+		OTHER = Mercenary,		///< フレンド以外(傭兵)
 	}
 
 	/// <summary>

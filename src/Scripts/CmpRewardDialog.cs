@@ -212,7 +212,7 @@ public class CmpRewardDialog : CmpUIDialog
 		//ユニット以外の場合
 		else
 		{
-			RewardData.GetIconName(rewardData_, out iconName ,out itemName);
+			RewardData.GetIconName(rewardData_, ref iconName ,ref itemName);
 			
 			yield return 0;
 			

@@ -904,8 +904,8 @@ public class CmpTerritoryScene : CmpBaseScene
 	IEnumerator _LoadImage()
 	{
 		bool        isLoadingSpriteOk = false;
-		SpriteAsset spriteResource = null;
-		SpriteAsset.Load("adventure", "UI_AdventureImageTable", (SpriteAsset _data) => {
+		EffectAsset spriteResource = null;
+		EffectAsset.Load("adventure", "UI_AdventureImageTable", (EffectAsset _data) => {
 			spriteResource = _data;
 			isLoadingSpriteOk = true;
 		});
@@ -940,7 +940,7 @@ public class CmpTerritoryScene : CmpBaseScene
 		});
 		while(isLoadingBackground == false) yield return 0;
 
-		Sprite     backgroundSprite = backgroundAsset.ReadTeritorySprite();
+		Sprite     backgroundSprite = backgroundAsset.GetSprite();
 
 		// Enemy
 		List<List<TerritoryBaseEnemyData>> enemies = WarData.GetInstance().enemies_;
@@ -950,7 +950,7 @@ public class CmpTerritoryScene : CmpBaseScene
 		foreach (TerritoryData value in localTerritoryList_)
 		{
 			List<TerritoryBaseEnemyData> enemy = enemies[result];
-			if(value.clearStatus_ == WarData.CLEAR_STATUS.FINISHED && value.isBoss_ == false) {
+			if(value.clearStatus_ == WarData.CLEAR_STATUS.CLEAR && value.isBoss_ == false) {
 				enemy[0].clearSprite_ = WarData.GetInstance().iconBatu_;
 			}
 
@@ -977,14 +977,14 @@ public class CmpTerritoryScene : CmpBaseScene
 		
 		foreach(var value in allEnemies)
 		{
-			if(retList.ContainsKey(value.img_)) {
+			if(retList.ContainsKey(value.imageName_)) {
 				continue;
 			}
 
-			retList[value.img_] = false;
-			assetList[value.img_] = null;
+			retList[value.imageName_] = false;
+			assetList[value.imageName_] = null;
 
-			UnitAsset.Load("Territory", value.img_, (UnitAsset _data) => {
+			UnitAsset.Load(value.imageName_, (UnitAsset _data) => {
 				string _name = _data.ImgName;
 				
 				if(_data.isSuccess() == true) {

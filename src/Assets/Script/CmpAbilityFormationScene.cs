@@ -138,7 +138,7 @@ public class CmpAbilityFormationScene : CmpBaseScene
 		getAbilitySize_ = false;
 		yield return 0;
 		bool res = false;
-		CmpTouchManager.SetTouchable(touchable: true);
+		CmpTouchManager.SetTouchable(true);
 		AllInOnePartyAbilityData[] allAbilityList = null;
 		AllInOnePartyAbilityData[] getAbilities = null;
 		StartCoroutine(_LoadGetAbility(delegate(AllInOnePartyAbilityData[] _abilities)
@@ -229,20 +229,20 @@ public class CmpAbilityFormationScene : CmpBaseScene
 		{
 			if (_res.isSuccess())
 			{
-				getAbilities = AllInOnePartyAbilityData.Parse(_res.ReadAbilities(withStatus: true));
+				getAbilities = AllInOnePartyAbilityData.Parse(_res.ReadAbilities(true));
 				res = true;
 			}
 			else
 			{
 				TraceLogUtility.Log("GetAbilities: error");
-				Singleton<Connector>.instance.LaunchError(value: _res, objParent: GameObject.Find("UI Root"), command: delegate(Dialog.DialogButtonType _type)
+				Singleton<Connector>.instance.LaunchError(_res, GameObject.Find("UI Root"), delegate(Dialog.DialogButtonType _type)
 				{
 					if (_type == Dialog.DialogButtonType.Positive)
 					{
 						ShowLoadingDialog();
 						StartCoroutine(_LoadGetAbility(_load));
 					}
-				}, withoutFinalize: false);
+				}, false);
 			}
 		});
 		while (!res)
@@ -451,7 +451,7 @@ public class CmpAbilityFormationScene : CmpBaseScene
 				instance.putIntent("AbilityFormation", intent);
 				intent = instance.getIntent("AbilityFormation");
 			}
-			intent.putBool("TutorialUnitSet", value: true);
+			intent.putBool("TutorialUnitSet", true);
 			break;
 		}
 		}
@@ -526,13 +526,13 @@ public class CmpAbilityFormationScene : CmpBaseScene
 			else
 			{
 				TraceLogUtility.Log("SetHunitngAbility: error");
-				Singleton<Connector>.instance.LaunchError(value: _res, objParent: GameObject.Find("UI Root"), command: delegate(Dialog.DialogButtonType _type)
+				Singleton<Connector>.instance.LaunchError(_res, GameObject.Find("UI Root"), delegate(Dialog.DialogButtonType _type)
 				{
 					if (_type == Dialog.DialogButtonType.Positive)
 					{
 						StartCoroutine(_SaveFormation());
 					}
-				}, withoutFinalize: false);
+				}, false);
 			}
 			isFin = true;
 		}, cmpMyFormation_.nowAbilityFormation, CommonUtility.ListToArray<int>(ids));

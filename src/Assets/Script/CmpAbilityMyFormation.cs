@@ -118,14 +118,14 @@ public class CmpAbilityMyFormation : MonoBehaviour
 			else
 			{
 				TraceLogUtility.Log("GetHunitngAbility: error");
-				Singleton<Connector>.instance.LaunchError(value: _res, objParent: GameObject.Find("UI Root"), command: delegate(Dialog.DialogButtonType _type)
+				Singleton<Connector>.instance.LaunchError(_res, GameObject.Find("UI Root"), delegate(Dialog.DialogButtonType _type)
 				{
 					if (_type == Dialog.DialogButtonType.Positive)
 					{
 						_cmpBase.ShowLoadingDialog();
 						StartCoroutine(_SetHuntingAbility(_cmpBase, _abilityIconAssets, _abilityList));
 					}
-				}, withoutFinalize: false);
+				}, false);
 			}
 		});
 		yield return 0;

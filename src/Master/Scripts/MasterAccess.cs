@@ -147,7 +147,7 @@ public class MasterAccess
     /// <returns></returns>
     public static AlterState AlterCheck( string _dbName ) {
 
-        string _datL = SaveData.SaveDataManager.GetInstance().Get(SaveData.SD_STR.db_version, string.Empty);
+        string _datL = SaveDataManager.GetInstance().Get(SaveData.SD_STR.db_version, string.Empty);
         
 
         if( string.IsNullOrEmpty(_datL) ) {
@@ -232,7 +232,7 @@ public class MasterAccess
 
             TraceLogUtility.Log("update md5 : " + _md5);
 
-            SaveData.SaveDataManager.GetInstance().Set(SaveData.SD_STR.db_version, _verS ); 
+            SaveDataManager.GetInstance().Set(SaveData.SD_STR.db_version, _verS ); 
         }
     }
 

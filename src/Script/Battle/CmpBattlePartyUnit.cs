@@ -11,6 +11,8 @@ namespace Battle
 		{
 			Player,
 			NPC,
+			PLAYER = Player,
+			None = -1,
 		}
 
 		public static bool static_MoveModeDefault;

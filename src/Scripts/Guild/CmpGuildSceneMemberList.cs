@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using API;
 using GuildData;
-using Definitions;
 using Dialog;	// DialogCallbackListener, DialogItem, DialogManager
 
 public class CmpGuildSceneMemberList : MonoBehaviour, DialogCallbackListener

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Definitions;
 using API;
 using GuildData;
 using Dialog;	// DialogCallbackListener, DialogItem, DialogManager

@@ -101,7 +101,7 @@ public class MasterEnemyData
 			badStatus_def_[AddEffectData.IntToType(i)] = _json.GetInt("baddef" + i);
 		}
 		imgName_ = _json.GetString(MasterParam.image_id.ToString());
-		size_ = (_json.GetInt(MasterParam.size.ToString()) == 1) ? UnitParam.ENEMY_SIZE.SMALL : UnitParam.ENEMY_SIZE.BIG;
+		size_ = (_json.GetInt(MasterParam.size.ToString()) == 1) ? UnitParam.ENEMY_SIZE.S : UnitParam.ENEMY_SIZE.L;
 		action_interval_ = _json.GetInt(MasterParam.action_interval.ToString());
 		move_speed_ = _json.GetInt(MasterParam.move_speed.ToString());
 		ai_action_ = _json.GetString(MasterParam.ai_action.ToString());

@@ -35,7 +35,7 @@ public class CmpHuntingPartyUnitFormation : MonoBehaviour
 		this.sprite_piece_big_.sprite2D = _big ? this.piece_ : null;
 
 
-		if(_attribute != null && _attribute.Length > 0 && _attribute[0] != UnitParam.ATTRIBUTE.INVALID)
+		if(_attribute != null && _attribute.Length > 0 && _attribute[0] != UnitParam.ATTRIBUTE.NONE)
 		{
 			string atrItem = "icon_zokusei";
 			for (int i = 0; i < this.sprite_color_.Length; ++i) {

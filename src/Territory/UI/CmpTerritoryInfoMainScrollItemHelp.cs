@@ -1,5 +1,4 @@
 using UnityEngine;
-using TMNetwork;
 
 //	領地戦TOPのヘルプのスクロールビューの項目コンポーネント
 public class CmpTerritoryInfoMainScrollItemHelp : MonoBehaviour

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TMNetwork;
 
 //	領地戦TOPの戦績表示のスクロールビューの項目コンポーネント
 public class CmpTerritoryInfoMainScrollItemRecord : MonoBehaviour

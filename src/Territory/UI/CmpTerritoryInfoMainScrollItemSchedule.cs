@@ -1,5 +1,4 @@
 using UnityEngine;
-using TMNetwork;
 using System;
 
 //	領地戦TOPの予定表示のスクロールビューの項目コンポーネント

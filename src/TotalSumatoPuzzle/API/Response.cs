@@ -1111,7 +1111,7 @@ namespace API {
 	//-----------------------------------------------------------------
 	// プレゼント
 	//-----------------------------------------------------------------
-	public class PresentData
+	public partial class PresentData
 	{
 		public int id_;
 		public int fromType_;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using RedBlackServer.Data;
 using System.Collections;
 using System.Collections.Generic;
 

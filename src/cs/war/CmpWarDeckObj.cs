@@ -292,7 +292,7 @@ public abstract class CmpWarDeckObj : CmpTouchManager.CmpTargetDraggable
 				}
 			}
 
-			if (scene.localTutorialStatus_ != CmpWarScene.TUTORIAL_STATUS.NONE)
+			if (scene.localTutorialStatus_ != CmpWarScene.TUTORIAL_STATUS.NON)
 			{
 				switch (scene.state_)
 				{

@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Resources = UnityEngine.Resources;
 
 public abstract class CmpBaseScene : MonoBehaviour
 {
@@ -558,6 +559,7 @@ public abstract class CmpBaseScene : MonoBehaviour
     public static readonly string LoadingDialogPrefab = "Prefabs/CommonUI/LoadingDialog";
 
     protected UserDataManager userData_;
+    protected UserDataManager ahz { get { return userData_; } }	// タイトル・狩り系シーンでの userData_ の呼び名
 
     protected bool isScenePause_;
 

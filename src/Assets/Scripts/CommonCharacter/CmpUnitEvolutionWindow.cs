@@ -776,7 +776,7 @@ public class CmpUnitEvolutionWindow : CmpUIWindow
 
 		CmpUIEvolutionCheckWindow window = windowObj.GetComponent<CmpUIEvolutionCheckWindow>();
 		window.SetData(_fromUnit, _toUnit, _gold, _food, _isEvolution);
-		window.SetUnitSprite(optionAsset_);
+		window.SetUnitSprite(optionAsset_, null, null);
 		window.cancelCloseDelegate_ = new CmpUIEvolutionCheckWindow.OnCancelClose(OnCheckWindowCancel);
 		window.excuteDelegate_ = new CmpUIEvolutionCheckWindow.OnEvolutionExcute(OnEvolutionExcute);
 		window.reloadDelegate_ = new CmpUIEvolutionCheckWindow.OnReloadWindow(OnReloadWindow);
@@ -998,7 +998,7 @@ public class CmpUnitEvolutionWindow : CmpUIWindow
     // カードタップ時のSE再生処理
     private void PlaySEOnClickCard(bool _button)
     {
-        SoundResource.SE_COMMON_TYPE seType = _button ? SoundResource.SE_COMMON_TYPE.BUTTON : SoundResource.SE_COMMON_TYPE.ERROR;
+        SoundResource.SE_COMMON_TYPE seType = _button ? SoundResource.SE_COMMON_TYPE.BUTTON : SoundResource.SE_COMMON_TYPE.FAILURE;
         Singleton<SoundManager>.instance.Play(SoundType.SE, SoundResource.CommonSE(seType));
 	}
 
@@ -1285,7 +1285,7 @@ public class CmpUnitEvolutionWindow : CmpUIWindow
 		// ※チュートリアル用のストーリーIDを変数で取得
 		string storyId = TUTORIAL_STORY_ID;
 
-		CmpAdventureMain cmpAdventure = AdventureCall.CallAdventure(GameObject.Find("UI Root"), storyId);
+		CmpAdventureMain cmpAdventure = AdventureCall.CallAdventure(GameObject.Find("UI Root"), storyId, cmpScene_);
 		cmpAdventure.endDelegate_ = () =>
 		{
 			    StartCoroutine(_FinishedTutorial());

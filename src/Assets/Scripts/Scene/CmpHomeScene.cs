@@ -1,12 +1,9 @@
 using UnityEngine;
-using App.Utility;
 using System.Collections;
 using System.Collections.Generic;
 using App;
 using Dialog;
-using Raltero;
 using SimpleJSON;
-using UnitOptionData;
 
 public class CmpHomeScene : CmpBaseScene
 {

@@ -21,13 +21,13 @@ public class WarAttackData
         UnitParam.ADVANTAGE[] coAdvantageLevel = MasterUnitData.CheckAdvantageWar(_unit.data_.color_, _field.GetAttribute());
 
         int ad = 0;
-        if (spAdvantagelevel == UnitParam.ADVANTAGE.HIGH)
+        if (spAdvantagelevel == UnitParam.ADVANTAGE.GOOD)
         {
             ad++;
         }
         foreach (UnitParam.ADVANTAGE co in coAdvantageLevel)
         {
-            if (co == UnitParam.ADVANTAGE.HIGH)
+            if (co == UnitParam.ADVANTAGE.GOOD)
             {
                 ad++;
             }

@@ -234,7 +234,7 @@ public class WarResourceLoader
 
                         foreach (UnitParam.ATTRIBUTE c in Enum.GetValues(typeof(UnitParam.ATTRIBUTE)))
                         {
-                            if (c != UnitParam.ATTRIBUTE.FIRE && c != UnitParam.ATTRIBUTE.ALL)
+                            if (c != UnitParam.ATTRIBUTE.NONE && c != UnitParam.ATTRIBUTE.ALL)
                             {
                                 spr_group_friend_[c] = list[sprName + (count * magicnum)];
                                 count++;
@@ -375,7 +375,7 @@ public class WarResourceLoader
             UnitParam.ATTRIBUTE mainColor = (UnitParam.ATTRIBUTE)colors.GetValue(i);
             list.Add(fileName + (int)mainColor);
 
-            if (mainColor == UnitParam.ATTRIBUTE.FIRE)
+            if (mainColor == UnitParam.ATTRIBUTE.NONE)
                 continue;
 
             for (int cnt = i + 1; cnt < colors.Length - 1; cnt++)

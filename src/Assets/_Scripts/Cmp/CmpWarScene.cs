@@ -1,8 +1,7 @@
 using API;
-using CommonEnum;
 using Dialog;
 using LitJson;
-using Regulation;
+using Resources = UnityEngine.Resources;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -1436,7 +1435,7 @@ public partial class CmpWarScene : CmpBaseScene
     private void SetUpEnemy()
     {
         this.enemyNameLabel_.text = this.enemyData_.name_;
-        this.waveBar_.SetScore((float)this.enemyData_.totalHp_);
+        this.waveBar_.SetScore(this.enemyData_.totalHp_);
     }
 
     private bool MakeUnit()
@@ -1607,7 +1606,7 @@ public partial class CmpWarScene : CmpBaseScene
             int num3 = 0;
             do
             {
-                if (array3[i] == UnitParam.SPECIES.NON)
+                if (array3[i] == default(UnitParam.SPECIES))
                 {
                     do
                     {
@@ -1619,7 +1618,7 @@ public partial class CmpWarScene : CmpBaseScene
                 {
                     num2 = Array.IndexOf<UnitParam.SPECIES>(array, array3[i]);
                 }
-                if (array4[i] == UnitParam.ATTRIBUTE.NON)
+                if (array4[i] == UnitParam.ATTRIBUTE.NONE)
                 {
                     do
                     {

@@ -109,7 +109,7 @@ namespace HuntingStage
     /// <summary>
     /// 傭兵情報
     /// </summary>
-    public class SubMercenaryItem
+    public partial class SubMercenaryItem
     {
         public int id_;
         public string name_;

@@ -119,7 +119,7 @@ public class CmpSmithyScene : CmpBaseScene
         {
             case SceneState.SceneIdle:
                 sceneState_ = SceneState.SceneLoading;
-                statusFoodBar_.SetData(0, 0);
+                statusFoodBar_.SetData(0, 0, true);
                 Loading();
                 break;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using ValraLix;
 
 /// <summary>
 /// プレイヤー情報シーン追加

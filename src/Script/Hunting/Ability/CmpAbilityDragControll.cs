@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using Battle;
+using AbilityRange = AbilityParam.ABILITY_RANGE;
 
 
 /// <summary>
@@ -182,7 +183,7 @@ public class CmpAbilityDragControll : MonoBehaviour, DragItemListener
 				if( areaPos_[ i ] != null )
 				{
 					cmpSquares_.SetSquareColor( SquareColorIndex, CmpSquareColorManager.SquareOption.PartyAction, areaPos_[ i ],
-	                                                   CmpSquareColorManager.Size.Large);
+	                                                   CmpSquareColorManager.Size.Large, false);
 				}
 			}
 		}

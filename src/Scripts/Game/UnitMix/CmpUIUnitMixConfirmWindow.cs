@@ -60,7 +60,7 @@ public class CmpUIUnitMixConfirmWindow : CmpUIWindow
 		}
 
 		if (tweenControl_) {
-			tweenControl_.Skip();
+			tweenControl_.Skip(false);
 		}
 	}
 
@@ -271,7 +271,7 @@ public class CmpUIUnitMixConfirmWindow : CmpUIWindow
 
 	private void GoResult() 
 	{
-		Singleton<SoundManager>.instance.StopBGM();
+		Singleton<SoundManager>.instance.StopBGM(0f);
 		Singleton<FadeManager>.instance.sceneFadeOutOptional_ = true;
 		Singleton<FadeManager>.instance.LoadLevel("GatshaResultScene");
 	}

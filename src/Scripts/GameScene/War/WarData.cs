@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-public class WarData
+public partial class WarData
 {
 	#region 定数
 	public enum WAR_STATU
@@ -196,6 +196,8 @@ public class WarData
 	private Dictionary<int,Dictionary<PHASE_SCHEDULE_KEY, int>> phaseScheduleList_;//スケジュールリスト
 	//陣地情報一覧
 	public List<TerritoryData> territoryList_;
+	//陣地ごとの敵一覧 (陣地リストと同じ並び)
+	public List<List<TerritoryBaseEnemyData>> enemies_ { get { return territoryList_.ConvertAll(t => new List<TerritoryBaseEnemyData> { t.enemyData_ }); } }
 	//簡易ランキング一覧
 	public List<SimpleRankingData> simpleRankingList_;
 	//ライバル情報リスト
@@ -212,6 +214,7 @@ public class WarData
 	private Dictionary<string,Sprite> iconDictionary_;
 	private Dictionary<string,bool> loadingIconDictionary_;
 	private Dictionary<UnitParam.UNIT_TYPE,Sprite> unitTypeIconList_;
+	public Sprite iconBatu_;//攻略済み(×)アイコン
 	
 	public bool isTutorial_;
     /// <summary>

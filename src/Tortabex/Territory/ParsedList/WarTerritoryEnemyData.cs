@@ -17,6 +17,10 @@ public abstract class TerritoryBaseEnemyData
 	public int rewordExp_;			// 獲得経験値
 	public string imageName_;			// 画像名
 	public int status_;			// 攻略状態（WarData.CLEAR_STATUSを参照）
+	public Sprite clearSprite_;		// 攻略済みアイコン
+	public Sprite attackSprite_;	// 攻撃アイコン
+	public Sprite defenseSprite_;	// 防御アイコン
+	public Sprite hpSprite_;		// HPアイコン
 }
 
 // 野良敵データ
@@ -106,6 +110,7 @@ public class TerritoryRivalEnemyData : TerritoryBaseEnemyData
 // 領地戦情報のマイデータ
 public class WarMyData
 {
+	public int userId_;				// ユーザーID
 	public int rankingGroup_;		// ランク階級. E, D, C, B, A
 	public int rankingGroupRank_;	// ランク階級内順位
 	public int totalRank_;			// 総合ランキング
@@ -120,6 +125,7 @@ public class WarMyData
 	/// <param name="_myResult">マイデータ</param>
 	public WarMyData(JsonData _myResult)
 	{
+		userId_				= _myResult.GetInt("user_id");			// ユーザーID
 		rankingGroup_		= _myResult.GetInt("ranking_group");		// ランク階級. E, D, C, B, A
 		rankingGroupRank_	= _myResult.GetInt("group_class");		// ランク階級内順位
 		totalRank_			= _myResult.GetInt("total_rank");		// 総合ランキング

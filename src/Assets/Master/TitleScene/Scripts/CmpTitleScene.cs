@@ -4,7 +4,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using ServiceNativeHandler;
 using Dialog;
 
 public class CmpTitleScene : CmpBaseScene, DialogCallbackListener {

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public class MasterUnitData	{
+public partial class MasterUnitData	{
 	public enum MasterParam	{ id, chara_id, collection_no, name, kana,
 		description1, description2, type, subspecies, gender,rank, exp, sale_flag, scrap_flag, price, image_id,//0-15
 		action_interval, luck, ai_target, move_speed, mp,//16-20

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Define;
 using UnityEngine;
 
 public class CmpFriendSceneMain : CmpBaseScene, Dialog.DialogCallbackListener

@@ -57,7 +57,7 @@ public class CmpTerritoryInfoRankingScroll : ToggleScrollViewBase
 			go.name = GetClickableObjectName(index);
 			CmpTerritoryInfoRankingScrollItem cmp = go.GetComponent<CmpTerritoryInfoRankingScrollItem>();
 			cmp.setRankValue(user.rank_);
-			cmp.setUserData(user.userName_, user.rankValue_, user.leaderUnitId_, user.leaderUnitLv_);
+			cmp.setUserData(user.userName_, user.value_, user.unitId_, user.unitLevel_);
 			cmp.setTabData(rankCategory_, rankType_);
 			scrollItemList_.Add(go);
 			if (WarData.GetInstance().myData_.userId_ == user.userId_)

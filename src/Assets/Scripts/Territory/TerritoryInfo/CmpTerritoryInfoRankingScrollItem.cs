@@ -41,6 +41,11 @@ public class CmpTerritoryInfoRankingScrollItem : CmpFriendItem
 	{
 	}
 
+	public void SetVisible(bool _visible)
+	{
+		gameObject.SetActive(_visible);
+	}
+
 	public void setRankValue(int value)
 	{
 		if (value > 0 && value <= 3)

@@ -126,7 +126,7 @@ namespace API
 		public static readonly string		LAUNCH_ERROR_FOOTER_TEXT	= "お手数ですがお問い合わせいただく際に\nエラーコードをあわせてご連絡お願いします。\n調査の参考にさせていただきます。";
 
 		//API接続先
-		public static readonly string		baseUrl_			= "https://api.game.example/app/";
+		public static readonly string		baseUrl_			= Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "https://api.game.example/app/";
 
 
 		public static readonly string PRO_PRE_SINUP_SERCRET_KEY			= "PRE_SIGNUP_SECRET_KEY_PLACEHOLDER";
@@ -173,12 +173,12 @@ namespace API
 
 			int userId = 0;
 			GetLoginData(out userId, out user_password_);
-			API.UserDataManager.instance.UserId = userId;
+			UserDataManager.instance.UserId = userId;
 		}
 
 		void SaveLoginData(int _userId, string _password)
 		{
-			API.UserDataManager.instance.UserId = _userId;
+			UserDataManager.instance.UserId = _userId;
 			user_password_	= _password;
 
 			string encodeId = Encryptions.EncodeAES(_userId.ToString());
@@ -248,7 +248,7 @@ namespace API
 		{
 			string httpParam = string.Empty;
 			
-			httpParam += "\"user_id\":" + API.UserDataManager.instance.UserId;
+			httpParam += "\"user_id\":" + UserDataManager.instance.UserId;
 			httpParam += ",\"session_key\":\"" + cash_session_key_ + "\"";
 			httpParam += ",\"req_num\":" + requestNumber_;
 
@@ -1555,7 +1555,7 @@ namespace API
 		
 		public void Debug_Login(APICallback _callback)
 		{
-			int user_id = API.UserDataManager.instance.UserId;
+			int user_id = UserDataManager.instance.UserId;
 			
 			if (user_id == 0)
 			{
@@ -1588,7 +1588,7 @@ namespace API
 			TraceLogUtility.Log ("# Login");
 			string httpParam = string.Empty;
 			
-			httpParam = "\"login_user_id\":" + API.UserDataManager.instance.UserId;
+			httpParam = "\"login_user_id\":" + UserDataManager.instance.UserId;
 			
 			StartCoroutine(ConnectPost((_res) =>
 			                           {
@@ -1617,7 +1617,7 @@ namespace API
 		// for LAUNCH API
 		//******************************************************
 		// 通信エラー汎用処理
-		public bool LaunchError(Response _res, GameObject _uiRoot, RetryCommand _retry, bool _retryCloseON)
+		public bool LaunchError(Response _res, GameObject _uiRoot, RetryCommand _retry, bool _retryCloseON = false)
 		{
 			return LaunchError (_res, _uiRoot, _retry, _retryCloseON, true);
 		}
@@ -1935,7 +1935,7 @@ namespace API
 			signup_id_ = 0;
 			signup_check_id_ = 0;
 			signup_key_ = string.Empty;
-			API.UserDataManager.instance.UserId = 0;
+			UserDataManager.instance.UserId = 0;
 			user_password_ = string.Empty;
 			
 			StartCoroutine(ConnectPost(r=>{
@@ -1980,7 +1980,7 @@ namespace API
 		public void LoginExecute(APICallback _callback)
 		{
 			// ハッシュ値のセットアップ
-			TraceLogUtility.Log ("//! id:" + API.UserDataManager.instance.UserId);
+			TraceLogUtility.Log ("//! id:" + UserDataManager.instance.UserId);
 			string secret = string.Format ("{0}{1}{2}", PRO_LOGIN_SERCRET_KEY, server_time_second_, PRO_LOGIN_SERCRET_KEY);
 			string hash_key = CommonUtility.SHA256 (secret);
 			string passwordHash = CommonUtility.SHA256 (user_password_);
@@ -1989,7 +1989,7 @@ namespace API
 			passwordHash = CommonUtility.SHA256 (ss2);
 			
 			string msg = string.Empty;
-			msg += string.Format ("\"user_id\":{0},", API.UserDataManager.instance.UserId);
+			msg += string.Format ("\"user_id\":{0},", UserDataManager.instance.UserId);
 			msg += string.Format ("\"hash_password\":\"{0}\",", passwordHash);
 			msg += string.Format ("\"hash_key\":\"{0}\",", hash_key);
 			msg += string.Format ("\"now\":{0},", server_time_second_);

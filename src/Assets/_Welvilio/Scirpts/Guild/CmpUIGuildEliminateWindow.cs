@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System;
 using Dialog;
+using API;
 
 /// <summary>
 /// ギルドメンバーダイアログ-ギルドから除名

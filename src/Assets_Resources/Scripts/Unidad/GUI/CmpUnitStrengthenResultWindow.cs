@@ -208,7 +208,7 @@ public class CmpUnitStrengthenResultWindow : CmpUIWindow
 		objResultData_.transform.FindChild("Unit/Piece").GetComponent<UI2DSprite>().sprite2D = _cmpBaseUnit.pieceImage_.sprite2D;
 		objResultData_.transform.FindChild("Unit/Piece2").GetComponent<UI2DSprite>().sprite2D = _cmpBaseUnit.pieceImage2_.sprite2D;
 		UISprite component = windowUISprite_.transform.Find("LevelUp/Base").GetComponent<UISprite>();
-		CmpUnitIconEvolution.CreateUnitListIconEvolution(component.gameObject, _AfterData.master_, component.width, component.width / 3);
+		CmpUnitIconEvolution.CreateUnitListIconEvolution(component.gameObject, _AfterData.master_, component.width, component.width / 3, true);
 		if (_successPat == 0)
 		{
 			_successPat = 1;

@@ -30,7 +30,7 @@ public class CmpUnitStrengthenSelectWindow : CmpUIWindow
 
 	public void SetData(AllInOneUnitData _data, Sprite _uniSprite, Sprite _pieceSprite)
 	{
-		CmpTouchManager.SetTouchable(_flag: false);
+		CmpTouchManager.SetTouchable(false);
 		baseUnit_ = _data;
 		name_.text = _data.master_.name_;
 		type_.text = MasterUnitData.GetLabel(_data.master_.species_);
@@ -52,7 +52,7 @@ public class CmpUnitStrengthenSelectWindow : CmpUIWindow
 		if (cmpIconEvolution_ == null)
 		{
 			UISprite component = windowUISprite_.transform.Find("BaseUnit/UnitFrame/bg").GetComponent<UISprite>();
-			cmpIconEvolution_ = CmpUnitIconEvolution.CreateUnitListIconEvolution(component.gameObject, _data.master_, component.width, component.width / 3);
+			cmpIconEvolution_ = CmpUnitIconEvolution.CreateUnitListIconEvolution(component.gameObject, _data.master_, component.width, component.width / 3, true);
 		}
 		else
 		{
@@ -85,7 +85,7 @@ public class CmpUnitStrengthenSelectWindow : CmpUIWindow
 		Close();
 		closeFinishDelegate_ = delegate
 		{
-			CmpTouchManager.SetTouchable(_flag: true);
+			CmpTouchManager.SetTouchable(true);
 			base.gameObject.SetActive(value: false);
 		};
 	}

@@ -69,13 +69,13 @@ public class CmpUnitStrengthenSceneMain : CmpBaseScene
 		}
 		intent_.putObject("MaterialsUnitData", null);
 		intent_.putObject("SelectMaterial", null);
-		tutorialFlag_ = intent_.getBool("TutorialFlag", defaultValue: false);
+		tutorialFlag_ = intent_.getBool("TutorialFlag", false);
 		isInfoIndex_ = intent_.getInt("InfoIndex", 0);
 		if (Singleton<UserDataManager>.instance.IsTutorial() && Singleton<UserDataManager>.instance.tutorial.State == TutorialState.State_18)
 		{
 			tutorialFlag_ = true;
 		}
-		CmpTouchManager.SetTouchable(_flag: true);
+		CmpTouchManager.SetTouchable(true);
 		LoadUnitList();
 	}
 
@@ -97,8 +97,8 @@ public class CmpUnitStrengthenSceneMain : CmpBaseScene
 				}
 				unitScrollView_.SetSortSaveName(SaveData.SD_STR.filter_unitlist_strengthen);
 				unitScrollView_.AddUnitLoadEndDelegate(cmpSelectWindow_.SetFaceSprite);
-				unitScrollView_.MakeList(_allUnits, _activeSort: false);
-				unitScrollView_.SetDrawState(_draw: true, array2, _Line: true);
+				unitScrollView_.MakeList(_allUnits, false);
+				unitScrollView_.SetDrawState(true, array2, true);
 				unitScrollView_.ScrollSeted = delegate
 				{
 					if (tutorialFlag_)
@@ -217,7 +217,7 @@ public class CmpUnitStrengthenSceneMain : CmpBaseScene
 			break;
 		}
 		case TutorialScene.UnitSelect:
-			unitScrollView_.SetRightToggleEnabled(_enable: false);
+			unitScrollView_.SetRightToggleEnabled(false);
 			drawChangeButton_.enabled = false;
 			sortButton_.enabled = false;
 			dragScrollView_.enabled = false;
@@ -244,7 +244,7 @@ public class CmpUnitStrengthenSceneMain : CmpBaseScene
 			dragScrollView_.enabled = true;
 			materialTapButton_.enabled = true;
 			windowCloseButton_.enabled = true;
-			intent_.putBool("TutorialFlag", _flag: true);
+			intent_.putBool("TutorialFlag", true);
 			break;
 		}
 	}

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using PlayerStatus;
 using System.Collections.Generic;
 using Battle;
 

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Dialog;
-using Network;
 using API;
 
 // フレンド検索一画面のサブウィンドウ

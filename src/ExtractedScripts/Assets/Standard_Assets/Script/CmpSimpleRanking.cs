@@ -1,4 +1,3 @@
-using KMath;
 using System;
 using System.Collections;
 using UnityEngine;

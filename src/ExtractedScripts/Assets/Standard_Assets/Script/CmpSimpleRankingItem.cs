@@ -1,4 +1,3 @@
-using KMath;
 using UnityEngine;
 
 public class CmpSimpleRankingItem : MonoBehaviour

@@ -1,4 +1,3 @@
-using KMath;
 
 public class SimpleRankingData
 {

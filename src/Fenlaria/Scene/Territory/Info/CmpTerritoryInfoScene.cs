@@ -304,7 +304,7 @@ public class CmpTerritoryInfoScene : CmpBaseScene
 		}
 
 		infoView_.setTextDescriptionText(WarData.GetInstance().warDescription_);
-		infoView_.setScrollViewType(WarData.GetInstance().status_ == (int)WarData._STATUS.FINISHED ? CmpTerritoryInfoMainView.ScrollViewType.Result : CmpTerritoryInfoMainView.ScrollViewType.Rankind);
+		infoView_.setScrollViewType(WarData.GetInstance().status_ == (int)WarData._STATUS.FINISHED ? CmpTerritoryInfoMainView.ScrollViewType.NOT_EVENT_DATE : CmpTerritoryInfoMainView.ScrollViewType.ALL);
 	}
 
 	/**

@@ -1,5 +1,6 @@
 using UnityEngine;
 using API;
+using Resources = UnityEngine.Resources;
 
 public class CmpDebugHuntingAbilityScene : CmpBaseScene {
     // ====================================== constant

@@ -92,8 +92,8 @@ void OnDestroy()
 		{
 		case State.Slide:
 			{
-				TimeKeeper.Speed( 1f + ( second_  - time_.GetTimeLeftSeconds( second_ ) ) * 5f );
-				unitSprite_.transform.localPosition = new Vector3( Mathf.Lerp( 940f, 340f,  second_  - time_.GetTimeLeftSeconds( second_ )  ), unitSprite_.transform.localPosition.y, 0f );
+				TimeKeeper.Speed( 1f + ( second_  - (float)time_.GetTimeLeftSeconds( second_ ) ) * 5f );
+				unitSprite_.transform.localPosition = new Vector3( Mathf.Lerp( 940f, 340f,  second_  - (float)time_.GetTimeLeftSeconds( second_ )  ), unitSprite_.transform.localPosition.y, 0f );
 				if( time_.CheckPassageSeconds( second_ ) == true )
 				{
 					Singleton< SoundManager >.instance.Play( SoundType.SE, SoundResource.CommonSE( SoundResource.SE_COMMON_TYPE.SUCCESS ), 1.0f );
@@ -189,7 +189,7 @@ void OnDestroy()
 
 		frontSprite_	= _front;
 		unitSprite_.sprite2D = _big;
-		MasterUnitData[] master = MasterUnitData.Load();
+		Dictionary<int, MasterUnitData> master = MasterUnitData.Load();
 		Dictionary<int, MasterUnitLibrary> libUnits	= MasterUnitLibrary.Load();
 
 		MasterUnitData master_unit = master[_unit.reward_.id_];
@@ -354,7 +354,7 @@ public void SetData_Hunt( AllInOneUnitData _unit, UnitAsset _asset )
 	unitAssetData_ = _asset;
 	unitSprite_.sprite2D = _asset.GetBigSprite();
 
-	MasterUnitData[] master = MasterUnitData.Load();
+	Dictionary<int, MasterUnitData> master = MasterUnitData.Load();
 
 	MasterUnitData master_unit = master[allUnitData_.master_.id_];
 label_unitName_.text = master_unit.name_;

@@ -3,9 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Dialog;
-using IntentManager;
-using QuestManager;
-using Unit;
+using static IntentManager;
 
 public class HuntingResultScene : CmpBaseScene, DialogCallbackListener {
 
@@ -177,9 +175,9 @@ public class HuntingResultScene : CmpBaseScene, DialogCallbackListener {
 
 		storyData_ = null;
 
-		var intentMgr = Singleton<IntentManager.IntentManager>.instance;
+		var intentMgr = Singleton<IntentManager>.instance;
 		if(intentMgr != null) {
-			intentMgr.removeIntent(IntentManager.IntentManager.INTENT_REQUEST_SCENE);
+			intentMgr.removeIntent(IntentManager.INTENT_REQUEST_SCENE);
 
 			intentMgr.removeIntent("Gatsha");
 		}
@@ -260,8 +258,8 @@ public class HuntingResultScene : CmpBaseScene, DialogCallbackListener {
 		cardDataList_ = null;
 
 		// 呼び出し元探索
-		var intentMgr = Singleton<IntentManager.IntentManager>.instance;
-		var currentIntent = intentMgr.getIntent(IntentManager.IntentManager.INTENT_REQUEST_SCENE);
+		var intentMgr = Singleton<IntentManager>.instance;
+		var currentIntent = intentMgr.getIntent(IntentManager.INTENT_REQUEST_SCENE);
 
 		// 情報設定
 		if(currentIntent != null) {
@@ -798,7 +796,7 @@ public class HuntingResultScene : CmpBaseScene, DialogCallbackListener {
 					if(ahz != null && ahz.IsTutorial()) {
 						TutorialScene();
 					} else if(storyData_ != null) {
-						var intentMgr = Singleton<IntentManager.IntentManager>.instance;
+						var intentMgr = Singleton<IntentManager>.instance;
 						var currentIntent = new Intent();
 
 						currentIntent.putInt(CmpHuntingStoryScene.INTENT_NEXT_SCENE, 0);

@@ -5,6 +5,7 @@ using UnityEngine;
 using Battle;
 using Dialog;
 using API;
+using Resources = UnityEngine.Resources;
 using HuntingStage;
 using EndlessDungeon;
 

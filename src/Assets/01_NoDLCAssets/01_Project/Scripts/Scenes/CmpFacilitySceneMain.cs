@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
+using FacilityData = CmpFacilityItem.FacilityData;
 
 public class CmpFacilitySceneMain : CmpBaseScene ,Dialog.DialogCallbackListener
 {
@@ -786,7 +787,7 @@ public class CmpFacilitySceneMain : CmpBaseScene ,Dialog.DialogCallbackListener
 			}
 		}
 
-		CreateActionWindow(another == true?CmpFacilityActionWindow.WindowType.Another : CmpFacilityActionWindow.WindowType.Self , _exeItem , another == true ? _tapItem : null);
+		CreateActionWindow(another == true?CmpFacilityActionWindow.WindowType.Other : CmpFacilityActionWindow.WindowType.Upgrade , _exeItem , another == true ? _tapItem : null);
     }
 
 	/// <summary>

@@ -58,7 +58,7 @@ public class CmpHomePartyScrollView : MonoBehaviour
 			UI2DSprite frame2 = obj.transform.FindChild("UnitSprite/Piece2").GetComponent<UI2DSprite>();
 
 			im_unit.sprite2D = _unitAssetList[_units[i].master_.imgName_].GetFront2Sprite();
-            if (_units[i].master_.rarity_ >= 4)
+            if ((int)_units[i].master_.rarity_ >= 4)
             {
                 frame2.sprite2D = _unitOutputAsset.GetUnitKoma(_units[i].master_.rarity_);
             }

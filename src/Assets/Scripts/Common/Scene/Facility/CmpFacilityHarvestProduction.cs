@@ -1,4 +1,5 @@
 using UnityEngine;
+using FacilityData = CmpFacilityItem.FacilityData;
 
 public class CmpFacilityHarvestProduction : MonoBehaviour
 {

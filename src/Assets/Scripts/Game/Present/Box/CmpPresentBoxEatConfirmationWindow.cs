@@ -1,9 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using AI;
-using CenterResource;
-using CenterResource.Icon;
 using System.Linq;
 
 public class CmpPresentBoxEatConfirmationWindow : CmpUIDialog

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using AI;
-using CenterResource;
 
 public class CmpPresentBoxEatResultWindow : CmpUIWindow
 {

@@ -1,6 +1,4 @@
 using UnityEngine;
-using AI;
-using CenterResource;
 
 public class CmpPresentBoxGetConfirmationWindow : CmpUIDialog
 {

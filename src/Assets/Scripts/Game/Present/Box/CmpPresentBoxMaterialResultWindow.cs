@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CenterResource;
 
 public class CmpPresentBoxMaterialResultWindow : CmpUIWindow
 {

@@ -83,6 +83,7 @@ public class WarRankingData
 public class WarRankingUserData
 {
 	public int rank_;			// 順位
+	public int userId_;			// ユーザーID
 	public string userName_;	// ユーザー名
 	public int unitLevel_;		// 傭兵Lv
 	public int unitId_;			// 傭兵ID（マスタアセット傭兵データと照合必須）
@@ -95,6 +96,7 @@ public class WarRankingUserData
 	public WarRankingUserData(JsonData _data)
 	{
 		rank_		= _data.GetInt("rank");						// 順位
+		userId_		= _data.GetInt("user_id");					// ユーザーID
 		userName_	= _data.GetString("user_name");				// ユーザー名
 		unitLevel_	= int.Parse(_data.GetString("unit_level"));	// 傭兵Lv
 		unitId_		= int.Parse(_data.GetString("unit_id"));	// 傭兵ID（マスタアセット傭兵データと照合必須）

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TMNetwork;
 
 public class CmpTerritoryInfoMainScrollView : MonoBehaviour
 {

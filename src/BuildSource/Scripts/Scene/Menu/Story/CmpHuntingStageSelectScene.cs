@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 using Dialog;
 using API;
+using Resources = UnityEngine.Resources;
 using HuntingStage;
 
 // 狩りステージ選択

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public class CmpAbilityFusionSceneMain : CmpBaseScene
+public class CmpAbilityFusionSceneMain : CmpBaseScene, Dialog.DialogCallbackListener
 {
 	public delegate void LoadEnd();
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using RCATEGORY = ResourceLoader.RCATEGORY;
 
 
 public class CmpNoticeWave : CmpNoticeEffectBase

@@ -10,6 +10,7 @@ public class HuntingGameManager
         UnitActionStrangeness,//ユニットの行動順の異常
         ParameterStrangenessEnemy,//能力値の異常(敵ユニット)
     }
+    public enum ResultType { EndlessDefeat = 2, EndlessRefuse = 4 }//エンドレス終了種別(CmpHuntingScene.EndlessDungeonEndType の全滅・エラー終了と同じ値)
 
 	static HuntingGameManager instance_;
 	

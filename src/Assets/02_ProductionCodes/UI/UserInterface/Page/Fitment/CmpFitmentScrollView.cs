@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using CsvHashtable;
-using Master;
 
 public class CmpFitmentScrollView : MonoBehaviour
 {
@@ -617,7 +615,7 @@ public class CmpFitmentScrollView : MonoBehaviour
 	{
 		//アドベンチャー起動
 		string tutorial_id = TUTORIAL_STORY_ID;
-		CmpAdventureMain adventureCall = AdventureCall.CallAdventure(GameObject.Find("UI Root"), tutorial_id);
+		CmpAdventureMain adventureCall = AdventureCall.CallAdventure(GameObject.Find("UI Root"), tutorial_id, null);
 		adventureCall.endDelegate_ = delegate {
 			StartCoroutine(_FinishedTutorial());
 		};
@@ -727,7 +725,7 @@ public class CmpFitmentScrollView : MonoBehaviour
 
 	public void OnTap_BulkSwitchOn()
 	{
-        Singleton<SoundManager>.instance.Play(SoundType.SE, CmpSEButton.GetSeName(ButtonSeType.SELECT), volume: 1f);
+        Singleton<SoundManager>.instance.Play(SoundType.SE, CmpSEButton.GetSeName(ButtonSeType.SELECT), 1f);
 
 		isLoad_ = true;
 		foreach (LABEL_SWITCH param in Enum.GetValues(typeof(LABEL_SWITCH)))
@@ -740,7 +738,7 @@ public class CmpFitmentScrollView : MonoBehaviour
 
 	public void OnTap_BulkSwitchOff()
 	{
-        Singleton<SoundManager>.instance.Play(SoundType.SE, CmpSEButton.GetSeName(ButtonSeType.SELECT), volume: 1f);
+        Singleton<SoundManager>.instance.Play(SoundType.SE, CmpSEButton.GetSeName(ButtonSeType.SELECT), 1f);
 
         isLoad_ = true;
 		foreach (LABEL_SWITCH param in Enum.GetValues(typeof(LABEL_SWITCH)))
@@ -761,7 +759,7 @@ public class CmpFitmentScrollView : MonoBehaviour
 
             if (!isLoad_)
             {
-                Singleton<SoundManager>.instance.Play(SoundType.SE, CmpSEButton.GetSeName(ButtonSeType.SELECT), volume: 1f);
+                Singleton<SoundManager>.instance.Play(SoundType.SE, CmpSEButton.GetSeName(ButtonSeType.SELECT), 1f);
             }
         }
 		else
@@ -771,7 +769,7 @@ public class CmpFitmentScrollView : MonoBehaviour
 
             if (!isLoad_)
             {
-                Singleton<SoundManager>.instance.Play(SoundType.SE, CmpSEButton.GetSeName(ButtonSeType.CLOSE), volume: 1f);
+                Singleton<SoundManager>.instance.Play(SoundType.SE, CmpSEButton.GetSeName(ButtonSeType.CLOSE), 1f);
             }
         }
     }
@@ -784,7 +782,7 @@ public class CmpFitmentScrollView : MonoBehaviour
         {
             if (!isLoad_)
             {
-                Singleton<SoundManager>.instance.Play(SoundType.SE, CmpSEButton.GetSeName(ButtonSeType.SELECT), volume: 1f);
+                Singleton<SoundManager>.instance.Play(SoundType.SE, CmpSEButton.GetSeName(ButtonSeType.SELECT), 1f);
             }
 
             _obj.GetComponent<UISprite>().spriteName = "sort_red_on";

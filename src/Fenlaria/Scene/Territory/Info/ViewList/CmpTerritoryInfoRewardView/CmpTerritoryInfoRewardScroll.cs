@@ -30,6 +30,7 @@ public abstract class ToggleScrollViewBase : MonoBehaviour
 	protected		GameObject prefab_;
 	protected 		State			state_;
 	protected 		float 			scrollTopPos_ = 0.0f;
+	protected		List<GameObject>	scrollItemList_ = new List<GameObject>();
 
 	public	bool	isVisible_	{get; private set;}
 	public 	int		index_		{get; private set;}
@@ -147,6 +148,32 @@ public abstract class ToggleScrollViewBase : MonoBehaviour
 		{
 			transform.localPosition = InvisibleAnchor;
 		}
+	}
+
+	/**
+	 * タップできる項目の名前 (プレハブ名_番号)
+	 */
+	protected string GetClickableObjectName(int _index)
+	{
+		return string.Format("{0}_{1}", prefab_.name, _index);
+	}
+
+	/**
+	 * 項目の並び (グリッドの1行の数・セルの幅・高さ)
+	 */
+	protected int UI_ITEM_GRID_NUM()
+	{
+		return (uiGrid_.maxPerLine > 0) ? uiGrid_.maxPerLine : 1;
+	}
+
+	protected float UI_ITEM_WIDTH()
+	{
+		return uiGrid_.cellWidth;
+	}
+
+	protected float UI_ITEM_HEIGHT()
+	{
+		return uiGrid_.cellHeight;
 	}
 
 	public UIToggle getToggleTop()

@@ -548,7 +548,7 @@ public class CmpHuntingPartyUnitFormationAll : CmpHuntingPartyFormationUnitDeleg
 	// 指定のレアリティか
 	private bool GetRarityBigSprite(UnitParam.UNIT_RARITY _rarity)
 	{
-		return (int)_rarity >= (int)UnitParam.UNIT_RARITY.Sr;
+		return (int)_rarity >= (int)UnitParam.UNIT_RARITY.SR;
 	}
 	
 

@@ -1,0 +1,44 @@
+// Stands in for the game's server: the numbers it answers with.
+// Error codes are the ones the client compares (src/Assembly-CSharp/ErrorCode.cs, Connector.LaunchError, the scenes);
+// where the client only names API.Error.ERROR_CODE, the number is picked here and says so.
+namespace GameServer
+{
+	/// <summary>result_info.err_code of a refused request.</summary>
+	public static class ErrorCode
+	{
+		/// <summary>ERR_COMMON_INVALID_ACCESS_INFO: wrong user id or session key in access_info.</summary>
+		public const int InvalidAccessInfo = 1001;
+		/// <summary>ERR_COMMON_INTERNAL_ERROR: a request the server cannot read.</summary>
+		public const int InternalError = 1008;
+		/// <summary>ERR_DB_NF_USER_MASTER = ERROR_CODE.CON_USER_DATA_NOT_FOUND: login of a user the server does not know.</summary>
+		public const int UserDataNotFound = 3001;
+		/// <summary>Picked here: recovery, end or withdraw of a hunt when none is being played.</summary>
+		public const int HuntNotPlaying = 5002;
+		/// <summary>ERR_SERVCE_INVALID_PARAMETER: unknown hand-over code or wrong hand-over password, bad user/basic/set.</summary>
+		public const int ServiceInvalidParameter = 18011;
+		/// <summary>ERR_SIGNUPLOGIN_INVALID_REQUEST: wrong password or hash at sign-up or login.</summary>
+		public const int SignupLoginInvalidRequest = 20001;
+		/// <summary>ERR_SIGNUPLOGIN_DONE_TAKEOVER = ERROR_CODE.TAKEOVER_LOGIN_ALREADY_FINISHED.</summary>
+		public const int TakeoverLoginAlreadyFinished = 20002;
+		/// <summary>Picked here (war codes are 22xxx): ERROR_CODE.NO_WAR_IS_PLAYING, war withdraw when no war battle is on.</summary>
+		public const int NoWarIsPlaying = 22001;
+	}
+
+	/// <summary>user_status.play_status (the client's PlayStatus; its numbers are picked here).</summary>
+	public static class PlayStatus
+	{
+		public const int None = 0;
+		public const int NowHunting = 1;
+		public const int NowWar = 2;
+		public const int EndlessDungeon = 3;
+		/// <summary>Set by service/takeover/exec; the next login makes the client call service/takeover/complete.</summary>
+		public const int TakeoverComplete = 4;
+	}
+
+	/// <summary>result_info.code: 1 is success; 0 reads as a lost connection in Connector.LaunchError, so a refused request answers 2.</summary>
+	public static class ResultCode
+	{
+		public const int Success = 1;
+		public const int Refused = 2;
+	}
+}

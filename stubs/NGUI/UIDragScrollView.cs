@@ -1,0 +1,25 @@
+// Stand-in for part of the NGUI plug-in: UIDragScrollView, put on items so that dragging them drags the
+// scroll view they belong to (found in their parents unless set).
+using UnityEngine;
+
+public class UIDragScrollView : MonoBehaviour
+{
+	[System.NonSerialized] UIScrollView mScroll;
+
+	/// <summary>The scroll view this item drags: the one set, else the nearest in the parents.</summary>
+	public UIScrollView scrollView
+	{
+		get
+		{
+			if (mScroll == null)
+			{
+				mScroll = NGUITools.FindInParents<UIScrollView>(gameObject);
+			}
+			return mScroll;
+		}
+		set
+		{
+			mScroll = value;
+		}
+	}
+}

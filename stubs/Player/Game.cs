@@ -1,0 +1,63 @@
+// Stand-in for the Unity player: starts the game's server stand-in, points the game at it,
+// hands the engine stand-in its scene and prefab tables and loads the game's first scene.
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Player
+{
+	public static class Game
+	{
+		public static GameServer.GameServer Server { get; private set; }
+
+		/// <summary>The repository's root (the folder holding src/ and stubs/).</summary>
+		public static string RepoRoot
+		{
+			get
+			{
+				string dir = AppContext.BaseDirectory;
+				while (dir != null && !File.Exists(Path.Combine(dir, "src", "Program.csproj")))
+				{
+					dir = Path.GetDirectoryName(dir);
+				}
+				return dir ?? Directory.GetCurrentDirectory();
+			}
+		}
+
+		/// <summary>
+		/// Starts the server stand-in and the engine, then loads BootScene.
+		/// _dataDir is the device's storage (PlayerPrefs, local databases); it is kept between runs.
+		/// </summary>
+		public static void Boot(string _dataDir, bool _paced)
+		{
+			Server = new GameServer.GameServer(Path.Combine(_dataDir, "server-state.json"));
+			Server.Start();
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.BaseUrl);
+
+			EnginePlayer.Reset();
+			EnginePlayer.Paced = _paced;
+			Application.persistentDataPath = _dataDir;
+			StreamingAssets.Prepare(Path.Combine(_dataDir, "StreamingAssets"), RepoRoot);
+			EnginePlayer.ResourceFolders.Clear();
+			foreach (string dir in Directory.GetDirectories(Path.Combine(RepoRoot, "src"), "Resources", SearchOption.AllDirectories))
+			{
+				EnginePlayer.ResourceFolders.Add(dir);
+			}
+			EnginePlayer.SceneBuilder = SceneTable.Build;
+			EnginePlayer.PrefabTable = PrefabTable.Get;
+			EnginePlayer.Wiring = SceneTable.Parts;
+			Application.LoadLevel("BootScene");
+			EnginePlayer.Frame();
+		}
+
+		public static void Shutdown()
+		{
+			EnginePlayer.Reset();
+			if (Server != null)
+			{
+				Server.Stop();
+				Server = null;
+			}
+		}
+	}
+}

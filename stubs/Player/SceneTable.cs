@@ -1,0 +1,116 @@
+// Stand-in for the Unity player's scene files: for each scene name the code loads, the objects that
+// its code looks up (found by name, array lengths, which component a base-typed field holds) and its
+// main component. Everything else a scene file would wire comes from the engine's serialized-field rule.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Player
+{
+	public static class SceneTable
+	{
+		static readonly Dictionary<string, Action> scenes_ = new Dictionary<string, Action>
+		{
+			{ "BootScene", BootScene },
+			{ "TitleScene", () => Scene<CmpTitleScene>("TitleScene") },
+		};
+
+		/// <summary>The scene names the table can build.</summary>
+		public static IEnumerable<string> Names { get { return scenes_.Keys; } }
+
+		/// <summary>Builds the named scene; says so and returns false where the table has none.</summary>
+		public static bool Build(string _name)
+		{
+			Action build;
+			if (!scenes_.TryGetValue(_name, out build))
+			{
+				Console.WriteLine("[player] scene " + _name + " was asked for: it is not built yet");
+				return false;
+			}
+			using (EnginePlayer.BuildScope())
+			{
+				build();
+			}
+			return true;
+		}
+
+		#region helpers
+
+		/// <summary>The NGUI root every scene has ("UI Root", found by name by CmpBaseScene).</summary>
+		public static GameObject UiRoot()
+		{
+			GameObject root = new GameObject("UI Root");
+			root.AddComponent<UIPanel>();
+			return root;
+		}
+
+		/// <summary>A scene made of its UI Root and its main component, on an object named after the scene under the root.</summary>
+		public static T Scene<T>(string _name, Action<T> _setup = null) where T : Component
+		{
+			GameObject root = UiRoot();
+			GameObject main = new GameObject(_name);
+			main.transform.SetParent(root.transform, false);
+			T cmp = main.AddComponent<T>();
+			if (_setup != null)
+			{
+				_setup(cmp);
+			}
+			return cmp;
+		}
+
+		/// <summary>A child object with a component.</summary>
+		public static T Child<T>(GameObject _parent, string _name) where T : Component
+		{
+			GameObject obj = new GameObject(_name);
+			obj.transform.SetParent(_parent.transform, false);
+			return obj.AddComponent<T>();
+		}
+
+		/// <summary>
+		/// What the scene and prefab files hold for a class, beyond blank objects: called for each new component
+		/// before its empty fields are wired.
+		/// </summary>
+		public static void Parts(Component _cmp)
+		{
+			// every window's frame sprite carries the tween that opens and closes it
+			CmpUIWindow window = _cmp as CmpUIWindow;
+			if (window != null && window.windowUISprite_ == null)
+			{
+				window.windowUISprite_ = Child<UISprite>(window.gameObject, "Window");
+				GameObject frame = window.windowUISprite_.gameObject;
+				TweenScale tween = frame.AddComponent<TweenScale>();
+				tween.duration = 0.2f;
+				frame.AddComponent<CmpUITweenControl>().uiTweener_ = tween;
+				Child<UILabel>(Child<UISprite>(frame, "HeaderBg").gameObject, "HeaderTitle");
+			}
+		}
+
+		#endregion
+
+		#region scenes
+
+		/// <summary>
+		/// BootScene: the splash logos, each a sprite with a caption, faded in and out in turn, and the Google
+		/// Analytics manager that stays for the whole run.
+		/// </summary>
+		static void BootScene()
+		{
+			new GameObject("GoogleAnalyticsManager").AddComponent<GoogleAnalyticsManager>();
+			Scene<CmpBootScene>("BootScene", boot =>
+			{
+				string[] logos = { "CompanyLogo", "GameLogo" };
+				boot.screenItem_ = new GameObject[logos.Length];
+				for (int i = 0; i < logos.Length; i++)
+				{
+					GameObject item = new GameObject(logos[i]);
+					item.transform.SetParent(boot.transform, false);
+					Child<UI2DSprite>(item, "Sprite");
+					Child<UILabel>(item, "Label");
+					boot.screenItem_[i] = item;
+				}
+			});
+		}
+
+		#endregion
+	}
+}

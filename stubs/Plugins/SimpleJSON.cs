@@ -1,0 +1,6 @@
+// Stand-in for the SimpleJSON library (namespace SimpleJSON).
+// One file imports it (src/Assets/Scripts/Scene/CmpHomeScene.cs: `using SimpleJSON;`) and uses none of
+// its members (no JSONNode, JSON.Parse, …), so the namespace is declared empty.
+namespace SimpleJSON
+{
+}
