@@ -86,10 +86,15 @@ namespace GameServer
 			{
 				State.LoadSaved(statePath_);
 			}
-			AccountHandlers.Register(this);
-			SystemHandlers.Register(this);
-			UserHandlers.Register(this);
-			PlayHandlers.Register(this);
+			// every handler class (Handlers/*.cs) registers its endpoints through its static Register(GameServer)
+			foreach (Type type in typeof(GameServer).Assembly.GetTypes())
+			{
+				System.Reflection.MethodInfo register = type.GetMethod("Register", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static, null, new[] { typeof(GameServer) }, null);
+				if (register != null)
+				{
+					register.Invoke(null, new object[] { this });
+				}
+			}
 		}
 
 		/// <summary>Adds or replaces an endpoint.</summary>

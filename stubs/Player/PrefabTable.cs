@@ -10,14 +10,30 @@ using UnityEngine;
 
 namespace Player
 {
-	public static class PrefabTable
+	public static partial class PrefabTable
 	{
-		static readonly Dictionary<string, Action<GameObject>> entries_ = new Dictionary<string, Action<GameObject>>
+		static readonly Dictionary<string, Action<GameObject>> entries_ = Registered();
+
+		/// <summary>Each area's file adds its prefabs in a static method named Prefabs… taking this table.</summary>
+		static Dictionary<string, Action<GameObject>> Registered()
 		{
-			{ "Prefabs/FadeManager", go => go.AddComponent<CmpFadeManager>() },
-			{ "Prefabs/CommonUI/LoadingDialog", go => go.AddComponent<CmpUIDialog>() },
-			{ "Image/Atlas/UI_1_Atlas", go => go.AddComponent<UIAtlas>() },
-		};
+			Dictionary<string, Action<GameObject>> table = new Dictionary<string, Action<GameObject>>();
+			foreach (MethodInfo method in typeof(PrefabTable).GetMethods(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+			{
+				if (method.Name.StartsWith("Prefabs") && method.GetParameters().Length == 1 && method.GetParameters()[0].ParameterType == typeof(Dictionary<string, Action<GameObject>>))
+				{
+					method.Invoke(null, new object[] { table });
+				}
+			}
+			return table;
+		}
+
+		static void PrefabsCommon(Dictionary<string, Action<GameObject>> _prefabs)
+		{
+			_prefabs["Prefabs/FadeManager"] = go => go.AddComponent<CmpFadeManager>();
+			_prefabs["Prefabs/CommonUI/LoadingDialog"] = go => go.AddComponent<CmpUIDialog>();
+			_prefabs["Image/Atlas/UI_1_Atlas"] = go => go.AddComponent<UIAtlas>();
+		}
 
 		static Dictionary<string, Type> declared_;
 		static readonly Dictionary<string, GameObject> made_ = new Dictionary<string, GameObject>();

@@ -3,17 +3,43 @@
 // main component. Everything else a scene file would wire comes from the engine's serialized-field rule.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 namespace Player
 {
-	public static class SceneTable
+	public static partial class SceneTable
 	{
-		static readonly Dictionary<string, Action> scenes_ = new Dictionary<string, Action>
+		static readonly Dictionary<string, Action> scenes_ = Registered<Action>("Scenes");
+		static readonly List<Action<Component>> parts_ = Registered<Action<Component>>("Parts").Values.ToList();
+
+		/// <summary>
+		/// Each area's file adds its scenes in a static method named Scenes… taking this table
+		/// (and what its scene files hold for its classes in a method named Parts…).
+		/// </summary>
+		static Dictionary<string, T> Registered<T>(string _prefix)
 		{
-			{ "BootScene", BootScene },
-			{ "TitleScene", () => Scene<CmpTitleScene>("TitleScene") },
-		};
+			Dictionary<string, T> table = new Dictionary<string, T>();
+			foreach (MethodInfo method in typeof(SceneTable).GetMethods(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+			{
+				if (method.Name.StartsWith(_prefix) && method.GetParameters().Length == 1 && method.GetParameters()[0].ParameterType == typeof(Dictionary<string, T>))
+				{
+					method.Invoke(null, new object[] { table });
+				}
+				else if (_prefix == "Parts" && method.Name.StartsWith(_prefix) && method.Name != "Parts" && method.GetParameters().Length == 1 && method.GetParameters()[0].ParameterType == typeof(Component))
+				{
+					table[method.Name] = (T)(object)Delegate.CreateDelegate(typeof(Action<Component>), method);
+				}
+			}
+			return table;
+		}
+
+		static void ScenesStart(Dictionary<string, Action> _scenes)
+		{
+			_scenes["BootScene"] = BootScene;
+			_scenes["TitleScene"] = () => Scene<CmpTitleScene>("TitleScene");
+		}
 
 		/// <summary>The scene names the table can build.</summary>
 		public static IEnumerable<string> Names { get { return scenes_.Keys; } }
@@ -71,6 +97,14 @@ namespace Player
 		/// before its empty fields are wired.
 		/// </summary>
 		public static void Parts(Component _cmp)
+		{
+			foreach (Action<Component> parts in parts_)
+			{
+				parts(_cmp);
+			}
+		}
+
+		static void PartsWindow(Component _cmp)
 		{
 			// every window's frame sprite carries the tween that opens and closes it
 			CmpUIWindow window = _cmp as CmpUIWindow;
