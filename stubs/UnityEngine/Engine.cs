@@ -946,6 +946,9 @@ namespace UnityEngine
 			long now = clock_.ElapsedTicks;
 			if (!EnginePlayer.Paced)
 			{
+				// unpaced frames still take a millisecond, so that the game's time-outs (counted in frames)
+				// leave a server thread on this machine the time to answer
+				System.Threading.Thread.Sleep(1);
 				nextFrameTicks_ = now;
 				return;
 			}
