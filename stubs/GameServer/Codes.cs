@@ -12,6 +12,14 @@ namespace GameServer
 		public const int InternalError = 1008;
 		/// <summary>ERR_DB_NF_USER_MASTER = ERROR_CODE.CON_USER_DATA_NOT_FOUND: login of a user the server does not know.</summary>
 		public const int UserDataNotFound = 3001;
+		/// <summary>ERR_USER_NOT_ENOUGH_SSTONE: too few spirit stones (the facility scene opens the shop).</summary>
+		public const int NotEnoughSstone = 6002;
+		/// <summary>ERR_UNIT_NOT_ENOUGH_MONEY: too little gold (also answered by the base and the smithy).</summary>
+		public const int NotEnoughMoney = 7013;
+		/// <summary>ERR_FACILITY_INVALID_FACILITY_STATUS: the facility is not in a state for this (its building already ended, …).</summary>
+		public const int FacilityInvalidStatus = 19003;
+		/// <summary>ERR_FACILITY_ALREADY_BUILDING: another facility is being built.</summary>
+		public const int FacilityAlreadyBuilding = 19009;
 		/// <summary>Picked here: recovery, end or withdraw of a hunt when none is being played.</summary>
 		public const int HuntNotPlaying = 5002;
 		/// <summary>ERR_SERVCE_INVALID_PARAMETER: unknown hand-over code or wrong hand-over password, bad user/basic/set.</summary>

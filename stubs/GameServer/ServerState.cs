@@ -80,6 +80,8 @@ namespace GameServer
 		public List<OwnFitment> Fitments { get; set; } = new List<OwnFitment>();
 		public List<Present> Presents { get; set; } = new List<Present>();
 		public List<MissionStatus> Missions { get; set; } = new List<MissionStatus>();
+		/// <summary>The base's facilities (facility/status), one per built or building type.</summary>
+		public List<OwnFacility> Facilities { get; set; } = new List<OwnFacility>();
 
 		/// <summary>The reply of the hunt being played (with its current_status), answered again by hunt/play/recovery; null when none.</summary>
 		public JsonObject Hunt { get; set; }
@@ -134,6 +136,21 @@ namespace GameServer
 		public int Id { get; set; }
 		public int Num { get; set; }
 		public int Flag { get; set; }
+		/// <summary>How many were ever sold to the smithy (opens its recipes).</summary>
+		public int SellVolume { get; set; }
+		/// <summary>How many the smithy keeps from what was sold (spent by equip/make).</summary>
+		public int StockVolume { get; set; }
+	}
+
+	/// <summary>A facility of the base (facility_list type 1 home … 10 guild).</summary>
+	public sealed class OwnFacility
+	{
+		public int Type { get; set; }
+		public int Level { get; set; }
+		/// <summary>Unix seconds its building or level-up ends; 0 when none is under way.</summary>
+		public long BuildEnd { get; set; }
+		/// <summary>Unix seconds its production (farm, hot spring, training) started.</summary>
+		public long ProductionStart { get; set; }
 	}
 
 	/// <summary>Owned equipment (API.FitmentData, web form).</summary>

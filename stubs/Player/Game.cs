@@ -46,6 +46,7 @@ namespace Player
 			EnginePlayer.SceneBuilder = SceneTable.Build;
 			EnginePlayer.PrefabTable = PrefabTable.Get;
 			EnginePlayer.Wiring = SceneTable.Parts;
+			EnginePlayer.Unwired = SceneTable.LeftEmpty;
 			Application.LoadLevel("BootScene");
 			EnginePlayer.Frame();
 		}

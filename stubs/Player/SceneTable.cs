@@ -13,6 +13,7 @@ namespace Player
 	{
 		static readonly Dictionary<string, Action> scenes_ = Registered<Action>("Scenes");
 		static readonly List<Action<Component>> parts_ = Registered<Action<Component>>("Parts").Values.ToList();
+		static readonly HashSet<string> empty_ = Empty();
 
 		/// <summary>
 		/// Each area's file adds its scenes in a static method named Scenes… taking this table
@@ -33,6 +34,32 @@ namespace Player
 				}
 			}
 			return table;
+		}
+
+		/// <summary>
+		/// "Class.field" names of the serialized fields that scene and prefab files leave empty; each area's file adds its own
+		/// in a static method named Empty… taking this set.
+		/// </summary>
+		static HashSet<string> Empty()
+		{
+			HashSet<string> fields = new HashSet<string>();
+			foreach (MethodInfo method in typeof(SceneTable).GetMethods(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+			{
+				if (method.Name.StartsWith("Empty") && method.GetParameters().Length == 1 && method.GetParameters()[0].ParameterType == typeof(HashSet<string>))
+				{
+					method.Invoke(null, new object[] { fields });
+				}
+			}
+			return fields;
+		}
+
+		/// <summary>
+		/// A field the files leave empty: one the table names, or one holding a scene's controller (CmpBaseScene), which a
+		/// prefab cannot reference and a scene file points at the scene's own.
+		/// </summary>
+		public static bool LeftEmpty(FieldInfo _field)
+		{
+			return typeof(CmpBaseScene).IsAssignableFrom(_field.FieldType) || empty_.Contains(_field.DeclaringType.Name + "." + _field.Name);
 		}
 
 		static void ScenesStart(Dictionary<string, Action> _scenes)

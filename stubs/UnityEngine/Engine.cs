@@ -303,6 +303,7 @@ namespace UnityEngine
 			foreach (var f in Fields(c.GetType()))
 			{
 				if (!IsSerialized(f) || !Wireable(f.FieldType)) continue;
+				if (EnginePlayer.Unwired != null && EnginePlayer.Unwired(f)) continue;
 				var cur = f.GetValue(c) as Object;
 				if (!ReferenceEquals(cur, null)) continue;
 				if (f.FieldType != typeof(GameObject) && f.FieldType != typeof(Transform) && chain.Contains(f.FieldType)) continue;

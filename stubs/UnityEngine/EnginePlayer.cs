@@ -19,6 +19,9 @@ namespace UnityEngine
 		// called for each new component of a scene or prefab before its empty fields are wired: the player fills
 		// in what its scene and prefab files would hold for that class
 		public static Action<Component> Wiring;
+		// serialized fields that scene and prefab files leave empty (None) rather than give a blank object of their own,
+		// e.g. a prefab's reference to an object of the scene it is used in: they stay empty when the table sets nothing
+		public static Predicate<System.Reflection.FieldInfo> Unwired;
 		// Debug.Log lines written to standard output
 		public static bool LogToConsole = true;
 		#endregion

@@ -35,7 +35,7 @@ namespace UnityEngine
 			}
 		}
 
-		static void Save()
+		public static void Save()
 		{
 			var sb = new StringBuilder();
 			foreach (var kv in Values)
