@@ -24,7 +24,6 @@ namespace Program.Tests
 				EnginePlayer.Reset();
 				Application.persistentDataPath = DataDir;
 				_before();
-				PlayerPrefs.Save();
 			}
 			Game.Boot(DataDir, _paced);
 		}
@@ -43,8 +42,24 @@ namespace Program.Tests
 			session.RunUntilScene("TitleScene", 1200);
 			session.Run("frames 60");
 			session.Run("tap CmpTitleScene.OnTouchScreen");
-			session.RunUntil(() => Application.loadedLevelName != "TitleScene", 6000);
+			if (!session.RunUntilTitleStarts(6000))
+			{
+				session.Dispose();
+				throw new InvalidOperationException("the title did not finish loading:\n" + Commands.Show());
+			}
+			session.Run("tap CmpTitleScene.OnTapButtonHome");
+			session.RunUntil(() => Application.loadedLevelName != "TitleScene", 600);
 			return session;
+		}
+
+		/// <summary>Runs frames until the title has loaded everything and shows its start button, at most _maxFrames.</summary>
+		public bool RunUntilTitleStarts(int _maxFrames)
+		{
+			return RunUntil(() =>
+			{
+				CmpTitleScene title = Commands.FindComponent("CmpTitleScene") as CmpTitleScene;
+				return title != null && title.buttonObj_ != null && title.buttonObj_.activeInHierarchy;
+			}, _maxFrames);
 		}
 
 		/// <summary>Runs frames until the condition holds, at most _maxFrames.</summary>
