@@ -69,6 +69,8 @@ namespace GameServer
 		/// <summary>"http://127.0.0.1:PORT/": the game appends the endpoint to it as Connector does to baseUrl_.</summary>
 		public string BaseUrl { get; private set; }
 
+		public int Port { get; private set; }
+
 		/// <summary>seed.json beside the assembly.</summary>
 		public static string SeedPath => Path.Combine(AppContext.BaseDirectory, "seed.json");
 
@@ -113,11 +115,12 @@ namespace GameServer
 			}
 		}
 
-		public void Start()
+		/// <summary>Listens on _port, or on a free port when it is 0.</summary>
+		public void Start(int _port = 0)
 		{
 			for (int attempt = 0; ; attempt++)
 			{
-				int port = FreePort();
+				int port = _port != 0 ? _port : FreePort();
 				HttpListener listener = new HttpListener();
 				listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 				try
@@ -127,10 +130,15 @@ namespace GameServer
 				catch (HttpListenerException) when (attempt < 10)
 				{
 					listener.Close();
+					if (_port != 0)
+					{
+						Thread.Sleep(100);
+					}
 					continue;
 				}
 				listener_ = listener;
 				BaseUrl = "http://127.0.0.1:" + port + "/";
+				Port = port;
 				break;
 			}
 			thread_ = new Thread(Serve) { IsBackground = true, Name = "GameServer" };

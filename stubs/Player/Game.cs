@@ -10,6 +10,8 @@ namespace Player
 	{
 		public static GameServer.GameServer Server { get; private set; }
 
+		private static int port_;
+
 		/// <summary>The repository's root (the folder holding src/ and stubs/).</summary>
 		public static string RepoRoot
 		{
@@ -31,7 +33,10 @@ namespace Player
 		public static void Boot(string _dataDir, bool _paced)
 		{
 			Server = new GameServer.GameServer(Path.Combine(_dataDir, "server-state.json"));
-			Server.Start();
+			// API.Connector reads GAME_SERVER_URL once (its static baseUrl_): a program started again in the
+			// same process (the tests) keeps the first server's address
+			Server.Start(port_);
+			port_ = Server.Port;
 			Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.BaseUrl);
 
 			EnginePlayer.Reset();

@@ -34,11 +34,7 @@ namespace Program.Tests
 		/// </summary>
 		public static PlayerSession ReturningPlayer()
 		{
-			PlayerSession session = new PlayerSession(() =>
-			{
-				SaveDataManager.GetInstance().Set(SaveData.SD_STR.user_id, Encryptions.EncodeAES("1"));
-				SaveDataManager.GetInstance().Set(SaveData.SD_STR.user_password, Encryptions.EncodeAES("seedpassword1"));
-			}, false);
+			PlayerSession session = WithSavedUser("1", "seedpassword1");
 			session.RunUntilScene("TitleScene", 1200);
 			session.Run("frames 60");
 			session.Run("tap CmpTitleScene.OnTouchScreen");
@@ -50,6 +46,28 @@ namespace Program.Tests
 			session.Run("tap CmpTitleScene.OnTapButtonHome");
 			session.RunUntil(() => Application.loadedLevelName != "TitleScene", 600);
 			return session;
+		}
+
+		/// <summary>The program started on a device that has this user id and password saved (as Connector saves them).</summary>
+		public static PlayerSession WithSavedUser(string _userId, string _password)
+		{
+			return new PlayerSession(() =>
+			{
+				SaveDataManager.GetInstance().Set(SaveData.SD_STR.user_id, Encryptions.EncodeAES(_userId));
+				SaveDataManager.GetInstance().Set(SaveData.SD_STR.user_password, Encryptions.EncodeAES(_password));
+			}, false);
+		}
+
+		/// <summary>Ends the program and starts it again on the same device (its storage and server state kept); _between runs in between.</summary>
+		public void Restart(Action _between = null)
+		{
+			Game.Shutdown();
+			Application.persistentDataPath = DataDir;
+			if (_between != null)
+			{
+				_between();
+			}
+			Game.Boot(DataDir, false);
 		}
 
 		/// <summary>Runs frames until the title has loaded everything and shows its start button, at most _maxFrames.</summary>
