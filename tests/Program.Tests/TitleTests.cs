@@ -137,6 +137,36 @@ namespace Program.Tests
 			}
 		}
 
+		/// <summary>
+		/// A play left unfinished on the server is closed by the title before it goes on: a war battle is withdrawn
+		/// (war/battle/withdraw), a hunt waiting for its result is ended (hunt/play/end); then the player reaches HomeScene.
+		/// </summary>
+		[Theory]
+		[InlineData(GameServer.PlayStatus.NowWar)]
+		[InlineData(GameServer.PlayStatus.NowHunting)]
+		public void UnfinishedPlayIsClosedBeforeHome(int _playStatus)
+		{
+			using (PlayerSession session = PlayerSession.WithSavedUser("1", "seedpassword1"))
+			{
+				PlayerState player = Player.Game.Server.State.Player;
+				player.PlayStatus = _playStatus;
+				if (_playStatus == GameServer.PlayStatus.NowHunting)
+				{
+					player.Hunt = new System.Text.Json.Nodes.JsonObject { ["current_status"] = (int)HuntCurrentStatus.Result };
+				}
+				session.RunUntilScene("TitleScene", 1200);
+				session.Run("frames 60");
+				session.Run("tap CmpTitleScene.OnTouchScreen");
+				Assert.True(session.RunUntilTitleStarts(6000), session.Run("show"));
+
+				Assert.Equal(GameServer.PlayStatus.None, player.PlayStatus);
+				Assert.Null(player.Hunt);
+				session.Run("tap CmpTitleScene.OnTapButtonHome");
+				session.RunUntil(() => Application.loadedLevelName != "TitleScene", 600);
+				Assert.Equal("HomeScene", Application.loadedLevelName);
+			}
+		}
+
 		static void OpenHandOverWindow(PlayerSession _session)
 		{
 			_session.RunUntilScene("TitleScene", 1200);
