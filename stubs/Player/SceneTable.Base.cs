@@ -107,8 +107,8 @@ namespace Player
 				Child<UILabel>(nameFrame, "Name").text = CmpFacilitySceneMain.GetFacilityName(type);
 				Child<UILabel>(Node(nameFrame, "LevelFrame"), "Value");
 				Button(item.gameObject, "Touch", item, "TapFacility");
-				Node(item.gameObject, "ProIcon");
-				Node(item.gameObject, "ProMaxIcon");
+				Child<UISprite>(item.gameObject, "ProIcon");
+				Child<UISprite>(item.gameObject, "ProMaxIcon");
 			}
 
 			main.treeParent_ = Node(uiRoot, "Tree");

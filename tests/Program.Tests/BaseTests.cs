@@ -48,12 +48,19 @@ namespace Program.Tests
 			return shown;
 		}
 
+		/// <summary>Runs frames until the scene's loading dialog is gone (touches are taken again).</summary>
+		static void Loaded(PlayerSession _session)
+		{
+			Assert.True(_session.RunUntil(() => !Dialog.DialogManager.OpenDialogs().Any(), 600));
+		}
+
 		/// <summary>The returning player on the base, its facilities shown.</summary>
 		PlayerSession OnTheBase()
 		{
 			PlayerSession session = PlayerSession.ReturningPlayer();
 			session.Run("scene FacilityScene");
 			ShowWhen(session, "UI Root/Facility/Base/NameFrame/LevelFrame/Value");
+			Loaded(session);
 			return session;
 		}
 
@@ -83,6 +90,239 @@ namespace Program.Tests
 				Assert.Matches(@"^1時間[01]分$", Label(shown, "UI Root/Facility/Safe/TimeBoard/Value"));
 				Assert.Equal(3000, Player(session).Money);
 				Assert.InRange(Facility(session, 2).BuildEnd - DateTimeOffset.UtcNow.ToUnixTimeSeconds(), 3500, 3600);
+			}
+		}
+
+		/// <summary>Tapping the safe while it levels up offers to stop; stopping gives back half of its gold and ends the timer.</summary>
+		[Fact]
+		public void CancelGivesBackHalf()
+		{
+			using (PlayerSession session = OnTheBase())
+			{
+				UpgradeSafe(session);
+				session.Run("tap UI Root/Facility/Safe/Touch");
+				string shown = ShowWhen(session, "UI Root/FacilityActionWindow(Clone)/Window/NegativeButton/Label");
+				Assert.Equal("中止する", Label(shown, "UI Root/FacilityActionWindow(Clone)/Window/NegativeButton/Label"));
+				session.Run("tap UI Root/FacilityActionWindow(Clone)/Window/NegativeButton");
+				shown = ShowWhen(session, "UI Root/FacilityFinalConfimation(Clone)/Window/PositiveButton/Label");
+				Assert.Equal("今すぐ中止しますか？", Label(shown, "UI Root/FacilityFinalConfimation(Clone)/Window/HeaderBg/HeaderTitle"));
+				session.Run("tap UI Root/FacilityFinalConfimation(Clone)/Window/PositiveButton");
+				session.RunUntil(() => Label(Commands.Show(), "UI Root/State/Gold/label_now") == "4000", 600);
+				shown = session.Run("show");
+				out_.WriteLine(shown);
+				Assert.Equal("4000", Label(shown, "UI Root/State/Gold/label_now"));
+				Assert.Null(Label(shown, "UI Root/Facility/Safe/TimeBoard/Value"));
+				Assert.Equal("1", Label(shown, "UI Root/Facility/Safe/NameFrame/LevelFrame/Value"));
+				Assert.Equal(0, Facility(session, 2).BuildEnd);
+				Assert.Equal(290, Player(session).FacilityStuff);
+			}
+		}
+
+		/// <summary>Finishing the level-up at once costs a spirit stone per ten minutes left, and the safe is Lv.2 with its higher gold limit.</summary>
+		[Fact]
+		public void ShortcutFinishesForStones()
+		{
+			using (PlayerSession session = OnTheBase())
+			{
+				UpgradeSafe(session);
+				session.Run("tap UI Root/Facility/Safe/Touch");
+				ShowWhen(session, "UI Root/FacilityActionWindow(Clone)/Window/PositiveButton/Label");
+				session.Run("tap UI Root/FacilityActionWindow(Clone)/Window/PositiveButton");
+				string shown = ShowWhen(session, "UI Root/FacilityFinalConfimation(Clone)/Window/Bottom/Completion/Value");
+				Assert.Equal("6", Label(shown, "UI Root/FacilityFinalConfimation(Clone)/Window/Bottom/Completion/Value"));
+				session.Run("tap UI Root/FacilityFinalConfimation(Clone)/Window/PositiveButton");
+				session.RunUntil(() => Label(Commands.Show(), "UI Root/State/Stone/label_now") == "4", 600);
+				shown = session.Run("show");
+				out_.WriteLine(shown);
+				Assert.Equal("4", Label(shown, "UI Root/State/Stone/label_now"));
+				Assert.Equal("2", Label(shown, "UI Root/Facility/Safe/NameFrame/LevelFrame/Value"));
+				Assert.Null(Label(shown, "UI Root/Facility/Safe/TimeBoard/Value"));
+				Assert.Equal(2, Facility(session, 2).Level);
+				Assert.Equal(120000, Player(session).MoneyMax);
+			}
+		}
+
+		/// <summary>Tapping the farm takes the food it made (its limit, long since reached) into the food bar.</summary>
+		[Fact]
+		public void HarvestTheFarm()
+		{
+			using (PlayerSession session = OnTheBase())
+			{
+				// its full icon is up: the farm made its limit long ago
+				Assert.True(session.RunUntil(() => Commands.FindByPath("UI Root/Facility/Farm/ProMaxIcon").activeInHierarchy, 60));
+				session.Run("tap UI Root/Facility/Farm/Touch");
+				string shown = ShowWhen(session, "UI Root/Facility/Farm/HarvestProduction(Clone)/label_plus_");
+				Assert.Equal("+100", Label(shown, "UI Root/Facility/Farm/HarvestProduction(Clone)/label_plus_"));
+				Assert.Equal("900", Label(shown, "UI Root/State/Food/label_now"));
+				Assert.Equal(900, Player(session).Food);
+				Assert.InRange(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - Facility(session, 6).ProductionStart, 0, 60);
+			}
+		}
+
+		/// <summary>The base's next level costs more gold than the player has: the window's own check opens the gold-lack window, and nothing is built.</summary>
+		[Fact]
+		public void TooLittleGoldOpensTheGoldLackWindow()
+		{
+			using (PlayerSession session = OnTheBase())
+			{
+				session.Run("tap UI Root/Facility/Base/Touch");
+				string shown = ShowWhen(session, "UI Root/BaseConstructionWindow(Clone)/Window/CostWindow/UseGold");
+				Assert.Equal("[ff0000]8000[-]", Label(shown, "UI Root/BaseConstructionWindow(Clone)/Window/CostWindow/UseGold"));
+				session.Run("tap UI Root/BaseConstructionWindow(Clone)/Window/YesButton");
+				shown = ShowWhen(session, "UI Root/GoldLackWindow(Clone)/labelExplain_");
+				Assert.StartsWith("ゴルドが不足していますが", Label(shown, "UI Root/GoldLackWindow(Clone)/labelExplain_"));
+				Assert.Equal("5000", Label(shown, "UI Root/State/Gold/label_now"));
+				Assert.Equal(5000, Player(session).Money);
+				Assert.Equal(0, Facility(session, 1).BuildEnd);
+			}
+		}
+
+		#endregion
+
+		#region the smithy
+
+		/// <summary>Tapping the smithy leads to SmithyScene's top menu; tapping the guild leads to GuildScene.</summary>
+		[Fact]
+		public void SmithyAndGuildLeadToTheirScenes()
+		{
+			using (PlayerSession session = OnTheBase())
+			{
+				session.Run("tap UI Root/Facility/Smithy/Touch");
+				Assert.True(session.RunUntilScene("SmithyScene", 600));
+				string shown = ShowWhen(session, "UI Root/MainPanel/TopMenu/EquipCreateButton/Label");
+				Assert.Equal("鍛冶場", Label(shown, "UI Root/SceneTitle/Label"));
+				Loaded(session);
+				session.Run("tap UI Root/BackButton");
+				Assert.True(session.RunUntilScene("FacilityScene", 600));
+				ShowWhen(session, "UI Root/Facility/Base/NameFrame/LevelFrame/Value");
+				Loaded(session);
+				session.Run("tap UI Root/Facility/Guild/Touch");
+				Assert.True(session.RunUntilScene("GuildScene", 600));
+			}
+		}
+
+		/// <summary>The returning player in the smithy, in one of its parts (a top menu button's path).</summary>
+		PlayerSession InTheSmithy(string _menuButton)
+		{
+			PlayerSession session = OnTheBase();
+			session.Run("tap UI Root/Facility/Smithy/Touch");
+			Assert.True(session.RunUntilScene("SmithyScene", 600));
+			ShowWhen(session, "UI Root/MainPanel/TopMenu/EquipCreateButton/Label");
+			Loaded(session);
+			session.Run("tap UI Root/MainPanel/TopMenu/" + _menuButton);
+			session.Run("frames 10");
+			Loaded(session);
+			return session;
+		}
+
+		/// <summary>The iron sword's recipe is open and the smith has its three iron ores: making one takes them and 100 gold.</summary>
+		[Fact]
+		public void CraftAnEquipment()
+		{
+			using (PlayerSession session = InTheSmithy("EquipCreateButton"))
+			{
+				string shown = ShowWhen(session, "UI Root/MainPanel/EquipCreate/objNecessaryMaterialListParent_/NecessaryMaterialItem_0000/labelNecessaryMaterialValue_");
+				Assert.Equal("鉄の剣", Label(shown, "UI Root/MainPanel/EquipCreate/labelEquipName_"));
+				Assert.Equal("×3/3", Label(shown, "UI Root/MainPanel/EquipCreate/objNecessaryMaterialListParent_/NecessaryMaterialItem_0000/labelNecessaryMaterialValue_"));
+				session.Run("tap UI Root/MainPanel/EquipCreate/CreateButton");
+				session.Run("frames 30");
+				session.Run("tap CmpUISelectCreateEquipNumWindow.OnClickCreateButton");
+				shown = ShowWhen(session, "UI Root/CheckCreateEquipNumWindow/labelCostGold_");
+				Assert.Equal("100", Label(shown, "UI Root/CheckCreateEquipNumWindow/labelCostGold_"));
+				session.Run("tap CmpUICheckCreateEquipNumWindow.OnClickCreateButton");
+				shown = ShowWhen(session, "UI Root/Dialog(Clone)/textLabel_");
+				Assert.Equal("鉄の剣を\\n1個作成しました。", Label(shown, "UI Root/Dialog(Clone)/textLabel_"));
+				Assert.Equal("4900", Label(shown, "UI Root/Gold/label_now"));
+				Assert.Equal("2", Label(shown, "UI Root/MainPanel/EquipCreate/labelEquipNum_"));
+				Assert.Equal(2, Player(session).Fitments.First(f => f.Id == 1).Num);
+				Assert.Equal(0, Player(session).Materials.First(m => m.Id == 1).StockVolume);
+				Assert.Equal(4900, Player(session).Money);
+			}
+		}
+
+		/// <summary>Selling the iron sword pays half its price.</summary>
+		[Fact]
+		public void SellAnEquipment()
+		{
+			using (PlayerSession session = InTheSmithy("EquipSellButton"))
+			{
+				string item = "UI Root/MainPanel/EquipSell/objEquipListParent_/SelectSellEquipItem_0000";
+				string shown = ShowWhen(session, item + "/labelName_");
+				Assert.Equal("鉄の剣", Label(shown, item + "/labelName_"));
+				Assert.Equal("×1", Label(shown, item + "/labelNum_"));
+				session.Run("tap " + item);
+				session.Run("frames 30");
+				session.Run("tap CmpUISelectSellEquipNumWindow.OnClickPlusButton");
+				session.Run("tap CmpUISelectSellEquipNumWindow.OnClickNextButton");
+				shown = ShowWhen(session, "UI Root/CheckSellEquipNumWindow/labelGetGold_");
+				Assert.Equal("50", Label(shown, "UI Root/CheckSellEquipNumWindow/labelGetGold_"));
+				session.Run("tap CmpUICheckSellEquipNumWindow.OnClickSellButton");
+				shown = ShowWhen(session, "UI Root/Dialog(Clone)/textLabel_");
+				out_.WriteLine(shown);
+				Assert.Equal("5050", Label(shown, "UI Root/Gold/label_now"));
+				Assert.Null(Label(shown, item + "/labelName_"));
+				Assert.Equal(0, Player(session).Fitments.First(f => f.Id == 1).Num);
+				Assert.Equal(5050, Player(session).Money);
+			}
+		}
+
+		/// <summary>Picks a number of a material in the list through its number window (tap the row, + _count times, OK).</summary>
+		void PickMaterial(PlayerSession _session, string _part, int _row, string _window, int _count)
+		{
+			_session.Run("tap UI Root/MainPanel/" + _part + "/objMaterialListParent_/SelectMaterialItem_000" + _row);
+			_session.Run("frames 30");
+			for (int i = 0; i < _count; i++)
+			{
+				_session.Run("tap " + _window + ".OnClickPlusButton");
+			}
+			_session.Run("tap " + _window + ".OnClickOKButton");
+			_session.Run("frames 30");
+		}
+
+		/// <summary>Selling an iron ore and a herb pays (int)(price × 0.5) each; the smith keeps them as stock.</summary>
+		[Fact]
+		public void SellTwoMaterials()
+		{
+			using (PlayerSession session = InTheSmithy("MaterialSellButton"))
+			{
+				ShowWhen(session, "UI Root/MainPanel/MaterialSell/objMaterialListParent_/SelectMaterialItem_0001/labelName_");
+				PickMaterial(session, "MaterialSell", 0, "CmpUISelectSellMaterialNumWindow", 1);
+				PickMaterial(session, "MaterialSell", 1, "CmpUISelectSellMaterialNumWindow", 1);
+				string shown = session.Run("show");
+				Assert.Equal("7", Label(shown, "UI Root/MainPanel/MaterialSell/labelGetGold_"));
+				session.Run("tap UI Root/MainPanel/MaterialSell/SellButton");
+				session.Run("frames 30");
+				session.Run("tap CmpUICheckSellMaterialNumWindow.OnClickSellButton");
+				shown = ShowWhen(session, "UI Root/Dialog(Clone)/textLabel_");
+				Assert.Equal("5007", Label(shown, "UI Root/Gold/label_now"));
+				Assert.Equal(string.Format(SmithyData.Statics.NECESSARY_MATERIAL_VALUE, 0, 11), Label(shown, "UI Root/MainPanel/MaterialSell/objMaterialListParent_/SelectMaterialItem_0000/labelNum_"));
+				OwnMaterial ore = Player(session).Materials.First(m => m.Id == 1);
+				Assert.Equal(new[] { 11, 4, 4 }, new[] { ore.Num, ore.SellVolume, ore.StockVolume });
+				Assert.Equal(4, Player(session).Materials.First(m => m.Id == 2).Num);
+				Assert.Equal(5007, Player(session).Money);
+			}
+		}
+
+		/// <summary>Scrapping an iron ore costs (int)(price × 2) gold and gives (int)(price × 10) food.</summary>
+		[Fact]
+		public void ScrapAMaterial()
+		{
+			using (PlayerSession session = InTheSmithy("MaterialScrapButton"))
+			{
+				ShowWhen(session, "UI Root/MainPanel/MaterialScrap/objMaterialListParent_/SelectMaterialItem_0000/labelName_");
+				PickMaterial(session, "MaterialScrap", 0, "CmpUISelectScrapMaterialNumWindow", 1);
+				string shown = session.Run("show");
+				Assert.Equal("20", Label(shown, "UI Root/MainPanel/MaterialScrap/labelCostGold_"));
+				Assert.Equal("100", Label(shown, "UI Root/MainPanel/MaterialScrap/labelGetFood_"));
+				session.Run("tap UI Root/MainPanel/MaterialScrap/ScrapButton");
+				session.Run("frames 30");
+				session.Run("tap CmpUICheckScrapMaterialNumWindow.OnClickScrapButton");
+				shown = ShowWhen(session, "UI Root/Dialog(Clone)/textLabel_");
+				out_.WriteLine(shown);
+				Assert.Equal("900", Label(shown, "UI Root/Food/label_now"));
+				Assert.Equal(11, Player(session).Materials.First(m => m.Id == 1).Num);
+				Assert.Equal(4980, Player(session).Money);
+				Assert.Equal(900, Player(session).Food);
 			}
 		}
 
