@@ -14,6 +14,10 @@ namespace GameServer
 		public const int UserDataNotFound = 3001;
 		/// <summary>Picked here: recovery, end or withdraw of a hunt when none is being played.</summary>
 		public const int HuntNotPlaying = 5002;
+		/// <summary>ERR_USER_NOT_ENOUGH_SSTONE: too few spirit stones (gold bought, equipment kept back).</summary>
+		public const int UserNotEnoughSstone = 6002;
+		/// <summary>ERR_UNIT_NOT_ENOUGH_MONEY: too little gold for a blend, strengthening or evolution.</summary>
+		public const int UnitNotEnoughMoney = 7013;
 		/// <summary>ERR_SERVCE_INVALID_PARAMETER: unknown hand-over code or wrong hand-over password, bad user/basic/set.</summary>
 		public const int ServiceInvalidParameter = 18011;
 		/// <summary>ERR_SIGNUPLOGIN_INVALID_REQUEST: wrong password or hash at sign-up or login.</summary>

@@ -80,6 +80,8 @@ namespace GameServer
 		public List<OwnFitment> Fitments { get; set; } = new List<OwnFitment>();
 		public List<Present> Presents { get; set; } = new List<Present>();
 		public List<MissionStatus> Missions { get; set; } = new List<MissionStatus>();
+		/// <summary>unit/history: the unit master ids the player has ever owned (the units owned now are added as they come).</summary>
+		public List<int> UnitHistory { get; set; } = new List<int>();
 
 		/// <summary>The reply of the hunt being played (with its current_status), answered again by hunt/play/recovery; null when none.</summary>
 		public JsonObject Hunt { get; set; }
@@ -98,6 +100,10 @@ namespace GameServer
 		public int Color { get; set; }
 		public int FitmentId { get; set; }
 		public int Lock { get; set; }
+		/// <summary>log.count_hunting: hunts taken part in (an evolution condition).</summary>
+		public int CountHunting { get; set; }
+		/// <summary>log.material_power_map: material power id → power fed to the unit (an evolution condition).</summary>
+		public Dictionary<int, int> MaterialPowerMap { get; set; } = new Dictionary<int, int>();
 	}
 
 	/// <summary>A party (API.DeckData): 9 cells of {type (0 empty, 1 player, 2 unit, 3 friend), id (own unit id)}.</summary>
