@@ -1,4 +1,4 @@
-// Stand-in for part of the NGUI plug-in: UIEventTrigger, which runs delegate lists for the events its object receives.
+// Stand-in for part of the NGUI plug-in: UIEventTrigger, which runs delegate lists for the events its object receives (press, release, click).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -7,9 +7,21 @@ public class UIEventTrigger : MonoBehaviour
 	/// <summary>The trigger whose delegates are running.</summary>
 	public static UIEventTrigger current;
 
+	public List<EventDelegate> onPress = new List<EventDelegate>();
+	public List<EventDelegate> onRelease = new List<EventDelegate>();
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 
+	void OnPress(bool pressed)
+	{
+		Run(pressed ? onPress : onRelease);
+	}
+
 	void OnClick()
+	{
+		Run(onClick);
+	}
+
+	void Run(List<EventDelegate> _list)
 	{
 		if (current != null || !enabled)
 		{
@@ -18,7 +30,7 @@ public class UIEventTrigger : MonoBehaviour
 		current = this;
 		try
 		{
-			EventDelegate.Execute(onClick);
+			EventDelegate.Execute(_list);
 		}
 		finally
 		{

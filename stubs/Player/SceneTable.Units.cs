@@ -1,0 +1,385 @@
+// Stand-in for the unit scenes' files (UnitTopScene, UnitListScene, UnitDictionaryScene, UnitMixScene, UnitSellScene,
+// UnitStrengthen*Scene) and the parts of the unit scroll view, its items and the unit windows that their code finds by
+// name: what the files would hold beyond blank objects.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Player
+{
+	public static partial class SceneTable
+	{
+		static void ScenesUnits(Dictionary<string, Action> _scenes)
+		{
+			_scenes["UnitTopScene"] = () => UnitMenuScene();
+			_scenes["UnitListScene"] = () => UnitScene<CmpUnitListScene>(list =>
+			{
+				list.gameObject.AddComponent<CmpUnitListDelegate>().cmpMain_ = list;
+			});
+			_scenes["UnitSellScene"] = () => UnitScene<CmpUnitSellSceneMain>(sell =>
+			{
+				sell.gameObject.AddComponent<CmpUnitSellSelectDelegate>();
+				sell.cmpConfimationWindow_ = UnitPart<CmpUnitStrengthenExeConfirmationWindow>(sell.gameObject, "ConfirmationWindow");
+			});
+		}
+
+		#region scene layout
+
+		/// <summary>
+		/// A unit scene: "UI Root" with its camera and the footer, and the main component on "RootObject/Script"
+		/// (where the unit windows and item delegates look it up). The scene's own parts hang under the main object.
+		/// </summary>
+		static T UnitScene<T>(Action<T> _setup = null) where T : Component
+		{
+			GameObject root = UiRoot();
+			Child<Camera>(root, "Camera");
+			UnitFooter(root);
+			GameObject rootObject = new GameObject("RootObject");
+			T main = Child<T>(rootObject, "Script");
+			if (_setup != null)
+			{
+				_setup(main);
+			}
+			return main;
+		}
+
+		/// <summary>A menu scene with no main component of its own: its root, camera and footer (the footer leads on).</summary>
+		static void UnitMenuScene()
+		{
+			GameObject root = UiRoot();
+			Child<Camera>(root, "Camera");
+			UnitFooter(root);
+		}
+
+		/// <summary>The footer menu under the root (CmpBaseScene finds "Footer"); its folders carry their "New" marks.</summary>
+		static CmpFooterMenu UnitFooter(GameObject _root)
+		{
+			CmpFooterMenu footer = Child<CmpFooterMenu>(_root, "Footer");
+			footer.child_base_ = UnitTree(footer.gameObject, "child_base_:UIButton");
+			UnitTree(footer.child_base_, "New");
+			footer.child_gacha_ = UnitTree(footer.gameObject, "child_gacha_:UIButton");
+			UnitTree(footer.child_gacha_, "New");
+			return footer;
+		}
+
+		/// <summary>
+		/// The objects a class finds by path: each spec "a/b/c:Type1,Type2" makes the objects of the path that are
+		/// missing under _root and gives the last one those components (game, NGUI or engine types). Returns the last object of the last spec.
+		/// </summary>
+		static GameObject UnitTree(GameObject _root, params string[] _specs)
+		{
+			GameObject last = null;
+			foreach (string spec in _specs)
+			{
+				string[] parts = spec.Split(':');
+				GameObject node = _root;
+				foreach (string name in parts[0].Split('/'))
+				{
+					Transform child = node.transform.Find(name);
+					if (child == null)
+					{
+						GameObject obj = new GameObject(name);
+						obj.transform.SetParent(node.transform, false);
+						child = obj.transform;
+					}
+					node = child.gameObject;
+				}
+				if (parts.Length > 1)
+				{
+					foreach (string typeName in parts[1].Split(','))
+					{
+						Type type = UnitType(typeName);
+						if (node.GetComponent(type) == null)
+						{
+							node.AddComponent(type);
+						}
+					}
+				}
+				last = node;
+			}
+			return last;
+		}
+
+		static Type UnitType(string _name)
+		{
+			Type type = typeof(CmpBaseScene).Assembly.GetType(_name) ?? typeof(GameObject).Assembly.GetType("UnityEngine." + _name);
+			if (type == null)
+			{
+				throw new ArgumentException("no component type " + _name);
+			}
+			return type;
+		}
+
+		/// <summary>A button on the object whose click calls the method of the target, as the scene wires it.</summary>
+		static EventDelegate UnitButton(GameObject _obj, MonoBehaviour _target, string _method)
+		{
+			UIButton button = _obj.GetComponent<UIButton>() ?? _obj.AddComponent<UIButton>();
+			EventDelegate call = new EventDelegate(_target, _method);
+			button.onClick.Add(call);
+			return call;
+		}
+
+		/// <summary>The component of a path made by UnitTree.</summary>
+		static T UnitPart<T>(GameObject _root, string _path) where T : Component
+		{
+			GameObject obj = UnitTree(_root, _path + ":" + typeof(T).Name);
+			return obj.GetComponent<T>();
+		}
+
+		/// <summary>_count objects named _name0… with a component each.</summary>
+		static T[] UnitParts<T>(GameObject _parent, string _name, int _count) where T : Component
+		{
+			T[] parts = new T[_count];
+			for (int i = 0; i < _count; i++)
+			{
+				parts[i] = UnitPart<T>(_parent, _name + i);
+			}
+			return parts;
+		}
+
+		#endregion
+
+		#region unit scroll view
+
+		/// <summary>
+		/// The unit scroll view (CmpUnitScrollView.Start and the sort window): its clipping "Scroll View" holding the grid of
+		/// items (five a line, tall enough to show every owned unit), "Scroll Bar", "nounit", the display-mode button
+		/// "btn_change", "sort_label", the sort window's buttons named after each switch, target and order, the race
+		/// toggles, and the item and info-window prefabs.
+		/// </summary>
+		static void PartsUnitScrollView(Component _cmp)
+		{
+			CmpUnitScrollView view = _cmp as CmpUnitScrollView;
+			if (view == null || view.grid_ != null)
+			{
+				return;
+			}
+			GameObject go = view.gameObject;
+			GameObject scroll = UnitTree(go, "Scroll View:UIPanel,UIScrollView");
+			scroll.GetComponent<UIPanel>().SetRect(0f, 0f, 1000f, 4000f);
+			view.grid_ = UnitPart<UIGrid>(scroll, "Grid");
+			view.grid_.maxPerLine = view.list_x_len_;
+			view.grid_.cellWidth = 190f;
+			view.grid_.cellHeight = 190f;
+			UnitTree(go, "Scroll Bar:UIScrollBar", "nounit", "sort_label/Label:UILabel");
+			CmpUnitScrollViewChange change = UnitPart<CmpUnitScrollViewChange>(go, "btn_change");
+			change.scrollView_ = scroll;
+			change.cmpScrollView_ = view;
+			UnitButton(change.gameObject, change, "OnTap");
+			view.window_sort_ = UnitTree(go, "window_sort");
+			List<string> sortButtons = new List<string>(Enum.GetNames(typeof(CmpUnitScrollView.LABEL_SWITCH)));
+			sortButtons.AddRange(Enum.GetNames(typeof(CmpUnitScrollView.LABEL_SORT_TARGET)));
+			sortButtons.AddRange(Enum.GetNames(typeof(CmpUnitScrollView.LABEL_SORT)));
+			foreach (string name in sortButtons)
+			{
+				// each button hands itself to OnTap_switch
+				GameObject button = UnitTree(view.window_sort_, name + ":UISprite");
+				UnitButton(button, view, "OnTap_switch").parameters[0].obj = button;
+			}
+			UnitButton(UnitTree(view.window_sort_, "btn_close"), view, "OnTap_SortClose");
+			UnitButton(UnitTree(view.window_sort_, "btn_all_on"), view, "OnTap_BulkSwitchOn");
+			UnitButton(UnitTree(view.window_sort_, "btn_all_off"), view, "OnTap_BulkSwitchOff");
+			UnitButton(UnitTree(go, "btn_sort"), view, "OnTap_SortOpen");
+			view.window_sort_.SetActive(false);
+			view.rightToggle_ = UnitTree(go, "rightToggle");
+			foreach (CmpUnitScrollView.LABEL_SWITCH race in new[] { CmpUnitScrollView.LABEL_SWITCH.switch_spe_human, CmpUnitScrollView.LABEL_SWITCH.switch_spe_demihuman, CmpUnitScrollView.LABEL_SWITCH.switch_spe_beast, CmpUnitScrollView.LABEL_SWITCH.switch_spe_all })
+			{
+				UIToggle toggle = UnitPart<UIToggle>(view.rightToggle_, race.ToString());
+				toggle.gameObject.AddComponent<BoxCollider>();
+				// the scene hands each toggle and its value to OnTap_rightToggle
+				EventDelegate onChange = new EventDelegate(view, "OnTap_rightToggle");
+				onChange.parameters[0].obj = toggle;
+				onChange.parameters[1].obj = toggle;
+				onChange.parameters[1].field = "value";
+				toggle.onChange.Add(onChange);
+			}
+			view.unitItem_ = UnitItemPrefab();
+			view.prefab_unitInfo_ = PrefabTable.Get(CmpUnitInfoWindow.prefabPath);
+		}
+
+		static GameObject unitItemPrefab_;
+
+		/// <summary>The unit item the scroll view lays in its grid (a template kept for the run).</summary>
+		static GameObject UnitItemPrefab()
+		{
+			if (unitItemPrefab_ == null)
+			{
+				unitItemPrefab_ = EnginePlayer.MakePrefab("UnitItem", go => go.AddComponent<CmpUnitItem>());
+			}
+			return unitItemPrefab_;
+		}
+
+		/// <summary>
+		/// A unit item: its face with the rarity pieces, colour and "?" mark (SetData, SetOpenFlag), the two-digit
+		/// selection number and two colour icons, and the touch events its prefab sends to OnTouchDown / OnTouchUp.
+		/// </summary>
+		static void PartsUnitItem(Component _cmp)
+		{
+			CmpUnitItem item = _cmp as CmpUnitItem;
+			if (item == null || item.sprite_unitImg_ != null)
+			{
+				return;
+			}
+			GameObject go = item.gameObject;
+			item.sprite_unitImg_ = UnitPart<UI2DSprite>(go, "sprite_unitImg_");
+			UnitTree(item.sprite_unitImg_.gameObject, "Piece:UI2DSprite", "Piece2:UI2DSprite", "Attribute:UISprite", "Question");
+			item.sprite_unitImg_.transform.Find("Question").gameObject.SetActive(false);
+			item.obj_selectNumber2_ = UnitTree(go, "obj_selectNumber2_");
+			item.sprite_selectNumbers_ = UnitParts<UISprite>(item.obj_selectNumber2_, "Number", 2);
+			item.sprite_attributeIcons_ = UnitParts<UISprite>(go, "AttributeIcon", 2);
+			UIEventTrigger trigger = go.AddComponent<UIEventTrigger>();
+			trigger.onPress.Add(new EventDelegate(item, "OnTouchDown"));
+			trigger.onRelease.Add(new EventDelegate(item, "OnTouchUp"));
+		}
+
+		#endregion
+
+		#region unit windows
+
+		/// <summary>The tabs of the unit info window (CmpUnitInfoWindow.Label_Tab): a button each and its "_area".</summary>
+		static readonly string[] unitInfoTabs_ = { "hunt", "war", "player_info", "player_war", "player_leader", "player_race", "player_ability", "profile", "profile_gallery" };
+
+		/// <summary>
+		/// The unit info window (Prefabs/UnitCustom/UnitInfoWindow): the objects CmpUnitInfoWindow and its equipment tab
+		/// (CmpUnitInfoFitmentTap) find by path for every mode (unit, gallery, player, gacha result, friend, guild member).
+		/// The equipment list, the big picture and the buttons of the other modes start hidden.
+		/// </summary>
+		static void PartsUnitInfoWindow(Component _cmp)
+		{
+			CmpUnitInfoWindow window = _cmp as CmpUnitInfoWindow;
+			if (window == null || window.transform.Find("tab") != null)
+			{
+				return;
+			}
+			GameObject go = window.gameObject;
+			UnitTree(go,
+				"fitment_scrollview:CmpFitmentScrollView,CmpUnitInfoFitmentTap",
+				"big_img/Scroll View:UIPanel,UIScrollView", "big_img/Scroll View/img:UI2DSprite",
+				"box_name/box_lv/value:UILabel", "box_name/box_lv/value_max:UILabel", "box_name/box_gender/Label:UILabel",
+				"box_name/name:UILabel", "box_name/kana:UILabel",
+				"box_species/box/kind:UILabel", "box_species/subspecies:UILabel", "box_species/level/Value:UILabel",
+				"equip/value:UILabel", "param_hp/value:UILabel", "param_atk/value:UILabel", "param_def/value:UILabel",
+				"param_int/value:UILabel", "param_eva/value:UILabel", "param_hit/value:UILabel",
+				"face:UI2DSprite", "piece:UI2DSprite", "piece2:UI2DSprite", "type_icon:UI2DSprite", "type_label:UILabel",
+				"unit_back:UISprite", "glass:UIButton", "user_id/value:UILabel",
+				"btn_class:UISprite,UIButton", "btn_class/evolution:UIButton", "btn_soubi:UIButton", "btn_kyouka:UIButton",
+				"lock:UISprite,UIButton", "leader:UISprite,UIButton",
+				"btn_friendlist:UIButton", "btn_friend_request:UIButton", "btn_friend_remove:UIButton",
+				"tab/pos_0", "tab/pos_1", "tab/main", "tab/main_big",
+				"tab/war_area/label_species/value:UI2DSprite", "tab/war_area/label_atk/value:UILabel",
+				"tab/war_area/label_color/Color:UISprite", "tab/war_area/label_color/None:UILabel",
+				"tab/profile_area/text:UILabel", "tab/profile_gallery_area/text:UILabel",
+				"tab/player_war_area/total_atk/Value:UILabel", "tab/player_war_area/title/Value:UILabel", "tab/player_war_area/title_dis/Value:UILabel",
+				"tab/player_leader_area/leader/unit:UI2DSprite", "tab/player_leader_area/leader/piece:UI2DSprite", "tab/player_leader_area/leader/piece2:UI2DSprite",
+				"tab/player_leader_area/name/frame/Value:UILabel", "tab/player_leader_area/name/Value:UILabel",
+				"tab/player_race_area/Scroll View/Value:UILabel",
+				"tab/player_ability_area/Scroll View/Grid:UIGrid", "tab/player_ability_area/None");
+			foreach (string name in new[] { "arrow_hp", "arrow_atk", "arrow_def", "arrow_int", "arrow_eva", "arrow_hit" })
+			{
+				UnitTree(go, "fitment_scrollview/status_arrow/" + name + ":UISprite");
+			}
+			foreach (string name in new[] { "hp", "atk", "def", "int", "eva", "hit" })
+			{
+				UnitTree(go, "tab/player_leader_area/" + name + "/Value:UILabel");
+			}
+			foreach (string name in new[] { "user_name", "mercenary_level", "user_id", "last_login", "guild_name" })
+			{
+				UnitTree(go, "tab/player_info_area/label_" + name + "/value:UILabel");
+			}
+			for (int i = 1; i <= 7; i++)
+			{
+				UnitTree(go, "att_def/att" + i + "/Sprite:UISprite", "att_def/att" + i + "/Label:UILabel");
+			}
+			foreach (string part in new[] { "zenei", "chuei", "koei" })
+			{
+				string path = "tab/hunt_area/" + part + "/";
+				UnitTree(go, path + "ability_name/value:UILabel", path + "ability_range/image:UISprite", path + "ability_type/image:UISprite",
+					path + "ability_type/attribute:UISprite", path + "ability_text/value:UILabel");
+			}
+			foreach (string tab in unitInfoTabs_)
+			{
+				GameObject button = UnitTree(go, "tab/" + tab + "/Label:UILabel", "tab/" + tab + "_area", "tab/" + tab);
+				UnitButton(button, window, "OnTap_ChangeTab").parameters[0].obj = button;
+			}
+			string[][] buttons =
+			{
+				new[] { "btn_close", "OnTap_Close" }, new[] { "lock", "OnTap_ChangeLock" }, new[] { "leader", "OnTap_LeaderFlag" },
+				new[] { "btn_kyouka", "OnTap_Strengthen" }, new[] { "btn_class", "OnTap_Evolution" }, new[] { "btn_soubi", "TapChangeFitmentButton" },
+				new[] { "glass", "OnTap_glass" }, new[] { "big_img", "OnTap_BigImg" }, new[] { "btn_friendlist", "OnTap_FriendList" },
+				new[] { "btn_friend_request", "OnTap_FriendRequest" }, new[] { "btn_friend_remove", "OnTap_FriendRemove" },
+			};
+			foreach (string[] button in buttons)
+			{
+				UnitButton(UnitTree(go, button[0]), window, button[1]);
+			}
+			foreach (string hidden in new[] { "fitment_scrollview", "big_img", "btn_friendlist", "btn_friend_request", "btn_friend_remove", "user_id",
+				"tab/main_big", "tab/profile", "tab/profile_gallery", "tab/player_info", "tab/player_war", "tab/player_leader", "tab/player_race", "tab/player_ability" })
+			{
+				window.transform.Find(hidden).gameObject.SetActive(false);
+			}
+		}
+
+		/// <summary>
+		/// The strengthen / sell confirmation window (a scene object, hidden until opened): its title with the player-level
+		/// icon, text, yes/no buttons, the gold it pays, the grid of the units given away and the item of the material used.
+		/// </summary>
+		static void PartsUnitStrengthenExeConfirmationWindow(Component _cmp)
+		{
+			CmpUnitStrengthenExeConfirmationWindow window = _cmp as CmpUnitStrengthenExeConfirmationWindow;
+			if (window == null || window.objTitle_ != null)
+			{
+				return;
+			}
+			PartsWindow(window);
+			GameObject frame = window.windowUISprite_.gameObject;
+			UnitTree(frame, "Gold/Value:UILabel").transform.parent.gameObject.SetActive(false);
+			window.objTitle_ = UnitTree(frame, "Title", "Title/Icon", "Title/Value:UILabel").transform.parent.gameObject;
+			window.objText_ = UnitTree(frame, "Text:UILabel");
+			window.objButton_ = UnitTree(frame, "Buttons", "Buttons/YesButton/Label:UILabel").transform.parent.parent.gameObject;
+			UnitButton(UnitTree(window.objButton_, "YesButton"), window, "TapYesButton");
+			UnitButton(UnitTree(window.objButton_, "NoButton"), window, "TapNoButton");
+			window.objClose_ = UnitTree(frame, "Close");
+			UnitButton(window.objClose_, window, "TapNoButton");
+			window.parent_materialUnit_ = UnitPart<UIGrid>(frame, "MaterialUnits");
+			window.parent_materialItem_ = UnitTree(frame, "MaterialItemParent");
+			window.preMaterialUnit_ = UnitMaterialUnitPrefab();
+			window.preMaterialItem_ = UnitMaterialItemPrefab();
+			window.gameObject.SetActive(false);
+		}
+
+		static GameObject unitMaterialUnitPrefab_;
+		static GameObject unitMaterialItemPrefab_;
+
+		/// <summary>A unit given away, as the confirmation window lists it: its picture with the rarity pieces and its frame.</summary>
+		static GameObject UnitMaterialUnitPrefab()
+		{
+			if (unitMaterialUnitPrefab_ == null)
+			{
+				unitMaterialUnitPrefab_ = EnginePlayer.MakePrefab("MaterialUnit", go =>
+				{
+					go.AddComponent<UIPanel>();
+					go.AddComponent<BoxCollider>();
+					UnitTree(go, "Unit:UI2DSprite", "Unit/Piece:UI2DSprite", "Unit/Piece2:UI2DSprite", "BG:UISprite");
+				});
+			}
+			return unitMaterialUnitPrefab_;
+		}
+
+		/// <summary>A material item (CmpMaterialItem on a frame sprite that can be touched).</summary>
+		static GameObject UnitMaterialItemPrefab()
+		{
+			if (unitMaterialItemPrefab_ == null)
+			{
+				unitMaterialItemPrefab_ = EnginePlayer.MakePrefab("MaterialItem", go =>
+				{
+					go.AddComponent<UISprite>();
+					go.AddComponent<BoxCollider>();
+					go.AddComponent<CmpMaterialItem>();
+				});
+			}
+			return unitMaterialItemPrefab_;
+		}
+
+		#endregion
+	}
+}
