@@ -21,6 +21,10 @@ namespace GameServer
 		public JsonArray Notices { get; set; }
 		/// <summary>system/resources: resource_list (asset bundle lists).</summary>
 		public JsonArray Resources { get; set; }
+		/// <summary>gacha/list: the gashapons as API.GashaponData reads them, each with the pool it draws from ({unit_id, rate}).</summary>
+		public JsonArray Gachas { get; set; }
+		/// <summary>purchase/list: the products (spirit stones) as API.PurchaseData reads them.</summary>
+		public JsonArray Products { get; set; }
 		/// <summary>What signup/exec gives a new player (id and password are set then).</summary>
 		public PlayerState NewPlayer { get; set; }
 		/// <summary>The player the server knows from the start.</summary>
@@ -80,6 +84,10 @@ namespace GameServer
 		public List<OwnFitment> Fitments { get; set; } = new List<OwnFitment>();
 		public List<Present> Presents { get; set; } = new List<Present>();
 		public List<MissionStatus> Missions { get; set; } = new List<MissionStatus>();
+		/// <summary>unit/history: the unit ids (master) the player has owned.</summary>
+		public List<int> UnitHistory { get; set; } = new List<int>();
+		/// <summary>The store order ids whose purchase/exec granted stones (a receipt grants once).</summary>
+		public List<string> PurchaseOrders { get; set; } = new List<string>();
 
 		/// <summary>The reply of the hunt being played (with its current_status), answered again by hunt/play/recovery; null when none.</summary>
 		public JsonObject Hunt { get; set; }
