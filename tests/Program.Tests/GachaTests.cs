@@ -1,29 +1,153 @@
-using System;
-using System.IO;
 using System.Linq;
+using GameServer;
 using Player;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Program.Tests
 {
+	/// <summary>The gacha and the shop, from the start: drawing units, a draw the stones don't cover, buying stones, buying gold.</summary>
 	[Collection("player")]
 	public class GachaTests
 	{
-		readonly ITestOutputHelper out_;
-		public GachaTests(ITestOutputHelper _out) { out_ = _out; }
+		const string RareGacha = "UI Root/MainWindow/0";
+		const string Confirmation = "UI Root/GatshaConfirmationWindow(Clone)";
+		const string Shop = "UI Root/ShopWindow(Clone)";
 
-		[Fact]
-		public void Explore()
+		/// <summary>The returning player in GatshaScene, its gachas listed (the Rare tab opens first).</summary>
+		static PlayerSession GatshaScene()
 		{
-			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			PlayerSession session = PlayerSession.ReturningPlayer();
+			session.Run("scene GatshaScene");
+			bool listed = session.RunUntil(() => session.Run("show").Contains(RareGacha + "/label_gathaName_: レアガチャ"), 600);
+			Assert.True(listed, session.Run("show"));
+			return session;
+		}
+
+		static PlayerState Server
+		{
+			get { return Game.Server.State.Player; }
+		}
+
+		/// <summary>Draws the Rare gacha once with 5 of the 10 stones: the unit drawn waits in the present box and the result shows it.</summary>
+		[Fact]
+		public void DrawOnceWithStones()
+		{
+			using (PlayerSession session = GatshaScene())
 			{
-				out_.WriteLine(session.Run("show"));
-				session.Run("scene GatshaScene");
-				session.Run("frames 120");
-				out_.WriteLine(session.Run("show"));
+				int presents = Server.Presents.Count;
+				session.Run("tap " + RareGacha + "/PlayButton/Stone/One");
+				session.Run("frames 30");
+				string shown = session.Run("show");
+				Assert.Contains(Confirmation + "/label_confirmation_: レアガチャを\\n1回引きます。よろしいですか？", shown);
+				Assert.Contains(Confirmation + "/label_useNum_: 使用する精霊石:5個", shown);
+
+				session.Run("tap " + Confirmation + "/Window/YesButton");
+				Assert.True(session.RunUntilScene("GatshaResultScene", 600));
+				Assert.Equal(5, Server.Sstone);
+				Present drawn = Assert.Single(Server.Presents.Skip(presents));
+				Assert.Equal(1, drawn.Type);
+
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("HeaderTitle: ガチャ結果"), 900));
 			}
+		}
+
+		/// <summary>
+		/// Ten draws cost 50 stones: the confirmation's own check says the stones are short and offers the shop;
+		/// where the client still counts stones the server has spent, the server's refusal (8007) reopens the same window.
+		/// </summary>
+		[Fact]
+		public void DrawWithTooFewStones()
+		{
+			using (PlayerSession session = GatshaScene())
+			{
+				int presents = Server.Presents.Count;
+				session.Run("tap " + RareGacha + "/PlayButton/Stone/Multiple");
+				session.Run("frames 30");
+				string shown = session.Run("show");
+				Assert.Contains(Confirmation + "/label_confirmation_: 精霊石が不足しています。", shown);
+				Assert.Contains(Confirmation + "/label_useNum_: 使用する精霊石:50個", shown);
+				Assert.Contains(Confirmation + "/Window/YesButton/Label: 精霊石購入", shown);
+
+				session.Run("tap " + Confirmation + "/Window/YesButton");
+				session.Run("frames 60");
+				Assert.Contains(Shop + "/Window/HeaderBg/HeaderTitle: 所持10個", session.Run("show"));
+				session.Run("tap " + Shop + "/Window/CloseButton");
+				session.Run("frames 30");
+
+				// the stones were spent elsewhere: the client still shows 10
+				Server.SstoneFree = 2;
+				session.Run("tap " + RareGacha + "/PlayButton/Stone/One");
+				session.Run("frames 30");
+				Assert.Contains(Confirmation + "/label_confirmation_: レアガチャを\\n1回引きます。よろしいですか？", session.Run("show"));
+				session.Run("tap " + Confirmation + "/Window/YesButton");
+				session.Run("frames 60");
+				shown = session.Run("show");
+				Assert.StartsWith("scene: GatshaScene", shown);
+				Assert.Contains(Confirmation + "/label_confirmation_: 精霊石が不足しています。", shown);
+				Assert.Equal(2, Server.Sstone);
+				Assert.Equal(presents, Server.Presents.Count);
+			}
+		}
+
+		/// <summary>
+		/// The shop lists the products; a product asks the age first (no purchase before the answer), then the store
+		/// answers unpaid: no stones, the shop stays as it was.
+		/// </summary>
+		[Fact]
+		public void BuyStonesEndsUnpaid()
+		{
+			using (PlayerSession session = GatshaScene())
+			{
+				OpenShopAndAgeConfirmation(session);
+				Assert.DoesNotContain(InAppPurchaseBinding.Requests, r => r.StartsWith("Connect_RequestProductData"));
+
+				session.Run("tap UI Root/AgeConfirmWindow(Clone)/Window/YesButton");
+				session.Run("frames 60");
+				Assert.Contains("Connect_RequestProductData jp.program.sstone5 user=1", InAppPurchaseBinding.Requests);
+				Assert.Contains(InAppPurchaseBinding.Answers, a => a.StartsWith("onPurchaseCallback {\"response_code\":0,"));
+				string shown = session.Run("show");
+				Assert.Contains(Shop + "/Window/HeaderBg/HeaderTitle: 所持10個", shown);
+				Assert.DoesNotContain("dialog:", shown);
+				Assert.Equal(10, Server.Sstone);
+				Assert.Empty(Server.PurchaseOrders);
+			}
+		}
+
+		/// <summary>A purchase the store answers paid (the test's own switch): the server checks its receipt, grants the product's stones once, and the store consumes it.</summary>
+		[Fact]
+		public void PaidPurchaseGrantsStones()
+		{
+			using (PlayerSession session = GatshaScene())
+			{
+				OpenShopAndAgeConfirmation(session);
+				InAppPurchaseBinding.TestMakeNextPurchasePaid();
+				session.Run("tap UI Root/AgeConfirmWindow(Clone)/Window/YesButton");
+				session.Run("frames 60");
+				Assert.Contains(Shop + "/Window/HeaderBg/HeaderTitle: 所持15個", session.Run("show"));
+				Assert.Equal(5, Server.SstonePaid);
+				Assert.Single(Server.PurchaseOrders);
+				Assert.StartsWith("onTransactionFinish {\"response_code\":40,", InAppPurchaseBinding.Answers.Last());
+			}
+		}
+
+		/// <summary>Opens the shop from the gacha item and taps its first product (5 stones): the age confirmation opens.</summary>
+		static void OpenShopAndAgeConfirmation(PlayerSession _session)
+		{
+			_session.Run("tap " + RareGacha + "/ShopButton");
+			_session.Run("frames 60");
+			string shown = _session.Run("show");
+			Assert.Contains(Shop + "/Window/HeaderBg/HeaderTitle: 所持10個", shown);
+			Assert.Contains(Shop + "/Window/Scroll View/Grid/ShopItem_0000/labelStone_: 精霊石5個", shown);
+			Assert.Contains(Shop + "/Window/Scroll View/Grid/ShopItem_0000/labelPrice_: ￥120", shown);
+
+			InAppPurchaseBinding.Requests.Clear();
+			InAppPurchaseBinding.Answers.Clear();
+			_session.Run("tap " + Shop + "/Window/Scroll View/Grid/ShopItem_0000");
+			_session.Run("frames 30");
+			CmpUIAgeConfirmWindow age = (CmpUIAgeConfirmWindow)Commands.FindComponent("CmpUIAgeConfirmWindow");
+			Assert.NotNull(age);
+			Assert.True(age.gameObject.activeInHierarchy);
 		}
 	}
 }
