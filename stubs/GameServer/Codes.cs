@@ -22,6 +22,14 @@ namespace GameServer
 		public const int TakeoverLoginAlreadyFinished = 20002;
 		/// <summary>Picked here (war codes are 22xxx): ERROR_CODE.NO_WAR_IS_PLAYING, war withdraw when no war battle is on.</summary>
 		public const int NoWarIsPlaying = 22001;
+		/// <summary>The code CmpTerritoryInfoRankingView reads as "not in the ranking" (22005): the player's own rank asked for without a record.</summary>
+		public const int WarNotRanked = 22005;
+		/// <summary>ERR_WAR_NO_PHASE: no phase of the war is being held (a battle started or ended outside one).</summary>
+		public const int WarNoPhase = 22010;
+		/// <summary>ERR_WAR_NOT_CLUB: the player has no place (group, fields) in the war yet.</summary>
+		public const int WarNotClub = 22011;
+		/// <summary>ERR_WAR_COST_SHORTAGE_FOOD: too little food (or gold) for the battle.</summary>
+		public const int WarCostShortage = 22017;
 	}
 
 	/// <summary>user_status.play_status (the client's PlayStatus; its numbers are picked here).</summary>

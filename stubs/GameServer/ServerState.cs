@@ -25,6 +25,8 @@ namespace GameServer
 		public PlayerState NewPlayer { get; set; }
 		/// <summary>The player the server knows from the start.</summary>
 		public PlayerState Player { get; set; }
+		/// <summary>The territory war the world holds (war/…); null when none.</summary>
+		public WarWorld War { get; set; }
 	}
 
 	/// <summary>The one player: account, user_basic, user_status and belongings.</summary>
@@ -85,6 +87,8 @@ namespace GameServer
 		public JsonObject Hunt { get; set; }
 		/// <summary>The same for the endless dungeon (hunt2/…).</summary>
 		public JsonObject EndlessHunt { get; set; }
+		/// <summary>The player's part in the territory war (matched at its first war/status); null before.</summary>
+		public PlayerWar War { get; set; }
 	}
 
 	/// <summary>An owned unit, as unit/list sends it (API.UnitData).</summary>
@@ -233,5 +237,109 @@ namespace GameServer
 			public int NextUserId { get; set; }
 			public PlayerState Player { get; set; }
 		}
+	}
+}
+
+namespace GameServer
+{
+	/// <summary>
+	/// The territory war of the world (seed.json "war"): its schedule, the fields of each extension level,
+	/// the boss of each level, the other players taking part, the rewards and the points a result is worth.
+	/// </summary>
+	public sealed class WarWorld
+	{
+		public int Id { get; set; }
+		public string Name { get; set; }
+		public string Description { get; set; }
+		public string FieldImageName { get; set; }
+		public string HeaderImageName { get; set; }
+		/// <summary>Unix times the war is held between.</summary>
+		public long StartDate { get; set; }
+		public long EndDate { get; set; }
+		/// <summary>The daily phases, as hhmm from and to (WarData reads phase_scheduleN / phase_schedule_endN).</summary>
+		public List<WarPhase> Phases { get; set; } = new List<WarPhase>();
+		/// <summary>The player's group (my_result.ranking_group) and its class, 1 (D) to 5 (S), that costs and rewards are scaled by.</summary>
+		public int RankingGroup { get; set; }
+		public int GroupClass { get; set; }
+		/// <summary>Points a battle's result_type (0 lose, 1 narrow, 2 victory, 3 great victory) is worth.</summary>
+		public List<int> ResultPoints { get; set; } = new List<int>();
+		/// <summary>war/myTitle of a player who has no other (war_title_list id).</summary>
+		public int TitleId { get; set; }
+		public List<WarField> Fields { get; set; } = new List<WarField>();
+		public List<WarBoss> Bosses { get; set; } = new List<WarBoss>();
+		public List<WarRival> Rivals { get; set; } = new List<WarRival>();
+		/// <summary>reward.ranking_reward / phase_reward ({range_from, range_to, reward_list}) and point_reward ({point, reward_list}), as the client reads them.</summary>
+		public JsonArray RankingReward { get; set; }
+		public JsonArray PhaseReward { get; set; }
+		public JsonArray PointReward { get; set; }
+	}
+
+	public sealed class WarPhase
+	{
+		public int Start { get; set; }
+		public int End { get; set; }
+	}
+
+	/// <summary>A field of the map: its id within its extension level (the boss's is the last), whether the boss holds it, its position "x,y,z".</summary>
+	public sealed class WarField
+	{
+		public int Level { get; set; }
+		public int Id { get; set; }
+		public int Boss { get; set; }
+		public string Pos { get; set; }
+	}
+
+	/// <summary>The boss of an extension level (reward.enemy_reward) and what beating it the first time gives ({type, id, volume}).</summary>
+	public sealed class WarBoss
+	{
+		public int ExtensionLevel { get; set; }
+		public string Name { get; set; }
+		public string Image { get; set; }
+		public int TotalHp { get; set; }
+		public int TotalDef { get; set; }
+		public JsonArray Reward { get; set; }
+	}
+
+	/// <summary>Another player taking part in the war: its leader unit, strength and records.</summary>
+	public sealed class WarRival
+	{
+		public int Id { get; set; }
+		public string UserName { get; set; }
+		public int UnitId { get; set; }
+		public int UnitLevel { get; set; }
+		public int MercenaryLevel { get; set; }
+		public int TotalHp { get; set; }
+		public int TotalDef { get; set; }
+		public int TotalPoint { get; set; }
+		public int PhasePoint { get; set; }
+		public int ThrowCount { get; set; }
+		public int ComboCount { get; set; }
+	}
+
+	/// <summary>The player's war: the level reached, the rivals matched on its fields, what is taken, the records and the battle being played.</summary>
+	public sealed class PlayerWar
+	{
+		public int WarId { get; set; }
+		public int ExtensionLevel { get; set; }
+		/// <summary>The rivals on the fields of the level: key_num (the field) → rival id and whether it is beaten.</summary>
+		public List<WarMatch> Matches { get; set; } = new List<WarMatch>();
+		public bool BossCleared { get; set; }
+		/// <summary>The extension levels whose boss has been beaten (its reward is given once).</summary>
+		public List<int> BossesBeaten { get; set; } = new List<int>();
+		public int Phase { get; set; }
+		public int TotalPoint { get; set; }
+		public int PhasePoint { get; set; }
+		public int ThrowCount { get; set; }
+		public int ComboCount { get; set; }
+		public int TitleId { get; set; }
+		/// <summary>The rival being fought (0 the boss); null when no battle is on.</summary>
+		public int? BattleRivalId { get; set; }
+	}
+
+	public sealed class WarMatch
+	{
+		public int KeyNum { get; set; }
+		public int RivalId { get; set; }
+		public int Status { get; set; }
 	}
 }

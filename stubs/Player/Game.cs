@@ -45,6 +45,7 @@ namespace Player
 			}
 			EnginePlayer.SceneBuilder = SceneTable.Build;
 			EnginePlayer.PrefabTable = PrefabTable.Get;
+			EnginePlayer.SpriteSheets = SpriteSheetTable.Get;
 			EnginePlayer.Wiring = SceneTable.Parts;
 			Application.LoadLevel("BootScene");
 			EnginePlayer.Frame();

@@ -910,6 +910,7 @@ namespace UnityEngine
 					var r = Call(mb, "Start") as IEnumerator;
 					if (r != null && Live(mb)) StartCoroutine(mb, r);
 				}
+				Triggers2D.Step();
 				foreach (var mb in behaviours_.ToArray())
 					if (mb.started_ && Live(mb)) Call(mb, "Update");
 				RunCoroutines();
@@ -975,6 +976,7 @@ namespace UnityEngine
 			destroys_.Clear();
 			scopeComponents_.Clear();
 			sceneOps_.Clear();
+			Triggers2D.Reset();
 			pendingScene_ = null;
 			sceneName_ = "";
 			suspend_ = scopeDepth_ = prefabBuild_ = cloning_ = 0;

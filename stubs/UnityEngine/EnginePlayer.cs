@@ -12,6 +12,8 @@ namespace UnityEngine
 		public static Func<string, bool> SceneBuilder;
 		// a prefab template for a Resources.Load path, or null
 		public static Func<string, GameObject> PrefabTable;
+		// the names of the sprites cut out of the sprite sheet at a Resources path (what its import settings hold), or null
+		public static Func<string, string[]> SpriteSheets;
 		// folders named Resources searched for text/bytes assets
 		public static List<string> ResourceFolders = new List<string>();
 		// frames paced at 60 a second in real time
@@ -56,6 +58,12 @@ namespace UnityEngine
 		public static void Frame() { Engine.Frame(); }
 		public static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Frame(); }
 
+		// the player's finger for the frames to come: a touch at a screen point in a phase, or none (null)
+		public static void Touch(Vector2? screenPosition, TouchPhase phase = TouchPhase.Began)
+		{
+			Input.touch_ = screenPosition.HasValue ? new Touch { position = screenPosition.Value, phase = phase } : (Touch?)null;
+		}
+
 		// destroys every object (without callbacks) and clears the engine's static state
 		public static void Reset()
 		{
@@ -64,6 +72,7 @@ namespace UnityEngine
 			PlayerPrefs.Forget();
 			OpenedURLs.Clear();
 			QuitRequested = false;
+			Input.touch_ = null;
 		}
 		#endregion
 

@@ -1,18 +1,21 @@
 // Stands in for part of Unity's engine: UnityEngine.Input, Touch, TouchPhase and KeyCode.
-// The console player has no screen, mouse or keyboard: nothing is ever pressed or touched
-// (the player's taps go straight to the objects' click handlers).
+// The console player has no screen, mouse or keyboard: nothing is pressed (its taps go straight to the objects' click
+// handlers), but the one finger of its touch and drag commands is a touch (EnginePlayer.Touch).
 using System;
 
 namespace UnityEngine
 {
 	public static class Input
 	{
-		public static int touchCount { get { return 0; } }
+		internal static Touch? touch_;
+
+		public static int touchCount { get { return touch_.HasValue ? 1 : 0; } }
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
 
 		public static Touch GetTouch(int index)
 		{
-			throw new ArgumentException("Index out of bounds.");
+			if (index != 0 || !touch_.HasValue) throw new ArgumentException("Index out of bounds.");
+			return touch_.Value;
 		}
 
 		public static bool GetMouseButtonDown(int button) { return false; }

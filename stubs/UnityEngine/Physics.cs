@@ -1,5 +1,6 @@
 // Stands in for part of Unity's engine: colliders, rigidbodies, Physics2D raycasts and LayerMask.
-// There is no physics world: colliders hold their shape, raycasts hit nothing and triggers never fire.
+// There is no physics world: colliders hold their shape and raycasts hit nothing; 2D box colliders that come to
+// overlap send OnTriggerEnter2D / OnTriggerExit2D to each other's scripts (the game uses 2D colliders only as triggers).
 // Rigidbody2D (its own file) moves its object plainly under gravity and the forces added to it.
 using System.Collections.Generic;
 
@@ -74,5 +75,55 @@ namespace UnityEngine
 				return names_.Count - 1;
 			}
 		}
+	}
+
+	/// <summary>
+	/// The 2D trigger step of the player loop (before Update, as Unity's physics step): each pair of enabled box colliders on
+	/// active objects whose boxes (position + offset ± size / 2, unscaled) come to overlap is told OnTriggerEnter2D, and
+	/// OnTriggerExit2D when they part or one of them goes.
+	/// </summary>
+	internal static class Triggers2D
+	{
+		static readonly HashSet<KeyValuePair<BoxCollider2D, BoxCollider2D>> touching_ = new HashSet<KeyValuePair<BoxCollider2D, BoxCollider2D>>();
+
+		internal static void Step()
+		{
+			var boxes = new List<BoxCollider2D>();
+			foreach (var o in Engine.FindObjects(typeof(BoxCollider2D)))
+			{
+				var box = (BoxCollider2D)o;
+				if (box.enabled) boxes.Add(box);
+			}
+			var now = new HashSet<KeyValuePair<BoxCollider2D, BoxCollider2D>>();
+			for (int i = 0; i < boxes.Count; i++)
+				for (int j = i + 1; j < boxes.Count; j++)
+					if (Overlap(boxes[i], boxes[j])) now.Add(new KeyValuePair<BoxCollider2D, BoxCollider2D>(boxes[i], boxes[j]));
+			foreach (var pair in new List<KeyValuePair<BoxCollider2D, BoxCollider2D>>(touching_))
+			{
+				if (now.Contains(pair)) continue;
+				touching_.Remove(pair);
+				Tell(pair.Key, pair.Value, "OnTriggerExit2D");
+			}
+			foreach (var pair in now)
+			{
+				if (!touching_.Add(pair)) continue;
+				Tell(pair.Key, pair.Value, "OnTriggerEnter2D");
+			}
+		}
+
+		static bool Overlap(BoxCollider2D a, BoxCollider2D b)
+		{
+			Vector3 pa = a.transform.position, pb = b.transform.position;
+			float dx = Mathf.Abs(pa.x + a.offset.x - pb.x - b.offset.x), dy = Mathf.Abs(pa.y + a.offset.y - pb.y - b.offset.y);
+			return dx < (a.size.x + b.size.x) / 2f && dy < (a.size.y + b.size.y) / 2f;
+		}
+
+		static void Tell(BoxCollider2D a, BoxCollider2D b, string message)
+		{
+			if (!a.destroyed_ && a.gameObject_ != null) Engine.Send(a.gameObject_, message, b);
+			if (!b.destroyed_ && b.gameObject_ != null) Engine.Send(b.gameObject_, message, a);
+		}
+
+		internal static void Reset() { touching_.Clear(); }
 	}
 }

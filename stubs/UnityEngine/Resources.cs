@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Resources: text/bytes assets read from files under EnginePlayer.ResourceFolders,
-// prefabs from EnginePlayer.PrefabTable, art and sound as blank placeholders named after their path.
+// prefabs from EnginePlayer.PrefabTable, art and sound as blank placeholders named after their path (a sprite sheet's
+// sprites named by EnginePlayer.SpriteSheets).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,6 +41,13 @@ namespace UnityEngine
 				foreach (var dir in Folders(path))
 					foreach (var f in Directory.GetFiles(dir))
 						l.Add((T)(Object)new TextAsset(Path.GetFileNameWithoutExtension(f), File.ReadAllBytes(f)));
+				return l.ToArray();
+			}
+			// a sprite sheet: the sprites cut out of it, blank, under the names the player's sprite-sheet table gives them
+			var sheet = typeof(T) == typeof(Sprite) && EnginePlayer.SpriteSheets != null ? EnginePlayer.SpriteSheets(path) : null;
+			if (sheet != null)
+			{
+				foreach (var n in sheet) l.Add((T)(Object)new Sprite { name = n });
 				return l.ToArray();
 			}
 			var one = Load<T>(path);

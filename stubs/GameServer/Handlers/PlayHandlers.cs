@@ -1,5 +1,5 @@
-// Stands in for the game's server: what the title calls for a hunt, endless dungeon or war battle left unfinished
-// (hunt/play/recovery|end|withdraw, hunt2/play/recovery|end, war/battle/withdraw).
+// Stands in for the game's server: what the title calls for a hunt or endless dungeon left unfinished
+// (hunt/play/recovery|end|withdraw, hunt2/play/recovery|end); a war battle's withdraw is WarHandlers'.
 // The hunt's own start and results belong to the hunting endpoints: they keep Player.Hunt / Player.EndlessHunt.
 using System.Text.Json.Nodes;
 
@@ -14,7 +14,6 @@ namespace GameServer
 			_server.Add("hunt/play/withdraw", HuntWithdraw);
 			_server.Add("hunt2/play/recovery", EndlessRecovery);
 			_server.Add("hunt2/play/end", EndlessEnd);
-			_server.Add("war/battle/withdraw", WarWithdraw);
 		}
 
 		/// <summary>The hunt's start reply again, with its current_status (CmpHuntingScene.StartConnectResult reads it).</summary>
@@ -49,17 +48,6 @@ namespace GameServer
 			Playing(_req.Player.EndlessHunt);
 			EndPlay(_req.Player, PlayStatus.EndlessDungeon);
 			_req.Player.EndlessHunt = null;
-			return null;
-		}
-
-		/// <summary>The war battle left unfinished is given up.</summary>
-		private static JsonObject WarWithdraw(Request _req)
-		{
-			if (_req.Player.PlayStatus != PlayStatus.NowWar)
-			{
-				throw new ServerError(ErrorCode.NoWarIsPlaying, "バトル中ではありません。");
-			}
-			EndPlay(_req.Player, PlayStatus.NowWar);
 			return null;
 		}
 
