@@ -911,6 +911,7 @@ namespace UnityEngine
 					var r = Call(mb, "Start") as IEnumerator;
 					if (r != null && Live(mb)) StartCoroutine(mb, r);
 				}
+				Triggers2D.Step();
 				foreach (var mb in behaviours_.ToArray())
 					if (mb.started_ && Live(mb)) Call(mb, "Update");
 				RunCoroutines();
@@ -976,6 +977,7 @@ namespace UnityEngine
 			destroys_.Clear();
 			scopeComponents_.Clear();
 			sceneOps_.Clear();
+			Triggers2D.Reset();
 			pendingScene_ = null;
 			sceneName_ = "";
 			suspend_ = scopeDepth_ = prefabBuild_ = cloning_ = 0;
