@@ -30,7 +30,7 @@ namespace Program.Tests
 				Assert.Equal(player.UserId.ToString(), SavedUserId());
 				Assert.Equal(player.Password, SavedPassword());
 				// the master data is in the local database
-				Assert.Equal(5, MasterUnitData.ReLoad().Count);
+				Assert.Equal(Player.Game.Server.State.Seed.Masters["unit_list"].AsArray().Count, MasterUnitData.ReLoad().Count);
 
 				session.Run("tap CmpTitleScene.OnTapButtonHome");
 				session.RunUntil(() => Application.loadedLevelName != "TitleScene", 600);

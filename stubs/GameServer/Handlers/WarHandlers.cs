@@ -63,7 +63,6 @@ namespace GameServer
 			_server.Add("war/battle/start", BattleStart);
 			_server.Add("war/battle/end", BattleEnd);
 			_server.Add("war/battle/withdraw", BattleWithdraw);
-			_server.Add("buy/food", BuyFood);
 		}
 
 		#region war/status
@@ -567,27 +566,6 @@ namespace GameServer
 		#endregion
 
 		#region buy/food
-
-		/// <summary>{sstone_count} → {food, sstone_free, sstone_paid}: each stone (free ones first) buys service_setting.buy_food_per_sstone food, up to the player's most.</summary>
-		private static JsonObject BuyFood(Request _req)
-		{
-			PlayerState player = _req.Player;
-			int count = _req.Int("sstone_count");
-			if (count <= 0)
-			{
-				throw new ServerError(ErrorCode.ServiceInvalidParameter, "精霊石の数が正しくありません。");
-			}
-			if (player.Sstone < count)
-			{
-				throw new ServerError(NotEnoughSstone, "精霊石が足りません。");
-			}
-			int perStone = (int?)_req.State.Seed.Masters["service_setting"]?["buy_food_per_sstone"] ?? 0;
-			int free = Math.Min(player.SstoneFree, count);
-			player.SstoneFree -= free;
-			player.SstonePaid -= count - free;
-			player.Food = Math.Min(player.Food + perStone * count, player.FoodMax);
-			return new JsonObject { ["food"] = player.Food, ["sstone_free"] = player.SstoneFree, ["sstone_paid"] = player.SstonePaid };
-		}
 
 		#endregion
 
