@@ -22,6 +22,10 @@ namespace GameServer
 		public const int FacilityAlreadyBuilding = 19009;
 		/// <summary>Picked here: recovery, end or withdraw of a hunt when none is being played.</summary>
 		public const int HuntNotPlaying = 5002;
+		/// <summary>ERR_USER_NOT_ENOUGH_SSTONE: too few spirit stones (gold bought, equipment kept back).</summary>
+		public const int UserNotEnoughSstone = 6002;
+		/// <summary>ERR_UNIT_NOT_ENOUGH_MONEY: too little gold for a blend, strengthening or evolution.</summary>
+		public const int UnitNotEnoughMoney = 7013;
 		/// <summary>ERR_SERVCE_INVALID_PARAMETER: unknown hand-over code or wrong hand-over password, bad user/basic/set.</summary>
 		public const int ServiceInvalidParameter = 18011;
 		/// <summary>ERR_SIGNUPLOGIN_INVALID_REQUEST: wrong password or hash at sign-up or login.</summary>
@@ -30,6 +34,14 @@ namespace GameServer
 		public const int TakeoverLoginAlreadyFinished = 20002;
 		/// <summary>Picked here (war codes are 22xxx): ERROR_CODE.NO_WAR_IS_PLAYING, war withdraw when no war battle is on.</summary>
 		public const int NoWarIsPlaying = 22001;
+		/// <summary>The code CmpTerritoryInfoRankingView reads as "not in the ranking" (22005): the player's own rank asked for without a record.</summary>
+		public const int WarNotRanked = 22005;
+		/// <summary>ERR_WAR_NO_PHASE: no phase of the war is being held (a battle started or ended outside one).</summary>
+		public const int WarNoPhase = 22010;
+		/// <summary>ERR_WAR_NOT_CLUB: the player has no place (group, fields) in the war yet.</summary>
+		public const int WarNotClub = 22011;
+		/// <summary>ERR_WAR_COST_SHORTAGE_FOOD: too little food (or gold) for the battle.</summary>
+		public const int WarCostShortage = 22017;
 	}
 
 	/// <summary>user_status.play_status (the client's PlayStatus; its numbers are picked here).</summary>

@@ -32,7 +32,6 @@ namespace GameServer
 			_server.Add("facility/cancel", Cancel);
 			_server.Add("facility/shortcut", Shortcut);
 			_server.Add("facility/harvest", Harvest);
-			_server.Add("buy/gold", BuyGold);
 		}
 
 		private static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
@@ -340,25 +339,5 @@ namespace GameServer
 			}
 		}
 
-		/// <summary>{sstone_count}: each stone becomes service_setting.buy_gold_per_sstone gold, up to money_max. Answers money, sstone_free, sstone_paid.</summary>
-		private static JsonObject BuyGold(Request _req)
-		{
-			int count = _req.Int("sstone_count");
-			if (count <= 0)
-			{
-				throw new ServerError(ErrorCode.ServiceInvalidParameter, "精霊石の数が正しくありません。");
-			}
-			PlayerState player = _req.Player;
-			SpendStones(player, count);
-			int perStone = (int?)_req.State.Seed.Masters["service_setting"]?["buy_gold_per_sstone"] ?? 0;
-			player.Money = Math.Min(player.MoneyMax, player.Money + count * perStone);
-			return new JsonObject
-			{
-				["money"] = player.Money,
-				["sstone_free"] = player.SstoneFree,
-				["sstone_paid"] = player.SstonePaid,
-				["user_status"] = UserHandlers.UserStatus(player),
-			};
-		}
 	}
 }
