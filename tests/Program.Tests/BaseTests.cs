@@ -70,6 +70,8 @@ namespace Program.Tests
 			_session.Run("tap UI Root/Facility/Safe/Touch");
 			ShowWhen(_session, "UI Root/ConstructionWindow(Clone)/Window/YesButton/Label");
 			_session.Run("tap UI Root/ConstructionWindow(Clone)/Window/YesButton");
+			// the window closes once the server has answered
+			Assert.True(_session.RunUntil(() => Commands.FindByPath("UI Root/ConstructionWindow(Clone)") == null, 600));
 			return ShowWhen(_session, "UI Root/Facility/Safe/TimeBoard/Value");
 		}
 
@@ -174,6 +176,47 @@ namespace Program.Tests
 				Assert.Equal("5000", Label(shown, "UI Root/State/Gold/label_now"));
 				Assert.Equal(5000, Player(session).Money);
 				Assert.Equal(0, Facility(session, 1).BuildEnd);
+			}
+		}
+
+		/// <summary>While the safe levels up, tapping the food storage says another facility is being built, and nothing more is built.</summary>
+		[Fact]
+		public void OneBuildingAtATime()
+		{
+			using (PlayerSession session = OnTheBase())
+			{
+				UpgradeSafe(session);
+				session.Run("tap UI Root/Facility/Storage/Touch");
+				string shown = ShowWhen(session, "UI Root/FacilityActionWindow(Clone)/label_bigText_");
+				Assert.Equal("レベルアップ中の施設があります", Label(shown, "UI Root/FacilityActionWindow(Clone)/label_title_"));
+				Assert.Equal("金庫がレベルアップ中なので\\n他の施設はレベルアップできません。", Label(shown, "UI Root/FacilityActionWindow(Clone)/label_bigText_"));
+				Assert.Null(Commands.FindByPath("UI Root/ConstructionWindow(Clone)"));
+				Assert.Equal(0, Facility(session, 3).BuildEnd);
+				Assert.Equal(3000, Player(session).Money);
+			}
+		}
+
+		/// <summary>With fewer spirit stones than the shortcut costs, the confirmation's own check offers to buy stones; the level-up goes on.</summary>
+		[Fact]
+		public void TooFewStonesForTheShortcut()
+		{
+			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			{
+				Player(session).SstoneFree = 3;
+				session.Run("scene FacilityScene");
+				ShowWhen(session, "UI Root/Facility/Base/NameFrame/LevelFrame/Value");
+				Loaded(session);
+				UpgradeSafe(session);
+				session.Run("tap UI Root/Facility/Safe/Touch");
+				ShowWhen(session, "UI Root/FacilityActionWindow(Clone)/Window/PositiveButton/Label");
+				session.Run("tap UI Root/FacilityActionWindow(Clone)/Window/PositiveButton");
+				ShowWhen(session, "UI Root/FacilityFinalConfimation(Clone)/Window/Bottom/Completion/Value");
+				session.Run("tap UI Root/FacilityFinalConfimation(Clone)/Window/PositiveButton");
+				string shown = ShowWhen(session, "UI Root/Dialog(Clone)/textLabel_");
+				Assert.Contains("精霊石が不足しています。", shown);
+				Assert.Equal("3", Label(shown, "UI Root/State/Stone/label_now"));
+				Assert.Equal(3, Player(session).Sstone);
+				Assert.NotEqual(0, Facility(session, 2).BuildEnd);
 			}
 		}
 
@@ -323,6 +366,24 @@ namespace Program.Tests
 				Assert.Equal(11, Player(session).Materials.First(m => m.Id == 1).Num);
 				Assert.Equal(4980, Player(session).Money);
 				Assert.Equal(900, Player(session).Food);
+			}
+		}
+
+		/// <summary>Selling the two fangs the leather armour's recipe asks opens it: the new recipe window shows it.</summary>
+		[Fact]
+		public void SellingOpensARecipe()
+		{
+			using (PlayerSession session = InTheSmithy("MaterialSellButton"))
+			{
+				ShowWhen(session, "UI Root/MainPanel/MaterialSell/objMaterialListParent_/SelectMaterialItem_0002/labelName_");
+				PickMaterial(session, "MaterialSell", 2, "CmpUISelectSellMaterialNumWindow", 2);
+				session.Run("tap UI Root/MainPanel/MaterialSell/SellButton");
+				session.Run("frames 30");
+				session.Run("tap CmpUICheckSellMaterialNumWindow.OnClickSellButton");
+				string shown = ShowWhen(session, "UI Root/OpenNewRecipeWindow/objRecipeListParent_/OpenNewRecipeItem_0000/labelName_");
+				Assert.Equal("革の鎧", Label(shown, "UI Root/OpenNewRecipeWindow/objRecipeListParent_/OpenNewRecipeItem_0000/labelName_"));
+				Assert.Equal(1, Player(session).Fitments.First(f => f.Id == 2).MakeFlag);
+				Assert.Equal(2, Player(session).Materials.First(m => m.Id == 3).StockVolume);
 			}
 		}
 
