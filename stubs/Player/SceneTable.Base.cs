@@ -180,7 +180,6 @@ namespace Player
 				// the name line each unit gets: its name, and its level in "Level"
 				maxLevel.preName_ = Child<UILabel>(frame, "preName_").gameObject;
 				Child<UILabel>(maxLevel.preName_, "Level");
-				maxLevel.preName_.SetActive(false);
 				return;
 			}
 

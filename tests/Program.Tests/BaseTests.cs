@@ -220,6 +220,30 @@ namespace Program.Tests
 			}
 		}
 
+		/// <summary>The training ground's exp goes to the party; a unit it brings to its level cap is listed in the max-level window.</summary>
+		[Fact]
+		public void TrainingBringsAUnitToItsCap()
+		{
+			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			{
+				Player(session).Facilities.Add(new OwnFacility { Type = 8, Level = 1, ProductionStart = 1700000000 });
+				OwnUnit archer = Player(session).Units.First(u => u.Id == 3);
+				archer.Lv = 1;
+				archer.Exp = 0;
+				archer.LvCap = 2;
+				session.Run("scene FacilityScene");
+				ShowWhen(session, "UI Root/Facility/Base/NameFrame/LevelFrame/Value");
+				Loaded(session);
+				Assert.True(session.RunUntil(() => Commands.FindByPath("UI Root/Facility/Place/ProMaxIcon").activeInHierarchy, 60));
+				session.Run("tap UI Root/Facility/Place/Touch");
+				string shown = ShowWhen(session, "UI Root/MaxLevelUnitWindow(Clone)/Window/UnitScrollView/Scroll View/Grid/preName_(Clone)");
+				Assert.Equal("+100", Label(shown, "UI Root/Facility/Place/HarvestProduction(Clone)/label_plus_"));
+				Assert.Equal("弓兵", Label(shown, "UI Root/MaxLevelUnitWindow(Clone)/Window/UnitScrollView/Scroll View/Grid/preName_(Clone)"));
+				Assert.Equal("LV2", Label(shown, "UI Root/MaxLevelUnitWindow(Clone)/Window/UnitScrollView/Scroll View/Grid/preName_(Clone)/Level"));
+				Assert.Equal(new[] { 2, 100 }, new[] { archer.Lv, archer.Exp });
+			}
+		}
+
 		#endregion
 
 		#region the smithy
