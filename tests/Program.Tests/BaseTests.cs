@@ -179,6 +179,31 @@ namespace Program.Tests
 			}
 		}
 
+		/// <summary>The gold-lack window turns the missing gold's spirit stones into gold; then the base's level-up goes through.</summary>
+		[Fact]
+		public void BuyTheMissingGoldThenBuild()
+		{
+			using (PlayerSession session = OnTheBase())
+			{
+				session.Run("tap UI Root/Facility/Base/Touch");
+				ShowWhen(session, "UI Root/BaseConstructionWindow(Clone)/Window/CostWindow/UseGold");
+				session.Run("tap UI Root/BaseConstructionWindow(Clone)/Window/YesButton");
+				string shown = ShowWhen(session, "UI Root/GoldLackWindow(Clone)/labelCostStoneNum_");
+				Assert.Equal("×3", Label(shown, "UI Root/GoldLackWindow(Clone)/labelCostStoneNum_"));
+				session.Run("tap CmpUIGoldLackWindow.OnClickBuyButton");
+				shown = ShowWhen(session, "UI Root/Dialog(Clone)/textLabel_");
+				Assert.Equal("8000", Label(shown, "UI Root/State/Gold/label_now"));
+				Assert.Equal("8000", Label(shown, "UI Root/BaseConstructionWindow(Clone)/Window/CostWindow/UseGold"));
+				Assert.Equal(7, Player(session).Sstone);
+				session.Run("tap UI Root/BaseConstructionWindow(Clone)/Window/YesButton");
+				shown = ShowWhen(session, "UI Root/Facility/Base/TimeBoard/Value");
+				Assert.Equal("0", Label(shown, "UI Root/State/Gold/label_now"));
+				Assert.Matches(@"^2時間[01]分$", Label(shown, "UI Root/Facility/Base/TimeBoard/Value"));
+				Assert.Equal(0, Player(session).Money);
+				Assert.NotEqual(0, Facility(session, 1).BuildEnd);
+			}
+		}
+
 		/// <summary>While the safe levels up, tapping the food storage says another facility is being built, and nothing more is built.</summary>
 		[Fact]
 		public void OneBuildingAtATime()
