@@ -25,6 +25,8 @@ namespace GameServer
 		public PlayerState NewPlayer { get; set; }
 		/// <summary>The player the server knows from the start.</summary>
 		public PlayerState Player { get; set; }
+		/// <summary>mission/list: the missions (API.MissionInfo's fields, with their id) the players' mission statuses refer to.</summary>
+		public JsonArray MissionInfos { get; set; }
 	}
 
 	/// <summary>The one player: account, user_basic, user_status and belongings.</summary>
@@ -80,6 +82,12 @@ namespace GameServer
 		public List<OwnFitment> Fitments { get; set; } = new List<OwnFitment>();
 		public List<Present> Presents { get; set; } = new List<Present>();
 		public List<MissionStatus> Missions { get; set; } = new List<MissionStatus>();
+		/// <summary>Presents taken out of the box (accepted, eaten or scrapped), newest last: present/history.</summary>
+		public List<Present> PresentHistory { get; set; } = new List<Present>();
+		/// <summary>The player's material power per power type (ability/mpower/list's material_power_list), raised by eating presents.</summary>
+		public List<MaterialPower> MaterialPowers { get; set; } = new List<MaterialPower>();
+		/// <summary>war/myTitle's title_id (a row of war_title_list; 0 none).</summary>
+		public int WarTitleId { get; set; }
 
 		/// <summary>The reply of the hunt being played (with its current_status), answered again by hunt/play/recovery; null when none.</summary>
 		public JsonObject Hunt { get; set; }
@@ -159,6 +167,17 @@ namespace GameServer
 		public string Message { get; set; }
 		public long TimeGet { get; set; }
 		public long TimeLimit { get; set; }
+		/// <summary>When it left the box (0 while in it).</summary>
+		public long TimeOutput { get; set; }
+		/// <summary>How it left the box (API.PresentData.OutputType: 1 accepted, 2 scrapped, 3 eaten); 0 while in it.</summary>
+		public int OutputType { get; set; }
+	}
+
+	/// <summary>Material power of one power type (material_power_type_list id).</summary>
+	public sealed class MaterialPower
+	{
+		public int Id { get; set; }
+		public int Num { get; set; }
 	}
 
 	/// <summary>A mission's progress (API.MissionStatusList).</summary>

@@ -31,10 +31,15 @@ namespace Program.Tests
 		/// <summary>
 		/// The seeded returning player (id and password saved on the device, tutorial finished on the server),
 		/// started and logged in through the title until the title hands over to HomeScene.
+		/// _player, when given, changes the player's state on the server before the login.
 		/// </summary>
-		public static PlayerSession ReturningPlayer()
+		public static PlayerSession ReturningPlayer(Action<GameServer.PlayerState> _player = null)
 		{
 			PlayerSession session = WithSavedUser("1", "seedpassword1");
+			if (_player != null)
+			{
+				_player(Game.Server.State.Player);
+			}
 			session.RunUntilScene("TitleScene", 1200);
 			session.Run("frames 60");
 			session.Run("tap CmpTitleScene.OnTouchScreen");

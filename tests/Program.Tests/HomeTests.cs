@@ -1,0 +1,222 @@
+using System.Linq;
+using GameServer;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+	[Collection("player")]
+	public class HomeTests
+	{
+		const string Grid = "UI Root/MainWindow/PresentBox/Scroll View/Grid/";
+
+		/// <summary>Runs frames until `show` prints the text with no loading dialog open, at most _maxFrames; returns what it printed last.</summary>
+		static string ShowWhen(PlayerSession _session, string _text, int _maxFrames = 1200)
+		{
+			_session.RunUntil(() =>
+			{
+				string shown = Commands.Show();
+				return shown.Contains(_text) && !shown.Contains("LoadingDialog");
+			}, _maxFrames);
+			return _session.Run("show");
+		}
+
+		/// <summary>The returning player at home, once the home screen has loaded its status.</summary>
+		static PlayerSession AtHome(System.Action<PlayerState> _player = null)
+		{
+			PlayerSession session = PlayerSession.ReturningPlayer(_player);
+			Assert.Equal("HomeScene", Application.loadedLevelName);
+			// loaded: the party view is filled last, once the loading dialog is gone
+			ShowWhen(session, "UI Root/Party/Detail/Window/Name:");
+			return session;
+		}
+
+		/// <summary>The home screen's bars show the gold, spirit stones and mercenary level the server holds for the player.</summary>
+		[Fact]
+		public void HomeShowsGoldStonesAndLevelFromTheServer()
+		{
+			using (PlayerSession session = AtHome(p => { p.Money = 4321; p.SstoneFree = 6; p.SstonePaid = 1; p.MercenaryLevel = 4; p.MercenaryExp = 700; }))
+			{
+				string shown = session.Run("show");
+				Assert.Contains("UI Root/status/Gold/label_now: 4321", shown);
+				Assert.Contains("UI Root/status/Stone/label_now: 7", shown);
+				Assert.Contains("UI Root/status/Level/label_lv: 4", shown);
+			}
+		}
+
+		/// <summary>The stamina gauge's "+" asks to spend stones; yes fills the stamina on the server and the gauge, and spends the stones.</summary>
+		[Fact]
+		public void BuyingStaminaWithStonesFillsItAndSpendsStones()
+		{
+			using (PlayerSession session = AtHome(p => p.Stamina = 10))
+			{
+				session.Run("tap UI Root/Stamina/plus");
+				Assert.Contains("精霊石を5個使用して、\\nスタミナを全回復できます。\\n(精霊石所持数 10個) [negative:いいえ] [positive:はい]", ShowWhen(session, "dialog: "));
+				session.Run("frames 30");
+				session.Run("tap UI Root/Window/Dialog(Clone)/positiveButton_");
+				string shown = ShowWhen(session, "UI Root/Stamina/staminaNowLabel_: 22");
+				Assert.Contains("UI Root/Stamina/staminaNowLabel_: 22", shown);
+				Assert.Contains("UI Root/status/Stone/label_now: 5", shown);
+				Assert.Equal(22, Game.Server.State.Player.Stamina);
+				Assert.Equal(5, Game.Server.State.Player.Sstone);
+			}
+		}
+
+		/// <summary>With the stamina full, the client's own check answers and nothing is bought.</summary>
+		[Fact]
+		public void StaminaAlreadyFullIsNotBought()
+		{
+			using (PlayerSession session = AtHome())
+			{
+				session.Run("tap UI Root/Stamina/plus");
+				ShowWhen(session, "dialog: ");
+				session.Run("frames 30");
+				session.Run("tap UI Root/Window/Dialog(Clone)/positiveButton_");
+				Assert.Contains("スタミナは既に全回復しています。", ShowWhen(session, "全回復しています"));
+				Assert.Equal(10, Game.Server.State.Player.Sstone);
+			}
+		}
+
+		/// <summary>A tap on the banner shown first (the gacha notice, highest order) opens the gacha.</summary>
+		[Fact]
+		public void BannerTapOpensItsScene()
+		{
+			using (PlayerSession session = AtHome())
+			{
+				session.Run("tap CmpHomeBannar.TapDownBannar");
+				session.Run("tap CmpHomeBannar.TapUpBannar");
+				Assert.True(session.RunUntilScene("GatshaScene", 300));
+			}
+		}
+
+		/// <summary>
+		/// Missions: a cleared mission's reward is claimed on its own (the reward dialog shows it, the server sends it to the present
+		/// box), then the rest of the cleared ones at once; the mission under way stays.
+		/// </summary>
+		[Fact]
+		public void MissionsClaimOneThenAll()
+		{
+			using (PlayerSession session = AtHome())
+			{
+				session.Run("tap UI Root/right_menu/mission");
+				ShowWhen(session, "MissionItem_0002/LabelTitle_");
+				int presents = Game.Server.State.Player.Presents.Count;
+
+				session.Run("tap CmpMissionItem.OnItemClick");
+				string shown = ShowWhen(session, "RewardDialog/itemNameLabel_");
+				Assert.Contains("UI Root/RewardDialog/itemNameLabel_: ゴルド x1000", shown);
+				Assert.Contains("クリア報酬をアイテムボックスに送りました！", shown);
+				Assert.DoesNotContain("狩りを1回クリアしよう", shown);
+				Assert.Equal(presents + 1, Game.Server.State.Player.Presents.Count);
+
+				session.Run("tap UI Root/RewardDialog/closeButton_");
+				session.Run("frames 30");
+				session.Run("tap UI Root/MainPanel/AllGet");
+				shown = ShowWhen(session, "報酬を受け取りました。");
+				Assert.Contains("一括受取 / 報酬を受け取りました。", shown);
+				Assert.Contains("MissionItem_0000/LabelTitle_: 狩りを10回クリアしよう", shown);
+				Assert.DoesNotContain("MissionItem_0001", shown);
+				Assert.Equal(presents + 3, Game.Server.State.Player.Presents.Count);
+				Assert.Equal(new[] { 3 }, Game.Server.State.Player.Missions.Where(m => m.Status != HomeHandlers.MissionState.Rewarded).Select(m => m.MissionId));
+			}
+		}
+
+		/// <summary>The present box's item tab (the box's first visit tutorial seen): the last item unchecked, the page's accept takes the two others.</summary>
+		static PlayerSession AtPresentBoxItems()
+		{
+			PlayerSession session = AtHome(p => p.TutorialFlag |= 1 << (int)TutorialManager.InGameType.ItemBox);
+			session.Run("tap UI Root/right_menu/present");
+			ShowWhen(session, "UI Root/MainWindow/PageNumber/NowPage: 1");
+			session.Run("tap UI Root/MainWindow/TopTab/Other");
+			ShowWhen(session, "PresentItem2/TopFrame/Name");
+			return session;
+		}
+
+		/// <summary>
+		/// Presents: two of the three items are accepted with the page's button (the gold and the material land in the player's
+		/// belongings and leave the box); with nothing checked, accepting answers that there is nothing to receive.
+		/// </summary>
+		[Fact]
+		public void PresentsAcceptTwoThenNothingChecked()
+		{
+			using (PlayerSession session = AtPresentBoxItems())
+			{
+				Assert.Contains(Grid + "PresentItem0/TopFrame/Name: 食糧", session.Run("show"));
+				session.Run("tap " + Grid + "PresentItem0/MainFrame/Common/CheckBox");
+				session.Run("tap UI Root/MainWindow/PageGetButton");
+				string shown = ShowWhen(session, "MainText: アイテムを受け取りました");
+				Assert.Contains("UI Root/MainWindow/PlayerStock/Gold/Value: 5500/100000", shown);
+				Assert.DoesNotContain(Grid + "PresentItem1", shown);
+				PlayerState player = Game.Server.State.Player;
+				Assert.Equal(5500, player.Money);
+				Assert.Equal(4, player.Materials.Single(m => m.Id == 3).Num);
+				Assert.Equal(new[] { 3, 4 }, player.Presents.Select(p => p.PresentId).OrderBy(i => i));
+
+				session.Run("tap CmpPresentBoxResultWindow.TapCloseButton");
+				session.Run("frames 30");
+				session.Run("tap " + Grid + "PresentItem0/MainFrame/Common/CheckBox");
+				session.Run("tap CmpPresentBoxSceneMain.TapPageAllGetItem");
+				shown = ShowWhen(session, "ありませんでした");
+				Assert.Contains("MainText: 受取れるアイテムは\\nありませんでした", shown);
+				Assert.Equal(800, player.Food);
+				Assert.Equal(2, player.Presents.Count);
+			}
+		}
+
+		/// <summary>The history lists a present accepted from the box with its own button, marked as received.</summary>
+		[Fact]
+		public void PresentHistoryListsWhatWasAccepted()
+		{
+			using (PlayerSession session = AtPresentBoxItems())
+			{
+				Assert.Contains(Grid + "PresentItem2/TopFrame/Name: ゴルド", session.Run("show"));
+				session.Run("tap " + Grid + "PresentItem2/MainFrame/Common/GetButton");
+				ShowWhen(session, "MainText: アイテムを受け取りました");
+				session.Run("tap UI Root/MainWindow/History");
+				Assert.True(session.RunUntilScene("PresentBoxHistoryScene", 300));
+				string shown = ShowWhen(session, "HistoryText");
+				Assert.Contains(Grid + "PresentItem0/TopFrame/Name: ゴルド", shown);
+				Assert.Contains(Grid + "PresentItem0/MainFrame/Common/HistoryText: (受取)", shown);
+				Assert.DoesNotContain(Grid + "PresentItem1", shown);
+			}
+		}
+
+		/// <summary>Player information (from the footer) shows the leader the player chose, with its level, on the leader tab.</summary>
+		[Fact]
+		public void PlayerInformationShowsTheLeaderUnit()
+		{
+			using (PlayerSession session = AtHome(p => p.FriendlyOwnunitId = 3))
+			{
+				session.Run("tap UI Root/Footer/formation/player");
+				Assert.True(session.RunUntilScene("PlayerInformationScene", 300));
+				Assert.Contains("UI Root/UnitInfoWindow/box_name/name: テストユーザー", ShowWhen(session, "player_war_area/total_atk/Value"));
+				session.Run("tap UI Root/UnitInfoWindow/tab/player_leader");
+				string shown = session.Run("show");
+				Assert.Contains("UI Root/UnitInfoWindow/tab/player_leader_area/name/Value: 弓兵", shown);
+				Assert.Contains("UI Root/UnitInfoWindow/tab/player_leader_area/name/frame/Value: 2", shown);
+			}
+		}
+
+		/// <summary>The footer's buttons and the home's menu lead to their scenes (the class-less menu scenes carry the footer on).</summary>
+		[Fact]
+		public void FooterAndMenuLeadToTheirScenes()
+		{
+			using (PlayerSession session = AtHome())
+			{
+				session.Run("tap UI Root/right_menu/menu/etc");
+				Assert.True(session.RunUntilScene("OtherMenuScene", 300));
+				session.Run("frames 30");
+				session.Run("tap UI Root/Footer/unit");
+				Assert.True(session.RunUntilScene("UnitTopScene", 300));
+				session.Run("frames 30");
+				session.Run("tap UI Root/Footer/ability");
+				Assert.True(session.RunUntilScene("AbilityTopScene", 300));
+				session.Run("frames 30");
+				session.Run("tap UI Root/Footer/home");
+				Assert.True(session.RunUntilScene("HomeScene", 300));
+				Assert.Contains("UI Root/status/Gold/label_now: 5000", ShowWhen(session, "UI Root/status/Gold/label_now"));
+			}
+		}
+	}
+}
