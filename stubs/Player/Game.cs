@@ -50,7 +50,9 @@ namespace Player
 			}
 			EnginePlayer.SceneBuilder = SceneTable.Build;
 			EnginePlayer.PrefabTable = PrefabTable.Get;
+			EnginePlayer.SpriteSheets = SpriteSheetTable.Get;
 			EnginePlayer.Wiring = SceneTable.Parts;
+			EnginePlayer.Unwired = SceneTable.LeftEmpty;
 			Application.LoadLevel("BootScene");
 			EnginePlayer.Frame();
 		}

@@ -303,6 +303,7 @@ namespace UnityEngine
 			foreach (var f in Fields(c.GetType()))
 			{
 				if (!IsSerialized(f) || !Wireable(f.FieldType)) continue;
+				if (EnginePlayer.Unwired != null && EnginePlayer.Unwired(f)) continue;
 				var cur = f.GetValue(c) as Object;
 				if (!ReferenceEquals(cur, null)) continue;
 				if (f.FieldType != typeof(GameObject) && f.FieldType != typeof(Transform) && chain.Contains(f.FieldType)) continue;
@@ -910,6 +911,7 @@ namespace UnityEngine
 					var r = Call(mb, "Start") as IEnumerator;
 					if (r != null && Live(mb)) StartCoroutine(mb, r);
 				}
+				Triggers2D.Step();
 				foreach (var mb in behaviours_.ToArray())
 					if (mb.started_ && Live(mb)) Call(mb, "Update");
 				RunCoroutines();
@@ -975,6 +977,7 @@ namespace UnityEngine
 			destroys_.Clear();
 			scopeComponents_.Clear();
 			sceneOps_.Clear();
+			Triggers2D.Reset();
 			pendingScene_ = null;
 			sceneName_ = "";
 			suspend_ = scopeDepth_ = prefabBuild_ = cloning_ = 0;

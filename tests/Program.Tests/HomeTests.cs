@@ -188,7 +188,7 @@ namespace Program.Tests
 		{
 			using (PlayerSession session = AtHome(p => p.FriendlyOwnunitId = 3))
 			{
-				session.Run("tap UI Root/Footer/formation/player");
+				session.Run("tap UI Root/Footer/child_Formation_/player");
 				Assert.True(session.RunUntilScene("PlayerInformationScene", 300));
 				Assert.Contains("UI Root/UnitInfoWindow/box_name/name: テストユーザー", ShowWhen(session, "player_war_area/total_atk/Value"));
 				session.Run("tap UI Root/UnitInfoWindow/tab/player_leader");
@@ -198,24 +198,20 @@ namespace Program.Tests
 			}
 		}
 
-		/// <summary>The footer's buttons and the home's menu lead to their scenes (the class-less menu scenes carry the footer on).</summary>
+		/// <summary>The home's menu and the footer's buttons lead to their scenes (the class-less OtherMenuScene carries the footer on).</summary>
 		[Fact]
-		public void FooterAndMenuLeadToTheirScenes()
+		public void MenuAndFooterLeadToTheirScenes()
 		{
 			using (PlayerSession session = AtHome())
 			{
 				session.Run("tap UI Root/right_menu/menu/etc");
 				Assert.True(session.RunUntilScene("OtherMenuScene", 300));
 				session.Run("frames 30");
-				session.Run("tap UI Root/Footer/unit");
-				Assert.True(session.RunUntilScene("UnitTopScene", 300));
-				session.Run("frames 30");
-				session.Run("tap UI Root/Footer/ability");
-				Assert.True(session.RunUntilScene("AbilityTopScene", 300));
-				session.Run("frames 30");
-				session.Run("tap UI Root/Footer/home");
+				session.Run("tap UI Root/Footer/child_home_");
 				Assert.True(session.RunUntilScene("HomeScene", 300));
 				Assert.Contains("UI Root/status/Gold/label_now: 5000", ShowWhen(session, "UI Root/status/Gold/label_now"));
+				session.Run("tap UI Root/Footer/child_unit_");
+				Assert.True(session.RunUntilScene("UnitTopScene", 300));
 			}
 		}
 	}

@@ -1,6 +1,7 @@
-// Stands in for the game's server: what the home screen and the screens it opens call
-// (unit/list, party/list, the present box, missions, stamina bought with stones, gold bought with stones,
-// material power, the war title, friend requests), each answered from and applied to the player's state.
+// Stands in for the game's server: what the home screen and the screens it opens call (the present box and its history,
+// missions, stamina bought with stones, material power, friend requests), each answered from and applied to the player's state.
+// unit/list, party/list, material/list, equip/list, buy/gold and war/myTitle, which other areas call too, are answered by
+// UnitHandlers, SmithyHandlers, GachaHandlers and WarHandlers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -65,16 +66,9 @@ namespace GameServer
 
 		public static void Register(GameServer _server)
 		{
-			_server.Add("unit/list", UnitList);
-			_server.Add("unit/protect", UnitProtect);
-			_server.Add("party/list", PartyList);
-			_server.Add("material/list", MaterialList);
-			_server.Add("equip/list", EquipList);
 			_server.Add("ability/mpower/list", MaterialPowerList);
-			_server.Add("war/myTitle", MyTitle);
 			_server.Add("friend/notification/list", FriendRequests);
 			_server.Add("user/status/stamina/recovery", StaminaRecovery);
-			_server.Add("buy/gold", BuyGold);
 			_server.Add("mission/list", MissionList);
 			_server.Add("mission/accept", MissionAccept);
 			_server.Add("present/list", PresentList);
@@ -84,87 +78,7 @@ namespace GameServer
 			_server.Add("present/scrap", PresentScrap);
 		}
 
-		#region belongings
-
-		/// <summary>API.UnitData of one owned unit.</summary>
-		public static JsonObject Unit(OwnUnit _unit)
-		{
-			return new JsonObject
-			{
-				["id"] = _unit.Id,
-				["unit_id"] = _unit.UnitId,
-				["lv"] = _unit.Lv,
-				["lv_cap"] = _unit.LvCap,
-				["exp"] = _unit.Exp,
-				["color"] = _unit.Color,
-				["fitment_id"] = _unit.FitmentId,
-				["lock"] = _unit.Lock,
-			};
-		}
-
-		/// <summary>{units}: the player's units.</summary>
-		private static JsonObject UnitList(Request _req)
-		{
-			return new JsonObject { ["units"] = new JsonArray(_req.Player.Units.Select(u => (JsonNode)Unit(u)).ToArray()) };
-		}
-
-		/// <summary>{ownunit_id, flag}: locks or unlocks a unit.</summary>
-		private static JsonObject UnitProtect(Request _req)
-		{
-			OwnUnit unit = _req.Player.Units.FirstOrDefault(u => u.Id == _req.Int("ownunit_id"));
-			if (unit == null)
-			{
-				throw new ServerError(ErrorCode.ServiceInvalidParameter, "ユニットが見つかりません。");
-			}
-			unit.Lock = _req.Int("flag") == 1 ? 1 : 0;
-			return new JsonObject { ["unit"] = Unit(unit) };
-		}
-
-		/// <summary>{deck}: each party's deck_id and its 9 cells.</summary>
-		private static JsonObject PartyList(Request _req)
-		{
-			JsonArray decks = new JsonArray();
-			foreach (Party party in _req.Player.Parties)
-			{
-				JsonArray cells = new JsonArray(party.Cells.Select(c => (JsonNode)new JsonObject { ["type"] = c.Type, ["id"] = c.Id }).ToArray());
-				decks.Add(new JsonObject { ["deck_id"] = party.DeckId, ["cells"] = cells });
-			}
-			return new JsonObject { ["deck"] = decks };
-		}
-
-		/// <summary>
-		/// {materials}: the callers read them in both of API.MaterialData's forms (id/num/flag and materialId/volume/lock),
-		/// so each carries both.
-		/// </summary>
-		private static JsonObject MaterialList(Request _req)
-		{
-			JsonArray list = new JsonArray();
-			foreach (OwnMaterial material in _req.Player.Materials.Where(m => m.Num > 0))
-			{
-				list.Add(new JsonObject
-				{
-					["id"] = material.Id, ["num"] = material.Num, ["flag"] = material.Flag,
-					["materialId"] = material.Id, ["volume"] = material.Num, ["lock"] = material.Flag == 1,
-				});
-			}
-			return new JsonObject { ["materials"] = list };
-		}
-
-		/// <summary>{fitments}: in both of API.FitmentData's forms, as materials.</summary>
-		private static JsonObject EquipList(Request _req)
-		{
-			JsonArray list = new JsonArray();
-			foreach (OwnFitment fitment in _req.Player.Fitments)
-			{
-				list.Add(new JsonObject
-				{
-					["id"] = fitment.Id, ["num"] = fitment.Num, ["flag"] = fitment.Flag,
-					["fitmentId"] = fitment.Id, ["volume"] = fitment.Num, ["lock"] = fitment.Flag == 1,
-					["open"] = fitment.Open == 1, ["eat_flg"] = fitment.EatFlg == 1, ["make_flag"] = fitment.MakeFlag,
-				});
-			}
-			return new JsonObject { ["fitments"] = list };
-		}
+		#region material power and friends
 
 		/// <summary>{material_power_list}: the player's material power of every power type of the master.</summary>
 		private static JsonObject MaterialPowerList(Request _req)
@@ -182,12 +96,6 @@ namespace GameServer
 				list.Add(new JsonObject { ["id"] = id, ["num"] = power == null ? 0 : power.Num });
 			}
 			return list;
-		}
-
-		/// <summary>{title_id}: the war title the player holds.</summary>
-		private static JsonObject MyTitle(Request _req)
-		{
-			return new JsonObject { ["title_id"] = _req.Player.WarTitleId };
 		}
 
 		/// <summary>{requests}: friend requests waiting for the player; the server keeps one player, so nobody else can have sent one.</summary>
@@ -244,30 +152,6 @@ namespace GameServer
 					["sstone_free_"] = player.SstoneFree,
 					["sstone_paid"] = player.SstonePaid,
 				},
-			};
-		}
-
-		/// <summary>{sstone_count}: buy_gold_per_sstone gold a stone, up to money_max → {money, sstone, sstone_free, sstone_paid}.</summary>
-		private static JsonObject BuyGold(Request _req)
-		{
-			PlayerState player = _req.Player;
-			int count = _req.Int("sstone_count");
-			if (count <= 0)
-			{
-				throw new ServerError(ErrorCode.ServiceInvalidParameter, "精霊石の数が正しくありません。");
-			}
-			if (player.Sstone < count)
-			{
-				throw new ServerError(HomeError.NotEnoughStones, "精霊石が不足しています。");
-			}
-			SpendStones(player, count);
-			player.Money = Math.Min(player.MoneyMax, player.Money + count * Setting(_req, "buy_gold_per_sstone"));
-			return new JsonObject
-			{
-				["money"] = player.Money,
-				["sstone"] = player.Sstone,
-				["sstone_free"] = player.SstoneFree,
-				["sstone_paid"] = player.SstonePaid,
 			};
 		}
 
@@ -447,6 +331,10 @@ namespace GameServer
 					if (player.Units.Count - 1 + _present.Volume > player.OwnunitMax)
 					{
 						return false;
+					}
+					if (!player.UnitHistory.Contains(_present.Id))
+					{
+						player.UnitHistory.Add(_present.Id);
 					}
 					for (int i = 0; i < _present.Volume; i++)
 					{
