@@ -182,6 +182,28 @@ namespace Program.Tests
 			}
 		}
 
+		/// <summary>A unit present taken apart (its sub-tab, its own button, yes) costs its price and gives its material; it leaves the box.</summary>
+		[Fact]
+		public void PresentUnitTakenApartGivesItsMaterialForGold()
+		{
+			using (PlayerSession session = AtHome(p => p.TutorialFlag |= 1 << (int)TutorialManager.InGameType.ItemBox))
+			{
+				session.Run("tap UI Root/right_menu/present");
+				Assert.Contains(Grid + "PresentItem0/TopFrame/Name: 剣士", ShowWhen(session, "PresentItem0/TopFrame/Name"));
+				session.Run("tap UI Root/MainWindow/SubTab/Disassembly");
+				session.Run("tap " + Grid + "PresentItem0/MainFrame/Common/GetButton");
+				Assert.Contains("UI Root/EatConfirmationWindow(Clone)/Window/Cost/Value: 100", ShowWhen(session, "Cost/Value"));
+				session.Run("frames 30");
+				session.Run("tap UI Root/EatConfirmationWindow(Clone)/Window/Yes");
+				Assert.Contains("UI Root/GetMaterialResultWindow(Clone)/Window/Scroll View/Grid/PresentIcon(Clone)/Num: ×1", ShowWhen(session, "GetMaterialResultWindow"));
+				PlayerState player = Game.Server.State.Player;
+				Assert.Equal(4900, player.Money);
+				Assert.Equal(13, player.Materials.Single(m => m.Id == 1).Num);
+				Assert.DoesNotContain(player.Presents, p => p.PresentId == 4);
+				Assert.Equal(HomeHandlers.PresentOutput.Scrapped, player.PresentHistory.Single(p => p.PresentId == 4).OutputType);
+			}
+		}
+
 		/// <summary>Player information (from the footer) shows the leader the player chose, with its level, on the leader tab.</summary>
 		[Fact]
 		public void PlayerInformationShowsTheLeaderUnit()

@@ -451,8 +451,30 @@ namespace GameServer
 			return list;
 		}
 
-		/// <summary>The unit presents among these that can be eaten or scrapped (the unit master's scrap_flag), and the gold they cost (its price each).</summary>
-		private static List<Present> Scrappable(Request _req, List<Present> _presents, JsonArray _failure, out int _cost)
+		/// <summary>game_param_list ids of the gold rates (GameParameter): taking a unit apart, eating one.</summary>
+		const int DismantlingCostParam = 1001;
+		const int EatingCostParam = 1101;
+
+		/// <summary>A game_param_list rate as MasterGameParameter.GetParameter gives it (val1 / val2; 1 where the master has none).</summary>
+		private static float GameParam(Request _req, int _id)
+		{
+			JsonObject row = _req.State.MasterRow("game_param_list", _id);
+			if (row == null)
+			{
+				return 1f;
+			}
+			int val2 = (int?)row["val2"] ?? 0;
+			return val2 <= 0 ? 0f : (float)((int?)row["val1"] ?? 0) / val2;
+		}
+
+		/// <summary>The gold a unit present costs to eat or take apart: its master price times the rate (as the client counts it).</summary>
+		private static int UnitCost(Request _req, Present _present, int _rateParam)
+		{
+			return ((int?)_req.State.MasterRow("unit_list", _present.Id)["price"] ?? 0) * (int)GameParam(_req, _rateParam) * _present.Volume;
+		}
+
+		/// <summary>The unit presents among these that can be eaten or scrapped (the unit master's scrap_flag), and the gold they cost.</summary>
+		private static List<Present> Scrappable(Request _req, List<Present> _presents, JsonArray _failure, int _rateParam, out int _cost)
 		{
 			List<Present> ok = new List<Present>();
 			_cost = 0;
@@ -465,7 +487,7 @@ namespace GameServer
 					continue;
 				}
 				ok.Add(present);
-				_cost += ((int?)unit["price"] ?? 0) * present.Volume;
+				_cost += UnitCost(_req, present, _rateParam);
 			}
 			if (_cost > _req.Player.Money)
 			{
@@ -484,7 +506,7 @@ namespace GameServer
 			JsonArray success = new JsonArray();
 			JsonArray failure = new JsonArray();
 			int cost;
-			List<Present> presents = Scrappable(_req, InBox(_req, "present_ids"), failure, out cost);
+			List<Present> presents = Scrappable(_req, InBox(_req, "present_ids"), failure, EatingCostParam, out cost);
 			foreach (Present present in presents)
 			{
 				foreach ((int materialId, int count) in Dismantle(_req, present.Id))
@@ -531,10 +553,10 @@ namespace GameServer
 			JsonArray result = new JsonArray();
 			JsonArray failure = new JsonArray();
 			int cost;
-			List<Present> presents = Scrappable(_req, InBox(_req, "present_ids"), failure, out cost);
+			List<Present> presents = Scrappable(_req, InBox(_req, "present_ids"), failure, DismantlingCostParam, out cost);
 			foreach (Present present in presents)
 			{
-				int unitCost = ((int?)_req.State.MasterRow("unit_list", present.Id)["price"] ?? 0) * present.Volume;
+				int unitCost = UnitCost(_req, present, DismantlingCostParam);
 				JsonArray rows = _req.State.Seed.Masters["unit_dismantle_list"]?[present.Id.ToString()] as JsonArray;
 				JsonObject row = rows == null ? null : rows.OfType<JsonObject>().OrderByDescending(r => (int)r["rate"]).FirstOrDefault();
 				int materialId = row == null ? 0 : (int)row["id"];
