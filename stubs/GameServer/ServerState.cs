@@ -33,6 +33,8 @@ namespace GameServer
 		public WarWorld War { get; set; }
 		/// <summary>mission/list: the missions (API.MissionInfo's fields, with their id) the players' mission statuses refer to.</summary>
 		public JsonArray MissionInfos { get; set; }
+		/// <summary>The login bonus of each day a player logs in ({item_type, item_id, item_count}), in turn, from the first again after the last.</summary>
+		public JsonArray LoginBonuses { get; set; }
 	}
 
 	/// <summary>The one player: account, user_basic, user_status and belongings.</summary>
@@ -94,6 +96,11 @@ namespace GameServer
 		public List<string> PurchaseOrders { get; set; } = new List<string>();
 		/// <summary>The base's facilities (facility/status), one per built or building type.</summary>
 		public List<OwnFacility> Facilities { get; set; } = new List<OwnFacility>();
+		/// <summary>The day (yyyy-MM-dd, Japan time) of the last login bonus given; null before the first.</summary>
+		public string LoginBonusDate { get; set; }
+		/// <summary>The login bonuses given so far (bonus_login_count) and the days logged in (total_login_count).</summary>
+		public int LoginBonusCount { get; set; }
+		public int TotalLoginCount { get; set; }
 		/// <summary>Presents taken out of the box (accepted, eaten or scrapped), newest last: present/history.</summary>
 		public List<Present> PresentHistory { get; set; } = new List<Present>();
 		/// <summary>The player's material power per power type (ability/mpower/list's material_power_list), raised by eating presents.</summary>

@@ -45,6 +45,27 @@ namespace Program.Tests
 			}
 		}
 
+		/// <summary>
+		/// The first login of the day: the home shows the login bonus (the next of the server's list, put in the present box);
+		/// a tap on the window opens the news (the latest notice's text in the web view) and the home goes on.
+		/// </summary>
+		[Fact]
+		public void LoginBonusWindowThenNews()
+		{
+			using (PlayerSession session = PlayerSession.ReturningPlayer(p => p.LoginBonusDate = null))
+			{
+				string shown = ShowWhen(session, "readBonus_: 報酬として、精霊石を5個手に入れた!");
+				Assert.Contains("UI Root/LoginBonus/Window/readDay_: 【4日目】", shown);
+				Assert.Contains(Game.Server.State.Player.Presents, p => p.FromType == 5 && p.Type == HomeHandlers.RewardType.Stone && p.Volume == 5);
+				int webViews = CustomWebView.WebViewDialogManager.Dialogs.Count;
+				session.Run("tap UI Root/LoginBonus");
+				session.Run("frames 60");
+				Assert.DoesNotContain("UI Root/LoginBonus/", session.Run("show"));
+				Assert.Equal(webViews + 1, CustomWebView.WebViewDialogManager.Dialogs.Count);
+				Assert.Equal("ゲームへようこそ。", CustomWebView.WebViewDialogManager.Dialogs.Last().Text);
+			}
+		}
+
 		/// <summary>The stamina gauge's "+" asks to spend stones; yes fills the stamina on the server and the gauge, and spends the stones.</summary>
 		[Fact]
 		public void BuyingStaminaWithStonesFillsItAndSpendsStones()

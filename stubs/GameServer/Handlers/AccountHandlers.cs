@@ -85,7 +85,7 @@ namespace GameServer
 				throw new ServerError(ErrorCode.TakeoverLoginAlreadyFinished, "既にデータ引継ぎが完了しています。");
 			}
 			Require(hash == Sha256(now + Sha256(player.Password)));
-			return StartSession(player);
+			return StartSession(_req, player);
 		}
 
 		private static PlayerState FindPlayer(Request _req, int _userId)
@@ -98,15 +98,17 @@ namespace GameServer
 		}
 
 		/// <summary>What login/exec and debug/login answer (CmpTitleScene reads login_bonus and friend_point only when present).</summary>
-		private static JsonObject StartSession(PlayerState _player)
+		private static JsonObject StartSession(Request _req, PlayerState _player)
 		{
 			_player.SessionKey = RandomHex(16);
-			return new JsonObject
+			JsonObject reply = new JsonObject
 			{
 				["login"] = new JsonObject { ["session_key"] = _player.SessionKey },
 				["user_basic"] = UserHandlers.UserBasic(_player),
 				["user_status"] = UserHandlers.UserStatus(_player),
 			};
+			HomeHandlers.LoginBonus(_req, _player, reply);
+			return reply;
 		}
 
 		/// <summary>{device_type} → signup {user_id, password}, without the pre-signup handshake.</summary>
@@ -118,7 +120,7 @@ namespace GameServer
 		/// <summary>{login_user_id} → as login/exec, without the password.</summary>
 		private static JsonObject DebugLogin(Request _req)
 		{
-			return StartSession(FindPlayer(_req, _req.Int("login_user_id")));
+			return StartSession(_req, FindPlayer(_req, _req.Int("login_user_id")));
 		}
 
 		/// <summary>{ps_code}: the password the hand-over will ask; answers the hand-over code (user_code) to enter on the other device.</summary>

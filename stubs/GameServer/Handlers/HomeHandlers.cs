@@ -106,6 +106,40 @@ namespace GameServer
 
 		#endregion
 
+		#region login bonus
+
+		/// <summary>API.PresentData.FromType.LOGIN: a login bonus.</summary>
+		const int LoginBonusFrom = 5;
+
+		/// <summary>
+		/// The first login of a day (Japan time) gives the next login bonus of the seed's list into the present box and answers it
+		/// as login_bonus {item_type, item_id, item_count, total_login_count, bonus_login_count} (CmpTitleScene keeps it for the home).
+		/// </summary>
+		public static void LoginBonus(Request _req, PlayerState _player, JsonObject _reply)
+		{
+			JsonArray bonuses = _req.State.Seed.LoginBonuses;
+			string today = DateTimeOffset.UtcNow.ToOffset(TimeSpan.FromHours(9)).ToString("yyyy-MM-dd");
+			if (bonuses == null || bonuses.Count == 0 || (_player.LoginBonusDate != null && string.CompareOrdinal(_player.LoginBonusDate, today) >= 0))
+			{
+				return;
+			}
+			JsonObject bonus = (JsonObject)bonuses[_player.LoginBonusCount % bonuses.Count];
+			_player.LoginBonusDate = today;
+			_player.LoginBonusCount++;
+			_player.TotalLoginCount++;
+			AddPresent(_player, LoginBonusFrom, (int)bonus["item_type"], (int)bonus["item_id"], (int)bonus["item_count"], string.Empty);
+			_reply["login_bonus"] = new JsonObject
+			{
+				["item_type"] = (int)bonus["item_type"],
+				["item_id"] = (int)bonus["item_id"],
+				["item_count"] = (int)bonus["item_count"],
+				["total_login_count"] = _player.TotalLoginCount,
+				["bonus_login_count"] = _player.LoginBonusCount,
+			};
+		}
+
+		#endregion
+
 		#region stones
 
 		/// <summary>A value of service_setting in the masters (what the title stores too).</summary>
