@@ -31,6 +31,10 @@ namespace GameServer
 		public PlayerState Player { get; set; }
 		/// <summary>The territory war the world holds (war/…); null when none.</summary>
 		public WarWorld War { get; set; }
+		/// <summary>What the hunting endpoints serve beyond the masters: per-area rewards and maps, enemies, area bonuses, scenarios.</summary>
+		public JsonObject Hunt { get; set; }
+		/// <summary>The other players (friends and mercenaries): user_id, name, mercenary_level, guild, last_access, their leader unit.</summary>
+		public JsonArray Others { get; set; }
 	}
 
 	/// <summary>The one player: account, user_basic, user_status and belongings.</summary>
@@ -93,6 +97,16 @@ namespace GameServer
 		/// <summary>The base's facilities (facility/status), one per built or building type.</summary>
 		public List<OwnFacility> Facilities { get; set; } = new List<OwnFacility>();
 
+		/// <summary>Progress of the hunting stages and areas (hunt/status/list): the ones opened, with their STATUS.</summary>
+		public List<HuntStatus> HuntStages { get; set; } = new List<HuntStatus>();
+		public List<HuntStatus> HuntAreas { get; set; } = new List<HuntStatus>();
+		/// <summary>The scenarios read (hunt/scenario/history), in order.</summary>
+		public List<int> ScenarioHistory { get; set; } = new List<int>();
+		/// <summary>The user ids of the player's friends.</summary>
+		public List<int> Friends { get; set; } = new List<int>();
+		/// <summary>The endless dungeon's record (hunt2/status).</summary>
+		public EndlessRecord Endless { get; set; } = new EndlessRecord();
+
 		/// <summary>The reply of the hunt being played (with its current_status), answered again by hunt/play/recovery; null when none.</summary>
 		public JsonObject Hunt { get; set; }
 		/// <summary>The same for the endless dungeon (hunt2/…).</summary>
@@ -129,6 +143,21 @@ namespace GameServer
 	{
 		public int Type { get; set; }
 		public int Id { get; set; }
+	}
+
+	/// <summary>A hunting stage's or area's progress: STATUS 1 open, 2 played, 3 cleared, 4 completed.</summary>
+	public sealed class HuntStatus
+	{
+		public int Id { get; set; }
+		public int Status { get; set; }
+	}
+
+	/// <summary>The endless dungeon's record: runs, enemies defeated (score), deepest floor.</summary>
+	public sealed class EndlessRecord
+	{
+		public int PlayCount { get; set; }
+		public int EnemyScore { get; set; }
+		public int MaxFloor { get; set; }
 	}
 
 	/// <summary>A set of abilities taken to a hunt.</summary>

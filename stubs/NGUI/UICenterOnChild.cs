@@ -40,7 +40,7 @@ public class UICenterOnChild : MonoBehaviour
 	public void Recenter()
 	{
 		UIScrollView scroll = FindScrollView();
-		if (scroll == null)
+		if (scroll == null || transform.childCount == 0)
 		{
 			return;
 		}

@@ -1,0 +1,349 @@
+// Stand-in for the scene files of hunting preparation (stage select, parties, ability decks, the story player and the
+// scenario re-read): what their code looks up that the files would hold.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Player
+{
+	public static partial class SceneTable
+	{
+		static void ScenesHuntPrep(Dictionary<string, Action> _scenes)
+		{
+			_scenes["HuntingStageSelectScene"] = HuntingStageSelectScene;
+		}
+
+		#region helpers
+
+		/// <summary>
+		/// A scene whose main component sits on "RootObject/Script" (found by that path by the windows it opens, e.g.
+		/// CmpHuntingPartySceneMain.LaodStart), under the UI Root.
+		/// </summary>
+		static T HuntScene<T>(Action<T> _setup = null) where T : Component
+		{
+			GameObject root = UiRoot();
+			GameObject rootObject = new GameObject("RootObject");
+			rootObject.transform.SetParent(root.transform, false);
+			GameObject script = new GameObject("Script");
+			script.transform.SetParent(rootObject.transform, false);
+			T cmp = script.AddComponent<T>();
+			if (_setup != null)
+			{
+				_setup(cmp);
+			}
+			return cmp;
+		}
+
+		/// <summary>A child object with a button whose click calls _onClick (as a scene's button wired in the inspector).</summary>
+		static UIButton HuntButton(GameObject _parent, string _name, EventDelegate.Callback _onClick)
+		{
+			UIButton button = Child<UIButton>(_parent, _name);
+			EventDelegate.Add(button.onClick, _onClick);
+			return button;
+		}
+
+		#endregion
+
+		#region HuntingStageSelectScene
+
+		/// <summary>
+		/// HuntingStageSelectScene: the Story / Weekly / Limited tabs, each a toggle of one group that shows its stage window
+		/// (CmpHuntingStageSelectScene.OnToggleChange); the area and friend windows over them; the holders the party and
+		/// ability windows (prefabs) are put under, each inside a panel the scene moves in and out.
+		/// </summary>
+		static void HuntingStageSelectScene()
+		{
+			HuntScene<CmpHuntingStageSelectScene>(scene =>
+			{
+				GameObject main = scene.gameObject;
+				GameObject tabs = new GameObject("Tabs");
+				tabs.transform.SetParent(main.transform, false);
+				string[] tabNames = { "Button_story", "Button_week", "Button_period" };
+				CmpStageWindow[] windows = new CmpStageWindow[tabNames.Length];
+				UIToggle[] toggles = new UIToggle[tabNames.Length];
+				for (int i = 0; i < tabNames.Length; i++)
+				{
+					windows[i] = Child<CmpStageWindow>(main, "StageWindow" + i);
+					toggles[i] = Child<UIToggle>(tabs, tabNames[i]);
+					windows[i].myToggle_ = toggles[i];
+				}
+				for (int i = 0; i < tabNames.Length; i++)
+				{
+					UIToggle toggle = toggles[i];
+					CmpStageWindow window = windows[i];
+					// one group: the tab turned on turns the others off; each tab shows its window while on
+					EventDelegate.Add(toggle.onChange, () =>
+					{
+						bool on = toggle.value;
+						if (on)
+						{
+							for (int j = 0; j < toggles.Length; j++)
+							{
+								if (toggles[j] != toggle)
+								{
+									toggles[j].value = false;
+									windows[j].gameObject.SetActive(false);
+								}
+							}
+						}
+						window.gameObject.SetActive(on);
+						scene.OnToggleChange(window, on);
+					});
+				}
+				scene.cmpStageWindowList_ = windows;
+
+				scene.cmpAreaWindow_ = Child<CmpContentWindow>(main, "AreaWindow");
+				scene.cmpAreaWindow_.parentWindow_ = windows[0];
+				scene.cmpFriendWindow_ = Child<CmpFriendWindow>(main, "FriendWindow");
+				scene.cmpFriendWindow_.parentWindow_ = windows[0];
+				scene.cmpFriendWindow_.buttonStory_ = toggles[0].gameObject;
+				scene.cmpFriendWindow_.buttonWeekly_ = toggles[1].gameObject;
+				scene.cmpFriendWindow_.buttonPeriod_ = toggles[2].gameObject;
+
+				scene.partyWindowObject_ = HuntHolder(main, "PartyPanel", "PartyWindow");
+				scene.abilityWindowObject_ = HuntHolder(main, "AbilityPanel", "AbilityWindow");
+			});
+		}
+
+		/// <summary>A holder object inside a panel of its own (the scene moves the panel to show and hide what the holder holds).</summary>
+		static GameObject HuntHolder(GameObject _parent, string _panel, string _name)
+		{
+			GameObject panel = Child<UIPanel>(_parent, _panel).gameObject;
+			GameObject holder = new GameObject(_name);
+			holder.transform.SetParent(panel.transform, false);
+			return holder;
+		}
+
+		/// <summary>The stage window's stage item (Prefabs/HuntingStageSelect/StageItem): its sprite, and its button calls OnItemClick.</summary>
+		static void PartsStageItem(Component _cmp)
+		{
+			CmpStageItem item = _cmp as CmpStageItem;
+			if (item == null || item.GetComponent<UIButton>() != null)
+			{
+				return;
+			}
+			item.gameObject.AddComponent<UI2DSprite>();
+			EventDelegate.Add(item.gameObject.AddComponent<UIButton>().onClick, item.OnItemClick);
+		}
+
+		/// <summary>
+		/// An area item (Prefabs/HuntingStageSelect/AreaItem): the item's button chooses the area, the information and
+		/// delegation buttons open their windows; the bonus label sits on the bonus badge (Init hides the label's parent).
+		/// </summary>
+		static void PartsAreaItem(Component _cmp)
+		{
+			CmpAreaItem item = _cmp as CmpAreaItem;
+			if (item == null || item.GetComponent<UIButton>() != null)
+			{
+				return;
+			}
+			GameObject go = item.gameObject;
+			EventDelegate.Add(go.AddComponent<UIButton>().onClick, item.OnItemClick);
+			item.infoBtn_ = HuntButton(go, "infoBtn_", item.OnInformationClick);
+			item.autoBtn_ = HuntButton(go, "autoBtn_", item.OnDelegationClick);
+			item.bonus_ = Child<UISprite>(go, "bonus_");
+			item.bonusLabel_ = Child<UILabel>(Child<UISprite>(item.bonus_.gameObject, "BonusBase").gameObject, "bonusLabel_");
+		}
+
+		/// <summary>A friend item (Prefabs/HuntingStageSelect/FriendItem): the item's button chooses the friend, its info button shows them.</summary>
+		static void PartsFriendItem(Component _cmp)
+		{
+			CmpFriendItem item = _cmp as CmpFriendItem;
+			if (item == null || item.GetComponent<UIButton>() != null)
+			{
+				return;
+			}
+			EventDelegate.Add(item.gameObject.AddComponent<UIButton>().onClick, item.OnItemClick);
+			HuntButton(item.gameObject, "InfoButton", item.OnItemInfoClick);
+		}
+
+		#endregion
+
+		#region the party window (CmpHuntingPartySceneMain)
+
+		/// <summary>
+		/// A field the scene or prefab file leaves empty although its type would be wired: a destroyed reference, which reads
+		/// as null to the game (Unity's "== null" rule) and which the engine's wiring leaves alone.
+		/// </summary>
+		static T HuntEmpty<T>() where T : Component
+		{
+			GameObject holder = new GameObject("(none)");
+			holder.SetActive(false);
+			T cmp = holder.AddComponent<T>();
+			UnityEngine.Object.DestroyImmediate(holder);
+			return cmp;
+		}
+
+		/// <summary>
+		/// The five unit decks (HuntingPartyScene, and the stage select's Prefabs/UnitCustom/AllPartyUnit): the carousel
+		/// "Scroll View/Grid" the party items are added under, "draggable", the "Hunting" panel (the stage select's place
+		/// name "PlaceFrame/Text" and its go button) and the tutorial's buttons; objParty_ is the party item's prefab.
+		/// </summary>
+		static void PartsHuntingPartySceneMain(Component _cmp)
+		{
+			CmpHuntingPartySceneMain main = _cmp as CmpHuntingPartySceneMain;
+			if (main == null || main.gridCenter_ != null)
+			{
+				return;
+			}
+			GameObject go = main.gameObject;
+			main.scrollView_ = Child<UIScrollView>(go, "Scroll View");
+			main.gridCenter_ = HuntCarousel(main, main.scrollView_.gameObject);
+			GameObject buttons = HuntPath(go, "Party/ButtonPanel");
+			HuntButton(buttons, "AutoFormationButton", main.TapFomationButton).gameObject.AddComponent<BoxCollider>();
+			HuntButton(buttons, "DrawChangeButton", main.TapDrawChangeButton).gameObject.AddComponent<BoxCollider>();
+			HuntPath(go, "Party/TutorialPanel").SetActive(false);
+			main.objParty_ = EnginePlayer.MakePrefab("PartyUnit", p => p.AddComponent<CmpHuntingParty>());
+		}
+
+		/// <summary>
+		/// What a deck carousel (CmpFormationConfirmation) looks up: "Scroll View/Grid" (a grid centring on one deck) under
+		/// _scrollView, "draggable", and the "Hunting" panel the stage select shows (its place name "PlaceFrame/Text",
+		/// its go and back buttons). Answers the grid's UICenterOnChild.
+		/// </summary>
+		static UICenterOnChild HuntCarousel(CmpFormationConfirmation _main, GameObject _scrollView)
+		{
+			GameObject go = _main.gameObject;
+			GameObject grid = Child<UIGrid>(_scrollView, "Grid").gameObject;
+			UICenterOnChild center = grid.AddComponent<UICenterOnChild>();
+			Child<UIEventTrigger>(go, "draggable").gameObject.AddComponent<UIDragScrollView>();
+
+			_main.panel_Hunting_ = HuntPath(go, "Hunting");
+			Child<UILabel>(HuntPath(_main.panel_Hunting_, "PlaceFrame"), "Text").width = 600;
+			EventDelegate.Callback go_ = _main is CmpHuntingPartySceneMain ? (EventDelegate.Callback)((CmpHuntingPartySceneMain)_main).TapGoButton : ((CmpAbilityFormationSceneMain)_main).TapGoButton;
+			UIButton goButton = HuntButton(_main.panel_Hunting_, "GoButton", go_);
+			goButton.gameObject.AddComponent<UISprite>();
+			_main.collider_goHunting_ = goButton.gameObject.AddComponent<BoxCollider>();
+			HuntButton(_main.panel_Hunting_, "BackButton", _main.TapBackButton);
+			return center;
+		}
+
+		/// <summary>The object at _path under _parent, made (blank) where missing.</summary>
+		static GameObject HuntPath(GameObject _parent, string _path)
+		{
+			Transform cur = _parent.transform;
+			foreach (string name in _path.Split('/'))
+			{
+				Transform next = cur.Find(name);
+				if (next == null)
+				{
+					next = new GameObject(name).transform;
+					next.SetParent(cur, false);
+				}
+				cur = next;
+			}
+			return cur.gameObject;
+		}
+
+		/// <summary>
+		/// The five ability decks (HuntingAbilityFormationScene, and the stage select's Prefabs/AbilityCustom/AbilityFormationAll):
+		/// the carousel is the scroll view's CmpAbilityFormationScrollView; the tutorial's "Formation/Button/AutoFormationButton"
+		/// and "Formation/TutorialPanel".
+		/// </summary>
+		static void PartsAbilityFormationSceneMain(Component _cmp)
+		{
+			CmpAbilityFormationSceneMain main = _cmp as CmpAbilityFormationSceneMain;
+			if (main == null || main.cmpScrollView_ != null)
+			{
+				return;
+			}
+			GameObject go = main.gameObject;
+			main.cmpScrollView_ = Child<CmpAbilityFormationScrollView>(go, "Scroll View");
+			main.cmpScrollView_.gameObject.AddComponent<UIScrollView>();
+			HuntCarousel(main, main.cmpScrollView_.gameObject);
+			HuntButton(HuntPath(go, "Formation/Button"), "AutoFormationButton", main.TapFomationButton).gameObject.AddComponent<BoxCollider>();
+			HuntPath(go, "Formation/TutorialPanel").SetActive(false);
+		}
+
+		/// <summary>The ability deck carousel: its deck item's prefab.</summary>
+		static void PartsAbilityFormationScrollView(Component _cmp)
+		{
+			CmpAbilityFormationScrollView view = _cmp as CmpAbilityFormationScrollView;
+			if (view != null && view.abilityFormation_prefab == null)
+			{
+				view.abilityFormation_prefab = EnginePlayer.MakePrefab("AbilityFormation", p => p.AddComponent<CmpAbilityFormationData>());
+			}
+		}
+
+		/// <summary>An ability deck item: its slot's prefab.</summary>
+		static void PartsAbilityFormationData(Component _cmp)
+		{
+			CmpAbilityFormationData data = _cmp as CmpAbilityFormationData;
+			if (data != null && data.ability_prefab == null)
+			{
+				data.ability_prefab = EnginePlayer.MakePrefab("AbilityData", p => p.AddComponent<CmpAbilityData>());
+			}
+		}
+
+		/// <summary>A party item: its left side draws the deck's formation, its right side the units' small states.</summary>
+		static void PartsHuntingParty(Component _cmp)
+		{
+			CmpHuntingParty party = _cmp as CmpHuntingParty;
+			if (party == null || party.objLeft_ != null)
+			{
+				return;
+			}
+			party.objLeft_ = Child<CmpHuntingPartyUnitFormationAll>(party.gameObject, "Left").gameObject;
+		}
+
+		/// <summary>The formation drawing: cmpMain_ is the formation scene's main where it has one, empty in a party item.</summary>
+		static void PartsHuntingPartyUnitFormationAll(Component _cmp)
+		{
+			CmpHuntingPartyUnitFormationAll all = _cmp as CmpHuntingPartyUnitFormationAll;
+			if (all == null || !ReferenceEquals(all.cmpMain_, null))
+			{
+				return;
+			}
+			all.cmpMain_ = all.GetComponentInParent<CmpHuntingPartyFormationSceneMain>() ?? HuntEmpty<CmpHuntingPartyFormationSceneMain>();
+			Child<CmpHuntingPartyFormationNumUnit>(all.gameObject, "UnitMax");
+		}
+
+		/// <summary>
+		/// One cell of a formation (Prefabs/UnitCustom/UnitFormation): "Ground" (its frame), "Ground/Unit" (the unit's picture)
+		/// with its "ReleaseButton", "Ground/Select" (the selection frame), the piece and the two colour marks.
+		/// </summary>
+		static void PartsHuntingPartyUnitFormation(Component _cmp)
+		{
+			CmpHuntingPartyUnitFormation cell = _cmp as CmpHuntingPartyUnitFormation;
+			if (cell == null || cell.sprite_ground_ != null)
+			{
+				return;
+			}
+			cell.sprite_ground_ = Child<UISprite>(cell.gameObject, "Ground");
+			GameObject ground = cell.sprite_ground_.gameObject;
+			cell.sprite_unit_ = Child<UI2DSprite>(ground, "Unit");
+			Child<UIButton>(cell.sprite_unit_.gameObject, "ReleaseButton");
+			new GameObject("Select") { transform = { parent = ground.transform } }.SetActive(false);
+			cell.sprite_piece_ = Child<UI2DSprite>(ground, "Piece");
+			cell.sprite_piece_big_ = Child<UI2DSprite>(ground, "PieceBig");
+			cell.sprite_color_ = new[] { Child<UISprite>(ground, "Color0"), Child<UISprite>(ground, "Color1") };
+		}
+
+		/// <summary>The deck's member count ("UnitMax"): a mark for each of the six members ("NumUnit0".."NumUnit5").</summary>
+		static void PartsHuntingPartyFormationNumUnit(Component _cmp)
+		{
+			CmpHuntingPartyFormationNumUnit num = _cmp as CmpHuntingPartyFormationNumUnit;
+			if (num == null || num.transform.Find("NumUnit0") != null)
+			{
+				return;
+			}
+			for (int i = 0; i < 6; i++)
+			{
+				Child<UISprite>(num.gameObject, "NumUnit" + i);
+			}
+		}
+
+		/// <summary>The area information window: dropItemPrefab_ is the drop item's prefab.</summary>
+		static void PartsAreaInfoWindow(Component _cmp)
+		{
+			CmpAreaInfoWindow window = _cmp as CmpAreaInfoWindow;
+			if (window == null || window.dropItemPrefab_ != null)
+			{
+				return;
+			}
+			window.dropItemPrefab_ = EnginePlayer.MakePrefab("AreaDropItem", p => p.AddComponent<CmpAreaDropItem>());
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,169 @@
+using GameServer;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+	/// <summary>Hunting preparation: stage select, parties, ability decks, the story player and the scenario re-read.</summary>
+	[Collection("player")]
+	public class HuntPrepTests
+	{
+		const string Scene = "UI Root/RootObject/Script/";
+		const string StageItem = Scene + "StageWindow0/uiGrid_/StageItem_1";
+		const string AreaItem = Scene + "AreaWindow/uiGrid_/AreaItem_";
+		const string FriendItem = Scene + "FriendWindow/uiGrid_/FriendItem_";
+
+		static PlayerState Server
+		{
+			get { return Game.Server.State.Player; }
+		}
+
+		/// <summary>The returning player, logged in, opens the stage select and waits until its stages are listed.</summary>
+		static PlayerSession StageSelect()
+		{
+			PlayerSession session = PlayerSession.ReturningPlayer();
+			session.Run("scene HuntingStageSelectScene");
+			Assert.True(session.RunUntil(() => Commands.FindByPath(StageItem) != null, 2000), session.Run("show"));
+			session.Run("frames 60");
+			return session;
+		}
+
+		/// <summary>Chooses the first story stage and one of its areas.</summary>
+		static void ChooseArea(PlayerSession _session, int _areaId)
+		{
+			_session.Run("tap " + StageItem);
+			_session.Run("frames 30");
+			_session.Run("tap " + AreaItem + _areaId);
+			_session.Run("frames 30");
+		}
+
+		/// <summary>
+		/// A stage, an area and a friend chosen, the first unit deck and the first ability deck confirmed: the server spends
+		/// the area's stamina, the hunt is on with that friend, and the game asks for the hunting scene.
+		/// </summary>
+		[Fact]
+		public void StartHuntWithFriend()
+		{
+			using (PlayerSession session = StageSelect())
+			{
+				ChooseArea(session, 101);
+				session.Run("tap " + FriendItem + "0");
+				session.Run("frames 120");
+				Assert.Contains("PartyWindow/AllPartyUnit(Clone)/Scroll View/Grid/PartyUnit0/objRight_/UnitSmallState5/label_name_: リオ", session.Run("show"));
+				session.Run("tap CmpHuntingPartySceneMain.TapGoButton");
+				session.Run("frames 120");
+				session.Run("tap CmpAbilityFormationSceneMain.TapGoButton");
+				Assert.True(session.RunUntil(() => Application.loadedLevelName != "HuntingStageSelectScene", 1200), session.Run("show"));
+
+				Assert.Equal("HuntingScene", Application.loadedLevelName);
+				Assert.Equal(22 - 5, Server.Stamina);
+				Assert.Equal(GameServer.PlayStatus.NowHunting, Server.PlayStatus);
+				Assert.Equal(2, (int)Server.Hunt["friend"]["user_id"]);
+				Assert.Equal(101, (int)Server.Hunt["hunting_map"]["area_id"]);
+			}
+		}
+
+		/// <summary>An area costing more stamina than the player has: the stage select's own check answers, nothing is spent.</summary>
+		[Fact]
+		public void AreaCostingMoreStaminaThanLeftIsRefused()
+		{
+			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			{
+				Server.Stamina = 3;
+				session.Run("scene HuntingStageSelectScene");
+				Assert.True(session.RunUntil(() => Commands.FindByPath(StageItem) != null, 2000));
+				session.Run("frames 60");
+				ChooseArea(session, 101);
+
+				string shown = session.Run("show");
+				Assert.Contains("スタミナが不足しています。 [negative:戻る] [positive:回復へ]", shown);
+				Assert.DoesNotContain("FriendWindow/topicLabel_", shown);
+				Assert.Equal(3, Server.Stamina);
+				Assert.Null(Server.Hunt);
+			}
+		}
+
+		/// <summary>
+		/// Stamina spent elsewhere after the stage select loaded: the server refuses the start (5004), the game says so and
+		/// goes back to the ability decks; nothing is spent and no hunt starts.
+		/// </summary>
+		[Fact]
+		public void StartRefusedByServerForStamina()
+		{
+			using (PlayerSession session = StageSelect())
+			{
+				ChooseArea(session, 101);
+				session.Run("tap " + FriendItem + "1");
+				session.Run("frames 120");
+				session.Run("tap CmpHuntingPartySceneMain.TapGoButton");
+				session.Run("frames 120");
+				Server.Stamina = 2;
+				session.Run("tap CmpAbilityFormationSceneMain.TapGoButton");
+				session.Run("frames 300");
+
+				Assert.Equal("HuntingStageSelectScene", Application.loadedLevelName);
+				Assert.Contains("スタミナが不足しています。", session.Run("show"));
+				Assert.Equal(2, Server.Stamina);
+				Assert.Null(Server.Hunt);
+				Assert.Equal(GameServer.PlayStatus.None, Server.PlayStatus);
+			}
+		}
+
+		/// <summary>
+		/// The delegated clear of a completed area: confirmed in its dialog, the deck chosen; the server spends the stamina and
+		/// grants gold, EXP and the drops at once, and the game asks for the result scene.
+		/// </summary>
+		[Fact]
+		public void DelegateCompletedArea()
+		{
+			using (PlayerSession session = StageSelect())
+			{
+				int iron = Server.Materials.Find(m => m.Id == 1).Num;
+				session.Run("tap " + StageItem);
+				session.Run("frames 30");
+				session.Run("tap " + AreaItem + "101/autoBtn_");
+				session.Run("frames 30");
+				Assert.Contains("委任 森の入口", session.Run("show"));
+				session.Run("tap " + Scene + "cmpDelegationDialog_/positiveButton_");
+				session.Run("frames 60");
+				session.Run("tap CmpHuntingPartySceneMain.TapGoButton");
+				Assert.True(session.RunUntil(() => Application.loadedLevelName != "HuntingStageSelectScene", 1200), session.Run("show"));
+
+				Assert.Equal("HuntingResultScene", Application.loadedLevelName);
+				Assert.Equal(22 - 5, Server.Stamina);
+				Assert.Equal(5000 + 120, Server.Money);
+				Assert.Equal(1000 + 60, Server.Units.Find(u => u.Id == 1).Exp);
+				Assert.Equal(iron + 1, Server.Materials.Find(m => m.Id == 1).Num);
+				Assert.Null(Server.Hunt);
+			}
+		}
+
+		/// <summary>
+		/// Only a completed area offers delegation; one the server no longer counts as completed is refused there, the
+		/// game's error dialog shows the code, and nothing is spent.
+		/// </summary>
+		[Fact]
+		public void DelegationOfAreaNotCompletedIsRefused()
+		{
+			using (PlayerSession session = StageSelect())
+			{
+				session.Run("tap " + StageItem);
+				session.Run("frames 30");
+				// the delegation button shows only on completed areas; area 102 is open but not completed
+				Assert.False(Commands.FindByPath(AreaItem + "102/autoBtn_").activeInHierarchy);
+				Server.HuntAreas.Find(a => a.Id == 101).Status = HuntPrepHandlers.StatusClear;
+				session.Run("tap " + AreaItem + "101/autoBtn_");
+				session.Run("frames 30");
+				session.Run("tap " + Scene + "cmpDelegationDialog_/positiveButton_");
+				session.Run("frames 60");
+				session.Run("tap CmpHuntingPartySceneMain.TapGoButton");
+				session.Run("frames 120");
+				Assert.Equal("HuntingStageSelectScene", Application.loadedLevelName);
+				Assert.Contains("エラーコード：18011", session.Run("show"));
+				Assert.Equal(22, Server.Stamina);
+				Assert.Equal(5000, Server.Money);
+			}
+		}
+	}
+}
