@@ -15,6 +15,7 @@ namespace Player
 			_prefabs["Prefabs/HuntingStageSelect/FriendItem"] = go => go.AddComponent<CmpFriendItem>();
 			_prefabs["Prefabs/UnitCustom/AllPartyUnit"] = go => go.AddComponent<CmpHuntingPartySceneMain>();
 			_prefabs["Prefabs/AbilityCustom/AbilityFormationAll"] = go => go.AddComponent<CmpAbilityFormationSceneMain>();
+			_prefabs["Prefabs/AbilityCustom/AbilityInfoWindow"] = go => go.AddComponent<CmpAbilityInfoWindow>();
 			_prefabs["Prefabs/UnitCustom/UnitSmallState"] = go => go.AddComponent<CmpHuntingPartyUnitSmallData>();
 			_prefabs["Prefabs/UnitCustom/UnitSmallStateChange"] = go => go.AddComponent<CmpHuntingPartyUnitSmallDataChange>();
 			_prefabs["Prefabs/UnitCustom/UnitSmallStateNull"] = go => { };

@@ -11,6 +11,10 @@ namespace Player
 		static void ScenesHuntPrep(Dictionary<string, Action> _scenes)
 		{
 			_scenes["HuntingStageSelectScene"] = HuntingStageSelectScene;
+			_scenes["HuntingPartyScene"] = HuntingPartyScene;
+			_scenes["HuntingPartyFormationScene"] = HuntingPartyFormationScene;
+			_scenes["HuntingAbilityFormationScene"] = HuntingAbilityFormationScene;
+			_scenes["AbilityFormationScene"] = AbilityFormationScene;
 		}
 
 		#region helpers
@@ -159,6 +163,170 @@ namespace Player
 
 		#endregion
 
+		#region HuntingPartyScene, HuntingPartyFormationScene
+
+		/// <summary>
+		/// HuntingPartyScene: no class of its own; the formation base (CmpFormationBaseSceneMain) with the five unit decks
+		/// (CmpHuntingPartySceneMain) on the same object, and the footer. The stage select's "Hunting" panel is hidden here.
+		/// </summary>
+		static void HuntingPartyScene()
+		{
+			GameObject root = UiRoot();
+			UnitFooter(root);
+			HuntScene<CmpFormationBaseSceneMain>(main =>
+			{
+				main.transform.parent.SetParent(root.transform, false);
+				HuntPath(main.gameObject, "Hunting").SetActive(false);
+				main.cmpHuntingPartySceneMain_ = main.gameObject.AddComponent<CmpHuntingPartySceneMain>();
+			});
+		}
+
+		/// <summary>
+		/// HuntingPartyFormationScene: the deck's formation on the left (CmpHuntingPartyUnitFormationAll), the owned units'
+		/// scroll view whose items are dragged in (CmpHuntingPartyFormationMyUnit on it), the footer's OK and back, the
+		/// windows (all reset, formation error) and the tutorial's parts.
+		/// </summary>
+		static void HuntingPartyFormationScene()
+		{
+			GameObject root = UiRoot();
+			CmpFooterMenu footer = UnitFooter(root);
+			HuntScene<CmpHuntingPartyFormationSceneMain>(main =>
+			{
+				main.transform.parent.SetParent(root.transform, false);
+				GameObject go = main.gameObject;
+				main.cmpFooter_ = footer;
+				CmpHuntingPartyUnitFormationAll all = Child<CmpHuntingPartyUnitFormationAll>(go, "Left");
+				all.cmpMain_ = main;
+				main.objLeft_ = all.gameObject;
+				main.window_ = Child<CmpHuntingPartyFormationWindow>(go, "Window");
+				GameObject reset = HuntPath(main.window_.gameObject, "ResetWindow");
+				HuntButton(reset, "YesButton", all.TapAllResetYes);
+				HuntButton(reset, "NoButton", main.window_.TapCloseButton);
+				main.unitScrollView_ = Child<CmpUnitScrollView>(go, "UnitScrollView");
+				CmpHuntingPartyFormationMyUnit myUnit = main.unitScrollView_.gameObject.AddComponent<CmpHuntingPartyFormationMyUnit>();
+				myUnit.cmpMain_ = main;
+				Child<UIDragScrollView>(main.unitScrollView_.gameObject, "draggable");
+				HuntButton(go, "AllResetButton", main.TapAllResetButton);
+				main.objTutorial_ = HuntPath(go, "Tutorial");
+				Child<CmpMoveCursorOnlyEffect>(HuntPath(main.objTutorial_, "UnitSet"), "Hand");
+				HuntPath(main.objTutorial_, "UnitSet/myUnitFrame");
+				HuntPath(main.objTutorial_, "Enter");
+				main.objTutorial_.transform.Find("UnitSet").gameObject.SetActive(false);
+				main.objTutorial_.transform.Find("Enter").gameObject.SetActive(false);
+			});
+		}
+
+		/// <summary>The formation scene's window: the all-reset panel (its buttons are the scene's), and the error panel with its "Text".</summary>
+		static void PartsHuntingPartyFormationWindow(Component _cmp)
+		{
+			CmpHuntingPartyFormationWindow window = _cmp as CmpHuntingPartyFormationWindow;
+			if (window == null || window.errorWindow_ != null)
+			{
+				return;
+			}
+			window.resetWindow_ = HuntPath(window.gameObject, "ResetWindow");
+			window.errorWindow_ = HuntPath(window.gameObject, "ErrorWindow");
+			Child<UILabel>(window.errorWindow_, "Text");
+			HuntButton(window.errorWindow_, "CloseButton", window.TapCloseButton);
+		}
+
+		#endregion
+
+		#region HuntingAbilityFormationScene, AbilityFormationScene
+
+		/// <summary>
+		/// HuntingAbilityFormationScene: no class of its own; the formation base (CmpFormationBaseSceneMain) with the five
+		/// ability decks (CmpAbilityFormationSceneMain) on the same object, and the footer. The "Hunting" panel is hidden here.
+		/// </summary>
+		static void HuntingAbilityFormationScene()
+		{
+			GameObject root = UiRoot();
+			UnitFooter(root);
+			HuntScene<CmpFormationBaseSceneMain>(main =>
+			{
+				main.transform.parent.SetParent(root.transform, false);
+				HuntPath(main.gameObject, "Hunting").SetActive(false);
+				main.cmpAbilityFormationSceneMain_ = main.gameObject.AddComponent<CmpAbilityFormationSceneMain>();
+			});
+		}
+
+		/// <summary>
+		/// AbilityFormationScene: the ability list (CmpAbilityScrollView) whose items are dragged onto the deck's ten slots
+		/// (CmpAbilityMyFormation), the dragged icon ("Back/GetAbility"), the detail panel ("BG/Icon", "BG/BigText", "BG/Text",
+		/// its detail button), the footer's OK and back, and the tutorial's parts.
+		/// </summary>
+		static void AbilityFormationScene()
+		{
+			GameObject root = UiRoot();
+			CmpFooterMenu footer = UnitFooter(root);
+			HuntScene<CmpAbilityFormationScene>(main =>
+			{
+				main.transform.parent.SetParent(root.transform, false);
+				GameObject go = main.gameObject;
+				main.cmpFooter_ = footer;
+				main.objGetAbility_ = HuntPath(go, "GetAbility");
+				Child<UI2DSprite>(Child<UISprite>(main.objGetAbility_, "Back").gameObject, "GetAbility");
+				main.objGetAbility_.SetActive(false);
+				main.dataWindow_ = HuntPath(go, "DataWindow");
+				GameObject bg = Child<UISprite>(main.dataWindow_, "BG").gameObject;
+				Child<UI2DSprite>(bg, "Icon");
+				Child<UILabel>(bg, "BigText");
+				Child<UILabel>(bg, "Text");
+				HuntButton(bg, "DetailButton", main.TapDatail);
+				main.objTutorial_ = HuntPath(go, "Tutorial");
+				Child<CmpMoveCursorOnlyEffect>(HuntPath(main.objTutorial_, "AbilitySet"), "Hand");
+				HuntPath(main.objTutorial_, "Enter");
+				main.objTutorial_.transform.Find("AbilitySet").gameObject.SetActive(false);
+				main.objTutorial_.transform.Find("Enter").gameObject.SetActive(false);
+			});
+		}
+
+		/// <summary>
+		/// The ability list: its clipping "Scroll View" (with "nounit"), the back "bg" the slots' drop is measured against,
+		/// "sort_label", the mode button "btn_change", the sort window with a button named after each switch, target and
+		/// order, and the list item's prefab.
+		/// </summary>
+		static void PartsAbilityScrollView(Component _cmp)
+		{
+			CmpAbilityScrollView view = _cmp as CmpAbilityScrollView;
+			if (view == null || view.listItem_ != null)
+			{
+				return;
+			}
+			GameObject go = view.gameObject;
+			GameObject scroll = Child<UIScrollView>(go, "Scroll View").gameObject;
+			HuntPath(scroll, "nounit").SetActive(false);
+			UISprite back = Child<UISprite>(go, "bg");
+			back.width = 760;
+			back.height = 600;
+			Child<UILabel>(HuntPath(go, "sort_label"), "Label");
+			CmpAbilityScrollViewChange change = Child<CmpAbilityScrollViewChange>(go, "btn_change");
+			change.scrollView_ = scroll;
+			EventDelegate.Add(change.gameObject.AddComponent<UIButton>().onClick, change.OnTap);
+			view.window_sort_ = HuntPath(go, "window_sort");
+			List<string> sortButtons = new List<string>(Enum.GetNames(typeof(CmpAbilityScrollView.LABEL_SWITCH)));
+			sortButtons.AddRange(Enum.GetNames(typeof(CmpAbilityScrollView.LABEL_SORT_TARGET)));
+			sortButtons.AddRange(Enum.GetNames(typeof(CmpAbilityScrollView.LABEL_SORT)));
+			foreach (string name in sortButtons)
+			{
+				Child<UIButton>(view.window_sort_, name).gameObject.AddComponent<UISprite>();
+			}
+			view.window_sort_.SetActive(false);
+			view.listItem_ = EnginePlayer.MakePrefab("AbilityListItem", p => p.AddComponent<CmpAbilityListItem>());
+		}
+
+		/// <summary>The deck's slots: the slot's prefab.</summary>
+		static void PartsAbilityMyFormation(Component _cmp)
+		{
+			CmpAbilityMyFormation formation = _cmp as CmpAbilityMyFormation;
+			if (formation != null && formation.preAbilityMyFormation_ == null)
+			{
+				formation.preAbilityMyFormation_ = EnginePlayer.MakePrefab("AbilityMyFormation", p => p.AddComponent<CmpAbilityMyFormationItem>());
+			}
+		}
+
+		#endregion
+
 		#region the party window (CmpHuntingPartySceneMain)
 
 		/// <summary>
@@ -286,15 +454,18 @@ namespace Player
 			party.objLeft_ = Child<CmpHuntingPartyUnitFormationAll>(party.gameObject, "Left").gameObject;
 		}
 
-		/// <summary>The formation drawing: cmpMain_ is the formation scene's main where it has one, empty in a party item.</summary>
+		/// <summary>The formation drawing: its member count "UnitMax"; cmpMain_ is the formation scene's main where it has one, empty in a party item.</summary>
 		static void PartsHuntingPartyUnitFormationAll(Component _cmp)
 		{
 			CmpHuntingPartyUnitFormationAll all = _cmp as CmpHuntingPartyUnitFormationAll;
-			if (all == null || !ReferenceEquals(all.cmpMain_, null))
+			if (all == null || all.transform.Find("UnitMax") != null)
 			{
 				return;
 			}
-			all.cmpMain_ = all.GetComponentInParent<CmpHuntingPartyFormationSceneMain>() ?? HuntEmpty<CmpHuntingPartyFormationSceneMain>();
+			if (ReferenceEquals(all.cmpMain_, null))
+			{
+				all.cmpMain_ = all.GetComponentInParent<CmpHuntingPartyFormationSceneMain>() ?? HuntEmpty<CmpHuntingPartyFormationSceneMain>();
+			}
 			Child<CmpHuntingPartyFormationNumUnit>(all.gameObject, "UnitMax");
 		}
 

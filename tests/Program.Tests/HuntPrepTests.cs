@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using GameServer;
 using Player;
 using UnityEngine;
@@ -165,5 +166,125 @@ namespace Program.Tests
 				Assert.Equal(5000, Server.Money);
 			}
 		}
+	
+		#region decks
+
+		/// <summary>
+		/// The first unit deck edited in HuntingPartyFormationScene: all members but the leader and the friend reset, saved
+		/// with the footer's OK; the server keeps the deck, and the deck scene shows the leader alone with the friend.
+		/// </summary>
+		[Fact]
+		public void EditUnitDeckAndSave()
+		{
+			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			{
+				session.Run("scene HuntingPartyScene");
+				session.Run("frames 300");
+				session.Run("tap CmpHuntingPartySceneMain.TapFomationButton");
+				Assert.True(session.RunUntilScene("HuntingPartyFormationScene", 600));
+				session.Run("frames 300");
+				session.Run("tap CmpHuntingPartyFormationSceneMain.TapAllResetButton");
+				session.Run("frames 30");
+				session.Run("tap " + Scene + "Window/ResetWindow/YesButton");
+				session.Run("frames 30");
+				session.Run("tap CmpFooterMenu.OnClick_Ok");
+				Assert.True(session.RunUntilScene("HuntingPartyScene", 600), session.Run("show"));
+				session.Run("frames 300");
+
+				Party deck = Server.Parties.Find(p => p.DeckId == 0);
+				Assert.Equal(new[] { 3, 0, 0, 0, 1, 0, 0, 0, 0 }, deck.Cells.ConvertAll(c => c.Type));
+				Assert.Equal(1, deck.Cells[4].Id);
+				string shown = session.Run("show");
+				Assert.Contains("PartyUnit0/objRight_/UnitSmallState0/label_name_: テストユーザー", shown);
+				Assert.DoesNotContain("PartyUnit0/objRight_/UnitSmallState1/label_name_", shown);
+			}
+		}
+
+		/// <summary>
+		/// A deck the server holds without the leader (the second deck here) opened and saved: the formation scene's own
+		/// check refuses it in its window, and nothing is sent.
+		/// </summary>
+		[Fact]
+		public void SaveUnitDeckWithoutLeaderIsRefused()
+		{
+			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			{
+				List<PartyCell> cells = new List<PartyCell>();
+				for (int i = 0; i < 9; i++)
+				{
+					cells.Add(new PartyCell { Type = i == 0 ? 3 : (i == 3 || i == 5 ? 2 : 0), Id = i == 3 ? 2 : (i == 5 ? 3 : 0) });
+				}
+				Server.Parties.Add(new Party { DeckId = 1, Cells = cells });
+				session.Run("scene HuntingPartyScene");
+				session.Run("frames 300");
+				session.Run("tap CmpHuntingPartySceneMain.TapRightArrow");
+				session.Run("frames 30");
+				Assert.Contains("label_partyNumber_: 第2陣", session.Run("show"));
+				session.Run("tap CmpHuntingPartySceneMain.TapFomationButton");
+				Assert.True(session.RunUntilScene("HuntingPartyFormationScene", 600));
+				session.Run("frames 300");
+				session.Run("tap CmpFooterMenu.OnClick_Ok");
+				session.Run("frames 60");
+
+				Assert.Equal("HuntingPartyFormationScene", Application.loadedLevelName);
+				Assert.Contains("Window/ErrorWindow/Text: リーダーとなるプレイヤー名がいません\\nパーティにプレイヤー名を入れてください", session.Run("show"));
+				Assert.Equal(2, Server.Parties.Find(p => p.DeckId == 1).Cells[3].Id);
+			}
+		}
+
+		/// <summary>
+		/// The second ability deck edited in AbilityFormationScene: "ヒール" dragged from the list onto the first slot (the
+		/// touches the touch manager hands its targets), saved with the footer's OK; the server keeps the deck and the deck
+		/// scene shows it.
+		/// </summary>
+		[Fact]
+		public void SetAbilityDeck()
+		{
+			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			{
+				session.Run("scene HuntingAbilityFormationScene");
+				session.Run("frames 300");
+				session.Run("tap CmpAbilityFormationSceneMain.TapRightArrow");
+				session.Run("frames 30");
+				session.Run("tap CmpAbilityFormationSceneMain.TapFomationButton");
+				Assert.True(session.RunUntilScene("AbilityFormationScene", 600));
+				session.Run("frames 300");
+
+				CmpAbilityListItem heal = null;
+				foreach (GameObject obj in EnginePlayer.AllObjects())
+				{
+					CmpAbilityListItem item = obj.GetComponent<CmpAbilityListItem>();
+					if (item != null && item.data_.master_.name_ == "ヒール")
+					{
+						heal = item;
+					}
+				}
+				Transform slot = Commands.FindByPath(Scene + "cmpMyFormation_/Ability1").transform;
+				Drag(heal, heal.transform.localPosition / 100f, slot.localPosition / 100f);
+				session.Run("tap CmpFooterMenu.OnClick_Ok");
+				Assert.True(session.RunUntilScene("HuntingAbilityFormationScene", 600), session.Run("show"));
+				session.Run("frames 300");
+
+				Assert.Equal(new List<int> { 2 }, Server.AbilityDecks.Find(d => d.DeckId == 1).Abilities);
+				Assert.Equal(new List<int> { 1, 2 }, Server.AbilityDecks.Find(d => d.DeckId == 0).Abilities);
+				Assert.Contains("Grid/AbilityFormation1/AbilityData0/label_Name_: ヒール", session.Run("show"));
+			}
+		}
+
+		/// <summary>
+		/// A touch pressed on a target at _from and lifted at _to: what CmpTouchManager hands the target it hit
+		/// (the console player has no touch screen to hit-test).
+		/// </summary>
+		static void Drag(CmpTouchManager.CmpTarget _target, Vector3 _from, Vector3 _to)
+		{
+			_target.OnTouchDown(_from);
+			EnginePlayer.Frame();
+			_target.OnTouchDrag(_to);
+			EnginePlayer.Frame();
+			_target.OnTouchUp(_to);
+			EnginePlayer.Frame();
+		}
+
+		#endregion
 	}
 }
