@@ -14,6 +14,18 @@ namespace GameServer
 		public const int UserDataNotFound = 3001;
 		/// <summary>Picked here: recovery, end or withdraw of a hunt when none is being played.</summary>
 		public const int HuntNotPlaying = 5002;
+		/// <summary>ERR_HUNT_NOT_ENOUGH_STAMINA: a hunt costing more stamina than the player has.</summary>
+		public const int StaminaShortage = 5004;
+		/// <summary>ERR_HUNT_STAGE_OUT_OF_DATETIME: an area that cannot be played.</summary>
+		public const int HuntAreaNotPlayable = 5012;
+		/// <summary>ERR_ENDLESS_HUNT_ALL_USE_DECK: every deck of the endless dungeon has fallen.</summary>
+		public const int EndlessNoDeckLeft = 5020;
+		/// <summary>ERR_USER_NOT_ENOUGH_SSTONE: a continue with too few spirit stones.</summary>
+		public const int SstoneShortage = 6002;
+		/// <summary>ERR_FRIEND_REQUEST_ALREDY_EXIST.</summary>
+		public const int FriendRequestAlready = 12001;
+		/// <summary>ERR_FRIEND_ALREDY_FRIEND.</summary>
+		public const int FriendAlready = 12004;
 		/// <summary>ERR_SERVCE_INVALID_PARAMETER: unknown hand-over code or wrong hand-over password, bad user/basic/set.</summary>
 		public const int ServiceInvalidParameter = 18011;
 		/// <summary>ERR_SIGNUPLOGIN_INVALID_REQUEST: wrong password or hash at sign-up or login.</summary>

@@ -25,6 +25,8 @@ namespace GameServer
 		public PlayerState NewPlayer { get; set; }
 		/// <summary>The player the server knows from the start.</summary>
 		public PlayerState Player { get; set; }
+		/// <summary>Other players (user_id, name, mercenary_level, unit {unit_id, lv, fitment_id}): hunt helpers and friend-request targets.</summary>
+		public JsonArray Others { get; set; }
 	}
 
 	/// <summary>The one player: account, user_basic, user_status and belongings.</summary>
@@ -85,6 +87,18 @@ namespace GameServer
 		public JsonObject Hunt { get; set; }
 		/// <summary>The same for the endless dungeon (hunt2/…).</summary>
 		public JsonObject EndlessHunt { get; set; }
+
+		// hunting records
+		/// <summary>The areas cleared at least once (their first-clear reward is given once).</summary>
+		public List<int> ClearedAreas { get; set; } = new List<int>();
+		/// <summary>The endless dungeon's best floor and most enemies defeated in one run.</summary>
+		public int EndlessBestFloor { get; set; }
+		public int EndlessBestEnemies { get; set; }
+
+		// friends
+		public List<int> FriendIds { get; set; } = new List<int>();
+		/// <summary>The players a friend request was sent to.</summary>
+		public List<int> FriendRequests { get; set; } = new List<int>();
 	}
 
 	/// <summary>An owned unit, as unit/list sends it (API.UnitData).</summary>

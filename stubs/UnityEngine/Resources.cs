@@ -42,10 +42,20 @@ namespace UnityEngine
 						l.Add((T)(Object)new TextAsset(Path.GetFileNameWithoutExtension(f), File.ReadAllBytes(f)));
 				return l.ToArray();
 			}
+			if (typeof(T) == typeof(Sprite))
+			{
+				// a sprite sheet: its sub-sprites, named as Unity slices a sheet ("<sheet>_<n>"), all blank
+				for (int i = 0; i < SpriteSheetLength; i++)
+					l.Add((T)(Object)new Sprite { name = LastPart(path) + "_" + i });
+				return l.ToArray();
+			}
 			var one = Load<T>(path);
 			if (one != null) l.Add(one);
 			return l.ToArray();
 		}
+
+		/// <summary>The sub-sprites a sheet yields (the code indexes sheets up to add_effect_icon's 56th).</summary>
+		public const int SpriteSheetLength = 64;
 
 		static Object Find(string path, Type type)
 		{

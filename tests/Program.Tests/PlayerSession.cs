@@ -24,7 +24,6 @@ namespace Program.Tests
 				EnginePlayer.Reset();
 				Application.persistentDataPath = DataDir;
 				_before();
-				PlayerPrefs.Save();
 			}
 			Game.Boot(DataDir, _paced);
 		}

@@ -1,6 +1,6 @@
 // Stands in for the game's server: what the title calls for a hunt, endless dungeon or war battle left unfinished
-// (hunt/play/recovery|end|withdraw, hunt2/play/recovery|end, war/battle/withdraw).
-// The hunt's own start and results belong to the hunting endpoints: they keep Player.Hunt / Player.EndlessHunt.
+// (hunt/play/recovery, hunt2/play/recovery, war/battle/withdraw; the title's hunt/play/end|withdraw and hunt2/play/end
+// are the hunt's own, in HuntHandlers.cs). The hunting endpoints keep Player.Hunt / Player.EndlessHunt.
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -10,10 +10,7 @@ namespace GameServer
 		public static void Register(GameServer _server)
 		{
 			_server.Add("hunt/play/recovery", HuntRecovery);
-			_server.Add("hunt/play/end", HuntEnd);
-			_server.Add("hunt/play/withdraw", HuntWithdraw);
 			_server.Add("hunt2/play/recovery", EndlessRecovery);
-			_server.Add("hunt2/play/end", EndlessEnd);
 			_server.Add("war/battle/withdraw", WarWithdraw);
 		}
 
@@ -23,33 +20,9 @@ namespace GameServer
 			return (JsonObject)Playing(_req.Player.Hunt).DeepClone();
 		}
 
-		/// <summary>{gamble_exec_flag}: the hunt is over.</summary>
-		private static JsonObject HuntEnd(Request _req)
-		{
-			Playing(_req.Player.Hunt);
-			EndPlay(_req.Player, PlayStatus.NowHunting);
-			_req.Player.Hunt = null;
-			return null;
-		}
-
-		/// <summary>The hunt is given up.</summary>
-		private static JsonObject HuntWithdraw(Request _req)
-		{
-			return HuntEnd(_req);
-		}
-
 		private static JsonObject EndlessRecovery(Request _req)
 		{
 			return (JsonObject)Playing(_req.Player.EndlessHunt).DeepClone();
-		}
-
-		/// <summary>{floor_index, add_enemy_score, end_type, …}: the endless dungeon is over.</summary>
-		private static JsonObject EndlessEnd(Request _req)
-		{
-			Playing(_req.Player.EndlessHunt);
-			EndPlay(_req.Player, PlayStatus.EndlessDungeon);
-			_req.Player.EndlessHunt = null;
-			return null;
 		}
 
 		/// <summary>The war battle left unfinished is given up.</summary>

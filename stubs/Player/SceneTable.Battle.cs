@@ -1,0 +1,192 @@
+// Stand-in for the Unity player's scene files of the hunting battle and its results: HuntingScene
+// (CmpHuntingScene on "RootObject/Script", its camera carrying CmpCameraZoom), HuntingResultScene,
+// HuntingEndlessResultScene and the joint-attack cut-in HuntingEffectScene. Only what their code looks up by name,
+// the arrays it indexes, which component a base-typed field holds, and values the scene files set.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Player
+{
+	public static partial class SceneTable
+	{
+		static void ScenesBattle(Dictionary<string, Action> _scenes)
+		{
+			_scenes["HuntingScene"] = HuntingScene;
+		}
+
+		#region HuntingScene
+
+		/// <summary>
+		/// HuntingScene: the main camera (CmpHuntingScene._Awake reads its CmpCameraZoom), the UI Root, and the scene's
+		/// main component on "RootObject/Script".
+		/// </summary>
+		static void HuntingScene()
+		{
+			GameObject camera = new GameObject("Main Camera");
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>();
+			camera.AddComponent<CmpCameraZoom>();
+
+			UiRoot();
+			BattleNode(new GameObject("RootObject"), "Script").AddComponent<CmpHuntingScene>();
+		}
+
+		/// <summary>
+		/// What HuntingScene's file wires into its main component: the grid, the unit, player and gimmick managers on the
+		/// field, the UI under "UI Root" (wave info and notices, the player's ability list and MP gauge, the pause, menu
+		/// and speed buttons, the unit action info with its three rows), and the references between them that the
+		/// file sets (the ability drag knows the grid and both managers; the camera scroll and notices know the camera;
+		/// the touch area hands the player's drags and flicks to the scene).
+		/// </summary>
+		static void PartsHuntingScene(Component _cmp)
+		{
+			CmpHuntingScene scene = _cmp as CmpHuntingScene;
+			if (scene == null || scene.cmpSquares_ != null)
+			{
+				return;
+			}
+			Camera camera = Camera.main;
+			CmpCameraZoom zoom = camera.GetComponent<CmpCameraZoom>();
+			zoom.cameraNearSize_ = 3f;
+			zoom.cameraMiddleSize_ = 4f;
+			zoom.cameraFarSize_ = 5f;
+			zoom.animationSpeed_ = 1f;
+
+			GameObject field = new GameObject("Field");
+			scene.stageSpriteRenderer_ = Child<SpriteRenderer>(field, "Stage");
+			scene.cmpSquares_ = Child<Battle.CmpSquares>(field, "Squares");
+			scene.unitManager_ = Child<Battle.CmpBattleUnitManager>(field, "UnitManager");
+			scene.gimmickManager_ = Child<Battle.CmpGimmickManager>(field, "GimmickManager");
+			scene.cmpCameraScroll_ = Child<Battle.CmpCameraScroll>(field, "CameraScroll");
+			scene.cmpCameraScroll_.targetCamera_ = camera;
+			Child<CmpHuntingTouchAction>(field, "TouchArea").scene_ = scene;
+
+			GameObject ui = GameObject.Find("UI Root");
+			GameObject hud = BattleNode(ui, "Hunting");
+			scene.cmpWaveInfo_ = Child<CmpWaveInfo>(hud, "WaveInfo");
+			scene.cmpWaveNotice_ = Child<CmpWaveNotice>(hud, "WaveNotice");
+			scene.cmpWaveNotice_.camera_ = camera;
+			scene.uiPauseButton_ = Child<CmpPauseButton>(hud, "PauseButton");
+			scene.uiMenuButton_ = Child<CmpHuntMenuButton>(hud, "MenuButton");
+			Child<CmpGameSpeedButton>(hud, "SpeedButton");
+			scene.uiMenuWindow_ = Child<CmpHuntMenuWindow>(hud, "MenuWindow");
+			scene.OtherObjectParent_ = BattleNode(ui, "Other");
+
+			Battle.CmpPlayerManager player = Child<Battle.CmpPlayerManager>(hud, "PlayerManager");
+			scene.playerManager_ = player;
+			player.huntingScene_ = scene;
+			CmpAbilityDragControll drag = Child<CmpAbilityDragControll>(player.gameObject, "DragControl");
+			drag.cmpSquares_ = scene.cmpSquares_;
+			drag.cmpPlayerManager_ = player;
+			drag.cmpUnitManager_ = scene.unitManager_;
+			player.dragControl_ = drag;
+			player.abilityEffectArea_ = BattleNode(field, "AbilityEffectArea");
+			drag.abilityEffectArea_ = player.abilityEffectArea_;
+
+			CmpUnitActionInfo info = Child<CmpUnitActionInfo>(hud, "UnitActionInfo");
+			info.itemList_ = new CmpUnitActionInfoItem[3];
+			for (int i = 0; i < info.itemList_.Length; i++)
+			{
+				info.itemList_[i] = Child<CmpUnitActionInfoItem>(info.gameObject, "Item" + i);
+			}
+			scene.unitActionInfo_ = info;
+		}
+
+		/// <summary>The grid: its polygon mesh below it and its square-colour manager beside it (CmpSquares.Awake finds both).</summary>
+		static void PartsBattleSquares(Component _cmp)
+		{
+			Battle.CmpSquares squares = _cmp as Battle.CmpSquares;
+			if (squares == null || squares.GetComponentInChildren<CmpPolygonMeshCreator>() != null)
+			{
+				return;
+			}
+			GameObject mesh = BattleNode(squares.gameObject, "Mesh");
+			mesh.AddComponent<MeshFilter>();
+			mesh.AddComponent<MeshRenderer>();
+			mesh.AddComponent<CmpPolygonMeshCreator>();
+			squares.gameObject.AddComponent<CmpSquareColorManager>().prefab_ = PrefabTable.Get("Prefabs/Hunting/SquareColorItem");
+		}
+
+		/// <summary>The pause and menu buttons are sprites with a button (their Awake takes both from their own object).</summary>
+		static void PartsBattleButtons(Component _cmp)
+		{
+			if ((_cmp is CmpPauseButton || _cmp is CmpHuntMenuButton || _cmp is CmpGameSpeedButton) && _cmp.GetComponent<UISprite>() == null)
+			{
+				_cmp.gameObject.AddComponent<UISprite>();
+				_cmp.gameObject.AddComponent<UIButton>();
+			}
+		}
+
+		/// <summary>
+		/// The player's ability list: a clipped scroll view (UIPanel) with its anchor, the wrap content holding the
+		/// ability icons, and the centre and point anchors the scroll snaps to.
+		/// </summary>
+		static void PartsBattleAbilityScroll(Component _cmp)
+		{
+			CmpAbilityScrollControl control = _cmp as CmpAbilityScrollControl;
+			if (control == null || control.scrollView_ != null)
+			{
+				return;
+			}
+			GameObject holder = BattleNode(control.gameObject, "AbilityScroll");
+			UIScrollView view = Child<UIScrollView>(holder, "Scroll View");
+			view.gameObject.AddComponent<UIPanel>();
+			view.movement = UIScrollView.Movement.Vertical;
+			UIWrapContent wrap = Child<UIWrapContent>(view.gameObject, "WrapContent");
+			holder.AddComponent<UIDragScrollView>();
+			CmpUIAbilityScroll scroll = holder.AddComponent<CmpUIAbilityScroll>();
+			scroll.scrollView = view;
+			scroll.scrollAnchor = BattleNode(holder, "Anchor");
+			scroll.WrapContent = wrap;
+			scroll.CenterAnchor = BattleNode(holder, "CenterAnchor").transform;
+			scroll.PointAnchor = BattleNode(holder, "PointAnchor").transform;
+			control.scrollView_ = scroll;
+			control.wrapContent_ = wrap;
+			control.abilityListObject_ = wrap.gameObject;
+		}
+
+		/// <summary>
+		/// Each tween control of the battle's screens drives a tween on its own object (UITweener is abstract: the scene
+		/// file names the tween; a scale tween of 0.2 s stands for it), so that its finish is reported.
+		/// </summary>
+		static void PartsBattleTweenControl(Component _cmp)
+		{
+			CmpUITweenControl control = _cmp as CmpUITweenControl;
+			if (control == null || control.uiTweener_ != null || !BattleScenes.Contains(Application.loadedLevelName))
+			{
+				return;
+			}
+			TweenScale tween = control.gameObject.GetComponent<TweenScale>() ?? control.gameObject.AddComponent<TweenScale>();
+			tween.duration = 0.2f;
+			control.uiTweener_ = tween;
+		}
+
+		/// <summary>The "MP shortage" notice's text is a prefab holding a label.</summary>
+		static void PartsBattleShortageEffect(Component _cmp)
+		{
+			Battle.CmpAbilityShortageEffect effect = _cmp as Battle.CmpAbilityShortageEffect;
+			if (effect == null || effect.textPrefab_ != null)
+			{
+				return;
+			}
+			effect.textPrefab_ = EnginePlayer.MakePrefab("ShortageText", go => Child<UILabel>(go, "Label"));
+		}
+
+		static readonly HashSet<string> BattleScenes = new HashSet<string> { "HuntingScene", "HuntingResultScene", "HuntingEndlessResultScene", "HuntingEffectScene" };
+
+		#endregion
+
+		#region helpers
+
+		/// <summary>A plain child object.</summary>
+		static GameObject BattleNode(GameObject _parent, string _name)
+		{
+			GameObject obj = new GameObject(_name);
+			obj.transform.SetParent(_parent.transform, false);
+			return obj;
+		}
+
+		#endregion
+	}
+}
