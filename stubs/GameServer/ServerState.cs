@@ -21,6 +21,10 @@ namespace GameServer
 		public JsonArray Notices { get; set; }
 		/// <summary>system/resources: resource_list (asset bundle lists).</summary>
 		public JsonArray Resources { get; set; }
+		/// <summary>gacha/list: the gashapons as API.GashaponData reads them, each with the pool it draws from ({unit_id, rate}).</summary>
+		public JsonArray Gachas { get; set; }
+		/// <summary>purchase/list: the products (spirit stones) as API.PurchaseData reads them.</summary>
+		public JsonArray Products { get; set; }
 		/// <summary>What signup/exec gives a new player (id and password are set then).</summary>
 		public PlayerState NewPlayer { get; set; }
 		/// <summary>The player the server knows from the start.</summary>
@@ -82,6 +86,10 @@ namespace GameServer
 		public List<OwnFitment> Fitments { get; set; } = new List<OwnFitment>();
 		public List<Present> Presents { get; set; } = new List<Present>();
 		public List<MissionStatus> Missions { get; set; } = new List<MissionStatus>();
+		/// <summary>unit/history: the unit ids (master) the player has owned.</summary>
+		public List<int> UnitHistory { get; set; } = new List<int>();
+		/// <summary>The store order ids whose purchase/exec granted stones (a receipt grants once).</summary>
+		public List<string> PurchaseOrders { get; set; } = new List<string>();
 
 		/// <summary>The reply of the hunt being played (with its current_status), answered again by hunt/play/recovery; null when none.</summary>
 		public JsonObject Hunt { get; set; }
@@ -112,6 +120,10 @@ namespace GameServer
 		public int Color { get; set; }
 		public int FitmentId { get; set; }
 		public int Lock { get; set; }
+		/// <summary>log.count_hunting: hunts taken part in (an evolution condition).</summary>
+		public int CountHunting { get; set; }
+		/// <summary>log.material_power_map: material power id → power fed to the unit (an evolution condition).</summary>
+		public Dictionary<int, int> MaterialPowerMap { get; set; } = new Dictionary<int, int>();
 	}
 
 	/// <summary>A party (API.DeckData): 9 cells of {type (0 empty, 1 player, 2 unit, 3 friend), id (own unit id)}.</summary>

@@ -154,7 +154,7 @@ namespace GameServer
 			int cost = (int?)_req.State.Seed.Masters["service_setting"]?["sstone_hunt_continue"] ?? _req.Int("sstone_count");
 			if (player.Sstone < cost)
 			{
-				throw new ServerError(ErrorCode.SstoneShortage, "精霊石が足りません。");
+				throw new ServerError(ErrorCode.UserNotEnoughSstone, "精霊石が足りません。");
 			}
 			SpendStones(player, cost);
 			hunt["current_status"] = StatusHunting;
