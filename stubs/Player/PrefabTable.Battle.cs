@@ -81,6 +81,30 @@ namespace Player
 				serif.transform.SetParent(go.transform, false);
 				serif.AddComponent<CmpCutInSerif>();
 			};
+
+			// the result's gamble dice: its background and three dice, each moving from its start to its end
+			_prefabs["Prefabs/HuntingResult/NoticeEffect_GambleDice"] = go =>
+			{
+				CmpGambleDice dice = go.AddComponent<CmpGambleDice>();
+				dice.diceRendererList_ = new SpriteRenderer[3];
+				dice.diceFromList_ = new Transform[3];
+				dice.diceToList_ = new Transform[3];
+				for (int i = 0; i < 3; i++)
+				{
+					GameObject die = new GameObject("Dice" + i);
+					die.transform.SetParent(go.transform, false);
+					dice.diceRendererList_[i] = die.AddComponent<SpriteRenderer>();
+					dice.diceFromList_[i] = Node(go, "From" + i).transform;
+					dice.diceToList_[i] = Node(go, "To" + i).transform;
+				}
+			};
+		}
+
+		static GameObject Node(GameObject _parent, string _name)
+		{
+			GameObject obj = new GameObject(_name);
+			obj.transform.SetParent(_parent.transform, false);
+			return obj;
 		}
 
 		/// <summary>

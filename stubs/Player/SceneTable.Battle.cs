@@ -13,6 +13,11 @@ namespace Player
 		static void ScenesBattle(Dictionary<string, Action> _scenes)
 		{
 			_scenes["HuntingScene"] = HuntingScene;
+			_scenes["HuntingResultScene"] = () =>
+			{
+				UiRoot();
+				BattleNode(new GameObject("RootObject"), "Script").AddComponent<HuntingResultScene>();
+			};
 		}
 
 		#region HuntingScene
@@ -174,6 +179,59 @@ namespace Player
 		}
 
 		static readonly HashSet<string> BattleScenes = new HashSet<string> { "HuntingScene", "HuntingResultScene", "HuntingEndlessResultScene", "HuntingEffectScene" };
+
+		#endregion
+
+		#region HuntingResultScene
+
+		/// <summary>
+		/// HuntingResultScene's file: the EXP window and the item window under "UI Root", the root the gamble dice is
+		/// shown in, the dialog parent, the reward, friend and area-complete windows.
+		/// </summary>
+		static void PartsHuntingResultScene(Component _cmp)
+		{
+			HuntingResultScene scene = _cmp as HuntingResultScene;
+			if (scene == null || scene.resultWindow_ != null)
+			{
+				return;
+			}
+			GameObject ui = GameObject.Find("UI Root");
+			GameObject result = BattleNode(ui, "Result");
+			scene.resultWindow_ = Child<CmpHuntResultExpWindow>(result, "ExpWindow");
+			scene.itemWindow_ = Child<CmpHuntResultItemWindow>(result, "ItemWindow");
+			scene.gambleDiceRoot_ = BattleNode(result, "GambleDice");
+			scene.dialogParent_ = BattleNode(ui, "Dialogs").transform;
+		}
+
+		/// <summary>The EXP window holds a card for each cell of a party (nine), found by CmpHuntResultExpWindow.Awake.</summary>
+		static void PartsBattleExpWindow(Component _cmp)
+		{
+			CmpHuntResultExpWindow window = _cmp as CmpHuntResultExpWindow;
+			if (window == null || window.expCardParent_ != null)
+			{
+				return;
+			}
+			window.expCardParent_ = BattleNode(window.gameObject, "Cards");
+			for (int i = 0; i < 9; i++)
+			{
+				Child<CmpExpCard>(window.expCardParent_, "Card" + i);
+			}
+		}
+
+		/// <summary>The item window holds a drop item for each of the result's drops (HuntingResultScene.DROP_ITEM_MAX).</summary>
+		static void PartsBattleItemWindow(Component _cmp)
+		{
+			CmpHuntResultItemWindow window = _cmp as CmpHuntResultItemWindow;
+			if (window == null || window.dropItemParent_ != null)
+			{
+				return;
+			}
+			window.dropItemParent_ = BattleNode(window.gameObject, "DropItems");
+			for (int i = 0; i < HuntingResultScene.DROP_ITEM_MAX; i++)
+			{
+				Child<CmpDropItem>(window.dropItemParent_, "Item" + i);
+			}
+		}
 
 		#endregion
 
