@@ -32,6 +32,16 @@ namespace GameServer
 		public const int OthersUserNotFound = 13001;
 		/// <summary>Picked here: recovery, end or withdraw of a hunt when none is being played.</summary>
 		public const int HuntNotPlaying = 5002;
+		/// <summary>ERR_HUNT_NOT_ENOUGH_STAMINA: a hunt costing more stamina than the player has.</summary>
+		public const int StaminaShortage = 5004;
+		/// <summary>ERR_HUNT_STAGE_OUT_OF_DATETIME: an area that cannot be played.</summary>
+		public const int HuntAreaNotPlayable = 5012;
+		/// <summary>ERR_ENDLESS_HUNT_ALL_USE_DECK: every deck of the endless dungeon has fallen.</summary>
+		public const int EndlessNoDeckLeft = 5020;
+		/// <summary>ERR_FRIEND_REQUEST_ALREDY_EXIST.</summary>
+		public const int FriendRequestAlready = 12001;
+		/// <summary>ERR_FRIEND_ALREDY_FRIEND.</summary>
+		public const int FriendAlready = 12004;
 		/// <summary>ERR_USER_NOT_ENOUGH_SSTONE: too few spirit stones (gold bought, equipment kept back).</summary>
 		public const int UserNotEnoughSstone = 6002;
 		/// <summary>ERR_UNIT_NOT_ENOUGH_MONEY: too little gold for a blend, strengthening or evolution.</summary>

@@ -38,6 +38,7 @@ namespace GameServer
 		/// <summary>What the hunting endpoints serve beyond the masters: per-area rewards and maps, enemies, area bonuses, scenarios.</summary>
 		public JsonObject Hunt { get; set; }
 		/// <summary>The other players (friends and mercenaries): user_id, name, mercenary_level, guild, last_access, their leader unit.</summary>
+		/// <summary>Other players (user_id, name, mercenary_level, unit {unit_id, lv, fitment_id}): hunt helpers and friend-request targets.</summary>
 		public JsonArray Others { get; set; }
 	}
 
@@ -126,6 +127,18 @@ namespace GameServer
 		public JsonObject EndlessHunt { get; set; }
 		/// <summary>The player's part in the territory war (matched at its first war/status); null before.</summary>
 		public PlayerWar War { get; set; }
+
+		// hunting records
+		/// <summary>The areas cleared at least once (their first-clear reward is given once).</summary>
+		public List<int> ClearedAreas { get; set; } = new List<int>();
+		/// <summary>The endless dungeon's best floor and most enemies defeated in one run.</summary>
+		public int EndlessBestFloor { get; set; }
+		public int EndlessBestEnemies { get; set; }
+
+		// friends
+		public List<int> FriendIds { get; set; } = new List<int>();
+		/// <summary>The players a friend request was sent to.</summary>
+		public List<int> FriendRequests { get; set; } = new List<int>();
 	}
 
 	/// <summary>An owned unit, as unit/list sends it (API.UnitData).</summary>
