@@ -16,6 +16,64 @@ namespace Player
 			{
 				list.gameObject.AddComponent<CmpUnitListDelegate>().cmpMain_ = list;
 			});
+			_scenes["UnitMixScene"] = () => UnitScene<CmpUnitMixSceneMain>(mix =>
+			{
+				mix.gameObject.AddComponent<CmpUnitMixSelectDelegate>();
+				// the two chosen units on top (found by path under the root), the list below them
+				mix.objUnitMixTop_ = UnitTree(GameObject.Find("UI Root"), "UnitMixTop");
+				for (int i = 1; i <= 2; i++)
+				{
+					UnitMixIcon(UnitTree(mix.objUnitMixTop_, "BG/FrameUnit/FrameUnit" + i + "/UnitIcon"));
+				}
+				UnitButton(mix.objUnitMixTop_, mix, "TapUnitIcon");
+				mix.objUnitMixSelect_ = UnitTree(mix.gameObject, "UnitMixSelect");
+				mix.unitScrollView_ = UnitPart<CmpUnitScrollView>(mix.objUnitMixSelect_, "UnitScrollView");
+				mix.cmpConfimationWindow_ = UnitPart<CmpUIUnitMixConfirmWindow>(mix.gameObject, "UnitMixConfirmWindow");
+			});
+			_scenes["UnitDictionaryScene"] = () => UnitScene<CmpUnitDictionarySceneMain>(dictionary =>
+			{
+				dictionary.gameObject.AddComponent<CmpUnitDictionaryDelegate>();
+			});
+			_scenes["UnitStrengthenScene"] = () => UnitScene<CmpUnitStrengthenSceneMain>(strengthen =>
+			{
+				strengthen.gameObject.AddComponent<CmpUnitStrengthenDelegate>().cmpMain_ = strengthen;
+				strengthen.cmpFooter_ = unitFooter_;
+				strengthen.objTutorial_ = UnitTutorial(strengthen.gameObject);
+				strengthen.cmpSelectWindow_ = UnitPart<CmpUnitStrengthenSelectWindow>(strengthen.gameObject, "SelectWindow");
+			});
+			_scenes["UnitStrengthenUnitSelectScene"] = () => UnitScene<CmpUnitStrengthenUnitSelectSceneMain>(select =>
+			{
+				select.gameObject.AddComponent<CmpUnitStrengthenUnitSelectDelegate>();
+				select.cmpFooter_ = unitFooter_;
+				select.objTutorial_ = UnitTutorial(select.gameObject);
+				select.uiPanel_ = UnitPart<UIPanel>(select.gameObject, "Panel");
+				UnitButton(UnitTree(select.uiPanel_.gameObject, "AllReleaseButton:BoxCollider"), select, "TapAllRelease");
+				UnitButton(UnitTree(select.uiPanel_.gameObject, "GoUnitStrengthenButton:BoxCollider"), select, "TapGoUnitStrengthenExe");
+				UnitButton(UnitTree(select.uiPanel_.gameObject, "BackButton:BoxCollider"), select, "TapBackButton");
+			});
+			_scenes["UnitStrengthenMaterialSelectScene"] = () => UnitScene<CmpUnitStrengthenMaterialSelectSceneMain>(select =>
+			{
+				select.gameObject.AddComponent<CmpUnitStrengthenMaterialSelectTap>();
+				select.objScrollView_ = UnitTree(select.gameObject, "Scroll View:UIPanel,UIScrollView");
+				UnitTree(select.objScrollView_, "Grid:UIGrid");
+				select.preMaterialItem_ = UnitMaterialItemPrefab();
+				select.objNone_ = UnitTree(select.gameObject, "None");
+				select.objNone_.SetActive(false);
+			});
+			_scenes["UnitStrengthenExeScene"] = () => UnitScene<CmpUnitStrengthenExeUnitSceneMain>(exe =>
+			{
+				exe.gameObject.AddComponent<CmpUnitStrengthenExeSceneMain>();
+				exe.cmpFooter_ = unitFooter_;
+				exe.objTutorial_ = UnitTutorial(exe.gameObject);
+				exe.backButton_ = UnitTree(exe.gameObject, "BackButton:BoxCollider").GetComponent<BoxCollider>();
+				UnitButton(exe.backButton_.gameObject, exe.GetComponent<CmpUnitStrengthenExeSceneMain>(), "TapBackButton");
+			});
+			_scenes["UnitStrengthenExeMaterialScene"] = () => UnitScene<CmpUnitStrengthenExeMaterialSceneMain>(exe =>
+			{
+				exe.gameObject.AddComponent<CmpUnitStrengthenExeSceneMain>();
+				UnitButton(UnitTree(exe.gameObject, "BackButton:BoxCollider"), exe.GetComponent<CmpUnitStrengthenExeSceneMain>(), "TapBackButton");
+				UnitButton(UnitTree(exe.gameObject, "MaterialName"), exe, "TapMaterialName");
+			});
 			_scenes["UnitSellScene"] = () => UnitScene<CmpUnitSellSceneMain>(sell =>
 			{
 				sell.gameObject.AddComponent<CmpUnitSellSelectDelegate>();
@@ -33,7 +91,7 @@ namespace Player
 		{
 			GameObject root = UiRoot();
 			Child<Camera>(root, "Camera");
-			UnitFooter(root);
+			unitFooter_ = UnitFooter(root);
 			GameObject rootObject = new GameObject("RootObject");
 			T main = Child<T>(rootObject, "Script");
 			if (_setup != null)
@@ -42,6 +100,9 @@ namespace Player
 			}
 			return main;
 		}
+
+		/// <summary>The footer of the unit scene being built (the scenes that keep it in a field get it).</summary>
+		static CmpFooterMenu unitFooter_;
 
 		/// <summary>A menu scene with no main component of its own: its root, camera and footer (the footer leads on).</summary>
 		static void UnitMenuScene()
@@ -347,10 +408,197 @@ namespace Player
 			window.gameObject.SetActive(false);
 		}
 
+		/// <summary>A chosen unit's icon in the blend (MixUnitObject): its frame, picture, colour and rarity pieces.</summary>
+		static void UnitMixIcon(GameObject _icon)
+		{
+			if (_icon.GetComponent<UISprite>() == null)
+			{
+				_icon.AddComponent<UISprite>();
+			}
+			UnitTree(_icon, "ImgUnit:UI2DSprite", "Att:UISprite", "piece:UI2DSprite", "piece2:UI2DSprite");
+		}
+
+		/// <summary>The blend's confirmation window: the two units (copied from the top), the cost and its buttons.</summary>
+		static void PartsUIUnitMixConfirmWindow(Component _cmp)
+		{
+			CmpUIUnitMixConfirmWindow window = _cmp as CmpUIUnitMixConfirmWindow;
+			if (window == null)
+			{
+				return;
+			}
+			PartsWindow(window);
+			GameObject frame = window.windowUISprite_.gameObject;
+			if (frame.transform.Find("FrameCost") != null)
+			{
+				return;
+			}
+			for (int i = 1; i <= 2; i++)
+			{
+				UnitMixIcon(UnitTree(frame, "FrameUnit" + i + "/UnitIcon"));
+			}
+			UnitTree(frame, "FrameCost/LabelCostValue:UILabel");
+			UnitButton(UnitTree(frame, "PositiveButton"), window, "OnClickPositiveButton");
+			UnitButton(UnitTree(frame, "NegativeButton"), window, "OnClickNegativeButton");
+			UnitButton(UnitTree(frame, "CloseButton"), window, "OnClickCloseButton");
+		}
+
+		/// <summary>A scene's tutorial pointers ("UnitSelect", "Enter"), hidden until the tutorial shows them.</summary>
+		static GameObject UnitTutorial(GameObject _parent)
+		{
+			GameObject tutorial = UnitTree(_parent, "Tutorial");
+			UnitTree(tutorial, "UnitSelect").SetActive(false);
+			UnitTree(tutorial, "Enter").SetActive(false);
+			return tutorial;
+		}
+
+		/// <summary>A level gauge (CmpUnitStrengthenExeBaseUnit.SetLevel): its frame and bar, level and experience texts.</summary>
+		static GameObject UnitLevelGauge(GameObject _parent, string _name)
+		{
+			GameObject gauge = UnitTree(_parent, _name);
+			UnitTree(gauge, "BarFrame:UISprite", "BarFrame/Bar:UISprite", "Level:UILabel", "ExpText:UILabel");
+			return gauge;
+		}
+
+		/// <summary>A unit picture with its rarity pieces and colour mark (hidden until the unit has a colour).</summary>
+		static UI2DSprite UnitPicture(GameObject _parent, string _name)
+		{
+			UI2DSprite image = UnitPart<UI2DSprite>(_parent, _name);
+			UnitTree(image.gameObject, "Piece:UI2DSprite", "Piece2:UI2DSprite", "Attribute:UISprite").SetActive(false);
+			return image;
+		}
+
+		/// <summary>The window that shows the chosen base unit and leads to feeding it units ("UnitButton") or a material.</summary>
+		static void PartsUnitStrengthenSelectWindow(Component _cmp)
+		{
+			CmpUnitStrengthenSelectWindow window = _cmp as CmpUnitStrengthenSelectWindow;
+			if (window == null || window.objNowLevel_ != null)
+			{
+				return;
+			}
+			PartsWindow(window);
+			GameObject frame = window.windowUISprite_.gameObject;
+			UnitTree(frame, "BaseUnit/UnitFrame/bg:UISprite");
+			foreach (string name in new[] { "UnitButton", "MaterialButton" })
+			{
+				GameObject button = UnitTree(frame, "Button/" + name + ":BoxCollider");
+				UnitButton(button, window, "TapSelect").parameters[0].obj = button;
+			}
+			UnitButton(UnitTree(frame, "Close:BoxCollider"), window, "TapClose");
+			window.objNowLevel_ = UnitLevelGauge(frame, "NowLevel");
+			window.image_ = UnitPicture(frame, "Image");
+			window.gameObject.SetActive(false);
+		}
+
+		/// <summary>
+		/// The strengthening scenes' shared part (on the scene's main object): the gold bar ("Gold", read by its name),
+		/// the strengthen button and its text, the confirmation, colour-change and material-power windows and the base unit.
+		/// </summary>
+		static void PartsUnitStrengthenExeSceneMain(Component _cmp)
+		{
+			CmpUnitStrengthenExeSceneMain exe = _cmp as CmpUnitStrengthenExeSceneMain;
+			if (exe == null || exe.cmpGoldBar_ != null)
+			{
+				return;
+			}
+			GameObject go = exe.gameObject;
+			exe.cmpGoldBar_ = UnitPart<CmpHomeStatusBar>(go, "Gold");
+			UnitTree(exe.cmpGoldBar_.gameObject, "label_max:UILabel", "label_now:UILabel", "Bar:UISprite");
+			exe.sprite_strengthenButton_ = UnitPart<UISprite>(go, "StrengthenButton");
+			UnitTree(exe.sprite_strengthenButton_.gameObject, "Text:UILabel");
+			UnitButton(exe.sprite_strengthenButton_.gameObject, exe, "TapGoStrengthen");
+			exe.confirmationWindow_ = UnitPart<CmpUnitStrengthenExeConfirmationWindow>(go, "ConfirmationWindow");
+			exe.changeColorWindow_ = UnitPart<CmpUnitStrengthenChangeColorWindow>(go, "ChangeColorWindow");
+			exe.getMaterialPowerWindow_ = UnitPart<CmpUnitStrengthenGetMaterialPowerWindow>(go, "GetMaterialPowerWindow");
+			exe.cmpBaseUnit_ = UnitPart<CmpUnitStrengthenExeBaseUnit>(go, "BaseUnit");
+		}
+
+		/// <summary>The base unit being strengthened: its frame, picture with pieces, and the gauges now and after.</summary>
+		static void PartsUnitStrengthenExeBaseUnit(Component _cmp)
+		{
+			CmpUnitStrengthenExeBaseUnit unit = _cmp as CmpUnitStrengthenExeBaseUnit;
+			if (unit == null || unit.objNowLevel_ != null)
+			{
+				return;
+			}
+			UnitTree(unit.gameObject, "UnitFrame:UISprite");
+			unit.objNowLevel_ = UnitLevelGauge(unit.gameObject, "NowLevel");
+			unit.objAfterLevel_ = UnitLevelGauge(unit.gameObject, "AfterLevel");
+			unit.image_ = UnitPicture(unit.gameObject, "Image");
+			unit.pieceImage_ = unit.image_.transform.Find("Piece").GetComponent<UI2DSprite>();
+			unit.pieceImage2_ = unit.image_.transform.Find("Piece2").GetComponent<UI2DSprite>();
+		}
+
+		/// <summary>The ten frames of the units fed to the base unit.</summary>
+		static void PartsUnitStrengthenExeAllMaterial(Component _cmp)
+		{
+			CmpUnitStrengthenExeAllMaterial all = _cmp as CmpUnitStrengthenExeAllMaterial;
+			if (all != null && all.preUnitMaterial_ == null)
+			{
+				all.preUnitMaterial_ = UnitMaterialUnitPrefab();
+			}
+		}
+
+		/// <summary>The number of a material to feed: "Plus" and "Minus", counting while held (pressed) until released.</summary>
+		static void PartsUnitStrengthenExeNumMaterial(Component _cmp)
+		{
+			CmpUnitStrengthenExeNumMaterial num = _cmp as CmpUnitStrengthenExeNumMaterial;
+			if (num == null || num.transform.Find("Plus") != null)
+			{
+				return;
+			}
+			foreach (string name in new[] { "Plus", "Minus" })
+			{
+				GameObject button = UnitTree(num.gameObject, name + ":UISprite,BoxCollider");
+				UIEventTrigger trigger = button.AddComponent<UIEventTrigger>();
+				EventDelegate press = new EventDelegate(num, "TapButton");
+				press.parameters[0].obj = button;
+				trigger.onPress.Add(press);
+				trigger.onRelease.Add(new EventDelegate(num, "ReleaseButton"));
+			}
+		}
+
+		/// <summary>
+		/// The strengthening result (Prefabs/UnitCustom/StrengthenResultWindow): the unit and each value before and after,
+		/// the level-up mark and the gauge's base, and its close button.
+		/// </summary>
+		static void PartsUnitStrengthenResultWindow(Component _cmp)
+		{
+			CmpUnitStrengthenResultWindow window = _cmp as CmpUnitStrengthenResultWindow;
+			if (window == null || window.objResultData_ != null)
+			{
+				return;
+			}
+			PartsWindow(window);
+			GameObject frame = window.windowUISprite_.gameObject;
+			UnitTree(frame, "LevelUp/Base:UISprite");
+			window.objResultData_ = UnitTree(frame, "ResultData");
+			UnitPicture(window.objResultData_, "Unit");
+			foreach (string value in new[] { "Level/Befor", "Level/After", "Level/BeforMax", "Level/AfterMax", "HP/Befor", "HP/After", "Attack/Befor", "Attack/After",
+				"Defense/Befor", "Defense/After", "Magic/Befor", "Magic/After", "Avoidance/Befor", "Avoidance/After", "Hit/Befor", "Hit/After" })
+			{
+				UnitTree(window.objResultData_, value + ":UILabel");
+			}
+			window.objLevelUp_ = UnitTree(frame, "LevelUpMark");
+			UnitTree(window.objLevelUp_, "back1:UI2DSprite", "back2:UI2DSprite");
+			window.objLevelUp_.SetActive(false);
+			UnitButton(UnitTree(frame, "CloseButton"), window, "TapClose");
+		}
+
+		/// <summary>The window of the material powers gained: the item it lists each power with.</summary>
+		static void PartsUnitStrengthenGetMaterialPowerWindow(Component _cmp)
+		{
+			CmpUnitStrengthenGetMaterialPowerWindow window = _cmp as CmpUnitStrengthenGetMaterialPowerWindow;
+			if (window != null && window.prefabPowerItem_ == null)
+			{
+				window.prefabPowerItem_ = PrefabTable.Get(CmpUnitStrengthenExeGetMaterialPowerItem.PrefabPath);
+				UnitButton(UnitTree(window.gameObject, "CloseButton"), window, "OnClickCloseButton");
+			}
+		}
+
 		static GameObject unitMaterialUnitPrefab_;
 		static GameObject unitMaterialItemPrefab_;
 
-		/// <summary>A unit given away, as the confirmation window lists it: its picture with the rarity pieces and its frame.</summary>
+		/// <summary>A unit given away, as the confirmation window and the strengthening scene list it: its picture with the rarity pieces and colour, and its frame.</summary>
 		static GameObject UnitMaterialUnitPrefab()
 		{
 			if (unitMaterialUnitPrefab_ == null)
@@ -359,13 +607,14 @@ namespace Player
 				{
 					go.AddComponent<UIPanel>();
 					go.AddComponent<BoxCollider>();
-					UnitTree(go, "Unit:UI2DSprite", "Unit/Piece:UI2DSprite", "Unit/Piece2:UI2DSprite", "BG:UISprite");
+					UnitTree(go, "Unit:UI2DSprite", "Unit/Piece:UI2DSprite", "Unit/Piece2:UI2DSprite", "Unit/Attribute:UISprite", "BG:UISprite");
+					go.transform.Find("Unit/Attribute").gameObject.SetActive(false);
 				});
 			}
 			return unitMaterialUnitPrefab_;
 		}
 
-		/// <summary>A material item (CmpMaterialItem on a frame sprite that can be touched).</summary>
+		/// <summary>A material item (CmpMaterialItem on a frame sprite that can be touched: its press and release go to OnTouchDown / OnTouchUp).</summary>
 		static GameObject UnitMaterialItemPrefab()
 		{
 			if (unitMaterialItemPrefab_ == null)
@@ -374,7 +623,10 @@ namespace Player
 				{
 					go.AddComponent<UISprite>();
 					go.AddComponent<BoxCollider>();
-					go.AddComponent<CmpMaterialItem>();
+					CmpMaterialItem item = go.AddComponent<CmpMaterialItem>();
+					UIEventTrigger trigger = go.AddComponent<UIEventTrigger>();
+					trigger.onPress.Add(new EventDelegate(item, "OnTouchDown"));
+					trigger.onRelease.Add(new EventDelegate(item, "OnTouchUp"));
 				});
 			}
 			return unitMaterialItemPrefab_;

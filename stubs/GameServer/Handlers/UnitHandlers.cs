@@ -459,7 +459,7 @@ namespace GameServer
 
 		private static void AddHistory(PlayerState _player, int _unitId)
 		{
-			foreach (int id in Owned(_player).Concat(new[] { _unitId }).Where(i => !_player.UnitHistory.Contains(i)).ToList())
+			foreach (int id in Owned(_player).Concat(new[] { _unitId }).Distinct().Where(i => !_player.UnitHistory.Contains(i)).ToList())
 			{
 				_player.UnitHistory.Add(id);
 			}
