@@ -595,6 +595,61 @@ namespace Player
 			}
 		}
 
+		/// <summary>
+		/// The evolution window (Prefabs/UnitCustom/UnitEvolutionWindow): the card, line, check-window and effect prefabs it
+		/// lays out and opens, and its close button.
+		/// </summary>
+		static void PartsUnitEvolutionWindow(Component _cmp)
+		{
+			CmpUnitEvolutionWindow window = _cmp as CmpUnitEvolutionWindow;
+			if (window == null || window.cardPrefab_ != null)
+			{
+				return;
+			}
+			window.cardPrefab_ = UnitPrefab("EvolutionUnitCard", go => go.AddComponent<CmpEvolutionUnitCard>());
+			window.linePrefab_ = UnitPrefab("EvolutionLine", go =>
+			{
+				go.AddComponent<UISprite>();
+				go.AddComponent<CmpUIEvolutionLine>();
+			});
+			window.checkWindowPrefab_ = UnitPrefab("EvolutionCheckWindow", go => go.AddComponent<CmpUIEvolutionCheckWindow>());
+			window.effectPrefab_ = UnitPrefab("EvolutionEffect", go => go.AddComponent<CmpEvolutionEffectMain>());
+			UnitButton(UnitTree(window.gameObject, "CloseButton"), window, "OnClickClose");
+		}
+
+		/// <summary>The evolution check: its "yes" button (a sprite the code renames), cancel and close, and the completion window it opens.</summary>
+		static void PartsUIEvolutionCheckWindow(Component _cmp)
+		{
+			CmpUIEvolutionCheckWindow window = _cmp as CmpUIEvolutionCheckWindow;
+			if (window == null || window.positiveBtnSprite_ != null)
+			{
+				return;
+			}
+			window.positiveBtnSprite_ = UnitPart<UISprite>(window.gameObject, "PositiveButton");
+			UnitButton(window.positiveBtnSprite_.gameObject, window, "OnClickEvolution");
+			UnitButton(UnitTree(window.gameObject, "CancelButton"), window, "OnClickCancel");
+			UnitButton(UnitTree(window.gameObject, "CloseButton"), window, "OnClickClose");
+			window.completePrefab_ = UnitPrefab("EvolutionCompleteWindow", go =>
+			{
+				CmpUIEvolutionCompleteWindow complete = go.AddComponent<CmpUIEvolutionCompleteWindow>();
+				UnitButton(UnitTree(go, "CloseButton"), complete, "OnClickClose");
+			});
+		}
+
+		static readonly Dictionary<string, GameObject> unitPrefabs_ = new Dictionary<string, GameObject>();
+
+		/// <summary>A prefab a window's field holds (made once for the run).</summary>
+		static GameObject UnitPrefab(string _name, Action<GameObject> _build)
+		{
+			GameObject prefab;
+			if (!unitPrefabs_.TryGetValue(_name, out prefab) || prefab == null)
+			{
+				prefab = EnginePlayer.MakePrefab(_name, _build);
+				unitPrefabs_[_name] = prefab;
+			}
+			return prefab;
+		}
+
 		static GameObject unitMaterialUnitPrefab_;
 		static GameObject unitMaterialItemPrefab_;
 
