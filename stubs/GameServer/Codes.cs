@@ -12,6 +12,14 @@ namespace GameServer
 		public const int InternalError = 1008;
 		/// <summary>ERR_DB_NF_USER_MASTER = ERROR_CODE.CON_USER_DATA_NOT_FOUND: login of a user the server does not know.</summary>
 		public const int UserDataNotFound = 3001;
+		/// <summary>ERR_USER_NOT_ENOUGH_SSTONE: too few spirit stones (the facility scene opens the shop).</summary>
+		public const int NotEnoughSstone = 6002;
+		/// <summary>ERR_UNIT_NOT_ENOUGH_MONEY: too little gold (also answered by the base and the smithy).</summary>
+		public const int NotEnoughMoney = 7013;
+		/// <summary>ERR_FACILITY_INVALID_FACILITY_STATUS: the facility is not in a state for this (its building already ended, …).</summary>
+		public const int FacilityInvalidStatus = 19003;
+		/// <summary>ERR_FACILITY_ALREADY_BUILDING: another facility is being built.</summary>
+		public const int FacilityAlreadyBuilding = 19009;
 		/// <summary>Picked here: recovery, end or withdraw of a hunt when none is being played.</summary>
 		public const int HuntNotPlaying = 5002;
 		/// <summary>ERR_USER_NOT_ENOUGH_SSTONE: too few spirit stones (gold bought, equipment kept back).</summary>
@@ -26,6 +34,14 @@ namespace GameServer
 		public const int TakeoverLoginAlreadyFinished = 20002;
 		/// <summary>Picked here (war codes are 22xxx): ERROR_CODE.NO_WAR_IS_PLAYING, war withdraw when no war battle is on.</summary>
 		public const int NoWarIsPlaying = 22001;
+		/// <summary>The code CmpTerritoryInfoRankingView reads as "not in the ranking" (22005): the player's own rank asked for without a record.</summary>
+		public const int WarNotRanked = 22005;
+		/// <summary>ERR_WAR_NO_PHASE: no phase of the war is being held (a battle started or ended outside one).</summary>
+		public const int WarNoPhase = 22010;
+		/// <summary>ERR_WAR_NOT_CLUB: the player has no place (group, fields) in the war yet.</summary>
+		public const int WarNotClub = 22011;
+		/// <summary>ERR_WAR_COST_SHORTAGE_FOOD: too little food (or gold) for the battle.</summary>
+		public const int WarCostShortage = 22017;
 	}
 
 	/// <summary>user_status.play_status (the client's PlayStatus; its numbers are picked here).</summary>
