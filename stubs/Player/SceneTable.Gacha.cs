@@ -160,17 +160,22 @@ namespace Player
 			GameObject script = GachaNode(new GameObject("RootObject"), "Script");
 			CmpGatshaResultSceneMain main = script.AddComponent<CmpGatshaResultSceneMain>();
 			main.resultWindow_ = window;
+			window.cmpMain_ = main;
+			main.gacha_ = Child<Gacha>(root, "Gacha");
+			main.mixAnimation_ = Child<CmpUnitMixAnimationEnd>(root, "MixAnimation");
+			main.mixAnimation_.gachaObject_ = main.gacha_;
 		}
 
 		/// <summary>
 		/// The new-unit window (CmpGetNewUnit): its "NEW" mark is a 2D sprite, the rarity panels are seven sprites
-		/// (N … LE), and a tap (the scene's touch area) opens the unit's info window.
+		/// (N … LE), and a tap opens the unit's info window (the units' own prefab).
 		/// </summary>
 		static void GatshaNewUnit(GameObject _go)
 		{
 			_go.AddComponent<UIPanel>();
 			CmpGetNewUnit unit = _go.AddComponent<CmpGetNewUnit>();
 			unit.objNew_ = Child<UI2DSprite>(_go, "New").gameObject;
+			unit.preUnitInfo_ = PrefabTable.Get(CmpUnitInfoWindow.prefabPath);
 			unit.realityPanel_ = new Sprite[7];
 			for (int i = 0; i < unit.realityPanel_.Length; i++)
 			{

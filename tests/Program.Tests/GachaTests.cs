@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using GameServer;
 using Player;
 using UnityEngine;
@@ -18,10 +19,15 @@ namespace Program.Tests
 		static PlayerSession GatshaScene()
 		{
 			PlayerSession session = PlayerSession.ReturningPlayer();
+			OpenGatshaScene(session);
+			return session;
+		}
+
+		static void OpenGatshaScene(PlayerSession session)
+		{
 			session.Run("scene GatshaScene");
 			bool listed = session.RunUntil(() => session.Run("show").Contains(RareGacha + "/label_gathaName_: レアガチャ"), 600);
 			Assert.True(listed, session.Run("show"));
-			return session;
 		}
 
 		static PlayerState Server
@@ -29,12 +35,20 @@ namespace Program.Tests
 			get { return Game.Server.State.Player; }
 		}
 
-		/// <summary>Draws the Rare gacha once with 5 of the 10 stones: the unit drawn waits in the present box and the result shows it.</summary>
+		/// <summary>
+		/// Draws the Rare gacha once with 5 of the 10 stones (its pool narrowed to 剣豪, a unit the player never had):
+		/// the unit waits in the present box, and the result scene reveals it as a new unit.
+		/// </summary>
 		[Fact]
 		public void DrawOnceWithStones()
 		{
-			using (PlayerSession session = GatshaScene())
+			using (PlayerSession session = PlayerSession.ReturningPlayer())
 			{
+				JsonObject rare = Game.Server.State.Seed.Gachas.OfType<JsonObject>().First(g => (int)g["gashapon_id"] == 2);
+				rare["pool"] = new JsonArray(new JsonObject { ["unit_id"] = 5, ["rate"] = 1 });
+				Server.UnitHistory.Remove(5);
+				OpenGatshaScene(session);
+
 				int presents = Server.Presents.Count;
 				session.Run("tap " + RareGacha + "/PlayButton/Stone/One");
 				session.Run("frames 30");
@@ -47,8 +61,10 @@ namespace Program.Tests
 				Assert.Equal(5, Server.Sstone);
 				Present drawn = Assert.Single(Server.Presents.Skip(presents));
 				Assert.Equal(1, drawn.Type);
+				Assert.Equal(5, drawn.Id);
 
-				Assert.True(session.RunUntil(() => session.Run("show").Contains("HeaderTitle: ガチャ結果"), 900));
+				// the new unit's window (its name comes in after the slide, timed by the clock)
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("UI Root/GetNewUnit(Clone)/label_unitName_: 剣豪"), 5000), session.Run("show"));
 			}
 		}
 
