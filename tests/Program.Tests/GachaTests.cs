@@ -106,6 +106,53 @@ namespace Program.Tests
 			}
 		}
 
+		/// <summary>The top tabs show each kind of gacha: Normal the friend-point gacha, Limit the limited one with its end.</summary>
+		[Fact]
+		public void TopTabsShowEachKind()
+		{
+			using (PlayerSession session = GatshaScene())
+			{
+				session.Run("tap UI Root/TopTab/Normal");
+				string shown = session.Run("show");
+				Assert.Contains(RareGacha + "/label_gathaName_: 友軍ガチャ", shown);
+				Assert.Contains(RareGacha + "/PlayButton/Friend/Multiple/NoneFirst/Cost: (友軍P [ffff00]200P[-])", shown);
+				Assert.DoesNotContain("PlayButton/Stone", shown);
+
+				session.Run("tap UI Root/TopTab/Limit");
+				shown = session.Run("show");
+				Assert.Contains(RareGacha + "/label_gathaName_: 期間限定ガチャ", shown);
+				Assert.Contains(RareGacha + "/label_timeLimit_: 2100/01/01 00:00まで", shown);
+				Assert.Contains(RareGacha + "/PlayButton/Stone/One/Value: (精霊石[ffff00]10個[-])", shown);
+
+				// its legal notice opens in the web view
+				session.Run("tap " + RareGacha + "/AllDatailButton/Other/Settlement");
+				session.Run("frames 30");
+				CustomWebView.WebViewDialogManager web = CustomWebView.WebViewDialogManager.Dialogs.Last();
+				Assert.Equal(WEBVIEW.HtmlUrl.FUND_SETTLEMENT, web.Url);
+				Assert.True(web.Visible);
+			}
+		}
+
+		/// <summary>A gacha whose period ended after the list was read: the server refuses (8003), the scene says so and goes home.</summary>
+		[Fact]
+		public void DrawOutOfPeriodGoesHome()
+		{
+			using (PlayerSession session = GatshaScene())
+			{
+				Game.Server.State.Seed.Gachas.OfType<JsonObject>().First(g => (int)g["gashapon_id"] == 2)["end_date"] = 1700000001L;
+				session.Run("tap " + RareGacha + "/PlayButton/Stone/One");
+				session.Run("frames 30");
+				session.Run("tap " + Confirmation + "/Window/YesButton");
+				session.Run("frames 60");
+				Assert.Contains("dialog: #", session.Run("show"));
+				Assert.Contains("UI Root/Dialog(Clone)/textLabel_: 現在このガチャの期間外です。", session.Run("show"));
+				Assert.Equal(10, Server.Sstone);
+
+				session.Run("tap UI Root/Dialog(Clone)/positiveButton_");
+				Assert.True(session.RunUntilScene("HomeScene", 300));
+			}
+		}
+
 		/// <summary>
 		/// The shop lists the products; a product asks the age first (no purchase before the answer), then the store
 		/// answers unpaid: no stones, the shop stays as it was.
