@@ -12,6 +12,8 @@ namespace UnityEngine
 		public static Func<string, bool> SceneBuilder;
 		// a prefab template for a Resources.Load path, or null
 		public static Func<string, GameObject> PrefabTable;
+		// the names of the sprites cut out of the sprite sheet at a Resources path (what its import settings hold), or null
+		public static Func<string, string[]> SpriteSheets;
 		// folders named Resources searched for text/bytes assets
 		public static List<string> ResourceFolders = new List<string>();
 		// frames paced at 60 a second in real time
@@ -19,6 +21,9 @@ namespace UnityEngine
 		// called for each new component of a scene or prefab before its empty fields are wired: the player fills
 		// in what its scene and prefab files would hold for that class
 		public static Action<Component> Wiring;
+		// serialized fields that scene and prefab files leave empty (None) rather than give a blank object of their own,
+		// e.g. a prefab's reference to an object of the scene it is used in: they stay empty when the table sets nothing
+		public static Predicate<System.Reflection.FieldInfo> Unwired;
 		// Debug.Log lines written to standard output
 		public static bool LogToConsole = true;
 		#endregion
@@ -56,6 +61,12 @@ namespace UnityEngine
 		public static void Frame() { Engine.Frame(); }
 		public static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Frame(); }
 
+		// the player's finger for the frames to come: a touch at a screen point in a phase, or none (null)
+		public static void Touch(Vector2? screenPosition, TouchPhase phase = TouchPhase.Began)
+		{
+			Input.touch_ = screenPosition.HasValue ? new Touch { position = screenPosition.Value, phase = phase } : (Touch?)null;
+		}
+
 		// destroys every object (without callbacks) and clears the engine's static state
 		public static void Reset()
 		{
@@ -64,6 +75,7 @@ namespace UnityEngine
 			PlayerPrefs.Forget();
 			OpenedURLs.Clear();
 			QuitRequested = false;
+			Input.touch_ = null;
 		}
 		#endregion
 
