@@ -46,6 +46,7 @@ namespace Program.Tests
 			{
 				JsonObject rare = Game.Server.State.Seed.Gachas.OfType<JsonObject>().First(g => (int)g["gashapon_id"] == 2);
 				rare["pool"] = new JsonArray(new JsonObject { ["unit_id"] = 5, ["rate"] = 1 });
+				Server.Units.RemoveAll(u => u.UnitId == 5);
 				Server.UnitHistory.Remove(5);
 				OpenGatshaScene(session);
 
