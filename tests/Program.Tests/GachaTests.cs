@@ -64,8 +64,22 @@ namespace Program.Tests
 				Assert.Equal(1, drawn.Type);
 				Assert.Equal(5, drawn.Id);
 
-				// the new unit's window (its name comes in after the slide, timed by the clock)
+				// the new unit's window (its name comes in after the slide, timed by the clock); a touch opens its info
 				Assert.True(session.RunUntil(() => session.Run("show").Contains("UI Root/GetNewUnit(Clone)/label_unitName_: 剣豪"), 5000), session.Run("show"));
+				session.Run("tap CmpGetNewUnit.CreateUnitInfo");
+				Assert.Contains("UI Root/UnitInfoWindow(Clone)/box_name/name: 剣豪", session.Run("show"));
+				session.Run("tap CmpUnitInfoWindow.OnTap_Close");
+				session.Run("frames 60");
+
+				// the result: one unit, marked new; OK leads back to the gacha
+				GameObject item = Commands.FindByPath("UI Root/GetUnitResultWindow/Window/Grid/Item0");
+				Assert.Equal(5, item.GetComponent<CmpGetUnitResultItem>().unit.reward_.id_);
+				Assert.True(item.GetComponent<CmpGetUnitResultItem>().objNew_.activeSelf);
+				Assert.False(Commands.FindByPath("UI Root/GetUnitResultWindow/Window/Grid/Item1").activeSelf);
+				session.Run("tap UI Root/GetUnitResultWindow/Window/EndButton");
+				Assert.True(session.RunUntilScene("GatshaScene", 300));
+				session.Run("frames 60");
+				Assert.Contains(RareGacha + "/PointFrame/Stone/Value: 5", session.Run("show"));
 			}
 		}
 
