@@ -932,6 +932,17 @@ public class CmpTerritoryScene : CmpBaseScene
 
 		Sprite     cutInImage      = effectAssetCutIn.ReadImage("fritzen", "fritzen");
 
+		bool       isLoadingDeath  = false;
+		EffectAsset.Load(WarData.EffectDeathName, (EffectAsset _asset) =>
+		{
+			WarData.GetInstance().effectDeathPrefab_ = _asset.GetEffect();
+			isLoadingDeath = true;
+		});
+		while (isLoadingDeath == false)
+		{
+			yield return 0;
+		}
+
 		bool       isLoadingBackground    = false;
 		TerritoryBackgroundAsset backgroundAsset = null;
 		TerritoryBackgroundAsset.Load(currentBackgroundImageName_, (TerritoryBackgroundAsset _data)=>{
@@ -1203,7 +1214,7 @@ public class CmpTerritoryScene : CmpBaseScene
 
 	// デフォルトUIを非表示
 	private void ViewInfmation(bool _isView){
-		objUIRoot_.FindDeep("DefaultUI").SetActive(!_isView);
+		objUIRoot_.FindDeep("DefaultUI", true).SetActive(!_isView);
 	}
 
 	//領土戦情報へ
@@ -1222,7 +1233,7 @@ public class CmpTerritoryScene : CmpBaseScene
 	}
 
 	private void SetVisiableDefaultUI(bool _visiable){
-		objUIRoot_.FindDeep("DefaultUI").SetActive(_visiable);
+		objUIRoot_.FindDeep("DefaultUI", true).SetActive(_visiable);
 	}
 
 	private void SetVisiableBlankUI(bool _visiable)
@@ -1230,12 +1241,12 @@ public class CmpTerritoryScene : CmpBaseScene
 		if(_visiable == false){
 			PlaySceneBGM(1.0f);
 		}
-		objUIRoot_.FindDeep("BlankUI").SetActive(_visiable);
+		objUIRoot_.FindDeep("BlankUI", true).SetActive(_visiable);
 	}
 
 	private void SetVisiableEffectUI(bool _visiable)
 	{
-		objUIRoot_.FindDeep("EffectUI").SetActive(_visiable);
+		objUIRoot_.FindDeep("EffectUI", true).SetActive(_visiable);
 	}
 
 	// 通知終了のリクエスト

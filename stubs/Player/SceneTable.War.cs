@@ -1,0 +1,109 @@
+// Stand-in for the territory war's scene files (TerritoryScene, WarInfoScene, WarScene): what their code looks up that
+// the files would hold — objects found by name, the parts of windows and lists, array lengths, the world's camera
+// and touch manager, the positions of the war's unit and field stands.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Player
+{
+	public static partial class SceneTable
+	{
+		static void ScenesWar(Dictionary<string, Action> _scenes)
+		{
+			_scenes["TerritoryScene"] = TerritoryScene;
+		}
+
+		#region TerritoryScene
+
+		/// <summary>
+		/// TerritoryScene: the map (background and the fields, sprites of the world read by the touch manager), the sign-boards,
+		/// the food and gold bars, the simple ranking, the footer, the attack window and the notices; its UI is split
+		/// into DefaultUI, BlankUI and EffectUI (found by name).
+		/// </summary>
+		static void TerritoryScene()
+		{
+			WarWorld();
+			Scene<CmpTerritoryScene>("TerritoryScene", scene =>
+			{
+				GameObject root = scene.transform.parent.gameObject;
+				scene.objUIRoot_ = root;
+				GameObject defaultUi = WarObject(root, "DefaultUI");
+				WarObject(root, "BlankUI");
+				WarObject(root, "EffectUI");
+				scene.cmpBarFood_ = WarStatusBar(defaultUi, "Food");
+				scene.cmpBarGold_ = WarStatusBar(defaultUi, "Gold");
+				scene.cmpWarInfo_ = Child<CmpTerritorySignbordWarInfo>(defaultUi, "WarInfo");
+				scene.cmpWarPhase_ = Child<CmpTerritorySignbordWarPhase>(defaultUi, "WarPhase");
+				scene.cmpWarPhaseRanking_ = Child<CmpTerritorySignbordPhaseRanking>(defaultUi, "PhaseRanking");
+				scene.cmpWarPhasePoints_ = Child<CmpTerritorySignbordPhasePoints>(defaultUi, "PhasePoints");
+				scene.cmpSimpleRanking_ = Child<CmpSimpleRanking>(defaultUi, "SimpleRanking");
+				scene.cmpFooterMenu_ = Child<CmpFooterMenu>(defaultUi, "Footer");
+				scene.cmpTerriroryAttackWindow_ = WarAttackWindow(root);
+				scene.noticeManager_ = Child<CmpWarNoticeManager>(root, "NoticeManager");
+				scene.objTeritoryFieldParent_ = new GameObject("TerritoryFields");
+				scene.cmpBackground_ = new GameObject("Background").AddComponent<CmpTerritoryBackGround>();
+			});
+		}
+
+		/// <summary>
+		/// The attack window (closed): the opponent, the rewards (food, gold, material panels, each an icon and a value),
+		/// the cost, and its attack button, found by name (btn_window_attack).
+		/// </summary>
+		static CmpTerritoryAttackWindow WarAttackWindow(GameObject _root)
+		{
+			CmpTerritoryAttackWindow window = Child<CmpTerritoryAttackWindow>(_root, "AttackWindow");
+			GameObject button = WarObject(window.gameObject, "btn_window_attack");
+			button.AddComponent<UISprite>();
+			window.buttonAttack_ = button.AddComponent<UIButton>();
+			CmpWindowAwardInfo award = Child<CmpWindowAwardInfo>(window.gameObject, "AwardInfo");
+			string[] kinds = { "Food", "Gold", "Material" };
+			for (int i = 0; i < kinds.Length; i++)
+			{
+				CmpWindowAwardPanel panel = Child<CmpWindowAwardPanel>(award.gameObject, kinds[i]);
+				Child<UISprite>(panel.gameObject, "icon");
+				Child<UILabel>(panel.gameObject, "label_award_value");
+				award.cmpWindowAwardPanelList[i] = panel;
+			}
+			window.cmpWindowAwardInfo_ = award;
+			window.gameObject.SetActive(false);
+			return window;
+		}
+
+		/// <summary>A status bar (CmpHomeStatusBar finds its parts by name): its most, its value and its bar.</summary>
+		static CmpHomeStatusBar WarStatusBar(GameObject _parent, string _name)
+		{
+			CmpHomeStatusBar bar = Child<CmpHomeStatusBar>(_parent, _name);
+			Child<UILabel>(bar.gameObject, "label_max");
+			Child<UILabel>(bar.gameObject, "label_now");
+			Child<UISprite>(bar.gameObject, "Bar");
+			return bar;
+		}
+
+		#endregion
+
+		#region helpers
+
+		/// <summary>
+		/// What the war's scenes hold outside their UI: the main camera (an orthographic one looking at the world's sprites)
+		/// and the touch manager that turns the finger's touches on them into the game's touch events.
+		/// </summary>
+		static void WarWorld()
+		{
+			GameObject camera = new GameObject("Main Camera");
+			camera.tag = "MainCamera";
+			camera.transform.position = new Vector3(0f, 0f, -10f);
+			camera.AddComponent<Camera>();
+			new GameObject("TouchManager").AddComponent<CmpTouchManager>();
+		}
+
+		static GameObject WarObject(GameObject _parent, string _name)
+		{
+			GameObject obj = new GameObject(_name);
+			obj.transform.SetParent(_parent.transform, false);
+			return obj;
+		}
+
+		#endregion
+	}
+}
