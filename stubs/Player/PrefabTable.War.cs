@@ -24,6 +24,51 @@ namespace Player
 			_prefabs["Prefabs/Hunting/Parts/NoticeEffect_Win"] = go => go.AddComponent<CmpNoticeWave>().noticeType_ = CmpNoticeWave.NoticeType.Win;
 			_prefabs["Prefabs/War/NoticeEffect_Wave"] = go => go.AddComponent<CmpWarNoticeStart>();
 			_prefabs["Prefabs/War/NoticeEffect_Fever"] = go => go.AddComponent<CmpWarNoticeFever>();
+
+			// the lines of the war information's ranking and reward lists
+			_prefabs["Prefabs/Territory/TerritoryInfo/ScrollItemRanking"] = go => go.AddComponent<CmpTerritoryInfoRankingScrollItem>();
+			_prefabs["Prefabs/Territory/TerritoryInfo/ScrollItemReward"] = go =>
+			{
+				CmpTerritoryInfoRewardScrollItem item = go.AddComponent<CmpTerritoryInfoRewardScrollItem>();
+				WarRewardIcons(go, RewardIcons, out item.iconSprites_, out item.iconUnitSprite_, out item.iconValues_, out item.iconRaritySprites_, out item.iconTypeSprites_, out item.iconTouch_, out item.dragScrollViewList_);
+				item.iconName_ = new string[RewardIcons];
+			};
+			_prefabs["Prefabs/Territory/TerritoryInfo/ScrollItemRewardExpedition"] = go =>
+			{
+				CmpTerritoryInfoRewardScrollItemExpedition item = go.AddComponent<CmpTerritoryInfoRewardScrollItemExpedition>();
+				WarRewardIcons(go, RewardIcons, out item.iconSprites_, out item.iconUnitSprite_, out item.iconValues_, out item.iconRaritySprites_, out item.iconTypeSprites_, out item.iconTouchList_, out item.dragScrollViewList_);
+				item.iconNameList_ = new string[RewardIcons];
+			};
+		}
+
+		/// <summary>The rewards a line of the reward list shows.</summary>
+		const int RewardIcons = 3;
+
+		/// <summary>
+		/// A reward line's icons: frames "IconFrame1"… (touched to name the reward, shown and hidden as a whole), each holding
+		/// the icon, the unit's face, the volume, the rarity and the unit type.
+		/// </summary>
+		static void WarRewardIcons(GameObject _item, int _count, out UISprite[] _icons, out UI2DSprite[] _units, out UILabel[] _values, out UISprite[] _rarities, out UI2DSprite[] _types, out CmpUITouch[] _touches, out UIDragScrollView[] _drags)
+		{
+			_icons = new UISprite[_count];
+			_units = new UI2DSprite[_count];
+			_values = new UILabel[_count];
+			_rarities = new UISprite[_count];
+			_types = new UI2DSprite[_count];
+			_touches = new CmpUITouch[_count];
+			_drags = new UIDragScrollView[_count];
+			for (int i = 0; i < _count; i++)
+			{
+				GameObject frame = new GameObject("IconFrame" + (i + 1));
+				frame.transform.SetParent(_item.transform, false);
+				_touches[i] = frame.AddComponent<CmpUITouch>();
+				_drags[i] = frame.AddComponent<UIDragScrollView>();
+				_icons[i] = SceneTable.Child<UISprite>(frame, "Icon");
+				_units[i] = SceneTable.Child<UI2DSprite>(frame, "Unit");
+				_values[i] = SceneTable.Child<UILabel>(frame, "Value");
+				_rarities[i] = SceneTable.Child<UISprite>(frame, "Rarity");
+				_types[i] = SceneTable.Child<UI2DSprite>(frame, "Type");
+			}
 		}
 	}
 }

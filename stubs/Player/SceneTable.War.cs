@@ -12,6 +12,7 @@ namespace Player
 		static void ScenesWar(Dictionary<string, Action> _scenes)
 		{
 			_scenes["TerritoryScene"] = TerritoryScene;
+			_scenes["WarInfoScene"] = () => Scene<CmpTerritoryInfoScene>("WarInfoScene", WarInfoScene);
 		}
 
 		#region TerritoryScene
@@ -78,6 +79,52 @@ namespace Player
 			Child<UILabel>(bar.gameObject, "label_now");
 			Child<UISprite>(bar.gameObject, "Bar");
 			return bar;
+		}
+
+		#endregion
+
+		#region WarInfoScene
+
+		/// <summary>
+		/// WarInfoScene (CmpTerritoryInfoScene): the main view with its two scroll views (ScrollViewType.ALL and NOT_EVENT_DATE),
+		/// each holding the records, the schedule and the help; the ranking view (its top tabs total and phase, and on its
+		/// list the right tabs points, units sent and combos) and the reward view (a list for each tab: ranking, phase,
+		/// points, bosses).
+		/// </summary>
+		static void WarInfoScene(CmpTerritoryInfoScene _scene)
+		{
+			GameObject root = _scene.transform.parent.gameObject;
+			_scene.objUIRoot_ = root;
+
+			CmpTerritoryInfoMainView info = Child<CmpTerritoryInfoMainView>(root, "InfoView");
+			info.scrollViews = new[]
+			{
+				Child<CmpTerritoryInfoMainScrollView>(info.gameObject, "ScrollViewAll"),
+				Child<CmpTerritoryInfoMainScrollView>(info.gameObject, "ScrollViewNotEventDate"),
+			};
+			_scene.infoView_ = info;
+
+			CmpTerritoryInfoRankingView ranking = Child<CmpTerritoryInfoRankingView>(root, "RankingView");
+			ranking.toggleTop_ = new[] { Child<UIToggle>(ranking.gameObject, "Button_Total"), Child<UIToggle>(ranking.gameObject, "Button_Phase") };
+			CmpTerritoryInfoRankingScroll list = Child<CmpTerritoryInfoRankingScroll>(ranking.gameObject, "RankingScroll");
+			list.toggleRightPanel_ = WarObject(list.gameObject, "ToggleRight");
+			list.toggleRight_ = new[]
+			{
+				Child<UIToggle>(list.toggleRightPanel_, "Button_Point"),
+				Child<UIToggle>(list.toggleRightPanel_, "Button_Throw"),
+				Child<UIToggle>(list.toggleRightPanel_, "Button_Combo"),
+			};
+			ranking.cmpTerritoryInfoRankingScroll_ = list;
+			_scene.rankingView_ = ranking;
+
+			CmpTerritoryInfoRewardView reward = Child<CmpTerritoryInfoRewardView>(root, "RewardView");
+			string[] tabs = { "Ranking", "Phase", "Win", "Expedition" };
+			reward.RewardScrollList_ = new CmpTerritoryInfoRewardScroll[tabs.Length];
+			for (int i = 0; i < tabs.Length; i++)
+			{
+				reward.RewardScrollList_[i] = Child<CmpTerritoryInfoRewardScroll>(reward.gameObject, "RewardScroll" + tabs[i]);
+			}
+			_scene.rewardView_ = reward;
 		}
 
 		#endregion

@@ -98,5 +98,46 @@ namespace Program.Tests
 				Assert.Equal(food + bought - costFood, Game.Server.State.Player.Food);
 			}
 		}
+
+		/// <summary>
+		/// The map's war information board opens WarInfoScene: the war's details, schedule and the player's records; its ranking
+		/// (points, highest first) and its rewards (by rank); back returns to the map.
+		/// </summary>
+		[Fact]
+		public void WarInformationShowsTheRankingAndTheRewards()
+		{
+			using (PlayerSession session = AtTheMap())
+			{
+				session.Run("tap CmpTerritorySignbordWarInfo.OnTapInfo");
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("InfoView/textDescriptionText_:"), 600), session.Run("show"));
+				string info = session.Run("show");
+				Assert.Contains("scene: WarInfoScene", info);
+				Assert.Contains("InfoView/textEventDate_: 期限：2023/11/14～2100/1/1 まで", info);
+				Assert.Contains("ScrollViewAll/scheduleView_/schedule1TimeLabel_: 0時00分～7時59分", info);
+				Assert.Contains("ScrollViewAll/recordView_/nameLabel_: 見習い", info);
+
+				session.Run("tap CmpTerritoryInfoScene.OnClickButtonInfoRanking");
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("ScrollItemRanking_5/userNameLabel_"), 600), session.Run("show"));
+				string ranking = session.Run("show");
+				Assert.Contains("RankingView/infoTitleLabel_: 勝ち点ランキング", ranking);
+				Assert.Contains("ScrollItemRanking_0/userNameLabel_: 豪傑クロウ", ranking);
+				Assert.Contains("ScrollItemRanking_0/infoValueLabel_: 120", ranking);
+				Assert.Contains("ScrollItemRanking_5/infoValueLabel_: 10", ranking);
+
+				session.Run("tap CmpTerritoryInfoScene.OnClickButtonReturn");
+				session.Run("tap CmpTerritoryInfoScene.OnClickButtonInfoReward");
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("ScrollItemReward_2/rankLabel_"), 600), session.Run("show"));
+				string rewards = session.Run("show");
+				Assert.Contains("RewardView/infoTitleLabel_: ランキング報酬", rewards);
+				Assert.Contains("ScrollItemReward_0/rankLabel_: 1位", rewards);
+				Assert.Contains("ScrollItemReward_0/IconFrame1/Value: x50", rewards);
+				Assert.Contains("ScrollItemReward_2/rankLabel_: 4位～\\n10位", rewards);
+
+				session.Run("tap CmpTerritoryInfoScene.OnClickButtonReturn");
+				session.Run("tap CmpTerritoryInfoScene.OnClickButtonReturn");
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("WarInfo/labelTitle_:"), 1200), session.Run("show"));
+				Assert.Contains("scene: TerritoryScene", session.Run("show"));
+			}
+		}
 	}
 }
