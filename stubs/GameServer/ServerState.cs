@@ -21,6 +21,10 @@ namespace GameServer
 		public JsonArray Notices { get; set; }
 		/// <summary>system/resources: resource_list (asset bundle lists).</summary>
 		public JsonArray Resources { get; set; }
+		/// <summary>gacha/list: the gashapons as API.GashaponData reads them, each with the pool it draws from ({unit_id, rate}).</summary>
+		public JsonArray Gachas { get; set; }
+		/// <summary>purchase/list: the products (spirit stones) as API.PurchaseData reads them.</summary>
+		public JsonArray Products { get; set; }
 		/// <summary>What signup/exec gives a new player (id and password are set then).</summary>
 		public PlayerState NewPlayer { get; set; }
 		/// <summary>The player the server knows from the start.</summary>
@@ -82,6 +86,12 @@ namespace GameServer
 		public List<OwnFitment> Fitments { get; set; } = new List<OwnFitment>();
 		public List<Present> Presents { get; set; } = new List<Present>();
 		public List<MissionStatus> Missions { get; set; } = new List<MissionStatus>();
+		/// <summary>unit/history: the unit ids (master) the player has owned.</summary>
+		public List<int> UnitHistory { get; set; } = new List<int>();
+		/// <summary>The store order ids whose purchase/exec granted stones (a receipt grants once).</summary>
+		public List<string> PurchaseOrders { get; set; } = new List<string>();
+		/// <summary>The base's facilities (facility/status), one per built or building type.</summary>
+		public List<OwnFacility> Facilities { get; set; } = new List<OwnFacility>();
 
 		/// <summary>The reply of the hunt being played (with its current_status), answered again by hunt/play/recovery; null when none.</summary>
 		public JsonObject Hunt { get; set; }
@@ -102,6 +112,10 @@ namespace GameServer
 		public int Color { get; set; }
 		public int FitmentId { get; set; }
 		public int Lock { get; set; }
+		/// <summary>log.count_hunting: hunts taken part in (an evolution condition).</summary>
+		public int CountHunting { get; set; }
+		/// <summary>log.material_power_map: material power id → power fed to the unit (an evolution condition).</summary>
+		public Dictionary<int, int> MaterialPowerMap { get; set; } = new Dictionary<int, int>();
 	}
 
 	/// <summary>A party (API.DeckData): 9 cells of {type (0 empty, 1 player, 2 unit, 3 friend), id (own unit id)}.</summary>
@@ -138,6 +152,21 @@ namespace GameServer
 		public int Id { get; set; }
 		public int Num { get; set; }
 		public int Flag { get; set; }
+		/// <summary>How many were ever sold to the smithy (opens its recipes).</summary>
+		public int SellVolume { get; set; }
+		/// <summary>How many the smithy keeps from what was sold (spent by equip/make).</summary>
+		public int StockVolume { get; set; }
+	}
+
+	/// <summary>A facility of the base (facility_list type 1 home … 10 guild).</summary>
+	public sealed class OwnFacility
+	{
+		public int Type { get; set; }
+		public int Level { get; set; }
+		/// <summary>Unix seconds its building or level-up ends; 0 when none is under way.</summary>
+		public long BuildEnd { get; set; }
+		/// <summary>Unix seconds its production (farm, hot spring, training) started.</summary>
+		public long ProductionStart { get; set; }
 	}
 
 	/// <summary>Owned equipment (API.FitmentData, web form).</summary>

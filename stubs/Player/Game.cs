@@ -52,6 +52,7 @@ namespace Player
 			EnginePlayer.PrefabTable = PrefabTable.Get;
 			EnginePlayer.SpriteSheets = SpriteSheetTable.Get;
 			EnginePlayer.Wiring = SceneTable.Parts;
+			EnginePlayer.Unwired = SceneTable.LeftEmpty;
 			Application.LoadLevel("BootScene");
 			EnginePlayer.Frame();
 		}
