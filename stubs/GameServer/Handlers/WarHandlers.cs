@@ -1,5 +1,5 @@
-// Stands in for the game's server: the territory war (war/status, war/ranking, war/myTitle, war/battle/start|end|withdraw)
-// and food bought with spirit stones (buy/food, the food-lack window).
+// Stands in for the game's server: the territory war (war/status, war/ranking, war/myTitle, war/battle/start|end|withdraw).
+// (The food and gold the lack windows buy with spirit stones, buy/food and buy/gold, are GachaHandlers'.)
 // The war of the world is seed.json "war" (Seed.War); the player's part in it (rivals matched on the fields, fields taken,
 // points, records, the battle being played) is PlayerState.War. Costs and rewards are the client's own formulas
 // (WarData.GetAttackCost / GetRewardValue) with the master's game parameters (game_param_list).
@@ -23,11 +23,6 @@ namespace GameServer
 		private const int RankTypeThrow = 1;
 		private const int RankTypeCombo = 2;
 		private const int RankCategoryTotal = 0;
-
-		/// <summary>ERR_USER_NOT_ENOUGH_SSTONE.</summary>
-		private const int NotEnoughSstone = 6002;
-		/// <summary>ERR_UNIT_NOT_ENOUGH_MONEY (too little gold for the battle).</summary>
-		private const int NotEnoughMoney = 7013;
 
 		/// <summary>API.PresentData.FromType of a boss's reward (SINRYAKU) and of a points reward (GUERRILLA_TOTAL); presents keep 30 days.</summary>
 		private const int PresentFromBoss = 4;
@@ -63,7 +58,6 @@ namespace GameServer
 			_server.Add("war/battle/start", BattleStart);
 			_server.Add("war/battle/end", BattleEnd);
 			_server.Add("war/battle/withdraw", BattleWithdraw);
-			_server.Add("buy/food", BuyFood);
 		}
 
 		#region war/status
@@ -448,7 +442,7 @@ namespace GameServer
 			}
 			if (player.Money < gold)
 			{
-				throw new ServerError(NotEnoughMoney, "ゴルドが足りません。");
+				throw new ServerError(ErrorCode.UnitNotEnoughMoney, "ゴルドが足りません。");
 			}
 			player.Food -= food;
 			player.Money -= gold;
@@ -562,31 +556,6 @@ namespace GameServer
 				player.War.BattleRivalId = null;
 			}
 			return null;
-		}
-
-		#endregion
-
-		#region buy/food
-
-		/// <summary>{sstone_count} → {food, sstone_free, sstone_paid}: each stone (free ones first) buys service_setting.buy_food_per_sstone food, up to the player's most.</summary>
-		private static JsonObject BuyFood(Request _req)
-		{
-			PlayerState player = _req.Player;
-			int count = _req.Int("sstone_count");
-			if (count <= 0)
-			{
-				throw new ServerError(ErrorCode.ServiceInvalidParameter, "精霊石の数が正しくありません。");
-			}
-			if (player.Sstone < count)
-			{
-				throw new ServerError(NotEnoughSstone, "精霊石が足りません。");
-			}
-			int perStone = (int?)_req.State.Seed.Masters["service_setting"]?["buy_food_per_sstone"] ?? 0;
-			int free = Math.Min(player.SstoneFree, count);
-			player.SstoneFree -= free;
-			player.SstonePaid -= count - free;
-			player.Food = Math.Min(player.Food + perStone * count, player.FoodMax);
-			return new JsonObject { ["food"] = player.Food, ["sstone_free"] = player.SstoneFree, ["sstone_paid"] = player.SstonePaid };
 		}
 
 		#endregion
