@@ -82,13 +82,14 @@ namespace Program.Tests
 				Assert.Equal(GameServer.PlayStatus.None, Game.Server.State.Player.PlayStatus);
 
 				int stones = Game.Server.State.Player.Sstone;
-				int bought = Number(lack, "FoodLackWindow(Clone)/labelBuyButton_");
+				int stonesToPay = Number(lack, "FoodLackWindow(Clone)/labelCostStoneNum_");
+				int bought = stonesToPay * int.Parse(Regex.Match(lack, @"精霊石1つを(\d+)食糧に変換").Groups[1].Value);
 				session.Run("tap CmpUIFoodLackWindow.OnClickBuyButton");
 				session.Run("frames 60");
 				string done = session.Run("show");
 				Assert.Contains("食糧への変換完了", done);
 				Assert.Equal(food + bought, Number(done, "DefaultUI/Food/label_now"));
-				Assert.Equal(stones - Number(lack, "FoodLackWindow(Clone)/labelCostStoneNum_"), Game.Server.State.Player.Sstone);
+				Assert.Equal(stones - stonesToPay, Game.Server.State.Player.Sstone);
 
 				session.Run("tap CmpUIDialog.OnPositiveButton");
 				session.Run("touch TerritoryFields/TerritoryField(Clone)#2");
