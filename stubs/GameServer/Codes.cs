@@ -14,12 +14,16 @@ namespace GameServer
 		public const int UserDataNotFound = 3001;
 		/// <summary>Picked here: recovery, end or withdraw of a hunt when none is being played.</summary>
 		public const int HuntNotPlaying = 5002;
+		/// <summary>Not enough gold (money): CmpAbilityLearningWindow opens the gold-lack window on it, the fusion scene says the cost is short.</summary>
+		public const int GoldShortage = 7013;
 		/// <summary>ERR_SERVCE_INVALID_PARAMETER: unknown hand-over code or wrong hand-over password, bad user/basic/set.</summary>
 		public const int ServiceInvalidParameter = 18011;
 		/// <summary>ERR_SIGNUPLOGIN_INVALID_REQUEST: wrong password or hash at sign-up or login.</summary>
 		public const int SignupLoginInvalidRequest = 20001;
 		/// <summary>ERR_SIGNUPLOGIN_DONE_TAKEOVER = ERROR_CODE.TAKEOVER_LOGIN_ALREADY_FINISHED.</summary>
 		public const int TakeoverLoginAlreadyFinished = 20002;
+		/// <summary>Not enough food: the fusion scene's other cost code (CmpAbilityFusionSceneMain._FusionAbility checks 7013 or 22017).</summary>
+		public const int FoodShortage = 22017;
 		/// <summary>Picked here (war codes are 22xxx): ERROR_CODE.NO_WAR_IS_PLAYING, war withdraw when no war battle is on.</summary>
 		public const int NoWarIsPlaying = 22001;
 	}

@@ -80,6 +80,8 @@ namespace GameServer
 		public List<OwnFitment> Fitments { get; set; } = new List<OwnFitment>();
 		public List<Present> Presents { get; set; } = new List<Present>();
 		public List<MissionStatus> Missions { get; set; } = new List<MissionStatus>();
+		/// <summary>Material power by power type (material_power_type_list id), raised by ability/mpower/convert.</summary>
+		public List<MaterialPower> MaterialPowers { get; set; } = new List<MaterialPower>();
 
 		/// <summary>The reply of the hunt being played (with its current_status), answered again by hunt/play/recovery; null when none.</summary>
 		public JsonObject Hunt { get; set; }
@@ -145,6 +147,13 @@ namespace GameServer
 		public int Open { get; set; }
 		public int EatFlg { get; set; }
 		public int MakeFlag { get; set; }
+	}
+
+	/// <summary>The player's material power of one type (material_power_list: id, num).</summary>
+	public sealed class MaterialPower
+	{
+		public int Id { get; set; }
+		public int Num { get; set; }
 	}
 
 	/// <summary>A present in the box (API.PresentData).</summary>

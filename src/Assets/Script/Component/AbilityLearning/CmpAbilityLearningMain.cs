@@ -129,7 +129,7 @@ public class CmpAbilityLearningSceneMain : MonoBehaviour
 				// 成功
 				if (_res.isSuccess() == true)
 				{
-					AllInOneMaterialData[] allData = AllInOneMaterialData.Parse(_res.ReadMaterials());
+					AllInOneMaterialData[] allData = AllInOneMaterialData.Parse(_res.ReadMaterials(true));
 
 					System.Collections.ArrayList array = new System.Collections.ArrayList();
 

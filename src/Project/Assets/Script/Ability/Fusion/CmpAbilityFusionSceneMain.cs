@@ -111,7 +111,7 @@ public class CmpAbilityFusionSceneMain : CmpBaseScene, Dialog.DialogCallbackList
 			if (_res.isSuccess())
 			{
 				res = true;
-				myAbilityData_ = AllInOnePartyAbilityData.Parse(_res.ReadAbilities());
+				myAbilityData_ = AllInOnePartyAbilityData.Parse(_res.ReadAbilities(true));
 			}
 			else{
 
