@@ -11,15 +11,15 @@ namespace Player
 		{
 			// the power info window opened from a material power row (CmpMaterialPowerItem.TapInfoButton)
 			_prefabs["Prefabs/AbilityCustom/MaterialPowerInfoWindow"] = go => go.AddComponent<CmpMaterialPowerInfoWindow>();
-			// an ability of the fusion lists: a frame sprite, its collider and the touch it takes (press, then release)
+			// an ability of the fusion lists: a frame sprite, its collider and its event trigger (press, release)
 			_prefabs["Prefabs/AbilityCustom/FusionAbilityItem"] = go =>
 			{
 				CmpAbilityFusionItem item = go.AddComponent<CmpAbilityFusionItem>();
 				item.backSprite_ = go.AddComponent<UISprite>();
 				go.AddComponent<BoxCollider>();
 				UIEventTrigger trigger = go.AddComponent<UIEventTrigger>();
-				trigger.onClick.Add(new EventDelegate(item, "OnTouchDown"));
-				trigger.onClick.Add(new EventDelegate(item, "OnTouchUp"));
+				trigger.onPress.Add(new EventDelegate(item, "OnTouchDown"));
+				trigger.onRelease.Add(new EventDelegate(item, "OnTouchUp"));
 			};
 		}
 	}

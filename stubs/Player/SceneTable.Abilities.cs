@@ -42,7 +42,7 @@ namespace Player
 			UIScrollView scroll = Child<UIScrollView>(root, "MaterialScrollView");
 			Child<UIGrid>(scroll.gameObject, "Grid");
 			Child<UIDragScrollView>(scroll.gameObject, "draggable");
-			CmpHomeStatusBar gold = StatusBar(root, "Gold");
+			CmpHomeStatusBar gold = AbilityStatusBar(root, "Gold");
 			GameObject none = Child<UILabel>(root, "NoneLabel").gameObject;
 			none.GetComponent<UILabel>().text = _fitment ? "消費できる魔装がありません" : "消費できる素材がありません";
 			none.SetActive(false);
@@ -51,14 +51,14 @@ namespace Player
 			GameObject notTouch = Child<UIPanel>(root, "NotTouchPanel").gameObject;
 			notTouch.SetActive(false);
 
-			GameObject script = ScriptObject();
+			GameObject script = AbilityScript();
 			CmpAbilityLearningBaseSceneMain main = script.AddComponent<CmpAbilityLearningBaseSceneMain>();
 			MonoBehaviour logic = _fitment ? (MonoBehaviour)script.AddComponent<CmpAbilityLearningFitmentSceneMain>() : script.AddComponent<CmpAbilityLearningSceneMain>();
 			GameObject buttons = new GameObject("Button");
 			buttons.transform.SetParent(Child<UIWidget>(root, "AbilityLearningPanel").transform, false);
-			Button(buttons, "GoUnitStrengthenButton", logic, "TapSelectEnd");
-			Button(buttons, "ChangeButton", logic, "TapChangeButton");
-			Button(buttons, "BackButton", logic, "TapBackButton");
+			AbilityButton(buttons, "GoUnitStrengthenButton", logic, "TapSelectEnd");
+			AbilityButton(buttons, "ChangeButton", logic, "TapChangeButton");
+			AbilityButton(buttons, "BackButton", logic, "TapBackButton");
 			main.cmpGoldBar_ = gold;
 			main.objScrollView_ = scroll.gameObject;
 			main.objNull_ = none;
@@ -67,7 +67,7 @@ namespace Player
 			if (_fitment)
 			{
 				script.AddComponent<CmpAbilityLearningFitmentTap>();
-				main.preItem_ = EnginePlayer.MakePrefab("AbilityLearningFitmentItem", go => Tappable(go.AddComponent<CmpAbilityLearningFitmentItem>(), "OnTouchDown", "OnTouchUp"));
+				main.preItem_ = EnginePlayer.MakePrefab("AbilityLearningFitmentItem", go => AbilityTappable(go.AddComponent<CmpAbilityLearningFitmentItem>(), "OnTouchDown", "OnTouchUp"));
 			}
 			else
 			{
@@ -77,7 +77,7 @@ namespace Player
 				{
 					// its frame sprite shows the selection (CmpAbilityLearningSceneMain.SetSelectMaterial)
 					go.AddComponent<UISprite>();
-					Tappable(go.AddComponent<CmpMaterialItem>(), "OnTouchDown", "OnTouchUp");
+					AbilityTappable(go.AddComponent<CmpMaterialItem>(), "OnTouchDown", "OnTouchUp");
 				});
 			}
 		}
@@ -94,15 +94,15 @@ namespace Player
 			list.transform.SetParent(root.transform, false);
 			UIScrollView scroll = Child<UIScrollView>(list, "Scroll View");
 			Child<UIGrid>(scroll.gameObject, "Grid");
-			CmpHomeStatusBar gold = StatusBar(root, "Gold");
-			CmpHomeStatusBar food = StatusBar(root, "Food");
+			CmpHomeStatusBar gold = AbilityStatusBar(root, "Gold");
+			CmpHomeStatusBar food = AbilityStatusBar(root, "Food");
 			GameObject none = Child<UILabel>(root, "NoneLabel").gameObject;
 			none.GetComponent<UILabel>().text = "合成できるアビリティがありません";
 			none.SetActive(false);
 			CmpAbilityFusionResultWindow result = Child<CmpAbilityFusionResultWindow>(root, "FusionResultWindow");
 			result.gameObject.SetActive(false);
 
-			CmpAbilityFusionSceneMain main = ScriptObject().AddComponent<CmpAbilityFusionSceneMain>();
+			CmpAbilityFusionSceneMain main = AbilityScript().AddComponent<CmpAbilityFusionSceneMain>();
 			main.scrollView_ = scroll;
 			main.cmpGoldBar_ = gold;
 			main.cmpFoodBar_ = food;
@@ -118,7 +118,7 @@ namespace Player
 		/// <summary>
 		/// The consume window: under its frame the power list ("PowerScrollView/Scroll View/Grid"), the close and
 		/// "no" buttons, the consume button (sprite, collider, button and its "Label"), the plus and minus buttons
-		/// (TapButton tells them apart by the names "Plus" and "Minus"; a tap is a press and a release), the
+		/// (TapButton, on press, tells them apart by the names "Plus" and "Minus"; ReleaseButton on release), the
 		/// power item template and the learning result window.
 		/// </summary>
 		static void PartsAbilityLearningWindow(Component _cmp)
@@ -132,18 +132,20 @@ namespace Player
 			GameObject frame = window.windowUISprite_.gameObject;
 			UIScrollView powers = Child<UIScrollView>(Child<UIWidget>(frame, "PowerScrollView").gameObject, "Scroll View");
 			Child<UIGrid>(powers.gameObject, "Grid");
-			Button(frame, "CloseButton", window, "TapNoButton");
-			Button(frame, "NegativeButton", window, "TapNoButton");
-			window.sprite_learningButton_ = Button(frame, "LearningButton", window, "TapYesButton").GetComponent<UISprite>();
+			AbilityButton(frame, "CloseButton", window, "TapNoButton");
+			AbilityButton(frame, "NegativeButton", window, "TapNoButton");
+			window.sprite_learningButton_ = AbilityButton(frame, "LearningButton", window, "TapYesButton").GetComponent<UISprite>();
 			Child<UILabel>(window.sprite_learningButton_.gameObject, "Label");
-			window.plus_ = Button(frame, "Plus", null, null).gameObject;
-			window.minus_ = Button(frame, "Minus", null, null).gameObject;
+			window.plus_ = AbilityButton(frame, "Plus", null, null).gameObject;
+			window.minus_ = AbilityButton(frame, "Minus", null, null).gameObject;
 			foreach (GameObject pm in new[] { window.plus_, window.minus_ })
 			{
+				// pressed: counts one (and goes on counting while held); released: stops
+				UIEventTrigger trigger = pm.AddComponent<UIEventTrigger>();
 				EventDelegate press = new EventDelegate(window, "TapButton");
 				press.parameters[0].obj = pm;
-				pm.GetComponent<UIButton>().onClick.Add(press);
-				pm.GetComponent<UIButton>().onClick.Add(new EventDelegate(window, "ReleaseButton"));
+				trigger.onPress.Add(press);
+				trigger.onRelease.Add(new EventDelegate(window, "ReleaseButton"));
 			}
 			window.preMyMaterialItem_ = EnginePlayer.MakePrefab("MaterialPowerItem", go => go.AddComponent<CmpMaterialPowerItem>());
 			window.objResultWindow_ = Child<CmpAbilityLearningResultWindow>(window.gameObject, "ResultWindow");
@@ -161,7 +163,7 @@ namespace Player
 			Child<UILabel>(item.gameObject, "Name");
 			item.sp_barRed_ = Child<UISprite>(item.gameObject, "BarRed");
 			item.sp_barBlue_ = Child<UISprite>(item.gameObject, "BarBlue");
-			item.collider_infoButton_ = Button(item.gameObject, "InfoButton", item, "TapInfoButton").GetComponent<BoxCollider>();
+			item.collider_infoButton_ = AbilityButton(item.gameObject, "InfoButton", item, "TapInfoButton").GetComponent<BoxCollider>();
 		}
 
 		/// <summary>The learning result: its gauge is a template (instantiated when it opens) with its top and bottom halves.</summary>
@@ -206,12 +208,12 @@ namespace Player
 			PartsWindow(window);
 			GameObject frame = window.windowUISprite_.gameObject;
 			Child<CmpAbilityFusionItem>(Child<UIWidget>(frame, "TopFrame").gameObject, "FusionAbilityItem");
-			FusionCostAndList(frame);
+			AbilityFusionCostAndList(frame);
 			Child<UILabel>(frame, "Error");
-			UIButton fusion = Button(frame, "FusionButton", window, "TapFusion");
+			UIButton fusion = AbilityButton(frame, "FusionButton", window, "TapFusion");
 			window.sprite_Button_ = fusion.GetComponent<UISprite>();
 			window.collider_Button_ = fusion.GetComponent<BoxCollider>();
-			Button(frame, "CloseButton", window, "TapClose");
+			AbilityButton(frame, "CloseButton", window, "TapClose");
 		}
 
 		/// <summary>The fusion confirmation: costs, the ingredient list, the fusion and close buttons.</summary>
@@ -224,9 +226,9 @@ namespace Player
 			}
 			PartsWindow(window);
 			GameObject frame = window.windowUISprite_.gameObject;
-			FusionCostAndList(frame);
-			Button(frame, "FusionButton", window, "TapFusion");
-			Button(frame, "CloseButton", window, "TapClose");
+			AbilityFusionCostAndList(frame);
+			AbilityButton(frame, "FusionButton", window, "TapFusion");
+			AbilityButton(frame, "CloseButton", window, "TapClose");
 		}
 
 		/// <summary>The fusion result: the made ability, the list of what went into it (rows "Att", "Att/Icon", "Name", "Plus") and the close button.</summary>
@@ -247,7 +249,7 @@ namespace Player
 				Child<UILabel>(go, "Name");
 				Child<UISprite>(go, "Plus");
 			});
-			Button(frame, "CloseButton", window, "TapCloseResultWindow");
+			AbilityButton(frame, "CloseButton", window, "TapCloseResultWindow");
 		}
 
 		/// <summary>
@@ -275,7 +277,7 @@ namespace Player
 				UIScrollView scroll = Child<UIScrollView>(Child<UIWidget>(frame, list).gameObject, "Scroll View");
 				Child<UIGrid>(scroll.gameObject, "Grid");
 			}
-			window.preMaterialPowerItem_ = EnginePlayer.MakePrefab("MaterialItem", go => Tappable(go.AddComponent<CmpMaterialItem>(), "OnTouchDown", "OnTouchUp"));
+			window.preMaterialPowerItem_ = EnginePlayer.MakePrefab("MaterialItem", go => AbilityTappable(go.AddComponent<CmpMaterialItem>(), "OnTouchDown", "OnTouchUp"));
 			window.preAbilityStateItem_ = EnginePlayer.MakePrefab("AbilityStateItem", go =>
 			{
 				Child<UI2DSprite>(Child<UISprite>(go, "IconBack").gameObject, "Icon");
@@ -287,7 +289,7 @@ namespace Player
 				Child<UISprite>(state, "Bar");
 				go.AddComponent<CmpAbilityStateItem>();
 			});
-			Button(frame, "CloseButton", window, "TapClose");
+			AbilityButton(frame, "CloseButton", window, "TapClose");
 		}
 
 		/// <summary>A gold or food bar as CmpHomeStatusBar reads it: "label_now", "label_max" and its "Bar".</summary>
@@ -317,7 +319,7 @@ namespace Player
 		}
 
 		/// <summary>"RootObject/Script": where the scene's main scripts are found by path.</summary>
-		static GameObject ScriptObject()
+		static GameObject AbilityScript()
 		{
 			GameObject rootObject = new GameObject("RootObject");
 			GameObject script = new GameObject("Script");
@@ -325,13 +327,13 @@ namespace Player
 			return script;
 		}
 
-		static CmpHomeStatusBar StatusBar(GameObject _parent, string _name)
+		static CmpHomeStatusBar AbilityStatusBar(GameObject _parent, string _name)
 		{
 			return Child<CmpHomeStatusBar>(_parent, _name);
 		}
 
 		/// <summary>A button (sprite, collider, UIButton) whose click calls the target's method.</summary>
-		static UIButton Button(GameObject _parent, string _name, MonoBehaviour _target, string _method)
+		static UIButton AbilityButton(GameObject _parent, string _name, MonoBehaviour _target, string _method)
 		{
 			GameObject obj = Child<UISprite>(_parent, _name).gameObject;
 			obj.AddComponent<BoxCollider>();
@@ -343,20 +345,20 @@ namespace Player
 			return button;
 		}
 
-		/// <summary>An item touched as NGUI's event trigger sends it: a tap is the press handler, then the release handler.</summary>
-		static void Tappable(MonoBehaviour _item, string _press, string _release)
+		/// <summary>An item whose event trigger hands its touches to it: the press handler, the release handler.</summary>
+		static void AbilityTappable(MonoBehaviour _item, string _press, string _release)
 		{
 			if (_item.GetComponent<BoxCollider>() == null)
 			{
 				_item.gameObject.AddComponent<BoxCollider>();
 			}
 			UIEventTrigger trigger = _item.gameObject.AddComponent<UIEventTrigger>();
-			trigger.onClick.Add(new EventDelegate(_item, _press));
-			trigger.onClick.Add(new EventDelegate(_item, _release));
+			trigger.onPress.Add(new EventDelegate(_item, _press));
+			trigger.onRelease.Add(new EventDelegate(_item, _release));
 		}
 
 		/// <summary>"Cost/GoldValue", "Cost/FoodValue" and "AbilityScrollBView/Scroll View/Grid" under a fusion window's frame.</summary>
-		static void FusionCostAndList(GameObject _frame)
+		static void AbilityFusionCostAndList(GameObject _frame)
 		{
 			GameObject cost = Child<UIWidget>(_frame, "Cost").gameObject;
 			Child<UILabel>(cost, "GoldValue");

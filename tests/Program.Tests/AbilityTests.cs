@@ -229,6 +229,9 @@ namespace Program.Tests
 		{
 			CmpAbilityFusionItem item = EnginePlayer.AllObjects().Select(o => o.GetComponent<CmpAbilityFusionItem>())
 				.First(i => i != null && i.transform.parent.name == "Grid" && i.label_name_.text == _name);
+			// a touch pressed and released in place, as the tap command gives one (the list's items share one path)
+			item.gameObject.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			item.gameObject.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 			item.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			Assert.True(_session.RunUntil(() => Commands.FindByPath(UseWindow) != null, 600));
 			_session.Run("frames 30");

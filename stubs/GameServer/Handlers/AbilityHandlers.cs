@@ -1,6 +1,7 @@
-// Stands in for the game's server: abilities and what they are learned from — the player's materials and equipment
-// (material/list, equip/list), material power (ability/mpower/list, ability/mpower/convert), owned abilities
-// (ability/list, ability/protect), fusion (ability/mix) and spirit stones changed into gold (buy/gold).
+// Stands in for the game's server: abilities and how they are learned — material power raised with materials and
+// equipment (ability/mpower/list, ability/mpower/convert), owned abilities (ability/list, ability/protect) and
+// fusion (ability/mix). The materials and equipment themselves are listed by material/list and equip/list
+// (SmithyHandlers), the gold-lack window's buy/gold by GachaHandlers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,36 +20,11 @@ namespace GameServer
 
 		public static void Register(GameServer _server)
 		{
-			_server.Add("material/list", MaterialList);
-			_server.Add("equip/list", EquipList);
 			_server.Add("ability/list", AbilityList);
 			_server.Add("ability/protect", Protect);
 			_server.Add("ability/mpower/list", MaterialPowerList);
 			_server.Add("ability/mpower/convert", Convert);
 			_server.Add("ability/mix", Mix);
-			_server.Add("buy/gold", BuyGold);
-		}
-
-		/// <summary>{materials: [{id, num, flag}]} (API.MaterialData, web form).</summary>
-		private static JsonObject MaterialList(Request _req)
-		{
-			JsonArray list = new JsonArray();
-			foreach (OwnMaterial m in _req.Player.Materials)
-			{
-				list.Add(new JsonObject { ["id"] = m.Id, ["num"] = m.Num, ["flag"] = m.Flag });
-			}
-			return new JsonObject { ["materials"] = list };
-		}
-
-		/// <summary>{fitments: [{id, num, flag, open, eat_flg, make_flag}]} (API.FitmentData, web form).</summary>
-		private static JsonObject EquipList(Request _req)
-		{
-			JsonArray list = new JsonArray();
-			foreach (OwnFitment f in _req.Player.Fitments)
-			{
-				list.Add(new JsonObject { ["id"] = f.Id, ["num"] = f.Num, ["flag"] = f.Flag, ["open"] = f.Open, ["eat_flg"] = f.EatFlg, ["make_flag"] = f.MakeFlag });
-			}
-			return new JsonObject { ["fitments"] = list };
 		}
 
 		/// <summary>{abilities: [{id, lost, protect}]} (API.AbilityData, web form).</summary>
@@ -121,7 +97,7 @@ namespace GameServer
 			int cost = num * ((int?)master["price"] ?? 0) * (int)Rate(_req.State, AcquisitionCostParam);
 			if (player.Money < cost)
 			{
-				throw new ServerError(ErrorCode.GoldShortage, "ゴルドが足りません。");
+				throw new ServerError(ErrorCode.NotEnoughMoney, "ゴルドが足りません。");
 			}
 			player.Money -= cost;
 			take(num);
@@ -195,11 +171,11 @@ namespace GameServer
 			int costFood = (int?)master["mix_cost_food"] ?? costMoney;
 			if (player.Money < costMoney)
 			{
-				throw new ServerError(ErrorCode.GoldShortage, "ゴルドが足りません。");
+				throw new ServerError(ErrorCode.NotEnoughMoney, "ゴルドが足りません。");
 			}
 			if (player.Food < costFood)
 			{
-				throw new ServerError(ErrorCode.FoodShortage, "食料が足りません。");
+				throw new ServerError(ErrorCode.WarCostShortage, "食料が足りません。");
 			}
 			player.Money -= costMoney;
 			player.Food -= costFood;
@@ -217,31 +193,6 @@ namespace GameServer
 				made.Lost = 0;
 			}
 			return new JsonObject { ["cost_money"] = costMoney, ["cost_food"] = costFood };
-		}
-
-		/// <summary>
-		/// Connector.BuyGold: {sstone_count}: each spirit stone (free ones first) becomes service_setting's
-		/// buy_gold_per_sstone gold, up to the player's money_max. {money, sstone_free, sstone_paid}.
-		/// </summary>
-		private static JsonObject BuyGold(Request _req)
-		{
-			PlayerState player = _req.Player;
-			int count = _req.Int("sstone_count");
-			if (count <= 0 || player.Sstone < count)
-			{
-				throw new ServerError(ErrorCode.ServiceInvalidParameter, "精霊石が足りません。");
-			}
-			int free = Math.Min(count, player.SstoneFree);
-			player.SstoneFree -= free;
-			player.SstonePaid -= count - free;
-			int perStone = (int?)_req.State.Seed.Masters["service_setting"]?["buy_gold_per_sstone"] ?? 0;
-			player.Money = Math.Min(player.MoneyMax, player.Money + count * perStone);
-			return new JsonObject
-			{
-				["money"] = player.Money,
-				["sstone_free"] = player.SstoneFree,
-				["sstone_paid"] = player.SstonePaid,
-			};
 		}
 
 		/// <summary>The player's power of every power type of the master (0 where none yet).</summary>
