@@ -22,7 +22,7 @@ namespace Program.Tests
 
 		/// <summary>
 		/// Three iron ores (力 5 each, 10 gold each) are consumed: 力 rises from 0 to 15, which crosses パワースラッシュ's
-		/// threshold; the server takes the ores and the gold and names the ability, which the result window shows.
+		/// threshold; the server takes the ores and the gold and names the ability, which the result window shows until touched.
 		/// </summary>
 		[Fact]
 		public void ConvertingThreeMaterialsRaisesPowerAndLearnsAnAbility()
@@ -49,6 +49,11 @@ namespace Program.Tests
 				Assert.Contains("UI Root/Gold/label_now: 4970", shown);
 				Assert.Contains(MaterialItem + "/value_: 9", shown);
 				Assert.Contains(PowerRow + "/label_numMaterial_: 15", shown);
+
+				// a touch shows the rest of the result's text at once, the next closes it
+				session.Run("touch " + Window + "/ResultWindow");
+				session.Run("touch " + Window + "/ResultWindow");
+				Assert.True(session.RunUntil(() => !Commands.FindByPath(Window + "/ResultWindow").activeSelf, 3000));
 			}
 		}
 
