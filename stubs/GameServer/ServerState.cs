@@ -120,8 +120,6 @@ namespace GameServer
 		public List<int> Friends { get; set; } = new List<int>();
 		/// <summary>The endless dungeon's record (hunt2/status).</summary>
 		public EndlessRecord Endless { get; set; } = new EndlessRecord();
-		/// <summary>Material power by power type (material_power_type_list id), raised by ability/mpower/convert.</summary>
-		public List<MaterialPower> MaterialPowers { get; set; } = new List<MaterialPower>();
 
 		/// <summary>The reply of the hunt being played (with its current_status), answered again by hunt/play/recovery; null when none.</summary>
 		public JsonObject Hunt { get; set; }
@@ -138,7 +136,6 @@ namespace GameServer
 		public int EndlessBestEnemies { get; set; }
 
 		// friends
-		public List<int> FriendIds { get; set; } = new List<int>();
 		/// <summary>The players a friend request was sent to.</summary>
 		public List<int> FriendRequests { get; set; } = new List<int>();
 	}
@@ -260,13 +257,6 @@ namespace GameServer
 		public long TimeOutput { get; set; }
 		/// <summary>How it left the box (API.PresentData.OutputType: 1 accepted, 2 scrapped, 3 eaten); 0 while in it.</summary>
 		public int OutputType { get; set; }
-	}
-
-	/// <summary>Material power of one power type (material_power_type_list id).</summary>
-	public sealed class MaterialPower
-	{
-		public int Id { get; set; }
-		public int Num { get; set; }
 	}
 
 	/// <summary>A mission's progress (API.MissionStatusList).</summary>

@@ -43,16 +43,15 @@ namespace UnityEngine
 						l.Add((T)(Object)new TextAsset(Path.GetFileNameWithoutExtension(f), File.ReadAllBytes(f)));
 				return l.ToArray();
 			}
-			// a sprite sheet: the sprites cut out of it, blank, under the names the player's sprite-sheet table gives them
-			var sheet = typeof(T) == typeof(Sprite) && EnginePlayer.SpriteSheets != null ? EnginePlayer.SpriteSheets(path) : null;
-			if (sheet != null)
-			{
-				foreach (var n in sheet) l.Add((T)(Object)new Sprite { name = n });
 			if (typeof(T) == typeof(Sprite))
 			{
-				// a sprite sheet: its sub-sprites, named as Unity slices a sheet ("<sheet>_<n>"), all blank
-				for (int i = 0; i < SpriteSheetLength; i++)
-					l.Add((T)(Object)new Sprite { name = LastPart(path) + "_" + i });
+				// a sprite sheet: the sprites cut out of it, blank, under the names the player's sprite-sheet table
+				// gives them, else named as Unity slices a sheet ("<sheet>_<n>")
+				var sheet = EnginePlayer.SpriteSheets != null ? EnginePlayer.SpriteSheets(path) : null;
+				if (sheet != null)
+					foreach (var n in sheet) l.Add((T)(Object)new Sprite { name = n });
+				else
+					for (int i = 0; i < SpriteSheetLength; i++) l.Add((T)(Object)new Sprite { name = LastPart(path) + "_" + i });
 				return l.ToArray();
 			}
 			var one = Load<T>(path);

@@ -152,7 +152,7 @@ namespace Program.Tests
 				player.PlayStatus = _playStatus;
 				if (_playStatus == GameServer.PlayStatus.NowHunting)
 				{
-					player.Hunt = new System.Text.Json.Nodes.JsonObject { ["current_status"] = (int)HuntCurrentStatus.Result };
+					player.Hunt = new System.Text.Json.Nodes.JsonObject { ["current_status"] = (int)HuntCurrentStatus.Result, ["hunting_map"] = new System.Text.Json.Nodes.JsonObject { ["area_id"] = 101 } };
 				}
 				session.RunUntilScene("TitleScene", 1200);
 				session.Run("frames 60");

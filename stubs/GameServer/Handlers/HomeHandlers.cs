@@ -66,7 +66,6 @@ namespace GameServer
 
 		public static void Register(GameServer _server)
 		{
-			_server.Add("ability/mpower/list", MaterialPowerList);
 			_server.Add("friend/notification/list", FriendRequests);
 			_server.Add("user/status/stamina/recovery", StaminaRecovery);
 			_server.Add("mission/list", MissionList);
@@ -79,12 +78,6 @@ namespace GameServer
 		}
 
 		#region material power and friends
-
-		/// <summary>{material_power_list}: the player's material power of every power type of the master.</summary>
-		private static JsonObject MaterialPowerList(Request _req)
-		{
-			return new JsonObject { ["material_power_list"] = MaterialPowers(_req) };
-		}
 
 		private static JsonArray MaterialPowers(Request _req)
 		{

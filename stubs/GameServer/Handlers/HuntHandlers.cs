@@ -23,14 +23,12 @@ namespace GameServer
 
 		public static void Register(GameServer _server)
 		{
-			_server.Add("hunt/play/start", Start);
 			_server.Add("hunt/play/waveclear", WaveClear);
 			_server.Add("hunt/play/areaclear", AreaClear);
 			_server.Add("hunt/play/defeat", Defeat);
 			_server.Add("hunt/play/continue", Continue);
 			_server.Add("hunt/play/withdraw", Withdraw);
 			_server.Add("hunt/play/end", End);
-			_server.Add("hunt2/play/start", EndlessStart);
 			_server.Add("hunt2/play/waveclear", EndlessFloorClear);
 			_server.Add("hunt2/play/defeat", EndlessDefeat);
 			_server.Add("hunt2/play/continue", EndlessContinue);
@@ -227,23 +225,6 @@ namespace GameServer
 		#region endless dungeon
 
 		/// <summary>
-		/// {stage_id, area_id, deck_unit, deck_ability[, start_floor_index]}: the endless dungeon from its first floor.
-		/// Answers stage_data (five floors), next_floor_index, units by deck, endless_dungeon_code.
-		/// </summary>
-		private static JsonObject EndlessStart(Request _req)
-		{
-			PlayerState player = _req.Player;
-			ServerState state = _req.State;
-			int floor = Math.Max(1, _req.Body["start_floor_index"] == null ? 1 : _req.Int("start_floor_index"));
-			JsonObject reply = EndlessReply(state, player, _req.Int("area_id"), floor, _req.Int("deck_unit"), _req.Int("deck_ability"));
-			player.EndlessHunt = (JsonObject)reply.DeepClone();
-			player.EndlessHunt["current_status"] = StatusHunting;
-			player.EndlessHunt["floor_score"] = 0;
-			player.PlayStatus = PlayStatus.EndlessDungeon;
-			return reply;
-		}
-
-		/// <summary>
 		/// {floor_index, add_enemy_score, floor_data, endless_dungeon_code, param1…5, hash_key}: the floor is cleared;
 		/// answers the next floors' stage data (next_floor_index) as the start does.
 		/// </summary>
@@ -428,7 +409,7 @@ namespace GameServer
 			{
 				throw new ServerError(ErrorCode.ServiceInvalidParameter, "ユーザーが見つかりません。");
 			}
-			if (player.FriendIds.Contains(userId))
+			if (player.Friends.Contains(userId))
 			{
 				throw new ServerError(ErrorCode.FriendAlready, "すでにフレンドです。");
 			}
@@ -621,7 +602,7 @@ namespace GameServer
 		private static JsonObject Friend(ServerState _state, int _userId)
 		{
 			JsonObject other = Other(_state, _userId);
-			if (other == null || !(other["unit"] is JsonObject unit))
+			if (other == null || !(other["leader"] is JsonObject unit))
 			{
 				return null;
 			}
@@ -633,7 +614,7 @@ namespace GameServer
 				["unit_id"] = own.UnitId,
 				["lv"] = own.Lv,
 				["fitment_id"] = own.FitmentId,
-				["friend_flag"] = _state.Player.FriendIds.Contains(_userId) ? 1 : 0,
+				["friend_flag"] = _state.Player.Friends.Contains(_userId) ? 1 : 0,
 				["current"] = new JsonObject { ["hp"] = FullHp(_state, own), ["position"] = FriendCell },
 			};
 		}
@@ -641,7 +622,7 @@ namespace GameServer
 		/// <summary>The cell a helper stands in (the back row's middle).</summary>
 		public const int FriendCell = 3;
 
-		/// <summary>Another player of the seed ("others": user_id, name, mercenary_level, unit {unit_id, lv, fitment_id}).</summary>
+		/// <summary>Another player of the seed ("others": user_id, name, mercenary_level, leader {unit_id, lv, fitment_id}).</summary>
 		public static JsonObject Other(ServerState _state, int _userId)
 		{
 			return _state.Seed.Others == null ? null : _state.Seed.Others.OfType<JsonObject>().FirstOrDefault(o => (int?)o["user_id"] == _userId);

@@ -43,7 +43,6 @@ namespace GameServer
 			_server.Add("others/randomlist", RandomList);
 			_server.Add("others/userdetail", UserDetail);
 			_server.Add("party/set", PartySet);
-			_server.Add("ability/list", AbilityList);
 			_server.Add("ability/deck/list", AbilityDeckList);
 			_server.Add("ability/deck/set", AbilityDeckSet);
 			_server.Add("hunt/play/start", PlayStart);
@@ -319,15 +318,6 @@ namespace GameServer
 				cells[4] = new PartyCell { Type = CellPlayer, Id = leader.Id };
 			}
 			return cells;
-		}
-
-		/// <summary>Response.ReadAbilities(true): abilities of {id, lost, protect}.</summary>
-		private static JsonObject AbilityList(Request _req)
-		{
-			return new JsonObject
-			{
-				["abilities"] = new JsonArray(_req.Player.Abilities.Select(a => (JsonNode)new JsonObject { ["id"] = a.Id, ["lost"] = a.Lost, ["protect"] = a.Protect }).ToArray()),
-			};
 		}
 
 		/// <summary>Response.ReadDeck(): deck of {no, abilities}; no is the client's deck index (0..4).</summary>
