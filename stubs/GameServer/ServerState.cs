@@ -31,6 +31,15 @@ namespace GameServer
 		public PlayerState Player { get; set; }
 		/// <summary>The territory war the world holds (war/…); null when none.</summary>
 		public WarWorld War { get; set; }
+		/// <summary>mission/list: the missions (API.MissionInfo's fields, with their id) the players' mission statuses refer to.</summary>
+		public JsonArray MissionInfos { get; set; }
+		/// <summary>The login bonus of each day a player logs in ({item_type, item_id, item_count}), in turn, from the first again after the last.</summary>
+		public JsonArray LoginBonuses { get; set; }
+		/// <summary>What the hunting endpoints serve beyond the masters: per-area rewards and maps, enemies, area bonuses, scenarios.</summary>
+		public JsonObject Hunt { get; set; }
+		/// <summary>The other players (friends and mercenaries): user_id, name, mercenary_level, guild, last_access, their leader unit.</summary>
+		/// <summary>Other players (user_id, name, mercenary_level, unit {unit_id, lv, fitment_id}): hunt helpers and friend-request targets.</summary>
+		public JsonArray Others { get; set; }
 	}
 
 	/// <summary>The one player: account, user_basic, user_status and belongings.</summary>
@@ -92,6 +101,25 @@ namespace GameServer
 		public List<string> PurchaseOrders { get; set; } = new List<string>();
 		/// <summary>The base's facilities (facility/status), one per built or building type.</summary>
 		public List<OwnFacility> Facilities { get; set; } = new List<OwnFacility>();
+		/// <summary>The day (yyyy-MM-dd, Japan time) of the last login bonus given; null before the first.</summary>
+		public string LoginBonusDate { get; set; }
+		/// <summary>The login bonuses given so far (bonus_login_count) and the days logged in (total_login_count).</summary>
+		public int LoginBonusCount { get; set; }
+		public int TotalLoginCount { get; set; }
+		/// <summary>Presents taken out of the box (accepted, eaten or scrapped), newest last: present/history.</summary>
+		public List<Present> PresentHistory { get; set; } = new List<Present>();
+		/// <summary>The player's material power per power type (ability/mpower/list's material_power_list), raised by eating presents.</summary>
+		public List<MaterialPower> MaterialPowers { get; set; } = new List<MaterialPower>();
+
+		/// <summary>Progress of the hunting stages and areas (hunt/status/list): the ones opened, with their STATUS.</summary>
+		public List<HuntStatus> HuntStages { get; set; } = new List<HuntStatus>();
+		public List<HuntStatus> HuntAreas { get; set; } = new List<HuntStatus>();
+		/// <summary>The scenarios read (hunt/scenario/history), in order.</summary>
+		public List<int> ScenarioHistory { get; set; } = new List<int>();
+		/// <summary>The user ids of the player's friends.</summary>
+		public List<int> Friends { get; set; } = new List<int>();
+		/// <summary>The endless dungeon's record (hunt2/status).</summary>
+		public EndlessRecord Endless { get; set; } = new EndlessRecord();
 
 		/// <summary>The reply of the hunt being played (with its current_status), answered again by hunt/play/recovery; null when none.</summary>
 		public JsonObject Hunt { get; set; }
@@ -99,6 +127,17 @@ namespace GameServer
 		public JsonObject EndlessHunt { get; set; }
 		/// <summary>The player's part in the territory war (matched at its first war/status); null before.</summary>
 		public PlayerWar War { get; set; }
+
+		// hunting records
+		/// <summary>The areas cleared at least once (their first-clear reward is given once).</summary>
+		public List<int> ClearedAreas { get; set; } = new List<int>();
+		/// <summary>The endless dungeon's best floor and most enemies defeated in one run.</summary>
+		public int EndlessBestFloor { get; set; }
+		public int EndlessBestEnemies { get; set; }
+
+		// friends
+		/// <summary>The players a friend request was sent to.</summary>
+		public List<int> FriendRequests { get; set; } = new List<int>();
 	}
 
 	/// <summary>An owned unit, as unit/list sends it (API.UnitData).</summary>
@@ -129,6 +168,21 @@ namespace GameServer
 	{
 		public int Type { get; set; }
 		public int Id { get; set; }
+	}
+
+	/// <summary>A hunting stage's or area's progress: STATUS 1 open, 2 played, 3 cleared, 4 completed.</summary>
+	public sealed class HuntStatus
+	{
+		public int Id { get; set; }
+		public int Status { get; set; }
+	}
+
+	/// <summary>The endless dungeon's record: runs, enemies defeated (score), deepest floor.</summary>
+	public sealed class EndlessRecord
+	{
+		public int PlayCount { get; set; }
+		public int EnemyScore { get; set; }
+		public int MaxFloor { get; set; }
 	}
 
 	/// <summary>A set of abilities taken to a hunt.</summary>
@@ -180,6 +234,13 @@ namespace GameServer
 		public int MakeFlag { get; set; }
 	}
 
+	/// <summary>The player's material power of one type (material_power_list: id, num).</summary>
+	public sealed class MaterialPower
+	{
+		public int Id { get; set; }
+		public int Num { get; set; }
+	}
+
 	/// <summary>A present in the box (API.PresentData).</summary>
 	public sealed class Present
 	{
@@ -192,6 +253,10 @@ namespace GameServer
 		public string Message { get; set; }
 		public long TimeGet { get; set; }
 		public long TimeLimit { get; set; }
+		/// <summary>When it left the box (0 while in it).</summary>
+		public long TimeOutput { get; set; }
+		/// <summary>How it left the box (API.PresentData.OutputType: 1 accepted, 2 scrapped, 3 eaten); 0 while in it.</summary>
+		public int OutputType { get; set; }
 	}
 
 	/// <summary>A mission's progress (API.MissionStatusList).</summary>

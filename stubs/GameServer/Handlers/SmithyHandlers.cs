@@ -73,6 +73,10 @@ namespace GameServer
 				["flag"] = _m.Flag,
 				["sell_volume"] = _m.SellVolume,
 				["stock_volume"] = _m.StockVolume,
+				// the form ReadMaterials() reads (the present box, ability learning)
+				["materialId"] = _m.Id,
+				["volume"] = _m.Num,
+				["lock"] = _m.Flag == 1,
 			};
 		}
 
@@ -86,6 +90,10 @@ namespace GameServer
 				["open"] = _f.Open,
 				["eat_flg"] = _f.EatFlg,
 				["make_flag"] = _f.MakeFlag,
+				// the form ReadFitments() reads (the present box)
+				["fitmentId"] = _f.Id,
+				["volume"] = _f.Num,
+				["lock"] = _f.Flag == 1,
 			};
 		}
 
