@@ -532,13 +532,15 @@ namespace GameServer
 
 		/// <summary>
 		/// {present_ids} → {success_ids, failure_ids, cost_gold, material_power_list, learn_ability_id_list}: the player eats units,
-		/// gaining the power (p1, p2, … of material_list) of the materials they would be taken apart into.
+		/// gaining the power (p1, p2, … of material_list) of the materials they would be taken apart into, and learning the
+		/// abilities whose power threshold that reaches.
 		/// </summary>
 		private static JsonObject PresentEat(Request _req)
 		{
 			PlayerState player = _req.Player;
 			JsonArray success = new JsonArray();
 			JsonArray failure = new JsonArray();
+			JsonArray learned = new JsonArray();
 			int cost;
 			List<Present> presents = Scrappable(_req, InBox(_req, "present_ids"), failure, EatingCostParam, out cost);
 			foreach (Present present in presents)
@@ -560,7 +562,19 @@ namespace GameServer
 							power = new MaterialPower { Id = typeId };
 							player.MaterialPowers.Add(power);
 						}
+						int before = power.Num;
 						power.Num += gain;
+						// the abilities of this power type whose threshold (mpower_volume) the power now reaches are learned
+						foreach (JsonObject ability in _req.State.MasterRows("ability_list"))
+						{
+							int abilityId = (int)ability["id"];
+							int volume = (int?)ability["mpower_volume"] ?? 0;
+							if ((int?)ability["mpower_type"] == typeId && before < volume && volume <= power.Num && !player.Abilities.Any(a => a.Id == abilityId))
+							{
+								player.Abilities.Add(new OwnAbility { Id = abilityId });
+								learned.Add(abilityId);
+							}
+						}
 					}
 				}
 				Output(player, present, PresentOutput.Eaten);
@@ -573,7 +587,7 @@ namespace GameServer
 				["failure_ids"] = failure,
 				["cost_gold"] = cost,
 				["material_power_list"] = MaterialPowers(_req),
-				["learn_ability_id_list"] = new JsonArray(),
+				["learn_ability_id_list"] = learned,
 			};
 		}
 
