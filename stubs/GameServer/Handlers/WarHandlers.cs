@@ -1,5 +1,5 @@
-// Stands in for the game's server: the territory war (war/status, war/ranking, war/myTitle, war/battle/start|end|withdraw)
-// and food bought with spirit stones (buy/food, the food-lack window).
+// Stands in for the game's server: the territory war (war/status, war/ranking, war/myTitle, war/battle/start|end|withdraw).
+// (The food and gold the lack windows buy with spirit stones, buy/food and buy/gold, are GachaHandlers'.)
 // The war of the world is seed.json "war" (Seed.War); the player's part in it (rivals matched on the fields, fields taken,
 // points, records, the battle being played) is PlayerState.War. Costs and rewards are the client's own formulas
 // (WarData.GetAttackCost / GetRewardValue) with the master's game parameters (game_param_list).
@@ -23,11 +23,6 @@ namespace GameServer
 		private const int RankTypeThrow = 1;
 		private const int RankTypeCombo = 2;
 		private const int RankCategoryTotal = 0;
-
-		/// <summary>ERR_USER_NOT_ENOUGH_SSTONE.</summary>
-		private const int NotEnoughSstone = 6002;
-		/// <summary>ERR_UNIT_NOT_ENOUGH_MONEY (too little gold for the battle).</summary>
-		private const int NotEnoughMoney = 7013;
 
 		/// <summary>API.PresentData.FromType of a boss's reward (SINRYAKU) and of a points reward (GUERRILLA_TOTAL); presents keep 30 days.</summary>
 		private const int PresentFromBoss = 4;
@@ -447,7 +442,7 @@ namespace GameServer
 			}
 			if (player.Money < gold)
 			{
-				throw new ServerError(NotEnoughMoney, "ゴルドが足りません。");
+				throw new ServerError(ErrorCode.UnitNotEnoughMoney, "ゴルドが足りません。");
 			}
 			player.Food -= food;
 			player.Money -= gold;
