@@ -108,8 +108,6 @@ namespace GameServer
 		public int TotalLoginCount { get; set; }
 		/// <summary>Presents taken out of the box (accepted, eaten or scrapped), newest last: present/history.</summary>
 		public List<Present> PresentHistory { get; set; } = new List<Present>();
-		/// <summary>The player's material power per power type (ability/mpower/list's material_power_list), raised by eating presents.</summary>
-		public List<MaterialPower> MaterialPowers { get; set; } = new List<MaterialPower>();
 
 		/// <summary>Progress of the hunting stages and areas (hunt/status/list): the ones opened, with their STATUS.</summary>
 		public List<HuntStatus> HuntStages { get; set; } = new List<HuntStatus>();
@@ -120,7 +118,7 @@ namespace GameServer
 		public List<int> Friends { get; set; } = new List<int>();
 		/// <summary>The endless dungeon's record (hunt2/status).</summary>
 		public EndlessRecord Endless { get; set; } = new EndlessRecord();
-		/// <summary>Material power by power type (material_power_type_list id), raised by ability/mpower/convert.</summary>
+		/// <summary>Material power by power type (material_power_type_list id), raised by ability/mpower/convert and by eating presents.</summary>
 		public List<MaterialPower> MaterialPowers { get; set; } = new List<MaterialPower>();
 
 		/// <summary>The reply of the hunt being played (with its current_status), answered again by hunt/play/recovery; null when none.</summary>
@@ -260,13 +258,6 @@ namespace GameServer
 		public long TimeOutput { get; set; }
 		/// <summary>How it left the box (API.PresentData.OutputType: 1 accepted, 2 scrapped, 3 eaten); 0 while in it.</summary>
 		public int OutputType { get; set; }
-	}
-
-	/// <summary>Material power of one power type (material_power_type_list id).</summary>
-	public sealed class MaterialPower
-	{
-		public int Id { get; set; }
-		public int Num { get; set; }
 	}
 
 	/// <summary>A mission's progress (API.MissionStatusList).</summary>

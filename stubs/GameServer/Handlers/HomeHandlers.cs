@@ -1,7 +1,7 @@
 // Stands in for the game's server: what the home screen and the screens it opens call (the present box and its history,
-// missions, stamina bought with stones, material power, friend requests), each answered from and applied to the player's state.
-// unit/list, party/list, material/list, equip/list, buy/gold and war/myTitle, which other areas call too, are answered by
-// UnitHandlers, SmithyHandlers, GachaHandlers and WarHandlers.
+// missions, stamina bought with stones, friend requests, the login bonus), each answered from and applied to the player's state.
+// unit/list, party/list, material/list, equip/list, buy/gold, war/myTitle and ability/mpower/list, which other areas call too,
+// are answered by UnitHandlers, SmithyHandlers, GachaHandlers, WarHandlers and AbilityHandlers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -66,7 +66,6 @@ namespace GameServer
 
 		public static void Register(GameServer _server)
 		{
-			_server.Add("ability/mpower/list", MaterialPowerList);
 			_server.Add("friend/notification/list", FriendRequests);
 			_server.Add("user/status/stamina/recovery", StaminaRecovery);
 			_server.Add("mission/list", MissionList);
@@ -80,12 +79,7 @@ namespace GameServer
 
 		#region material power and friends
 
-		/// <summary>{material_power_list}: the player's material power of every power type of the master.</summary>
-		private static JsonObject MaterialPowerList(Request _req)
-		{
-			return new JsonObject { ["material_power_list"] = MaterialPowers(_req) };
-		}
-
+		/// <summary>material_power_list: the player's material power of every power type of the master (as ability/mpower/list answers it).</summary>
 		private static JsonArray MaterialPowers(Request _req)
 		{
 			JsonArray list = new JsonArray();
