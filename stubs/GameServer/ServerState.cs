@@ -108,6 +108,8 @@ namespace GameServer
 		public int TotalLoginCount { get; set; }
 		/// <summary>Presents taken out of the box (accepted, eaten or scrapped), newest last: present/history.</summary>
 		public List<Present> PresentHistory { get; set; } = new List<Present>();
+		/// <summary>The player's material power per power type (ability/mpower/list's material_power_list), raised by eating presents.</summary>
+		public List<MaterialPower> MaterialPowers { get; set; } = new List<MaterialPower>();
 
 		/// <summary>Progress of the hunting stages and areas (hunt/status/list): the ones opened, with their STATUS.</summary>
 		public List<HuntStatus> HuntStages { get; set; } = new List<HuntStatus>();
@@ -118,8 +120,6 @@ namespace GameServer
 		public List<int> Friends { get; set; } = new List<int>();
 		/// <summary>The endless dungeon's record (hunt2/status).</summary>
 		public EndlessRecord Endless { get; set; } = new EndlessRecord();
-		/// <summary>Material power by power type (material_power_type_list id), raised by ability/mpower/convert and by eating presents.</summary>
-		public List<MaterialPower> MaterialPowers { get; set; } = new List<MaterialPower>();
 
 		/// <summary>The reply of the hunt being played (with its current_status), answered again by hunt/play/recovery; null when none.</summary>
 		public JsonObject Hunt { get; set; }
@@ -136,7 +136,6 @@ namespace GameServer
 		public int EndlessBestEnemies { get; set; }
 
 		// friends
-		public List<int> FriendIds { get; set; } = new List<int>();
 		/// <summary>The players a friend request was sent to.</summary>
 		public List<int> FriendRequests { get; set; } = new List<int>();
 	}
