@@ -225,6 +225,29 @@ namespace Program.Tests
 			}
 		}
 
+		/// <summary>A unit present eaten (its sub-tab, its own button, yes) raises the material power by its materials' power; the result lists it.</summary>
+		[Fact]
+		public void PresentUnitEatenRaisesMaterialPower()
+		{
+			using (PlayerSession session = AtHome(p => p.TutorialFlag |= 1 << (int)TutorialManager.InGameType.ItemBox))
+			{
+				session.Run("tap UI Root/right_menu/present");
+				ShowWhen(session, "PresentItem0/TopFrame/Name");
+				session.Run("tap UI Root/MainWindow/SubTab/Eat");
+				session.Run("tap " + Grid + "PresentItem0/MainFrame/Common/GetButton");
+				Assert.Contains("UI Root/EatConfirmationWindow(Clone)/Window/ItemScrollView/PowerGrid/PresentPower(Clone): 力", ShowWhen(session, "Cost/Value"));
+				session.Run("frames 30");
+				session.Run("tap UI Root/EatConfirmationWindow(Clone)/Window/Yes");
+				string shown = ShowWhen(session, "label_numMaterial_");
+				Assert.Contains("MaterialPowerItemSmall(Clone)/Name: 力", shown);
+				Assert.Contains("MaterialPowerItemSmall(Clone)/label_numMaterial_: 5", shown);
+				PlayerState player = Game.Server.State.Player;
+				Assert.Equal(5, player.MaterialPowers.Single(p => p.Id == 1).Num);
+				Assert.Equal(4900, player.Money);
+				Assert.Equal(HomeHandlers.PresentOutput.Eaten, player.PresentHistory.Single(p => p.PresentId == 4).OutputType);
+			}
+		}
+
 		/// <summary>Player information (from the footer) shows the leader the player chose, with its level, on the leader tab.</summary>
 		[Fact]
 		public void PlayerInformationShowsTheLeaderUnit()
