@@ -55,17 +55,6 @@ namespace Player
 			return button;
 		}
 
-		/// <summary>The common footer, showing the base as the current place.</summary>
-		static void BaseFooter(GameObject _uiRoot, CmpFooterMenu.STATUS _status)
-		{
-			CmpFooterMenu footer = Child<CmpFooterMenu>(_uiRoot, "Footer");
-			footer.status_ = _status;
-			footer.child_base_ = Node(footer.gameObject, "child_base_");
-			Node(footer.child_base_, "New").SetActive(false);
-			footer.child_gacha_ = Node(footer.gameObject, "child_gacha_");
-			Node(footer.child_gacha_, "New").SetActive(false);
-		}
-
 		#endregion
 
 		#region FacilityScene
@@ -117,7 +106,7 @@ namespace Player
 				Child<UISprite>(main.treeParent_, tree);
 			}
 			main.infoButton_ = Button(uiRoot, "InfoButton", main, "TapInfoButton").gameObject;
-			BaseFooter(uiRoot, CmpFooterMenu.STATUS.BASE);
+			Footer(uiRoot, CmpFooterMenu.STATUS.BASE);
 		}
 
 		/// <summary>What the base's window prefabs hold under their frame (looked up by name by their code).</summary>

@@ -54,11 +54,21 @@ namespace Program.Tests
 			Assert.True(_session.RunUntil(() => !Dialog.DialogManager.OpenDialogs().Any(), 600));
 		}
 
-		/// <summary>The returning player on the base, its facilities shown.</summary>
-		PlayerSession OnTheBase()
+		/// <summary>
+		/// The returning player on the base (the home's footer leads there), its facilities shown; _before changes the
+		/// server's player first.
+		/// </summary>
+		PlayerSession OnTheBase(Action<PlayerState> _before = null)
 		{
 			PlayerSession session = PlayerSession.ReturningPlayer();
-			session.Run("scene FacilityScene");
+			Assert.Equal("HomeScene", Application.loadedLevelName);
+			if (_before != null)
+			{
+				_before(Game.Server.State.Player);
+			}
+			Loaded(session);
+			session.Run("tap UI Root/Footer/child_base_");
+			Assert.True(session.RunUntilScene("FacilityScene", 600));
 			ShowWhen(session, "UI Root/Facility/Base/NameFrame/LevelFrame/Value");
 			Loaded(session);
 			return session;
@@ -225,12 +235,8 @@ namespace Program.Tests
 		[Fact]
 		public void TooFewStonesForTheShortcut()
 		{
-			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			using (PlayerSession session = OnTheBase(p => p.SstoneFree = 3))
 			{
-				Player(session).SstoneFree = 3;
-				session.Run("scene FacilityScene");
-				ShowWhen(session, "UI Root/Facility/Base/NameFrame/LevelFrame/Value");
-				Loaded(session);
 				UpgradeSafe(session);
 				session.Run("tap UI Root/Facility/Safe/Touch");
 				ShowWhen(session, "UI Root/FacilityActionWindow(Clone)/Window/PositiveButton/Label");
@@ -249,16 +255,16 @@ namespace Program.Tests
 		[Fact]
 		public void TrainingBringsAUnitToItsCap()
 		{
-			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			using (PlayerSession session = OnTheBase(p =>
 			{
-				Player(session).Facilities.Add(new OwnFacility { Type = 8, Level = 1, ProductionStart = 1700000000 });
+				p.Facilities.Add(new OwnFacility { Type = 8, Level = 1, ProductionStart = 1700000000 });
+				OwnUnit unit = p.Units.First(u => u.Id == 3);
+				unit.Lv = 1;
+				unit.Exp = 0;
+				unit.LvCap = 2;
+			}))
+			{
 				OwnUnit archer = Player(session).Units.First(u => u.Id == 3);
-				archer.Lv = 1;
-				archer.Exp = 0;
-				archer.LvCap = 2;
-				session.Run("scene FacilityScene");
-				ShowWhen(session, "UI Root/Facility/Base/NameFrame/LevelFrame/Value");
-				Loaded(session);
 				Assert.True(session.RunUntil(() => Commands.FindByPath("UI Root/Facility/Place/ProMaxIcon").activeInHierarchy, 60));
 				session.Run("tap UI Root/Facility/Place/Touch");
 				string shown = ShowWhen(session, "UI Root/MaxLevelUnitWindow(Clone)/Window/UnitScrollView/Scroll View/Grid/preName_(Clone)");
