@@ -10,6 +10,7 @@ namespace Player
 	{
 		static void PrefabsHuntPrep(Dictionary<string, Action<GameObject>> _prefabs)
 		{
+			_prefabs["Prefabs/Adventure/AdventurePanel"] = go => go.AddComponent<CmpAdventureMain>();
 			_prefabs["Prefabs/HuntingStageSelect/StageItem"] = go => go.AddComponent<CmpStageItem>();
 			_prefabs["Prefabs/HuntingStageSelect/AreaItem"] = go => go.AddComponent<CmpAreaItem>();
 			_prefabs["Prefabs/HuntingStageSelect/FriendItem"] = go => go.AddComponent<CmpFriendItem>();

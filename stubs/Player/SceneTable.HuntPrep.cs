@@ -15,6 +15,9 @@ namespace Player
 			_scenes["HuntingPartyFormationScene"] = HuntingPartyFormationScene;
 			_scenes["HuntingAbilityFormationScene"] = HuntingAbilityFormationScene;
 			_scenes["AbilityFormationScene"] = AbilityFormationScene;
+			_scenes["HuntingStoryScene"] = () => HuntScene<CmpHuntingStoryScene>();
+			// the re-read of past scenarios: no scene name appears in the code (a menu scene file would lead to it)
+			_scenes["ScenarioRereadScene"] = ScenarioRereadScene;
 		}
 
 		#region helpers
@@ -323,6 +326,88 @@ namespace Player
 			{
 				formation.preAbilityMyFormation_ = EnginePlayer.MakePrefab("AbilityMyFormation", p => p.AddComponent<CmpAbilityMyFormationItem>());
 			}
+		}
+
+		#endregion
+
+		#region the story player (Prefabs/Adventure/AdventurePanel)
+
+		/// <summary>
+		/// The story player: the panel a tap on advances the story (screenPanel_), its skip button (a click on it skips),
+		/// and its two characters "CharA" and "CharB" (CmpAdventureChar tells its side by its name).
+		/// </summary>
+		static void PartsAdventureMain(Component _cmp)
+		{
+			CmpAdventureMain main = _cmp as CmpAdventureMain;
+			if (main == null || main.screenPanel_ != null)
+			{
+				return;
+			}
+			main.screenPanel_ = Child<UIButton>(main.gameObject, "screenPanel_");
+			main.cmpSkip_ = Child<CmpAdventureSkipButton>(main.gameObject, "cmpSkip_");
+			main.cmpSkip_.gameObject.AddComponent<BoxCollider>();
+			main.cmpCharA_ = Child<CmpAdventureChar>(main.gameObject, "CharA");
+			main.cmpCharB_ = Child<CmpAdventureChar>(main.gameObject, "CharB");
+		}
+
+		/// <summary>A character's emotion mark: its sprite and its body on its own object (CmpAdventureEmotion.Start takes them from there).</summary>
+		static void PartsAdventureEmotion(Component _cmp)
+		{
+			CmpAdventureEmotion emotion = _cmp as CmpAdventureEmotion;
+			if (emotion == null || emotion.GetComponent<UI2DSprite>() != null)
+			{
+				return;
+			}
+			emotion.gameObject.AddComponent<UI2DSprite>();
+			emotion.gameObject.AddComponent<Rigidbody2D>();
+		}
+
+		#endregion
+
+		#region ScenarioRereadScene
+
+		/// <summary>
+		/// The scenario re-read (CmpScenarioRereadSceneMain): the chapters' scroll view and grid, the stories' scroll view
+		/// with its grid, the "none" notice, the main panel and the background, the back button and the footer.
+		/// </summary>
+		static void ScenarioRereadScene()
+		{
+			GameObject root = UiRoot();
+			UnitFooter(root);
+			HuntScene<CmpScenarioRereadSceneMain>(main =>
+			{
+				main.transform.parent.SetParent(root.transform, false);
+				main.objMain_ = HuntPath(main.gameObject, "Main");
+				main.chapterScrollView_ = Child<UIScrollView>(main.objMain_, "ChapterScrollView");
+				main.chapterGrid_ = Child<UIGrid>(main.chapterScrollView_.gameObject, "Grid");
+				main.storyScrollView_ = Child<UIScrollView>(main.objMain_, "StoryScrollView");
+				Child<UIGrid>(main.storyScrollView_.gameObject, "Grid");
+				main.objListNone_ = HuntPath(main.objMain_, "ListNone");
+				HuntButton(main.objMain_, "BackButton", main.TapBackButton);
+				main.preChapter_ = EnginePlayer.MakePrefab("ChapterItem", p => p.AddComponent<CmpScenarioRereadChapterItem>());
+			});
+		}
+
+		/// <summary>
+		/// A chapter: its button opens the chapter's stories; its story item's prefab is a button with its name's label.
+		/// The scroll view and grid the stories go in are the scene's (SetStoryList hands them over).
+		/// </summary>
+		static void PartsScenarioRereadChapterItem(Component _cmp)
+		{
+			CmpScenarioRereadChapterItem item = _cmp as CmpScenarioRereadChapterItem;
+			if (item == null || item.preStoryItem_ != null)
+			{
+				return;
+			}
+			EventDelegate.Add(item.gameObject.AddComponent<UIButton>().onClick, item.TapChapter);
+			item.storyScrollView_ = HuntEmpty<UIScrollView>();
+			item.storyItemParent_ = HuntEmpty<UIGrid>();
+			item.preStoryItem_ = EnginePlayer.MakePrefab("StoryItem", p =>
+			{
+				p.AddComponent<UIButton>();
+				p.AddComponent<UIDragScrollView>();
+				Child<UILabel>(p, "Label");
+			});
 		}
 
 		#endregion

@@ -286,5 +286,76 @@ namespace Program.Tests
 		}
 
 		#endregion
+
+		#region stories
+
+		/// <summary>
+		/// An area whose story is unread: starting it spends its stamina and plays the story in HuntingStoryScene page by
+		/// page on taps; at its end the game asks for the hunting scene, and the server counts the story as read.
+		/// </summary>
+		[Fact]
+		public void PlayStoryBeforeHuntToItsEnd()
+		{
+			using (PlayerSession session = StageSelect())
+			{
+				ChooseArea(session, 102);
+				session.Run("tap " + FriendItem + "2");
+				session.Run("frames 120");
+				session.Run("tap CmpHuntingPartySceneMain.TapGoButton");
+				session.Run("frames 120");
+				session.Run("tap CmpAbilityFormationSceneMain.TapGoButton");
+				Assert.True(session.RunUntilScene("HuntingStoryScene", 1200), session.Run("show"));
+				Assert.Equal(22 - 6, Server.Stamina);
+				Assert.Contains(2, Server.ScenarioHistory);
+
+				string[] pages = { "森の奥で大きな影を見たという者がいる。", "森の主かもしれない。", "用心して進むんだ。" };
+				foreach (string page in pages)
+				{
+					Assert.True(session.RunUntil(() => StoryText() == page, 600), session.Run("show"));
+					Assert.Contains("cmpNameWindow_/nameLabel_: 案内人", session.Run("show"));
+					session.Run("frames 30");
+					session.Run("tap UI Root/AdventurePanel/screenPanel_");
+				}
+				Assert.True(session.RunUntilScene("HuntingScene", 600), session.Run("show"));
+			}
+		}
+
+		/// <summary>The text the story player shows (its uGUI text).</summary>
+		static string StoryText()
+		{
+			GameObject text = Commands.FindByPath("UI Root/AdventurePanel/cmpWindow_/mainText_");
+			return text == null ? string.Empty : text.GetComponent<UnityEngine.UI.Text>().text.Replace("<size=30px><color=#00000000>.</color></size>", "").Replace("\n", "");
+		}
+
+		/// <summary>
+		/// The re-read of past scenarios: the chapter of the story read lists it; chosen, the server sends it and the story
+		/// player plays it from its title page; skipped, the player closes and the list shows again.
+		/// </summary>
+		[Fact]
+		public void RereadPastChapterAndSkip()
+		{
+			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			{
+				session.Run("scene ScenarioRereadScene");
+				session.Run("frames 300");
+				string chapter = Scene + "Main/ChapterScrollView/Grid/ChapterItem(Clone)";
+				Assert.Contains(chapter + "/label_chapterName_: はじまり", session.Run("show"));
+				session.Run("tap " + chapter);
+				session.Run("frames 30");
+				string story = Scene + "Main/StoryScrollView/Grid/storyItem1";
+				Assert.Contains(story + "/Label: はじまりの森へ", session.Run("show"));
+				Assert.Null(Commands.FindByPath(Scene + "Main/StoryScrollView/Grid/storyItem2"));
+
+				session.Run("tap " + story);
+				Assert.True(session.RunUntil(() => StoryText() == "はじまりの森へ", 600), session.Run("show"));
+				Assert.Equal(1000f, Commands.FindByPath(Scene + "Main").transform.localPosition.y);
+				session.Run("tap UI Root/AdventurePanel/cmpSkip_");
+				Assert.True(session.RunUntil(() => Commands.FindByPath("UI Root/AdventurePanel") == null, 600), session.Run("show"));
+				Assert.Equal(0f, Commands.FindByPath(Scene + "Main").transform.localPosition.y);
+				Assert.Equal("ScenarioRereadScene", Application.loadedLevelName);
+			}
+		}
+
+		#endregion
 	}
 }

@@ -83,6 +83,7 @@ public class CmpAdventureNameWindow : MonoBehaviour
 	{
 		if (string.IsNullOrEmpty(_name) || _speakerNumber == (int)SPEAKER.None) {
 			CleanScreen();
+			NextExe();
 			return;
 		}
 
@@ -106,11 +107,22 @@ public class CmpAdventureNameWindow : MonoBehaviour
 			nameLabel_.text = _name;
 		}
 		SetVisible(true);
+		NextExe();
 	}
 
 	#endregion
 
 	#region 内部処理
+
+	/// <summary>
+	/// 名前の表示が済んだことをmainに伝える (テキスト表示の段階はキャラクター2人・テキスト・名前の4つの完了を待つ).
+	/// </summary>
+	private void NextExe()
+	{
+		if (cmpMain_ != null) {
+			cmpMain_.NextExe();
+		}
+	}
 
 	private void SetVisible(bool _visible)
 	{
