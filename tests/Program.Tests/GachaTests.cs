@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using GameServer;
 using Player;
 using UnityEngine;
@@ -18,10 +19,15 @@ namespace Program.Tests
 		static PlayerSession GatshaScene()
 		{
 			PlayerSession session = PlayerSession.ReturningPlayer();
+			OpenGatshaScene(session);
+			return session;
+		}
+
+		static void OpenGatshaScene(PlayerSession session)
+		{
 			session.Run("scene GatshaScene");
 			bool listed = session.RunUntil(() => session.Run("show").Contains(RareGacha + "/label_gathaName_: レアガチャ"), 600);
 			Assert.True(listed, session.Run("show"));
-			return session;
 		}
 
 		static PlayerState Server
@@ -29,12 +35,21 @@ namespace Program.Tests
 			get { return Game.Server.State.Player; }
 		}
 
-		/// <summary>Draws the Rare gacha once with 5 of the 10 stones: the unit drawn waits in the present box and the result shows it.</summary>
+		/// <summary>
+		/// Draws the Rare gacha once with 5 of the 10 stones (its pool narrowed to 剣豪, a unit the player never had):
+		/// the unit waits in the present box, and the result scene reveals it as a new unit.
+		/// </summary>
 		[Fact]
 		public void DrawOnceWithStones()
 		{
-			using (PlayerSession session = GatshaScene())
+			using (PlayerSession session = PlayerSession.ReturningPlayer())
 			{
+				JsonObject rare = Game.Server.State.Seed.Gachas.OfType<JsonObject>().First(g => (int)g["gashapon_id"] == 2);
+				rare["pool"] = new JsonArray(new JsonObject { ["unit_id"] = 5, ["rate"] = 1 });
+				Server.Units.RemoveAll(u => u.UnitId == 5);
+				Server.UnitHistory.Remove(5);
+				OpenGatshaScene(session);
+
 				int presents = Server.Presents.Count;
 				session.Run("tap " + RareGacha + "/PlayButton/Stone/One");
 				session.Run("frames 30");
@@ -47,8 +62,24 @@ namespace Program.Tests
 				Assert.Equal(5, Server.Sstone);
 				Present drawn = Assert.Single(Server.Presents.Skip(presents));
 				Assert.Equal(1, drawn.Type);
+				Assert.Equal(5, drawn.Id);
 
-				Assert.True(session.RunUntil(() => session.Run("show").Contains("HeaderTitle: ガチャ結果"), 900));
+				// the new unit's window (its name comes in after the slide, timed by the clock); a touch opens its info
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("UI Root/GetNewUnit(Clone)/label_unitName_: 剣豪"), 5000), session.Run("show"));
+				session.Run("tap CmpGetNewUnit.CreateUnitInfo");
+				Assert.Contains("UI Root/UnitInfoWindow(Clone)/box_name/name: 剣豪", session.Run("show"));
+				session.Run("tap CmpUnitInfoWindow.OnTap_Close");
+				session.Run("frames 60");
+
+				// the result: one unit, marked new; OK leads back to the gacha
+				GameObject item = Commands.FindByPath("UI Root/GetUnitResultWindow/Window/Grid/Item0");
+				Assert.Equal(5, item.GetComponent<CmpGetUnitResultItem>().unit.reward_.id_);
+				Assert.True(item.GetComponent<CmpGetUnitResultItem>().objNew_.activeSelf);
+				Assert.False(Commands.FindByPath("UI Root/GetUnitResultWindow/Window/Grid/Item1").activeSelf);
+				session.Run("tap UI Root/GetUnitResultWindow/Window/EndButton");
+				Assert.True(session.RunUntilScene("GatshaScene", 300));
+				session.Run("frames 60");
+				Assert.Contains(RareGacha + "/PointFrame/Stone/Value: 5", session.Run("show"));
 			}
 		}
 
@@ -87,6 +118,53 @@ namespace Program.Tests
 				Assert.Contains(Confirmation + "/label_confirmation_: 精霊石が不足しています。", shown);
 				Assert.Equal(2, Server.Sstone);
 				Assert.Equal(presents, Server.Presents.Count);
+			}
+		}
+
+		/// <summary>The top tabs show each kind of gacha: Normal the friend-point gacha, Limit the limited one with its end.</summary>
+		[Fact]
+		public void TopTabsShowEachKind()
+		{
+			using (PlayerSession session = GatshaScene())
+			{
+				session.Run("tap UI Root/TopTab/Normal");
+				string shown = session.Run("show");
+				Assert.Contains(RareGacha + "/label_gathaName_: 友軍ガチャ", shown);
+				Assert.Contains(RareGacha + "/PlayButton/Friend/Multiple/NoneFirst/Cost: (友軍P [ffff00]200P[-])", shown);
+				Assert.DoesNotContain("PlayButton/Stone", shown);
+
+				session.Run("tap UI Root/TopTab/Limit");
+				shown = session.Run("show");
+				Assert.Contains(RareGacha + "/label_gathaName_: 期間限定ガチャ", shown);
+				Assert.Contains(RareGacha + "/label_timeLimit_: 2100/01/01 00:00まで", shown);
+				Assert.Contains(RareGacha + "/PlayButton/Stone/One/Value: (精霊石[ffff00]10個[-])", shown);
+
+				// its legal notice opens in the web view
+				session.Run("tap " + RareGacha + "/AllDatailButton/Other/Settlement");
+				session.Run("frames 30");
+				CustomWebView.WebViewDialogManager web = CustomWebView.WebViewDialogManager.Dialogs.Last();
+				Assert.Equal(WEBVIEW.HtmlUrl.FUND_SETTLEMENT, web.Url);
+				Assert.True(web.Visible);
+			}
+		}
+
+		/// <summary>A gacha whose period ended after the list was read: the server refuses (8003), the scene says so and goes home.</summary>
+		[Fact]
+		public void DrawOutOfPeriodGoesHome()
+		{
+			using (PlayerSession session = GatshaScene())
+			{
+				Game.Server.State.Seed.Gachas.OfType<JsonObject>().First(g => (int)g["gashapon_id"] == 2)["end_date"] = 1700000001L;
+				session.Run("tap " + RareGacha + "/PlayButton/Stone/One");
+				session.Run("frames 30");
+				session.Run("tap " + Confirmation + "/Window/YesButton");
+				session.Run("frames 60");
+				Assert.Contains("dialog: #", session.Run("show"));
+				Assert.Contains("UI Root/Dialog(Clone)/textLabel_: 現在このガチャの期間外です。", session.Run("show"));
+				Assert.Equal(10, Server.Sstone);
+
+				session.Run("tap UI Root/Dialog(Clone)/positiveButton_");
+				Assert.True(session.RunUntilScene("HomeScene", 300));
 			}
 		}
 
