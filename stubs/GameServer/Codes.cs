@@ -20,10 +20,6 @@ namespace GameServer
 		public const int FacilityInvalidStatus = 19003;
 		/// <summary>ERR_FACILITY_ALREADY_BUILDING: another facility is being built.</summary>
 		public const int FacilityAlreadyBuilding = 19009;
-		/// <summary>ERR_HUNT_NOT_ENOUGH_STAMINA: a hunt started (or delegated) with less stamina than the area costs.</summary>
-		public const int HuntNotEnoughStamina = 5004;
-		/// <summary>ERR_HUNT_STAGE_OUT_OF_DATETIME: a stage not open, or outside its dates (also a stage or area not yet unlocked).</summary>
-		public const int HuntStageOutOfDatetime = 5012;
 		/// <summary>ERR_HUNT_INVALID_FRIEND_UNIT_ID: a friend or mercenary the server does not offer.</summary>
 		public const int HuntInvalidFriendUnitId = 5014;
 		/// <summary>ERR_HUNT_STAGE_OUT_OF_DAYOFWEEK: a weekday stage on another day.</summary>

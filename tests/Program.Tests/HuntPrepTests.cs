@@ -133,7 +133,7 @@ namespace Program.Tests
 
 				Assert.Equal("HuntingResultScene", Application.loadedLevelName);
 				Assert.Equal(22 - 5, Server.Stamina);
-				Assert.Equal(5000 + 120, Server.Money);
+				Assert.Equal(5000 + 150, Server.Money);
 				Assert.Equal(1000 + 60, Server.Units.Find(u => u.Id == 1).Exp);
 				Assert.Equal(iron + 1, Server.Materials.Find(m => m.Id == 1).Num);
 				Assert.Null(Server.Hunt);

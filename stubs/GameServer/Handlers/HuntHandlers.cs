@@ -326,7 +326,7 @@ namespace GameServer
 		}
 
 		/// <summary>The endless dungeon's start data from floor _floor: five floors, their enemies ("floor", "boss") and the decks' units.</summary>
-		private static JsonObject EndlessReply(ServerState _state, PlayerState _player, int _areaId, int _floor, int _deckUnit, int _deckAbility)
+		internal static JsonObject EndlessReply(ServerState _state, PlayerState _player, int _areaId, int _floor, int _deckUnit, int _deckAbility)
 		{
 			int firstFloor = (_floor - 1) / EndlessFloorsPerStage * EndlessFloorsPerStage;
 			JsonArray enemyRows = new JsonArray();
@@ -444,7 +444,7 @@ namespace GameServer
 		}
 
 		/// <summary>The reply a hunt starts (and continues) from: the map, its enemies, the party, the abilities and equipment.</summary>
-		private static JsonObject HuntReply(ServerState _state, PlayerState _player, JsonObject _map, JsonArray _units, JsonArray _abilities)
+		internal static JsonObject HuntReply(ServerState _state, PlayerState _player, JsonObject _map, JsonArray _units, JsonArray _abilities)
 		{
 			JsonObject hunting = new JsonObject
 			{
@@ -513,7 +513,7 @@ namespace GameServer
 			return list;
 		}
 
-		private static void AddMaster(ServerState _state, JsonArray _unitList, int _unitId)
+		internal static void AddMaster(ServerState _state, JsonArray _unitList, int _unitId)
 		{
 			if (_unitList.OfType<JsonObject>().Any(u => (int)u["id"] == _unitId))
 			{
@@ -539,7 +539,7 @@ namespace GameServer
 		}
 
 		/// <summary>The party of a deck (by deck_id, else by index) as API.UnitData with current {hp (full), mp, position (cell 0–8)}.</summary>
-		private static JsonArray PartyUnits(PlayerState _player, int _deck, JsonArray _unitList, ServerState _state)
+		internal static JsonArray PartyUnits(PlayerState _player, int _deck, JsonArray _unitList, ServerState _state)
 		{
 			Party party = _player.Parties.FirstOrDefault(p => p.DeckId == _deck)
 				?? (0 <= _deck && _deck < _player.Parties.Count ? _player.Parties[_deck] : _player.Parties.FirstOrDefault());
@@ -591,7 +591,7 @@ namespace GameServer
 			return value + ((int?)equip?["hp"] ?? 0);
 		}
 
-		private static JsonArray AbilityDeck(PlayerState _player, int _deck)
+		internal static JsonArray AbilityDeck(PlayerState _player, int _deck)
 		{
 			AbilityDeck deck = _player.AbilityDecks.FirstOrDefault(d => d.DeckId == _deck)
 				?? (0 <= _deck && _deck < _player.AbilityDecks.Count ? _player.AbilityDecks[_deck] : _player.AbilityDecks.FirstOrDefault());
@@ -599,7 +599,7 @@ namespace GameServer
 		}
 
 		/// <summary>The helper of another player (API.FriendlyTroops): its leader unit at full HP in the party's middle back cell.</summary>
-		private static JsonObject Friend(ServerState _state, int _userId)
+		internal static JsonObject Friend(ServerState _state, int _userId)
 		{
 			JsonObject other = Other(_state, _userId);
 			if (other == null || !(other["leader"] is JsonObject unit))
@@ -666,7 +666,7 @@ namespace GameServer
 		}
 
 		/// <summary>Rewards (RewardData.TYPE: 1 unit, 2 material, 3 equipment, 4 gold, 5 food, 6 spirit stone, 7 friend point, 8 facility stuff) into the player's belongings.</summary>
-		private static void Grant(ServerState _state, PlayerState _player, JsonArray _rewards)
+		internal static void Grant(ServerState _state, PlayerState _player, JsonArray _rewards)
 		{
 			foreach (JsonObject reward in _rewards.OfType<JsonObject>())
 			{

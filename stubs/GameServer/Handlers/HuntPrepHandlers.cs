@@ -1,8 +1,9 @@
 // Stands in for the game's server: preparing a hunt. The stages and areas opened (hunt/status/list), area bonuses,
 // friends and mercenaries to take along (others/randomlist, others/userdetail), unit and ability decks (party/set,
-// ability/list, ability/deck/list|set; unit/list and party/list are UnitHandlers'), starting a hunt (hunt/play/start: the stage's map, waves and
-// enemies from seed.json's "hunt"), the delegated clear of a completed area (hunt/play/auto), the endless dungeon's
-// gate (hunt2/status, hunt2/play/start) and the scenarios read (hunt/scenario/history|content).
+// ability/deck/list|set), starting a hunt (hunt/play/start), the delegated clear of a completed area (hunt/play/auto),
+// the endless dungeon's gate (hunt2/status, hunt2/play/start) and the scenarios read (hunt/scenario/history|content).
+// The battle data a start answers, and the maps, enemies and rewards it comes from, are the battle's (HuntHandlers, the
+// masters' hunting_map_list); seed.json's "hunt" holds the friend points, area bonuses and scenarios.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -89,18 +90,6 @@ namespace GameServer
 			return areas == null ? null : areas.OfType<JsonObject>().FirstOrDefault(a => (int?)a["id"] == _areaId);
 		}
 
-		/// <summary>What seed.json's hunt.areas holds for the area: gold, exp, mercenary_exp and its map.</summary>
-		private static JsonObject AreaPlay(ServerState _state, int _areaId)
-		{
-			JsonObject areas = Hunt(_state)["areas"] as JsonObject;
-			JsonObject area = areas == null ? null : areas[_areaId.ToString()] as JsonObject;
-			if (area == null)
-			{
-				throw new ServerError(ErrorCode.HuntStageOutOfDatetime, "そのエリアは現在プレイできません。");
-			}
-			return area;
-		}
-
 		private static int Status(List<HuntStatus> _list, int _id)
 		{
 			HuntStatus status = _list.FirstOrDefault(s => s.Id == _id);
@@ -134,14 +123,14 @@ namespace GameServer
 				|| ((int?)_stage["unlock_type"] ?? 0) != 0 && Status(player.HuntStages, _stageId) == 0
 				|| ((int?)area["unlock_type"] ?? 0) != 0 && Status(player.HuntAreas, _areaId) == 0)
 			{
-				throw new ServerError(ErrorCode.HuntStageOutOfDatetime, "そのエリアのプレイ期限は終了しました。");
+				throw new ServerError(ErrorCode.HuntAreaNotPlayable, "そのエリアのプレイ期限は終了しました。");
 			}
 			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			long start = (long?)_stage["start_date"] ?? 0;
 			long end = (long?)_stage["end_date"] ?? 0;
 			if ((start > 0 && now < start) || (end > 0 && now > end))
 			{
-				throw new ServerError(ErrorCode.HuntStageOutOfDatetime, "そのエリアのプレイ期限は終了しました。");
+				throw new ServerError(ErrorCode.HuntAreaNotPlayable, "そのエリアのプレイ期限は終了しました。");
 			}
 			int type = (int?)_stage["stage_type"] ?? 0;
 			if (type >= StageTypeMonday && type <= StageTypeSunday && ((int)DateTime.Now.DayOfWeek + 6) % 7 != type - StageTypeMonday)
@@ -172,7 +161,7 @@ namespace GameServer
 		{
 			if (_player.Stamina < _cost)
 			{
-				throw new ServerError(ErrorCode.HuntNotEnoughStamina, "スタミナが不足しています。");
+				throw new ServerError(ErrorCode.StaminaShortage, "スタミナが不足しています。");
 			}
 			_player.Stamina -= _cost;
 		}
@@ -354,8 +343,9 @@ namespace GameServer
 
 		/// <summary>
 		/// {stage_id, area_id, friend_id, deck_unit, deck_ability}: spends the area's stamina and starts the hunt. The reply
-		/// (CmpHuntingScene.StartConnectResult) carries the stage (hunting_map: ParserHuntingStage's shape), the enemies and
-		/// the masters the battle needs, the deck's units, the friend, the ability deck, and the area's story when unread.
+		/// (CmpHuntingScene.StartConnectResult) is the battle's (HuntHandlers.HuntReply: the area's hunting_map_list map, its
+		/// enemies and the masters, the deck's units, the ability deck), with the friend standing in the deck's friend cell,
+		/// the area's running bonuses, and the area's story when the player has not read it.
 		/// </summary>
 		private static JsonObject PlayStart(Request _req)
 		{
@@ -365,21 +355,33 @@ namespace GameServer
 			int areaId = _req.Int("area_id");
 			JsonObject stage;
 			JsonObject area = PlayableArea(_req, stageId, areaId, out stage);
-			JsonObject play = AreaPlay(state, areaId);
-			List<int> bonuses = ActiveBonuses(state, areaId);
-
+			JsonObject map = HuntHandlers.HuntingMap(state, areaId);
+			if (map == null)
+			{
+				throw new ServerError(ErrorCode.HuntAreaNotPlayable, "そのエリアは現在プレイできません。");
+			}
 			int friendId = _req.Int("friend_id");
-			JsonObject friend = friendId == 0 ? null : Other(state, friendId);
-			if (friendId != 0 && friend == null)
+			if (friendId != 0 && HuntHandlers.Other(state, friendId) == null)
 			{
 				throw new ServerError(ErrorCode.HuntInvalidFriendUnitId, "選択した傭兵は見つかりません。");
 			}
+			List<int> bonuses = ActiveBonuses(state, areaId);
 			Spend(player, StaminaCost(area, bonuses));
 
-			List<PartyCell> cells = DeckCellsOf(state, player, _req.Int("deck_unit"));
-			JsonObject reply = BattleData(state, player, cells, _req.Int("deck_ability"), friend);
-			reply["hunting_map"] = HuntingMap(stageId, areaId, (JsonObject)play["map"]);
-			reply["hunt_enemy_list"] = EnemyMasters(state, (JsonObject)play["map"]);
+			int deck = _req.Int("deck_unit");
+			JsonArray units = HuntHandlers.PartyUnits(player, deck, null, state);
+			JsonObject reply = HuntHandlers.HuntReply(state, player, map, units, HuntHandlers.AbilityDeck(player, _req.Int("deck_ability")));
+			JsonObject friend = friendId == 0 ? null : HuntHandlers.Friend(state, friendId);
+			if (friend != null)
+			{
+				int friendCell = DeckCellsOf(state, player, deck).FindIndex(c => c.Type == CellFriend);
+				if (friendCell >= 0)
+				{
+					friend["current"]["position"] = friendCell;
+				}
+				reply["friend"] = friend;
+				HuntHandlers.AddMaster(state, (JsonArray)reply["unit_list"], (int)friend["unit_id"]);
+			}
 			reply["wave_index"] = 0;
 			reply["area_bonus"] = new JsonArray(bonuses.Select(b => (JsonNode)b).ToArray());
 
@@ -394,116 +396,8 @@ namespace GameServer
 			player.PlayStatus = PlayStatus.NowHunting;
 			JsonObject hunt = (JsonObject)reply.DeepClone();
 			hunt.Remove("scenario");
-			hunt["current_status"] = (int)HuntCurrentStatusHunting;
+			hunt["current_status"] = HuntHandlers.StatusHunting;
 			player.Hunt = hunt;
-			return reply;
-		}
-
-		/// <summary>HuntCurrentStatus.Hunting.</summary>
-		private const int HuntCurrentStatusHunting = 1;
-
-		/// <summary>ParserHuntingStage's "hunting_map": the area's map with each enemy's temp_id (counted in the stage) and its HP (-1: the master's).</summary>
-		private static JsonObject HuntingMap(int _stageId, int _areaId, JsonObject _map)
-		{
-			JsonObject mainInfo = new JsonObject();
-			foreach (string key in new[] { "background", "bgm_normal", "bgm_boss", "time", "squares" })
-			{
-				if (_map[key] != null)
-				{
-					mainInfo[key] = _map[key].DeepClone();
-				}
-			}
-			JsonArray waves = (JsonArray)_map["waves"].DeepClone();
-			int tempId = 0;
-			foreach (JsonObject wave in waves.OfType<JsonObject>())
-			{
-				foreach (JsonObject enemy in ((JsonArray)wave["enemies"]).OfType<JsonObject>())
-				{
-					enemy["temp_id"] = ++tempId;
-					if (enemy["hp"] == null)
-					{
-						enemy["hp"] = -1;
-					}
-				}
-			}
-			return new JsonObject
-			{
-				["stage_id"] = _stageId,
-				["area_id"] = _areaId,
-				["main_info"] = mainInfo,
-				["wave_info"] = new JsonObject { ["waves"] = waves },
-			};
-		}
-
-		/// <summary>The masters (MasterEnemyData) of the enemies the map places.</summary>
-		private static JsonArray EnemyMasters(ServerState _state, JsonObject _map)
-		{
-			HashSet<int> ids = new HashSet<int>(_map["waves"].AsArray().OfType<JsonObject>()
-				.SelectMany(w => w["enemies"].AsArray().OfType<JsonObject>()).Select(e => (int)e["id"]));
-			return new JsonArray(Hunt(_state)["enemies"].AsArray().OfType<JsonObject>()
-				.Where(e => ids.Contains((int)e["id"])).Select(e => e.DeepClone()).ToArray());
-		}
-
-		/// <summary>
-		/// What a start reply (hunt/play/start, hunt2/play/start) carries besides the stage: the deck's units (with their
-		/// cell as starting position and full HP) and their masters and actions, their equipment, the enemies' actions,
-		/// the friend, and the ability deck with its masters.
-		/// </summary>
-		private static JsonObject BattleData(ServerState _state, PlayerState _player, List<PartyCell> _cells, int _abilityDeck, JsonObject _friend)
-		{
-			JsonArray units = new JsonArray();
-			List<int> unitIds = new List<int>();
-			List<int> fitmentIds = new List<int>();
-			int friendCell = -1;
-			for (int i = 0; i < _cells.Count; i++)
-			{
-				if (_cells[i].Type == CellFriend)
-				{
-					friendCell = i;
-					continue;
-				}
-				OwnUnit unit = _cells[i].Type == 0 ? null : _player.Units.FirstOrDefault(u => u.Id == _cells[i].Id);
-				if (unit == null)
-				{
-					continue;
-				}
-				JsonObject json = UnitHandlers.UnitJson(unit);
-				json["current"] = new JsonObject { ["hp"] = -1, ["mp"] = 0, ["position"] = i };
-				units.Add(json);
-				unitIds.Add(unit.UnitId);
-				fitmentIds.Add(unit.FitmentId);
-			}
-
-			JsonObject reply = new JsonObject();
-			if (_friend != null)
-			{
-				JsonObject leader = (JsonObject)_friend["leader"];
-				unitIds.Add((int)leader["unit_id"]);
-				fitmentIds.Add((int)leader["fitment_id"]);
-				reply["friend"] = new JsonObject
-				{
-					["user_id"] = (int)_friend["user_id"],
-					["user_name"] = (string)_friend["name"],
-					["unit_id"] = (int)leader["unit_id"],
-					["lv"] = (int)leader["lv"],
-					["fitment_id"] = (int)leader["fitment_id"],
-					["friend_flag"] = _player.Friends.Contains((int)_friend["user_id"]) ? 1 : 0,
-					["current"] = new JsonObject { ["hp"] = -1, ["position"] = friendCell },
-				};
-			}
-			List<JsonObject> unitMasters = unitIds.Distinct().Select(id => _state.MasterRow("unit_list", id)).Where(r => r != null).ToList();
-			HashSet<int> actionIds = new HashSet<int>(unitMasters.SelectMany(m => new[] { (int)m["forward_action_id"], (int)m["middle_action_id"], (int)m["rear_action_id"] }));
-
-			AbilityDeck deck = _player.AbilityDecks.FirstOrDefault(d => d.DeckId == _abilityDeck);
-			List<int> abilities = deck == null ? new List<int>() : deck.Abilities;
-
-			reply["units"] = units;
-			reply["unit_list"] = new JsonArray(unitMasters.Select(m => m.DeepClone()).ToArray());
-			reply["party_ability_list"] = new JsonArray(_state.MasterRows("party_ability_list").Where(r => actionIds.Contains((int)r["id"])).Select(r => r.DeepClone()).ToArray());
-			reply["equip_list"] = new JsonArray(_state.MasterRows("equip_list").Where(r => fitmentIds.Contains((int)r["id"])).Select(r => r.DeepClone()).ToArray());
-			reply["enemy_ability_list"] = Hunt(_state)["enemy_ability_list"].DeepClone();
-			reply["abilities"] = new JsonArray(abilities.Select(a => (JsonNode)a).ToArray());
-			reply["ability_list"] = new JsonArray(_state.MasterRows("ability_list").Where(r => abilities.Contains((int)r["id"])).Select(r => r.DeepClone()).ToArray());
 			return reply;
 		}
 
@@ -513,8 +407,9 @@ namespace GameServer
 
 		/// <summary>
 		/// {stage_id, area_id, deck_unit}: the delegated ("委任") clear of a completed area. Spends its stamina and grants at once
-		/// what a clear earns: gold (×1.5 under a gold bonus), EXP to each unit of the deck, mercenary EXP, and one of each of
-		/// the area's drops. Answers drop, gamble, exp, gold, m_exp, area_bonus (read by CmpHuntingStageSelectScene).
+		/// what the area's clear earns (its hunting_map_list exp, gold and mercenary exp, as hunt/play/areaclear; gold ×1.5
+		/// under a gold bonus): the EXP to each unit of the deck, and one of each of the area's drops. Answers drop, gamble,
+		/// exp, gold, m_exp, area_bonus (read by CmpHuntingStageSelectScene).
 		/// </summary>
 		private static JsonObject PlayAuto(Request _req)
 		{
@@ -528,42 +423,35 @@ namespace GameServer
 			{
 				throw new ServerError(ErrorCode.ServiceInvalidParameter, "完全制覇していないエリアのため委任を実行できません。");
 			}
-			JsonObject play = AreaPlay(state, areaId);
+			JsonObject map = HuntHandlers.HuntingMap(state, areaId);
+			if (map == null)
+			{
+				throw new ServerError(ErrorCode.HuntAreaNotPlayable, "そのエリアは現在プレイできません。");
+			}
 			List<int> bonuses = ActiveBonuses(state, areaId);
 			Spend(player, StaminaCost(area, bonuses));
 
-			int gold = (int)play["gold"];
+			int gold = (int?)map["gold"] ?? 0;
 			if (bonuses.Contains(BonusGold))
 			{
 				gold = gold * 3 / 2;
 			}
-			int exp = (int)play["exp"];
-			int mercenaryExp = (int)play["mercenary_exp"];
+			int exp = (int?)map["exp"] ?? 0;
+			int mercenaryExp = (int?)map["m_exp"] ?? 0;
 			player.Money = Math.Min(player.MoneyMax, player.Money + gold);
 			foreach (PartyCell cell in DeckCellsOf(state, player, _req.Int("deck_unit")).Where(c => c.Type == CellPlayer || c.Type == CellUnit))
 			{
 				OwnUnit unit = player.Units.FirstOrDefault(u => u.Id == cell.Id);
 				if (unit != null)
 				{
-					GainExp(state, unit, exp);
+					HuntHandlers.GainExp(state, unit, exp);
 				}
 			}
-			player.MercenaryExp += mercenaryExp;
-			foreach (JsonObject level in state.MasterRows("mercenary_exp_list"))
-			{
-				if ((int)level["exp"] <= player.MercenaryExp && (int)level["level"] > player.MercenaryLevel)
-				{
-					player.MercenaryLevel = (int)level["level"];
-					player.StaminaMax = (int)level["stamina"];
-				}
-			}
+			HuntHandlers.GainMercenaryExp(state, player, mercenaryExp);
 
-			JsonArray drops = new JsonArray();
-			foreach (JsonObject drop in area["drop_list"].AsArray().OfType<JsonObject>())
-			{
-				Grant(player, (int)drop["type"], (int)drop["id"], 1);
-				drops.Add(new JsonObject { ["type"] = (int)drop["type"], ["id"] = (int)drop["id"], ["volume"] = 1 });
-			}
+			JsonArray drops = new JsonArray(area["drop_list"].AsArray().OfType<JsonObject>()
+				.Select(d => (JsonNode)new JsonObject { ["type"] = (int)d["type"], ["id"] = (int)d["id"], ["volume"] = 1 }).ToArray());
+			HuntHandlers.Grant(state, player, drops);
 			return new JsonObject
 			{
 				["drop"] = drops,
@@ -574,49 +462,6 @@ namespace GameServer
 				["area_bonus"] = new JsonArray(bonuses.Select(b => (JsonNode)b).ToArray()),
 				["user_status"] = UserHandlers.UserStatus(player),
 			};
-		}
-
-		/// <summary>A unit's EXP and level: the level is the number of unit_exp_list steps its EXP reaches, up to its cap.</summary>
-		private static void GainExp(ServerState _state, OwnUnit _unit, int _exp)
-		{
-			_unit.Exp += _exp;
-			JsonObject master = _state.MasterRow("unit_list", _unit.UnitId);
-			JsonArray steps = master == null ? null : _state.Seed.Masters["unit_exp_list"]?[((int)master["exp_group_id"]).ToString()] as JsonArray;
-			if (steps != null)
-			{
-				int level = steps.Count(s => (int)s <= _unit.Exp);
-				_unit.Lv = Math.Max(_unit.Lv, Math.Min(_unit.LvCap, level));
-			}
-		}
-
-		/// <summary>A reward into the player's belongings (RewardData.TYPE: 2 material, 3 equipment, 4 gold, 5 food).</summary>
-		private static void Grant(PlayerState _player, int _type, int _id, int _volume)
-		{
-			switch (_type)
-			{
-				case 2:
-					OwnMaterial material = _player.Materials.FirstOrDefault(m => m.Id == _id);
-					if (material == null)
-					{
-						_player.Materials.Add(material = new OwnMaterial { Id = _id });
-					}
-					material.Num += _volume;
-					break;
-				case 3:
-					OwnFitment fitment = _player.Fitments.FirstOrDefault(f => f.Id == _id);
-					if (fitment == null)
-					{
-						_player.Fitments.Add(fitment = new OwnFitment { Id = _id });
-					}
-					fitment.Num += _volume;
-					break;
-				case 4:
-					_player.Money = Math.Min(_player.MoneyMax, _player.Money + _volume);
-					break;
-				case 5:
-					_player.Food = Math.Min(_player.FoodMax, _player.Food + _volume);
-					break;
-			}
 		}
 
 		#endregion
@@ -630,12 +475,9 @@ namespace GameServer
 			return new JsonObject { ["play_count"] = record.PlayCount, ["enemy_score"] = record.EnemyScore, ["max_floor"] = record.MaxFloor };
 		}
 
-		/// <summary>Floors in one stage_data (EndlessDungeonStage: a wave is a floor, five floors from firstFloorIndex + 1).</summary>
-		private const int EndlessFloors = 5;
-
 		/// <summary>
-		/// {stage_id, area_id, deck_unit, deck_ability[, start_floor_index]}: enters the endless dungeon (a stage of type 11).
-		/// Its floors are the area's map waves repeated: stage_data has the five floors from next_floor_index on.
+		/// {stage_id, area_id, deck_unit, deck_ability[, start_floor_index]}: enters the endless dungeon (a stage of type 11,
+		/// open as the gate offers it) for its stamina; the floors are the battle's (HuntHandlers.EndlessReply).
 		/// </summary>
 		private static JsonObject EndlessStart(Request _req)
 		{
@@ -647,32 +489,17 @@ namespace GameServer
 			JsonObject area = PlayableArea(_req, stageId, areaId, out stage);
 			if ((int)stage["stage_type"] != StageTypeEndless)
 			{
-				throw new ServerError(ErrorCode.HuntStageOutOfDatetime, "そのエリアのプレイ期限は終了しました。");
+				throw new ServerError(ErrorCode.HuntAreaNotPlayable, "そのエリアのプレイ期限は終了しました。");
 			}
-			JsonObject play = AreaPlay(state, areaId);
 			Spend(player, StaminaCost(area, ActiveBonuses(state, areaId)));
 
-			int floor = Math.Max(1, _req.Int("start_floor_index"));
-			int first = (floor - 1) / EndlessFloors * EndlessFloors;
-			JsonArray source = play["map"]["waves"].AsArray();
-			JsonObject map = (JsonObject)play["map"].DeepClone();
-			map["waves"] = new JsonArray(Enumerable.Range(0, EndlessFloors).Select(i => source[(first + i) % source.Count].DeepClone()).ToArray());
-
-			int deckUnit = _req.Int("deck_unit");
-			JsonObject reply = BattleData(state, player, DeckCellsOf(state, player, deckUnit), _req.Int("deck_ability"), null);
-			JsonArray units = (JsonArray)reply["units"];
-			reply["units"] = new JsonObject { [deckUnit.ToString()] = units };
-			reply["stage_data"] = HuntingMap(stageId, areaId, map);
-			reply["hunt_enemy_list"] = EnemyMasters(state, map);
-			reply["next_floor_index"] = floor;
-			reply["deck_unit"] = deckUnit;
-			reply["endless_dungeon_code"] = Guid.NewGuid().ToString("N");
-
+			int floor = Math.Max(1, _req.Body["start_floor_index"] == null ? 1 : _req.Int("start_floor_index"));
+			JsonObject reply = HuntHandlers.EndlessReply(state, player, areaId, floor, _req.Int("deck_unit"), _req.Int("deck_ability"));
 			player.Endless.PlayCount++;
 			player.PlayStatus = PlayStatus.EndlessDungeon;
-			JsonObject hunt = (JsonObject)reply.DeepClone();
-			hunt["current_status"] = HuntCurrentStatusHunting;
-			player.EndlessHunt = hunt;
+			player.EndlessHunt = (JsonObject)reply.DeepClone();
+			player.EndlessHunt["current_status"] = HuntHandlers.StatusHunting;
+			player.EndlessHunt["floor_score"] = 0;
 			return reply;
 		}
 
