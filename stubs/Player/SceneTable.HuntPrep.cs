@@ -15,7 +15,7 @@ namespace Player
 			_scenes["HuntingPartyFormationScene"] = HuntingPartyFormationScene;
 			_scenes["HuntingAbilityFormationScene"] = HuntingAbilityFormationScene;
 			_scenes["AbilityFormationScene"] = AbilityFormationScene;
-			_scenes["HuntingStoryScene"] = () => HuntScene<CmpHuntingStoryScene>();
+			_scenes["HuntingStoryScene"] = () => HuntScene<CmpHuntingStoryScene>(UiRoot());
 			// the re-read of past scenarios: no scene name appears in the code (a menu scene file would lead to it)
 			_scenes["ScenarioRereadScene"] = ScenarioRereadScene;
 		}
@@ -24,13 +24,12 @@ namespace Player
 
 		/// <summary>
 		/// A scene whose main component sits on "RootObject/Script" (found by that path by the windows it opens, e.g.
-		/// CmpHuntingPartySceneMain.LaodStart), under the UI Root.
+		/// CmpHuntingPartySceneMain.LaodStart), under the scene's UI Root.
 		/// </summary>
-		static T HuntScene<T>(Action<T> _setup = null) where T : Component
+		static T HuntScene<T>(GameObject _uiRoot, Action<T> _setup = null) where T : Component
 		{
-			GameObject root = UiRoot();
 			GameObject rootObject = new GameObject("RootObject");
-			rootObject.transform.SetParent(root.transform, false);
+			rootObject.transform.SetParent(_uiRoot.transform, false);
 			GameObject script = new GameObject("Script");
 			script.transform.SetParent(rootObject.transform, false);
 			T cmp = script.AddComponent<T>();
@@ -60,7 +59,9 @@ namespace Player
 		/// </summary>
 		static void HuntingStageSelectScene()
 		{
-			HuntScene<CmpHuntingStageSelectScene>(scene =>
+			GameObject root = UiRoot();
+			Footer(root, CmpFooterMenu.STATUS.HUNTING);
+			HuntScene<CmpHuntingStageSelectScene>(root, scene =>
 			{
 				GameObject main = scene.gameObject;
 				GameObject tabs = new GameObject("Tabs");
@@ -175,10 +176,9 @@ namespace Player
 		static void HuntingPartyScene()
 		{
 			GameObject root = UiRoot();
-			UnitFooter(root);
-			HuntScene<CmpFormationBaseSceneMain>(main =>
+			Footer(root, CmpFooterMenu.STATUS.FORMATION);
+			HuntScene<CmpFormationBaseSceneMain>(root, main =>
 			{
-				main.transform.parent.SetParent(root.transform, false);
 				HuntPath(main.gameObject, "Hunting").SetActive(false);
 				main.cmpHuntingPartySceneMain_ = main.gameObject.AddComponent<CmpHuntingPartySceneMain>();
 			});
@@ -192,10 +192,9 @@ namespace Player
 		static void HuntingPartyFormationScene()
 		{
 			GameObject root = UiRoot();
-			CmpFooterMenu footer = UnitFooter(root);
-			HuntScene<CmpHuntingPartyFormationSceneMain>(main =>
+			CmpFooterMenu footer = Footer(root, CmpFooterMenu.STATUS.FORMATION);
+			HuntScene<CmpHuntingPartyFormationSceneMain>(root, main =>
 			{
-				main.transform.parent.SetParent(root.transform, false);
 				GameObject go = main.gameObject;
 				main.cmpFooter_ = footer;
 				CmpHuntingPartyUnitFormationAll all = Child<CmpHuntingPartyUnitFormationAll>(go, "Left");
@@ -244,10 +243,9 @@ namespace Player
 		static void HuntingAbilityFormationScene()
 		{
 			GameObject root = UiRoot();
-			UnitFooter(root);
-			HuntScene<CmpFormationBaseSceneMain>(main =>
+			Footer(root, CmpFooterMenu.STATUS.FORMATION);
+			HuntScene<CmpFormationBaseSceneMain>(root, main =>
 			{
-				main.transform.parent.SetParent(root.transform, false);
 				HuntPath(main.gameObject, "Hunting").SetActive(false);
 				main.cmpAbilityFormationSceneMain_ = main.gameObject.AddComponent<CmpAbilityFormationSceneMain>();
 			});
@@ -261,10 +259,9 @@ namespace Player
 		static void AbilityFormationScene()
 		{
 			GameObject root = UiRoot();
-			CmpFooterMenu footer = UnitFooter(root);
-			HuntScene<CmpAbilityFormationScene>(main =>
+			CmpFooterMenu footer = Footer(root, CmpFooterMenu.STATUS.FORMATION);
+			HuntScene<CmpAbilityFormationScene>(root, main =>
 			{
-				main.transform.parent.SetParent(root.transform, false);
 				GameObject go = main.gameObject;
 				main.cmpFooter_ = footer;
 				main.objGetAbility_ = HuntPath(go, "GetAbility");
@@ -373,10 +370,9 @@ namespace Player
 		static void ScenarioRereadScene()
 		{
 			GameObject root = UiRoot();
-			UnitFooter(root);
-			HuntScene<CmpScenarioRereadSceneMain>(main =>
+			Footer(root, CmpFooterMenu.STATUS.DEFAULT);
+			HuntScene<CmpScenarioRereadSceneMain>(root, main =>
 			{
-				main.transform.parent.SetParent(root.transform, false);
 				main.objMain_ = HuntPath(main.gameObject, "Main");
 				main.chapterScrollView_ = Child<UIScrollView>(main.objMain_, "ChapterScrollView");
 				main.chapterGrid_ = Child<UIGrid>(main.chapterScrollView_.gameObject, "Grid");

@@ -20,11 +20,13 @@ namespace Program.Tests
 			get { return Game.Server.State.Player; }
 		}
 
-		/// <summary>The returning player, logged in, opens the stage select and waits until its stages are listed.</summary>
+		/// <summary>The returning player, logged in, opens the stage select with the footer's hunt button and waits until its stages are listed.</summary>
 		static PlayerSession StageSelect()
 		{
 			PlayerSession session = PlayerSession.ReturningPlayer();
-			session.Run("scene HuntingStageSelectScene");
+			Assert.Equal("HomeScene", Application.loadedLevelName);
+			session.Run("frames 300");
+			session.Run("tap UI Root/Footer/child_hunting_");
 			Assert.True(session.RunUntil(() => Commands.FindByPath(StageItem) != null, 2000), session.Run("show"));
 			session.Run("frames 60");
 			return session;
