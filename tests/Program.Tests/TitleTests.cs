@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -30,7 +31,7 @@ namespace Program.Tests
 				Assert.Equal(player.UserId.ToString(), SavedUserId());
 				Assert.Equal(player.Password, SavedPassword());
 				// the master data is in the local database
-				Assert.Equal(5, MasterUnitData.ReLoad().Count);
+				Assert.Equal(Player.Game.Server.State.MasterRows("unit_list").Count(), MasterUnitData.ReLoad().Count);
 
 				session.Run("tap CmpTitleScene.OnTapButtonHome");
 				session.RunUntil(() => Application.loadedLevelName != "TitleScene", 600);

@@ -49,16 +49,16 @@ namespace Program.Tests
 			using (PlayerSession session = Open("UnitListScene"))
 			{
 				Tap(session, Item(11));
-				session.Run("frames 10");
+				Shown(session, "UnitInfoWindow(Clone)/box_name/name: 魔術師");
 				// the lock takes a tap a second after the window came
 				Thread.Sleep(1100);
 				session.Run("tap RootObject/Script/unitScrollView_/UnitInfoWindow(Clone)/lock");
-				Assert.True(session.RunUntil(() => Player(11).Lock == 1, 300));
+				Assert.True(session.RunUntil(() => Player(11).Lock == 1, 300), Commands.Show());
 				session.Run("tap RootObject/Script/unitScrollView_/UnitInfoWindow(Clone)/btn_close");
 
 				session.Run("tap CmpUnitListScene.TapSellButton");
-				Assert.True(session.RunUntilScene("UnitSellScene", 600));
-				Assert.True(session.RunUntil(() => Items().Count == 10 && !Loading(), 600));
+				Assert.True(session.RunUntilScene("UnitSellScene", 600), Commands.Show());
+				Assert.True(session.RunUntil(() => Items().Count == 10 && !Loading(), 600), Commands.Show());
 				Assert.True(Item(11).sprite_lock_.gameObject.activeSelf);
 				Tap(session, Item(11));
 
@@ -77,11 +77,11 @@ namespace Program.Tests
 				Tap(session, Item(7));
 				Assert.Contains("label_Gold_: 200", session.Run("show"));
 				session.Run("tap CmpUnitSellSceneMain.TapSellButton");
-				session.Run("frames 30");
+				Opened<CmpUnitStrengthenExeConfirmationWindow>(session);
 				Assert.Contains("Window/Text: 200ゴルドでユニットを売却します", session.Run("show"));
 				session.Run("tap RootObject/Script/ConfirmationWindow/Window/Buttons/YesButton");
 
-				Assert.True(session.RunUntil(() => Server().Money == 5200 && Items().Count == 8 && !Loading(), 600));
+				Assert.True(session.RunUntil(() => Server().Money == 5200 && Items().Count == 8 && !Loading(), 600), Commands.Show());
 				Assert.DoesNotContain(Server().Units, u => u.Id == 5 || u.Id == 7);
 				Assert.Equal(5200, Singleton<UserDataManager>.instance.Gold);
 			}
@@ -95,7 +95,7 @@ namespace Program.Tests
 			{
 				Blend(session);
 
-				Assert.True(session.RunUntil(() => Application.loadedLevelName == "GatshaResultScene", 1200));
+				Assert.True(session.RunUntil(() => Application.loadedLevelName == "GatshaResultScene", 1200), Commands.Show());
 				PlayerState player = Server();
 				Assert.Equal(4000, player.Money);
 				Assert.DoesNotContain(player.Units, u => u.Id == 8 || u.Id == 9);
@@ -115,8 +115,8 @@ namespace Program.Tests
 			{
 				Tap(session, Item(4));
 				session.Run("tap RootObject/Script/SelectWindow/Window/Button/UnitButton");
-				Assert.True(session.RunUntilScene("UnitStrengthenUnitSelectScene", 600));
-				Assert.True(session.RunUntil(() => Items().Count == 10 && !Loading(), 600));
+				Assert.True(session.RunUntilScene("UnitStrengthenUnitSelectScene", 600), Commands.Show());
+				Assert.True(session.RunUntil(() => Items().Count == 10 && !Loading(), 600), Commands.Show());
 				Tap(session, Item(6));
 				Tap(session, Item(7));
 				string select = session.Run("show");
@@ -125,11 +125,11 @@ namespace Program.Tests
 				Assert.Contains("label_cost_: 200", select);
 
 				session.Run("tap RootObject/Script/Panel/GoUnitStrengthenButton");
-				Assert.True(session.RunUntilScene("UnitStrengthenExeScene", 600));
-				Assert.True(session.RunUntil(() => !Loading(), 600));
+				Assert.True(session.RunUntilScene("UnitStrengthenExeScene", 600), Commands.Show());
+				Shown(session, "BaseUnit/AfterLevel/Level: Lv.3/55");
 				session.Run("tap RootObject/Script/StrengthenButton");
 
-				Assert.True(session.RunUntil(() => session.Run("show").Contains("ResultData/Level/After: 3"), 600));
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("ResultData/Level/After: 3"), 600), Commands.Show());
 				OwnUnit unit = Player(4);
 				Assert.Equal(3, unit.Lv);
 				Assert.Equal(400, unit.Exp);
@@ -147,14 +147,14 @@ namespace Program.Tests
 			{
 				Tap(session, Item(4));
 				session.Run("tap RootObject/Script/SelectWindow/Window/Button/MaterialButton");
-				Assert.True(session.RunUntilScene("UnitStrengthenMaterialSelectScene", 600));
-				Assert.True(session.RunUntil(() => !Loading() && One<CmpMaterialItem>() != null, 600));
+				Assert.True(session.RunUntilScene("UnitStrengthenMaterialSelectScene", 600), Commands.Show());
+				Shown(session, "MaterialItem(Clone)/name_: 練成石");
 				// player-only materials are not offered
 				Assert.Single(All<CmpMaterialItem>());
 				session.Run("tap RootObject/Script/Scroll View/Grid/MaterialItem(Clone)");
 				session.Run("tap CmpUnitStrengthenMaterialSelectSceneMain.TapGoUnitStrengthenExe");
-				Assert.True(session.RunUntilScene("UnitStrengthenExeMaterialScene", 600));
-				Assert.True(session.RunUntil(() => !Loading(), 600));
+				Assert.True(session.RunUntilScene("UnitStrengthenExeMaterialScene", 600), Commands.Show());
+				Shown(session, "cmpMaterial_/materialName_: 練成石");
 				for (int i = 0; i < 3; i++)
 				{
 					session.Run("tap RootObject/Script/cmpMaterial_/Plus");
@@ -163,10 +163,10 @@ namespace Program.Tests
 				Assert.Contains("cmpMaterial_/materialNum_: 3", exe);
 				Assert.Contains("BaseUnit/AfterLevel/Level: Lv.4/30", exe);
 				session.Run("tap RootObject/Script/StrengthenButton");
-				session.Run("frames 30");
+				Opened<CmpUnitStrengthenExeConfirmationWindow>(session);
 				session.Run("tap RootObject/Script/ConfirmationWindow/Window/Buttons/YesButton");
 
-				Assert.True(session.RunUntil(() => session.Run("show").Contains("ResultData/Level/After: 4"), 600));
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("ResultData/Level/After: 4"), 600), Commands.Show());
 				Assert.Equal(4, Player(4).Lv);
 				Assert.Equal(7, Server().Materials.Single(m => m.Id == 4).Num);
 				Assert.Equal(2 * 3, Player(4).MaterialPowerMap[1]);
@@ -181,23 +181,25 @@ namespace Program.Tests
 			using (PlayerSession session = Open("UnitListScene"))
 			{
 				Tap(session, Item(10));
-				session.Run("frames 10");
+				Shown(session, "UnitInfoWindow(Clone)/box_name/box_lv/value: 100");
 				Assert.True(One<CmpUnitInfoWindow>().transform.Find("btn_class/evolution").gameObject.activeSelf);
 				session.Run("tap RootObject/Script/unitScrollView_/UnitInfoWindow(Clone)/btn_class");
-				Assert.True(session.RunUntil(() => Cards().Count == 2, 300));
-				session.Run("frames 30");
+				Assert.True(session.RunUntil(() => Cards().Count == 2 && Cards().Any(c => c.type_ == Evolution.EvolutionType.Possible), 600), Commands.Show());
 				Tap(session, Cards().Single(c => c.Item.targetUnit_.master_.id_ == 5).gameObject);
-				Assert.True(session.RunUntil(() => session.Run("show").Contains("titleLabel_: 位階上昇しますか？"), 300));
+				Opened<CmpUIEvolutionCheckWindow>(session);
+				Assert.Contains("titleLabel_: 位階上昇しますか？", session.Run("show"));
 				session.Run("tap UI Root/EvolutionCheckWindow(Clone)/PositiveButton");
 
-				Assert.True(session.RunUntil(() => session.Run("show").Contains("titleLabel_: 位階上昇しました"), 1200));
+				Opened<CmpUIEvolutionCompleteWindow>(session);
+				Assert.Contains("titleLabel_: 位階上昇しました", session.Run("show"));
 				OwnUnit unit = Player(10);
 				Assert.Equal(5, unit.UnitId);
 				Assert.Equal(1, unit.Lv);
 				Assert.Equal(4000, Server().Money);
 				Assert.Equal(700, Server().Food);
 				session.Run("tap UI Root/EvolutionCompleteWindow(Clone)/CloseButton");
-				Assert.True(session.RunUntil(() => One<CmpUnitEvolutionWindow>() == null && Application.loadedLevelName == "UnitListScene" && Items().Count == 10, 1200));
+				// the list comes again, the unit in its new form
+				Assert.True(session.RunUntil(() => One<CmpUnitEvolutionWindow>() == null && Items().Any(i => i.data_.partyId_ == 10 && i.data_.master_.id_ == 5), 1200), Commands.Show());
 				Assert.Equal("剣豪", Item(10).label_.text);
 			}
 		}
@@ -232,18 +234,17 @@ namespace Program.Tests
 				Server().Money = 500;
 				Singleton<UserDataManager>.instance.Gold = 500;
 				Blend(session);
-				Assert.True(session.RunUntil(() => One<CmpUIGoldLackWindow>() != null, 600));
-				session.Run("frames 30");
+				Opened<CmpUIGoldLackWindow>(session);
 				string shown = session.Run("show");
 				Assert.Contains("labelCostStoneNum_: ×1", shown);
-				Assert.Contains("labelBuyButton_: 1000ゴルドに変換", shown);
-				session.Run("tap CmpUIGoldLackWindow.ConnectBuyGold");
-				Assert.True(session.RunUntil(() => Server().Money == 1500 && Singleton<UserDataManager>.instance.Gold == 1500, 600));
+				Assert.Contains("BuyButton/Label: 1000ゴルドに変換", shown);
+				session.Run("tap UI Root/GoldLackWindow(Clone)/Window/BuyButton");
+				Assert.True(session.RunUntil(() => Server().Money == 1500 && Singleton<UserDataManager>.instance.Gold == 1500, 600), Commands.Show());
 				Assert.Equal(9, Server().SstoneFree);
-				session.Run("frames 30");
+				Assert.True(session.RunUntil(() => One<CmpUIGoldLackWindow>() == null, 600), Commands.Show());
 
 				session.Run("tap RootObject/Script/UnitMixConfirmWindow/Window/PositiveButton");
-				Assert.True(session.RunUntil(() => Application.loadedLevelName == "GatshaResultScene", 1200));
+				Assert.True(session.RunUntil(() => Application.loadedLevelName == "GatshaResultScene", 1200), Commands.Show());
 				Assert.Equal(500, Server().Money);
 			}
 		}
@@ -282,6 +283,18 @@ namespace Program.Tests
 		static T One<T>() where T : Object
 		{
 			return (T)Object.FindObjectOfType(typeof(T));
+		}
+
+		/// <summary>Runs frames until the text is shown and nothing is loading.</summary>
+		static void Shown(PlayerSession _session, string _text)
+		{
+			Assert.True(_session.RunUntil(() => !Loading() && Commands.Show().Contains(_text), 1200), Commands.Show());
+		}
+
+		/// <summary>Runs frames until a window of the type has opened (its opening played to the end).</summary>
+		static void Opened<T>(PlayerSession _session) where T : CmpUIWindow
+		{
+			Assert.True(_session.RunUntil(() => One<T>() != null && One<T>().state_ == CmpUIWindow.State.View, 1200), Commands.Show());
 		}
 
 		static bool Loading()
@@ -334,7 +347,7 @@ namespace Program.Tests
 			_session.Run("tap CmpUnitMixSceneMain.TapSelectEnd");
 			Assert.Contains("label_Gold_: 1000", _session.Run("show"));
 			_session.Run("tap CmpUnitMixSceneMain.TapMix");
-			_session.Run("frames 30");
+			Opened<CmpUIUnitMixConfirmWindow>(_session);
 			_session.Run("tap RootObject/Script/UnitMixConfirmWindow/Window/PositiveButton");
 		}
 
