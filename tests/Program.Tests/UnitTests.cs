@@ -87,7 +87,7 @@ namespace Program.Tests
 			}
 		}
 
-		/// <summary>Two units of one rarity are blended (unit/blend) for gold into one new unit, shown by the gacha result.</summary>
+		/// <summary>Two units of one rarity are blended (unit/blend) for gold into one new unit, shown by the gacha result scene.</summary>
 		[Fact]
 		public void BlendingTwoUnitsGivesANewOne()
 		{
@@ -96,6 +96,8 @@ namespace Program.Tests
 				Blend(session);
 
 				Assert.True(session.RunUntil(() => Application.loadedLevelName == "GatshaResultScene", 1200), Commands.Show());
+				// the gacha result shows the new unit
+				Shown(session, "label_unitName_: 聖騎士");
 				PlayerState player = Server();
 				Assert.Equal(4000, player.Money);
 				Assert.DoesNotContain(player.Units, u => u.Id == 8 || u.Id == 9);
