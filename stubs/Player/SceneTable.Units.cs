@@ -596,6 +596,97 @@ namespace Player
 		}
 
 		/// <summary>
+		/// The info window's equipment list (CmpFitmentScrollView beside CmpUnitInfoFitmentTap): its clipping "Scroll View"
+		/// with "nounit", "Panel/draggable", "sort_label", the display-mode button, the sort window's buttons named after
+		/// each switch, target and order, the item laid for each owned equipment, and the equip and cancel buttons.
+		/// </summary>
+		static void PartsFitmentScrollView(Component _cmp)
+		{
+			CmpFitmentScrollView view = _cmp as CmpFitmentScrollView;
+			if (view == null || view.window_sort_ != null)
+			{
+				return;
+			}
+			GameObject go = view.gameObject;
+			GameObject scroll = UnitTree(go, "Scroll View:UIPanel,UIScrollView");
+			UnitTree(go, "Scroll View/nounit/Label:UILabel", "Panel/draggable", "sort_label/Label:UILabel");
+			CmpFitmentScrollViewChange change = UnitPart<CmpFitmentScrollViewChange>(go, "btn_change");
+			change.scrollView_ = scroll;
+			UnitButton(change.gameObject, change, "OnTap");
+			view.window_sort_ = UnitTree(go, "window_sort");
+			List<string> sortButtons = new List<string>(Enum.GetNames(typeof(CmpFitmentScrollView.LABEL_SWITCH)));
+			sortButtons.AddRange(Enum.GetNames(typeof(CmpFitmentScrollView.LABEL_SORT_TARGET)));
+			sortButtons.AddRange(Enum.GetNames(typeof(CmpFitmentScrollView.LABEL_SORT)));
+			foreach (string name in sortButtons)
+			{
+				GameObject button = UnitTree(view.window_sort_, name + ":UISprite");
+				UnitButton(button, view, "OnTap_switch").parameters[0].obj = button;
+			}
+			UnitButton(UnitTree(view.window_sort_, "btn_close"), view, "OnTap_SortClose");
+			UnitButton(UnitTree(view.window_sort_, "btn_all_on"), view, "OnTap_BulkSwitchOn");
+			UnitButton(UnitTree(view.window_sort_, "btn_all_off"), view, "OnTap_BulkSwitchOff");
+			UnitButton(UnitTree(go, "btn_sort"), view, "OnTap_SortOpen");
+			view.window_sort_.SetActive(false);
+			view.fitmentItem_ = UnitPrefab("FitmentItem", item =>
+			{
+				item.AddComponent<BoxCollider>();
+				CmpAbilityLearningFitmentItem fitment = item.AddComponent<CmpAbilityLearningFitmentItem>();
+				// the equipment tab marks the chosen item by its child "Select"
+				fitment.objSelect_ = UnitTree(item, "Select");
+				fitment.objSelect_.SetActive(false);
+				UIEventTrigger trigger = item.AddComponent<UIEventTrigger>();
+				trigger.onPress.Add(new EventDelegate(fitment, "OnTouchDown"));
+				trigger.onRelease.Add(new EventDelegate(fitment, "OnTouchUp"));
+			});
+			CmpUnitInfoFitmentTap tap = go.GetComponent<CmpUnitInfoFitmentTap>();
+			if (tap != null)
+			{
+				UnitButton(UnitTree(go, "btn_equip"), tap, "TapGoFitmentButton");
+				UnitButton(UnitTree(go, "btn_cancel"), tap, "TapCancelButton");
+			}
+		}
+
+		/// <summary>
+		/// The equip confirmation (Prefabs/UnitCustom/EquippedWindow): "one" (a first equipment, with its icon) and "two"
+		/// ("now" and "select", for an exchange), each with the unit's values, arrows and colour resistances; its buttons.
+		/// </summary>
+		static void PartsEquippedWindow(Component _cmp)
+		{
+			CmpEquippedWindow window = _cmp as CmpEquippedWindow;
+			if (window == null)
+			{
+				return;
+			}
+			PartsWindow(window);
+			GameObject frame = window.windowUISprite_.gameObject;
+			if (frame.transform.Find("one") != null)
+			{
+				return;
+			}
+			UnitTree(frame, "one/HeaderBg/HeaderTitle:UILabel", "one/icon:UISprite");
+			foreach (string side in new[] { "one", "two/now", "two/select" })
+			{
+				foreach (string value in new[] { "equip", "param_hp", "param_atk", "param_def", "param_int", "param_eva", "param_hit" })
+				{
+					UnitTree(frame, side + "/status/" + value + "/value:UILabel");
+				}
+				foreach (string arrow in new[] { "arrow_hp", "arrow_atk", "arrow_def", "arrow_int", "arrow_eva", "arrow_hit" })
+				{
+					UnitTree(frame, side + "/status_arrow/" + arrow + ":UISprite");
+				}
+				for (int i = 1; i <= 7; i++)
+				{
+					UnitTree(frame, side + "/attribute/att" + i + "/Sprite:UISprite", side + "/attribute/att" + i + "/Label:UILabel");
+				}
+			}
+			frame.transform.Find("one").gameObject.SetActive(false);
+			frame.transform.Find("two").gameObject.SetActive(false);
+			UnitButton(UnitTree(frame, "OverwriteButton"), window, "TapOverwriteFitment");
+			UnitButton(UnitTree(frame, "ChangeButton"), window, "TapChangeFitment");
+			UnitButton(UnitTree(frame, "CloseButton"), window, "TapCloseButton");
+		}
+
+		/// <summary>
 		/// The evolution window (Prefabs/UnitCustom/UnitEvolutionWindow): the card, line, check-window and effect prefabs it
 		/// lays out and opens, and its close button.
 		/// </summary>
