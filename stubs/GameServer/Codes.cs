@@ -20,8 +20,28 @@ namespace GameServer
 		public const int FacilityInvalidStatus = 19003;
 		/// <summary>ERR_FACILITY_ALREADY_BUILDING: another facility is being built.</summary>
 		public const int FacilityAlreadyBuilding = 19009;
+		/// <summary>ERR_HUNT_NOT_ENOUGH_STAMINA: a hunt started (or delegated) with less stamina than the area costs.</summary>
+		public const int HuntNotEnoughStamina = 5004;
+		/// <summary>ERR_HUNT_STAGE_OUT_OF_DATETIME: a stage not open, or outside its dates (also a stage or area not yet unlocked).</summary>
+		public const int HuntStageOutOfDatetime = 5012;
+		/// <summary>ERR_HUNT_INVALID_FRIEND_UNIT_ID: a friend or mercenary the server does not offer.</summary>
+		public const int HuntInvalidFriendUnitId = 5014;
+		/// <summary>ERR_HUNT_STAGE_OUT_OF_DAYOFWEEK: a weekday stage on another day.</summary>
+		public const int HuntStageOutOfDayOfWeek = 5015;
+		/// <summary>ERR_OTHERS_USER_NOT_FOUND: others/userdetail of an unknown user.</summary>
+		public const int OthersUserNotFound = 13001;
 		/// <summary>Picked here: recovery, end or withdraw of a hunt when none is being played.</summary>
 		public const int HuntNotPlaying = 5002;
+		/// <summary>ERR_HUNT_NOT_ENOUGH_STAMINA: a hunt costing more stamina than the player has.</summary>
+		public const int StaminaShortage = 5004;
+		/// <summary>ERR_HUNT_STAGE_OUT_OF_DATETIME: an area that cannot be played.</summary>
+		public const int HuntAreaNotPlayable = 5012;
+		/// <summary>ERR_ENDLESS_HUNT_ALL_USE_DECK: every deck of the endless dungeon has fallen.</summary>
+		public const int EndlessNoDeckLeft = 5020;
+		/// <summary>ERR_FRIEND_REQUEST_ALREDY_EXIST.</summary>
+		public const int FriendRequestAlready = 12001;
+		/// <summary>ERR_FRIEND_ALREDY_FRIEND.</summary>
+		public const int FriendAlready = 12004;
 		/// <summary>ERR_USER_NOT_ENOUGH_SSTONE: too few spirit stones (gold bought, equipment kept back).</summary>
 		public const int UserNotEnoughSstone = 6002;
 		/// <summary>ERR_UNIT_NOT_ENOUGH_MONEY: too little gold for a blend, strengthening or evolution.</summary>
