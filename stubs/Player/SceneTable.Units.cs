@@ -11,12 +11,12 @@ namespace Player
 	{
 		static void ScenesUnits(Dictionary<string, Action> _scenes)
 		{
-			_scenes["UnitTopScene"] = () => UnitMenuScene();
-			_scenes["UnitListScene"] = () => UnitScene<CmpUnitListScene>(list =>
+			_scenes["UnitTopScene"] = () => MenuScene(CmpFooterMenu.STATUS.UNIT);
+			_scenes["UnitListScene"] = () => UnitScene<CmpUnitListScene>(CmpFooterMenu.STATUS.FORMATION, list =>
 			{
 				list.gameObject.AddComponent<CmpUnitListDelegate>().cmpMain_ = list;
 			});
-			_scenes["UnitMixScene"] = () => UnitScene<CmpUnitMixSceneMain>(mix =>
+			_scenes["UnitMixScene"] = () => UnitScene<CmpUnitMixSceneMain>(CmpFooterMenu.STATUS.UNIT, mix =>
 			{
 				mix.gameObject.AddComponent<CmpUnitMixSelectDelegate>();
 				// the two chosen units on top (found by path under the root), the list below them
@@ -30,18 +30,18 @@ namespace Player
 				mix.unitScrollView_ = UnitPart<CmpUnitScrollView>(mix.objUnitMixSelect_, "UnitScrollView");
 				mix.cmpConfimationWindow_ = UnitPart<CmpUIUnitMixConfirmWindow>(mix.gameObject, "UnitMixConfirmWindow");
 			});
-			_scenes["UnitDictionaryScene"] = () => UnitScene<CmpUnitDictionarySceneMain>(dictionary =>
+			_scenes["UnitDictionaryScene"] = () => UnitScene<CmpUnitDictionarySceneMain>(CmpFooterMenu.STATUS.UNIT, dictionary =>
 			{
 				dictionary.gameObject.AddComponent<CmpUnitDictionaryDelegate>();
 			});
-			_scenes["UnitStrengthenScene"] = () => UnitScene<CmpUnitStrengthenSceneMain>(strengthen =>
+			_scenes["UnitStrengthenScene"] = () => UnitScene<CmpUnitStrengthenSceneMain>(CmpFooterMenu.STATUS.FORMATION, strengthen =>
 			{
 				strengthen.gameObject.AddComponent<CmpUnitStrengthenDelegate>().cmpMain_ = strengthen;
 				strengthen.cmpFooter_ = unitFooter_;
 				strengthen.objTutorial_ = UnitTutorial(strengthen.gameObject);
 				strengthen.cmpSelectWindow_ = UnitPart<CmpUnitStrengthenSelectWindow>(strengthen.gameObject, "SelectWindow");
 			});
-			_scenes["UnitStrengthenUnitSelectScene"] = () => UnitScene<CmpUnitStrengthenUnitSelectSceneMain>(select =>
+			_scenes["UnitStrengthenUnitSelectScene"] = () => UnitScene<CmpUnitStrengthenUnitSelectSceneMain>(CmpFooterMenu.STATUS.FORMATION, select =>
 			{
 				select.gameObject.AddComponent<CmpUnitStrengthenUnitSelectDelegate>();
 				select.cmpFooter_ = unitFooter_;
@@ -51,7 +51,7 @@ namespace Player
 				UnitButton(UnitTree(select.uiPanel_.gameObject, "GoUnitStrengthenButton:BoxCollider"), select, "TapGoUnitStrengthenExe");
 				UnitButton(UnitTree(select.uiPanel_.gameObject, "BackButton:BoxCollider"), select, "TapBackButton");
 			});
-			_scenes["UnitStrengthenMaterialSelectScene"] = () => UnitScene<CmpUnitStrengthenMaterialSelectSceneMain>(select =>
+			_scenes["UnitStrengthenMaterialSelectScene"] = () => UnitScene<CmpUnitStrengthenMaterialSelectSceneMain>(CmpFooterMenu.STATUS.FORMATION, select =>
 			{
 				select.gameObject.AddComponent<CmpUnitStrengthenMaterialSelectTap>();
 				select.objScrollView_ = UnitTree(select.gameObject, "Scroll View:UIPanel,UIScrollView");
@@ -60,7 +60,7 @@ namespace Player
 				select.objNone_ = UnitTree(select.gameObject, "None");
 				select.objNone_.SetActive(false);
 			});
-			_scenes["UnitStrengthenExeScene"] = () => UnitScene<CmpUnitStrengthenExeUnitSceneMain>(exe =>
+			_scenes["UnitStrengthenExeScene"] = () => UnitScene<CmpUnitStrengthenExeUnitSceneMain>(CmpFooterMenu.STATUS.FORMATION, exe =>
 			{
 				exe.gameObject.AddComponent<CmpUnitStrengthenExeSceneMain>();
 				exe.cmpFooter_ = unitFooter_;
@@ -68,13 +68,13 @@ namespace Player
 				exe.backButton_ = UnitTree(exe.gameObject, "BackButton:BoxCollider").GetComponent<BoxCollider>();
 				UnitButton(exe.backButton_.gameObject, exe.GetComponent<CmpUnitStrengthenExeSceneMain>(), "TapBackButton");
 			});
-			_scenes["UnitStrengthenExeMaterialScene"] = () => UnitScene<CmpUnitStrengthenExeMaterialSceneMain>(exe =>
+			_scenes["UnitStrengthenExeMaterialScene"] = () => UnitScene<CmpUnitStrengthenExeMaterialSceneMain>(CmpFooterMenu.STATUS.FORMATION, exe =>
 			{
 				exe.gameObject.AddComponent<CmpUnitStrengthenExeSceneMain>();
 				UnitButton(UnitTree(exe.gameObject, "BackButton:BoxCollider"), exe.GetComponent<CmpUnitStrengthenExeSceneMain>(), "TapBackButton");
 				UnitButton(UnitTree(exe.gameObject, "MaterialName"), exe, "TapMaterialName");
 			});
-			_scenes["UnitSellScene"] = () => UnitScene<CmpUnitSellSceneMain>(sell =>
+			_scenes["UnitSellScene"] = () => UnitScene<CmpUnitSellSceneMain>(CmpFooterMenu.STATUS.FORMATION, sell =>
 			{
 				sell.gameObject.AddComponent<CmpUnitSellSelectDelegate>();
 				sell.cmpConfimationWindow_ = UnitPart<CmpUnitStrengthenExeConfirmationWindow>(sell.gameObject, "ConfirmationWindow");
@@ -84,43 +84,25 @@ namespace Player
 		#region scene layout
 
 		/// <summary>
-		/// A unit scene: "UI Root" with its camera and the footer, and the main component on "RootObject/Script"
+		/// A unit scene (RootScene): "UI Root" with its camera and the footer, and the main component on "RootObject/Script"
 		/// (where the unit windows and item delegates look it up). The scene's own parts hang under the main object.
 		/// </summary>
-		static T UnitScene<T>(Action<T> _setup = null) where T : Component
+		static T UnitScene<T>(CmpFooterMenu.STATUS _footer, Action<T> _setup) where T : Component
 		{
-			GameObject root = UiRoot();
-			Child<Camera>(root, "Camera");
-			unitFooter_ = UnitFooter(root);
-			GameObject rootObject = new GameObject("RootObject");
-			T main = Child<T>(rootObject, "Script");
-			if (_setup != null)
+			return RootScene<T>(_footer, (root, main) =>
 			{
+				unitFooter_ = root.transform.Find("Footer").GetComponent<CmpFooterMenu>();
 				_setup(main);
-			}
-			return main;
+			});
 		}
 
 		/// <summary>The footer of the unit scene being built (the scenes that keep it in a field get it).</summary>
 		static CmpFooterMenu unitFooter_;
 
-		/// <summary>A menu scene with no main component of its own: its root, camera and footer (the footer leads on).</summary>
-		static void UnitMenuScene()
-		{
-			GameObject root = UiRoot();
-			Child<Camera>(root, "Camera");
-			UnitFooter(root);
-		}
-
-		/// <summary>The footer menu under the root (CmpBaseScene finds "Footer"); its folders carry their "New" marks.</summary>
+		/// <summary>The footer of the formation screens (the common footer, its formation folder lit).</summary>
 		static CmpFooterMenu UnitFooter(GameObject _root)
 		{
-			CmpFooterMenu footer = Child<CmpFooterMenu>(_root, "Footer");
-			footer.child_base_ = UnitTree(footer.gameObject, "child_base_:UIButton");
-			UnitTree(footer.child_base_, "New");
-			footer.child_gacha_ = UnitTree(footer.gameObject, "child_gacha_:UIButton");
-			UnitTree(footer.child_gacha_, "New");
-			return footer;
+			return Footer(_root, CmpFooterMenu.STATUS.FORMATION);
 		}
 
 		/// <summary>
@@ -258,16 +240,10 @@ namespace Player
 			view.prefab_unitInfo_ = PrefabTable.Get(CmpUnitInfoWindow.prefabPath);
 		}
 
-		static GameObject unitItemPrefab_;
-
-		/// <summary>The unit item the scroll view lays in its grid (a template kept for the run).</summary>
+		/// <summary>The unit item the scroll view lays in its grid.</summary>
 		static GameObject UnitItemPrefab()
 		{
-			if (unitItemPrefab_ == null)
-			{
-				unitItemPrefab_ = EnginePlayer.MakePrefab("UnitItem", go => go.AddComponent<CmpUnitItem>());
-			}
-			return unitItemPrefab_;
+			return Template("UnitItem", go => go.AddComponent<CmpUnitItem>());
 		}
 
 		/// <summary>
@@ -627,7 +603,7 @@ namespace Player
 			UnitButton(UnitTree(view.window_sort_, "btn_all_off"), view, "OnTap_BulkSwitchOff");
 			UnitButton(UnitTree(go, "btn_sort"), view, "OnTap_SortOpen");
 			view.window_sort_.SetActive(false);
-			view.fitmentItem_ = UnitPrefab("FitmentItem", item =>
+			view.fitmentItem_ = Template("UnitFitmentItem", item =>
 			{
 				item.AddComponent<BoxCollider>();
 				CmpAbilityLearningFitmentItem fitment = item.AddComponent<CmpAbilityLearningFitmentItem>();
@@ -697,14 +673,14 @@ namespace Player
 			{
 				return;
 			}
-			window.cardPrefab_ = UnitPrefab("EvolutionUnitCard", go => go.AddComponent<CmpEvolutionUnitCard>());
-			window.linePrefab_ = UnitPrefab("EvolutionLine", go =>
+			window.cardPrefab_ = Template("UnitEvolutionUnitCard", go => go.AddComponent<CmpEvolutionUnitCard>());
+			window.linePrefab_ = Template("UnitEvolutionLine", go =>
 			{
 				go.AddComponent<UISprite>();
 				go.AddComponent<CmpUIEvolutionLine>();
 			});
-			window.checkWindowPrefab_ = UnitPrefab("EvolutionCheckWindow", go => go.AddComponent<CmpUIEvolutionCheckWindow>());
-			window.effectPrefab_ = UnitPrefab("EvolutionEffect", go => go.AddComponent<CmpEvolutionEffectMain>());
+			window.checkWindowPrefab_ = Template("UnitEvolutionCheckWindow", go => go.AddComponent<CmpUIEvolutionCheckWindow>());
+			window.effectPrefab_ = Template("UnitEvolutionEffect", go => go.AddComponent<CmpEvolutionEffectMain>());
 			UnitButton(UnitTree(window.gameObject, "CloseButton"), window, "OnClickClose");
 		}
 
@@ -720,62 +696,37 @@ namespace Player
 			UnitButton(window.positiveBtnSprite_.gameObject, window, "OnClickEvolution");
 			UnitButton(UnitTree(window.gameObject, "CancelButton"), window, "OnClickCancel");
 			UnitButton(UnitTree(window.gameObject, "CloseButton"), window, "OnClickClose");
-			window.completePrefab_ = UnitPrefab("EvolutionCompleteWindow", go =>
+			window.completePrefab_ = Template("UnitEvolutionCompleteWindow", go =>
 			{
 				CmpUIEvolutionCompleteWindow complete = go.AddComponent<CmpUIEvolutionCompleteWindow>();
 				UnitButton(UnitTree(go, "CloseButton"), complete, "OnClickClose");
 			});
 		}
 
-		static readonly Dictionary<string, GameObject> unitPrefabs_ = new Dictionary<string, GameObject>();
-
-		/// <summary>A prefab a window's field holds (made once for the run).</summary>
-		static GameObject UnitPrefab(string _name, Action<GameObject> _build)
-		{
-			GameObject prefab;
-			if (!unitPrefabs_.TryGetValue(_name, out prefab) || prefab == null)
-			{
-				prefab = EnginePlayer.MakePrefab(_name, _build);
-				unitPrefabs_[_name] = prefab;
-			}
-			return prefab;
-		}
-
-		static GameObject unitMaterialUnitPrefab_;
-		static GameObject unitMaterialItemPrefab_;
-
 		/// <summary>A unit given away, as the confirmation window and the strengthening scene list it: its picture with the rarity pieces and colour, and its frame.</summary>
 		static GameObject UnitMaterialUnitPrefab()
 		{
-			if (unitMaterialUnitPrefab_ == null)
+			return Template("UnitMaterialUnit", go =>
 			{
-				unitMaterialUnitPrefab_ = EnginePlayer.MakePrefab("MaterialUnit", go =>
-				{
-					go.AddComponent<UIPanel>();
-					go.AddComponent<BoxCollider>();
-					UnitTree(go, "Unit:UI2DSprite", "Unit/Piece:UI2DSprite", "Unit/Piece2:UI2DSprite", "Unit/Attribute:UISprite", "BG:UISprite");
-					go.transform.Find("Unit/Attribute").gameObject.SetActive(false);
-				});
-			}
-			return unitMaterialUnitPrefab_;
+				go.AddComponent<UIPanel>();
+				go.AddComponent<BoxCollider>();
+				UnitTree(go, "Unit:UI2DSprite", "Unit/Piece:UI2DSprite", "Unit/Piece2:UI2DSprite", "Unit/Attribute:UISprite", "BG:UISprite");
+				go.transform.Find("Unit/Attribute").gameObject.SetActive(false);
+			});
 		}
 
 		/// <summary>A material item (CmpMaterialItem on a frame sprite that can be touched: its press and release go to OnTouchDown / OnTouchUp).</summary>
 		static GameObject UnitMaterialItemPrefab()
 		{
-			if (unitMaterialItemPrefab_ == null)
+			return Template("UnitMaterialItem", go =>
 			{
-				unitMaterialItemPrefab_ = EnginePlayer.MakePrefab("MaterialItem", go =>
-				{
-					go.AddComponent<UISprite>();
-					go.AddComponent<BoxCollider>();
-					CmpMaterialItem item = go.AddComponent<CmpMaterialItem>();
-					UIEventTrigger trigger = go.AddComponent<UIEventTrigger>();
-					trigger.onPress.Add(new EventDelegate(item, "OnTouchDown"));
-					trigger.onRelease.Add(new EventDelegate(item, "OnTouchUp"));
-				});
-			}
-			return unitMaterialItemPrefab_;
+				go.AddComponent<UISprite>();
+				go.AddComponent<BoxCollider>();
+				CmpMaterialItem item = go.AddComponent<CmpMaterialItem>();
+				UIEventTrigger trigger = go.AddComponent<UIEventTrigger>();
+				trigger.onPress.Add(new EventDelegate(item, "OnTouchDown"));
+				trigger.onRelease.Add(new EventDelegate(item, "OnTouchUp"));
+			});
 		}
 
 		#endregion

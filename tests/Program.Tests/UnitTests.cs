@@ -150,10 +150,10 @@ namespace Program.Tests
 				Tap(session, Item(4));
 				session.Run("tap RootObject/Script/SelectWindow/Window/Button/MaterialButton");
 				Assert.True(session.RunUntilScene("UnitStrengthenMaterialSelectScene", 600), Commands.Show());
-				Shown(session, "MaterialItem(Clone)/name_: 練成石");
+				Shown(session, "UnitMaterialItem(Clone)/name_: 練成石");
 				// player-only materials are not offered
 				Assert.Single(All<CmpMaterialItem>());
-				session.Run("tap RootObject/Script/Scroll View/Grid/MaterialItem(Clone)");
+				session.Run("tap RootObject/Script/Scroll View/Grid/UnitMaterialItem(Clone)");
 				session.Run("tap CmpUnitStrengthenMaterialSelectSceneMain.TapGoUnitStrengthenExe");
 				Assert.True(session.RunUntilScene("UnitStrengthenExeMaterialScene", 600), Commands.Show());
 				Shown(session, "cmpMaterial_/materialName_: 練成石");
@@ -190,7 +190,7 @@ namespace Program.Tests
 				Tap(session, Cards().Single(c => c.Item.targetUnit_.master_.id_ == 5).gameObject);
 				Opened<CmpUIEvolutionCheckWindow>(session);
 				Assert.Contains("titleLabel_: 位階上昇しますか？", session.Run("show"));
-				session.Run("tap UI Root/EvolutionCheckWindow(Clone)/PositiveButton");
+				session.Run("tap UI Root/UnitEvolutionCheckWindow(Clone)/PositiveButton");
 
 				Opened<CmpUIEvolutionCompleteWindow>(session);
 				Assert.Contains("titleLabel_: 位階上昇しました", session.Run("show"));
@@ -199,7 +199,7 @@ namespace Program.Tests
 				Assert.Equal(1, unit.Lv);
 				Assert.Equal(4000, Server().Money);
 				Assert.Equal(700, Server().Food);
-				session.Run("tap UI Root/EvolutionCompleteWindow(Clone)/CloseButton");
+				session.Run("tap UI Root/UnitEvolutionCompleteWindow(Clone)/CloseButton");
 				// the list comes again, the unit in its new form
 				Assert.True(session.RunUntil(() => One<CmpUnitEvolutionWindow>() == null && Items().Any(i => i.data_.partyId_ == 10 && i.data_.master_.id_ == 5), 1200), Commands.Show());
 				Assert.Equal("剣豪", Item(10).label_.text);
