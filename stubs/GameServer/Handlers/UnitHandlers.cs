@@ -192,7 +192,8 @@ namespace GameServer
 		/// {base_ownunit_id, type (PowerUpType), use_ownunit_ids | use_material_id + volume | use_fitment_id + volume}:
 		/// the fed units (or materials, or equipment) and the gold are taken and the base unit gains their experience
 		/// (as CmpUnitStrengthenExeSceneMain counts it); a unit of the same picture raises the level cap and passes on
-		/// its colour; a material adds its powers to the unit's log → {unit, success_type}.
+		/// its colour; a material adds its powers to the unit's log → {unit, success_type}. A material or equipment fed to the
+		/// player character is left for ability/mpower/convert, which the client sends next for it and which takes it.
 		/// </summary>
 		private static JsonObject PowerUp(Request _req)
 		{
@@ -276,7 +277,11 @@ namespace GameServer
 					throw Invalid("強化の種類が正しくありません。");
 			}
 			PayMoney(player, cost);
-			take();
+			// the player character's material or equipment is taken by the conversion the client asks for next (ability/mpower/convert)
+			if (_req.Int("type") == 1 || (int?)baseMaster["chara_id"] != 0)
+			{
+				take();
+			}
 			baseUnit.LvCap = Math.Min(baseUnit.LvCap + capPlus, MaxLevel);
 			baseUnit.Exp += exp;
 			baseUnit.Lv = Math.Max(baseUnit.Lv, Level(_req.State, baseMaster, baseUnit.Exp, baseUnit.LvCap));
