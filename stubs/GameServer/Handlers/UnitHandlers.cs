@@ -1,6 +1,6 @@
-// Stands in for the game's server: the player's units and what is done with them (unit/…), their equipment
-// (equip/list, equip/attach), the materials fed to them (material/list), the parties that mark deck members
-// (party/list) and gold bought with spirit stones (buy/gold, the gold-lack window).
+// Stands in for the game's server: the player's units and what is done with them (unit/list, protect, sell, blend,
+// powerup, evolution), equipment put on a unit (equip/attach) and the parties that mark deck members (party/list).
+// (unit/history and buy/gold are the gacha area's, equip/list and material/list the smithy's.)
 // Every change is applied to the player state with the master data's values (seed.json "masters").
 using System;
 using System.Collections.Generic;
