@@ -30,6 +30,13 @@ namespace Program.Tests
 			Assert.True(listed, session.Run("show"));
 		}
 
+		/// <summary>Runs frames until a label shows at the path (at most 600); returns what `show` prints then.</summary>
+		static string ShowWhen(PlayerSession _session, string _path)
+		{
+			_session.RunUntil(() => Commands.Show().Contains("\n" + _path + ": "), 600);
+			return _session.Run("show");
+		}
+
 		static PlayerState Server
 		{
 			get { return Game.Server.State.Player; }
@@ -206,6 +213,39 @@ namespace Program.Tests
 				Assert.Equal(5, Server.SstonePaid);
 				Assert.Single(Server.PurchaseOrders);
 				Assert.StartsWith("onTransactionFinish {\"response_code\":40,", InAppPurchaseBinding.Answers.Last());
+			}
+		}
+
+		/// <summary>
+		/// Levelling up the safe costs 2000 gold of the 500 held: the gold-lack window offers 2 stones for 2000 gold
+		/// (service_setting's 1000 a stone); buying turns them into gold.
+		/// </summary>
+		[Fact]
+		public void BuyGoldWithStones()
+		{
+			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			{
+				Server.Money = 500;
+				session.Run("scene FacilityScene");
+				// the base is shown and has read the player's 500 gold
+				Assert.True(session.RunUntil(() => Commands.Show().Contains("UI Root/Facility/Base/NameFrame/LevelFrame/Value")
+					&& Singleton<UserDataManager>.instance.Gold == 500, 600));
+				session.Run("tap UI Root/Facility/Safe/Touch");
+				ShowWhen(session, "UI Root/ConstructionWindow(Clone)/Window/YesButton/Label");
+				session.Run("tap UI Root/ConstructionWindow(Clone)/Window/YesButton");
+				ShowWhen(session, "UI Root/GoldLackWindow(Clone)/labelExplain_");
+				string shown = session.Run("show");
+				Assert.Contains("UI Root/GoldLackWindow(Clone)/labelExplain_: ゴルドが不足していますが\\n精霊石を2000ゴルドに変換しますか？", shown);
+				Assert.Contains("UI Root/GoldLackWindow(Clone)/labelCostStoneNum_: ×2", shown);
+				Assert.Contains("UI Root/GoldLackWindow(Clone)/labelExplain2_: ※精霊石1つを1000ゴルドに変換。", shown);
+
+				session.Run("tap UI Root/GoldLackWindow(Clone)/Window/BuyButton");
+				shown = ShowWhen(session, "UI Root/Dialog(Clone)/Window/HeaderBg/HeaderTitle");
+				Assert.Contains("UI Root/Dialog(Clone)/Window/HeaderBg/HeaderTitle: ゴルドへの変換完了", shown);
+				Assert.Contains("UI Root/State/Gold/label_now: 2500", shown);
+				Assert.Contains("UI Root/State/Stone/label_now: 8", shown);
+				Assert.Equal(2500, Server.Money);
+				Assert.Equal(8, Server.SstoneFree);
 			}
 		}
 
