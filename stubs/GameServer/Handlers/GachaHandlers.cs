@@ -118,7 +118,7 @@ namespace GameServer
 			{
 				Present present = new Present
 				{
-					PresentId = player.Presents.Select(p => p.PresentId).DefaultIfEmpty().Max() + 1,
+					PresentId = player.Presents.Concat(player.PresentHistory).Select(p => p.PresentId).DefaultIfEmpty().Max() + 1,
 					FromType = FromGacha,
 					Type = RewardUnit,
 					Id = Draw((JsonArray)gacha["pool"]),
