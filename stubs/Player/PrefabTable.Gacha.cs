@@ -52,7 +52,7 @@ namespace Player
 			{
 				CmpUIGoldLackWindow window = GachaWindow<CmpUIGoldLackWindow>(go);
 				GameObject frame = window.windowUISprite_.gameObject;
-				window.labelBuyButton_ = SceneTable.Child<UILabel>(GachaButton(frame, "BuyButton", window, "OnClickBuyButton"), "Label");
+				GachaButton(frame, "BuyButton", window, "OnClickBuyButton");
 				GachaButton(frame, "StopButton", window, "OnClickStopButton");
 				GachaButton(frame, "CloseButton", window, "OnClickCloseButton");
 			};
@@ -60,7 +60,7 @@ namespace Player
 			{
 				CmpUIFoodLackWindow window = GachaWindow<CmpUIFoodLackWindow>(go);
 				GameObject frame = window.windowUISprite_.gameObject;
-				window.labelBuyButton_ = SceneTable.Child<UILabel>(GachaButton(frame, "BuyButton", window, "OnClickBuyButton"), "Label");
+				GachaButton(frame, "BuyButton", window, "OnClickBuyButton");
 				GachaButton(frame, "StopButton", window, "OnClickStopButton");
 				GachaButton(frame, "CloseButton", window, "OnClickCloseButton");
 			};

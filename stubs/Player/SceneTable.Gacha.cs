@@ -26,7 +26,7 @@ namespace Player
 		static void GatshaScene()
 		{
 			GameObject root = UiRoot();
-			GachaFooter(root);
+			Footer(root, CmpFooterMenu.STATUS.GACHA);
 
 			GameObject mainWindow = GachaNode(root, "MainWindow");
 			UIScrollView scroll = Child<UIScrollView>(mainWindow, "Scroll View");
@@ -224,18 +224,6 @@ namespace Player
 			}
 			button.onClick.Add(click);
 			return obj;
-		}
-
-		/// <summary>The footer (CmpBaseScene finds "Footer" under the UI Root); the gacha and base buttons have their "New" marks.</summary>
-		static CmpFooterMenu GachaFooter(GameObject _root)
-		{
-			CmpFooterMenu footer = Child<CmpFooterMenu>(_root, "Footer");
-			footer.child_gacha_ = GachaButton(footer.gameObject, "Gacha", footer, "OnClick_Gacha");
-			GachaNode(footer.child_gacha_, "New").SetActive(false);
-			footer.child_base_ = GachaButton(footer.gameObject, "Base", footer, "ONClick_Base");
-			GachaNode(footer.child_base_, "New").SetActive(false);
-			footer.child_home_ = GachaButton(footer.gameObject, "Home", footer, "OnClick_Home");
-			return footer;
 		}
 
 		#endregion

@@ -14,20 +14,21 @@ namespace Program.Tests
 		const string RareGacha = "UI Root/MainWindow/0";
 		const string Confirmation = "UI Root/GatshaConfirmationWindow(Clone)";
 		const string Shop = "UI Root/ShopWindow(Clone)";
+		const string PresentGrid = "UI Root/MainWindow/PresentBox/Scroll View/Grid/";
 
-		/// <summary>The returning player in GatshaScene, its gachas listed (the Rare tab opens first).</summary>
-		static PlayerSession GatshaScene()
+		/// <summary>
+		/// The returning player (arranged on the server before logging in) goes from the home to GatshaScene with the
+		/// footer's gacha button; its gachas are listed (the Rare tab opens first).
+		/// </summary>
+		static PlayerSession GatshaScene(System.Action<PlayerState> _player = null)
 		{
-			PlayerSession session = PlayerSession.ReturningPlayer();
-			OpenGatshaScene(session);
-			return session;
-		}
-
-		static void OpenGatshaScene(PlayerSession session)
-		{
-			session.Run("scene GatshaScene");
+			PlayerSession session = PlayerSession.ReturningPlayer(_player);
+			Assert.Equal("HomeScene", Application.loadedLevelName);
+			session.Run("tap UI Root/Footer/child_gacha_");
+			Assert.True(session.RunUntilScene("GatshaScene", 300));
 			bool listed = session.RunUntil(() => session.Run("show").Contains(RareGacha + "/label_gathaName_: レアガチャ"), 600);
 			Assert.True(listed, session.Run("show"));
+			return session;
 		}
 
 		/// <summary>Runs frames until a label shows at the path (at most 600); returns what `show` prints then.</summary>
@@ -44,19 +45,20 @@ namespace Program.Tests
 
 		/// <summary>
 		/// Draws the Rare gacha once with 5 of the 10 stones (its pool narrowed to 剣豪, a unit the player never had):
-		/// the unit waits in the present box, and the result scene reveals it as a new unit.
+		/// the result reveals it as a new unit, it waits in the present box, and taken out of the box it joins the units.
 		/// </summary>
 		[Fact]
 		public void DrawOnceWithStones()
 		{
-			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			using (PlayerSession session = GatshaScene(p =>
+			{
+				p.Units.RemoveAll(u => u.UnitId == 5);
+				p.UnitHistory.Remove(5);
+				p.TutorialFlag |= 1 << (int)TutorialManager.InGameType.ItemBox;
+			}))
 			{
 				JsonObject rare = Game.Server.State.Seed.Gachas.OfType<JsonObject>().First(g => (int)g["gashapon_id"] == 2);
 				rare["pool"] = new JsonArray(new JsonObject { ["unit_id"] = 5, ["rate"] = 1 });
-				Server.Units.RemoveAll(u => u.UnitId == 5);
-				Server.UnitHistory.Remove(5);
-				OpenGatshaScene(session);
-
 				int presents = Server.Presents.Count;
 				session.Run("tap " + RareGacha + "/PlayButton/Stone/One");
 				session.Run("frames 30");
@@ -78,15 +80,22 @@ namespace Program.Tests
 				session.Run("tap CmpUnitInfoWindow.OnTap_Close");
 				session.Run("frames 60");
 
-				// the result: one unit, marked new; OK leads back to the gacha
-				GameObject item = Commands.FindByPath("UI Root/GetUnitResultWindow/Window/Grid/Item0");
-				Assert.Equal(5, item.GetComponent<CmpGetUnitResultItem>().unit.reward_.id_);
-				Assert.True(item.GetComponent<CmpGetUnitResultItem>().objNew_.activeSelf);
+				// the result: one unit, marked new
+				CmpGetUnitResultItem result = Commands.FindByPath("UI Root/GetUnitResultWindow/Window/Grid/Item0").GetComponent<CmpGetUnitResultItem>();
+				Assert.Equal(5, result.unit.reward_.id_);
+				Assert.True(result.objNew_.activeSelf);
 				Assert.False(Commands.FindByPath("UI Root/GetUnitResultWindow/Window/Grid/Item1").activeSelf);
-				session.Run("tap UI Root/GetUnitResultWindow/Window/EndButton");
-				Assert.True(session.RunUntilScene("GatshaScene", 300));
-				session.Run("frames 60");
-				Assert.Contains(RareGacha + "/PointFrame/Stone/Value: 5", session.Run("show"));
+
+				// to the present box: the unit drawn is there; taken out, it is one of the player's units
+				session.Run("tap UI Root/GetUnitResultWindow/Window/PresentButton");
+				Assert.True(session.RunUntilScene("PresentBoxScene", 300));
+				Assert.True(session.RunUntil(() => Commands.Show().Contains("/TopFrame/Name: 剣豪"), 600), session.Run("show"));
+				string item = System.Text.RegularExpressions.Regex.Match(session.Run("show"), @"(PresentItem\d+)/TopFrame/Name: 剣豪").Groups[1].Value;
+				session.Run("tap " + PresentGrid + item + "/MainFrame/Common/GetButton");
+				session.Run("frames 30");
+				session.Run("tap UI Root/GetConfirmationWindow(Clone)/Window/Yes");
+				Assert.True(session.RunUntil(() => Server.Units.Any(u => u.UnitId == 5), 300), session.Run("show"));
+				Assert.DoesNotContain(Server.Presents, p => p.PresentId == drawn.PresentId);
 			}
 		}
 
@@ -223,13 +232,11 @@ namespace Program.Tests
 		[Fact]
 		public void BuyGoldWithStones()
 		{
-			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			using (PlayerSession session = PlayerSession.ReturningPlayer(p => p.Money = 500))
 			{
-				Server.Money = 500;
-				session.Run("scene FacilityScene");
-				// the base is shown and has read the player's 500 gold
-				Assert.True(session.RunUntil(() => Commands.Show().Contains("UI Root/Facility/Base/NameFrame/LevelFrame/Value")
-					&& Singleton<UserDataManager>.instance.Gold == 500, 600));
+				session.Run("tap UI Root/Footer/child_base_");
+				Assert.True(session.RunUntilScene("FacilityScene", 300));
+				ShowWhen(session, "UI Root/Facility/Base/NameFrame/LevelFrame/Value");
 				session.Run("tap UI Root/Facility/Safe/Touch");
 				ShowWhen(session, "UI Root/ConstructionWindow(Clone)/Window/YesButton/Label");
 				session.Run("tap UI Root/ConstructionWindow(Clone)/Window/YesButton");
