@@ -25,6 +25,51 @@ namespace Player
 			_prefabs["Prefabs/War/NoticeEffect_Wave"] = go => go.AddComponent<CmpWarNoticeStart>();
 			_prefabs["Prefabs/War/NoticeEffect_Fever"] = go => go.AddComponent<CmpWarNoticeFever>();
 
+			// the war battle's field (its attribute frame the units are dropped on, its friend and enemy groups), unit and ability
+			_prefabs["Prefabs/War/WarBattleField"] = go =>
+			{
+				CmpWarBattleField field = go.AddComponent<CmpWarBattleField>();
+				field.obj_attribute_ = WarPart(go, "attribute");
+				field.obj_attribute_.AddComponent<CmpWarBattleFieldAttribute>();
+				field.obj_attribute_.AddComponent<BoxCollider2D>();
+				field.obj_friend_ = WarPart(go, "friend");
+				field.obj_enemy_ = WarPart(go, "enemy");
+				for (int i = 0; i < 3; i++)
+				{
+					WarPart(field.obj_friend_, "unit" + i).AddComponent<CmpWarBattleFieldUnit>();
+					WarPart(field.obj_enemy_, "unit" + i).AddComponent<CmpWarBattleFieldUnit>().VECTOR_ATTACK = -1;
+				}
+			};
+			_prefabs["Prefabs/War/WarUnit"] = go =>
+			{
+				go.AddComponent<CmpWarUnit>();
+				go.AddComponent<BoxCollider2D>();
+				WarPart(go, "attribute");
+				WarPart(go, "face");
+				WarPart(go, "species");
+			};
+			_prefabs["Prefabs/War/WarAbilityIcon2"] = go =>
+			{
+				go.AddComponent<CmpWarAbilityIcon2>();
+				go.AddComponent<BoxCollider2D>();
+				go.AddComponent<SpriteRenderer>();
+			};
+			// the effects of a hit (WarResourceLoader): the attack flashes, the enemies flying off, the damage's balls flying to the gauge
+			_prefabs["Prefabs/War/WarEffectAttackS"] = go => go.AddComponent<SpriteRenderer>();
+			_prefabs["Prefabs/War/WarEffectAttackM"] = go => go.AddComponent<SpriteRenderer>();
+			_prefabs["Prefabs/War/WarFlyingGoblin"] = go =>
+			{
+				go.AddComponent<SpriteRenderer>();
+				go.AddComponent<CmpWarEffectDamageEscUnit>();
+			};
+			_prefabs["Prefabs/War/WarDamage"] = go => go.AddComponent<CmpWarDamage>();
+			_prefabs["Prefabs/War/WarBall"] = go =>
+			{
+				go.AddComponent<SpriteRenderer>();
+				go.AddComponent<CmpWarBall>();
+			};
+			_prefabs["Prefabs/War/WarGageEffect"] = go => go.AddComponent<SpriteRenderer>();
+
 			// the lines of the war information's ranking and reward lists
 			_prefabs["Prefabs/Territory/TerritoryInfo/ScrollItemRanking"] = go => go.AddComponent<CmpTerritoryInfoRankingScrollItem>();
 			_prefabs["Prefabs/Territory/TerritoryInfo/ScrollItemReward"] = go =>
@@ -39,6 +84,12 @@ namespace Player
 				WarRewardIcons(go, RewardIcons, out item.iconSprites_, out item.iconUnitSprite_, out item.iconValues_, out item.iconRaritySprites_, out item.iconTypeSprites_, out item.iconTouchList_, out item.dragScrollViewList_);
 				item.iconNameList_ = new string[RewardIcons];
 			};
+		}
+
+		/// <summary>A sprite part of a war prefab, found by its name.</summary>
+		static GameObject WarPart(GameObject _parent, string _name)
+		{
+			return SceneTable.Child<SpriteRenderer>(_parent, _name).gameObject;
 		}
 
 		/// <summary>The rewards a line of the reward list shows.</summary>

@@ -13,6 +13,7 @@ namespace Player
 		{
 			_scenes["TerritoryScene"] = TerritoryScene;
 			_scenes["WarInfoScene"] = () => Scene<CmpTerritoryInfoScene>("WarInfoScene", WarInfoScene);
+			_scenes["WarScene"] = WarScene;
 		}
 
 		#region TerritoryScene
@@ -125,6 +126,89 @@ namespace Player
 				reward.RewardScrollList_[i] = Child<CmpTerritoryInfoRewardScroll>(reward.gameObject, "RewardScroll" + tabs[i]);
 			}
 			_scene.rewardView_ = reward;
+		}
+
+		#endregion
+
+		#region WarScene
+
+		/// <summary>Where the war battle's units wait (pos_unit0 the next one, up to the fever's pos_unit4) and its exchange button stands.</summary>
+		static readonly float[] WarUnitStandX = { -5f, -3f, -1f, 1f, 3f };
+		const float WarUnitStandY = -3.4f;
+
+		/// <summary>
+		/// WarScene: the battle's controller on "SceneScript" (found by name), its UI (DefaultUI, BlankUI; the names, the
+		/// enemy's gauge "wavebar", the time gauge, the colour circle, the notices, the result windows) and its world:
+		/// the stands of the units (pos_unit0-4) and of the battle fields (pos_bf0-5) the player drags units onto,
+		/// the exchange button, the balls' target, the camera and the touch manager.
+		/// </summary>
+		static void WarScene()
+		{
+			WarWorld();
+			GameObject root = UiRoot();
+			GameObject defaultUi = WarObject(root, "DefaultUI");
+			WarObject(root, "BlankUI");
+			// the parts first: they are started before the controller, which sets them up in its own Start
+			UILabel playerName = Child<UILabel>(defaultUi, "PlayerName");
+			UILabel enemyName = Child<UILabel>(defaultUi, "EnemyName");
+			CmpWarWaveBar wave = Child<CmpWarWaveBar>(root, "wavebar");
+			wave.hit_friend_ = Child<CmpWarHitCount>(wave.gameObject, "HitCount");
+			CmpWarTimeGauge countdown = Child<CmpWarTimeGauge>(defaultUi, "TimeGauge");
+			WarObject(countdown.gameObject, "timebar");
+			CmpWarCircle colors = Child<CmpWarCircle>(defaultUi, "ColorCircle");
+			colors.piece_ = new UISprite[7];
+			for (int i = 0; i < colors.piece_.Length; i++)
+			{
+				colors.piece_[i] = Child<UISprite>(colors.gameObject, "piece" + (i + 1));
+			}
+			CmpWarTextLabel text = Child<CmpWarTextLabel>(defaultUi, "TextLabel");
+			Child<UILabel>(text.gameObject, "text");
+			CmpWarNoticeManager notices = Child<CmpWarNoticeManager>(root, "NoticeManager");
+			CmpWarResultWindow result = WarWindow<CmpWarResultWindow>(root, "ResultWindow");
+			CmpWarLvupWindow levelUp = WarWindow<CmpWarLvupWindow>(root, "LevelUpWindow");
+			CmpWarFarstResultWinodw firstResult = WarWindow<CmpWarFarstResultWinodw>(root, "FirstResultWindow");
+			firstResult.rewardItemPrefab_ = EnginePlayer.MakePrefab("WarRewardItem", go => go.AddComponent<CmpWarRewardItem>());
+
+			CmpWarScene scene = Child<CmpWarScene>(root, "SceneScript");
+			scene.objUIRoot_ = root;
+			scene.sprite_ready_ = new[] { new Sprite { name = "count3" }, new Sprite { name = "count2" }, new Sprite { name = "count1" }, new Sprite { name = "count0" } };
+			scene.playerNameLabel_ = playerName;
+			scene.enemyNameLabel_ = enemyName;
+			scene.waveBar_ = wave;
+			wave.hit_friend_.scene_ = scene;
+			scene.countdown_ = countdown;
+			scene.colorGauge_ = colors;
+			scene.textLabel_ = text;
+			scene.noticeManager_ = notices;
+			scene.cmpWindowWarResult_ = result;
+			scene.cmpWindowWarLevelup_ = levelUp;
+			scene.cmpwindowWarFarstResult_ = firstResult;
+
+			for (int i = 0; i < WarUnitStandX.Length; i++)
+			{
+				GameObject stand = new GameObject("pos_unit" + i);
+				stand.transform.position = new Vector3(WarUnitStandX[i], WarUnitStandY, 0f);
+				stand.AddComponent<CmpWarUnitPosition>();
+				stand.AddComponent<BoxCollider2D>();
+			}
+			GameObject change = new GameObject("btn_change");
+			change.transform.position = new Vector3(6f, WarUnitStandY, 0f);
+			change.AddComponent<BoxCollider2D>();
+			scene.btn_change_ = change;
+			GameObject fields = new GameObject("BattleFields");
+			for (int i = 0; i < 6; i++)
+			{
+				WarObject(fields, "pos_bf" + i);
+			}
+			new GameObject("ball_target").transform.position = new Vector3(0f, 4f, 0f);
+		}
+
+		/// <summary>A window of the war scene, closed.</summary>
+		static T WarWindow<T>(GameObject _root, string _name) where T : CmpUIWindow
+		{
+			T window = Child<T>(_root, _name);
+			window.gameObject.SetActive(false);
+			return window;
 		}
 
 		#endregion

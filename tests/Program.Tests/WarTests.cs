@@ -100,6 +100,106 @@ namespace Program.Tests
 			}
 		}
 
+		/// <summary>The war battle being played, or null.</summary>
+		static CmpWarScene Battle()
+		{
+			return Commands.FindComponent("CmpWarScene") as CmpWarScene;
+		}
+
+		/// <summary>
+		/// One round of the battle, played as the player does: a waiting unit (pos_unit0, else pos_unit1, pos_unit2) dragged onto
+		/// the battle fields, one after another until one of its kind takes it; unit after unit until the enemy's gauge is down
+		/// to _down, or no unit is left. Returns the units sent.
+		/// </summary>
+		static int PlayRound(PlayerSession _session, float _down)
+		{
+			Assert.True(_session.RunUntil(() => Battle() != null && Battle().state_ == CmpWarScene.STATE.WAIT, 6000), _session.Run("show"));
+			CmpWarScene battle = Battle();
+			int sent = 0;
+			while (battle.state_ == CmpWarScene.STATE.WAIT && battle.waveBar_.GetScore() > _down)
+			{
+				string stand = null;
+				for (int i = 0; i < 3 && stand == null; i++)
+				{
+					if (Commands.FindByPath("pos_unit" + i + "/WarUnit(Clone)") != null)
+					{
+						stand = "pos_unit" + i + "/WarUnit(Clone)";
+					}
+				}
+				if (stand == null)
+				{
+					break;
+				}
+				GameObject unit = Commands.FindByPath(stand);
+				for (int field = 0; field < 6 && unit != null && unit.transform.parent != null; field++)
+				{
+					_session.Run("drag " + stand + " to BattleFields/pos_bf" + field + "/WarBattleField(Clone)/attribute");
+					_session.Run("frames 20");
+				}
+				sent++;
+				_session.Run("frames 60");
+			}
+			return sent;
+		}
+
+		/// <summary>
+		/// A war battle against a field's rival, played through its three twenty-second rounds (the enemy's gauge brought down
+		/// in each, part of it coming back between rounds) to its result: the result window shows the win's rewards and,
+		/// back on the map, the field is taken and the points earned show on its sign-board; the server has the field taken,
+		/// the points, and the rewards given.
+		/// </summary>
+		[Fact]
+		public void AWarBattleOfThreeRoundsTakesTheField()
+		{
+			using (PlayerSession session = AtTheMap())
+			{
+				foreach (Party party in Game.Server.State.Player.Parties)
+				{
+					party.DeckId = 0;
+				}
+				session.Run("touch TerritoryFields/TerritoryField(Clone)#0");
+				session.Run("frames 30");
+				session.Run("tap CmpTerritoryAttackWindow.OnClickAttackBtn");
+				Assert.True(session.RunUntil(() => Application.loadedLevelName == "WarScene", 600), session.Run("show"));
+				int food = Game.Server.State.Player.Food;
+
+				Assert.True(session.RunUntil(() => Battle() != null && Battle().state_ == CmpWarScene.STATE.WAIT, 6000), session.Run("show"));
+				float gauge = Battle().waveBar_.GetScore();
+				int sent = 0;
+				for (int round = 1; round <= 3; round++)
+				{
+					// down to 40% in each round: 50% of what is left comes back before the next
+					sent += PlayRound(session, gauge * 0.4f);
+					if (round < 3)
+					{
+						Assert.True(session.RunUntil(() => Battle().state_ != CmpWarScene.STATE.WAIT, 30000), session.Run("show"));
+					}
+				}
+				Assert.True(sent >= 3);
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("ResultWindow/textExp_:"), 40000), session.Run("show"));
+				string result = session.Run("show");
+				Assert.Matches("ResultWindow/labelBouns_: (辛勝|勝利|大勝)ボーナス", result);
+				int foodWon = Number(result, "ResultWindow/textFood_");
+				Assert.True(foodWon > 0);
+
+				PlayerState player = Game.Server.State.Player;
+				Assert.Equal(GameServer.PlayStatus.None, player.PlayStatus);
+				Assert.Equal(food + foodWon, player.Food);
+				Assert.Equal(1, player.War.Matches[0].Status);
+				Assert.True(player.War.TotalPoint > 0);
+
+				session.Run("tap CmpWarResultWindow.OnTapBtnOK");
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("PhasePoints/labelPhasePoints_: " + player.War.PhasePoint), 6000), session.Run("show"));
+				session.Run("frames 300");
+				session.Run("touch TerritoryFields/TerritoryField(Clone)#0");
+				session.Run("frames 30");
+				Assert.DoesNotContain("labelRivalName_", session.Run("show"));
+				session.Run("touch TerritoryFields/TerritoryField(Clone)#1");
+				session.Run("frames 30");
+				Assert.Contains("labelRivalName_: ベルタ", session.Run("show"));
+			}
+		}
+
 		/// <summary>
 		/// The map's war information board opens WarInfoScene: the war's details, schedule and the player's records; its ranking
 		/// (points, highest first) and its rewards (by rank); back returns to the map.

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -82,6 +83,22 @@ public partial class CmpWarScene
 		yield return base.StartCoroutine(this._LoadIconSprite(WarData.GetUnitImageName(this.GetLeaderUnitId())));
 		yield return base.StartCoroutine(this._LoadIconSprite(this.enemyData_.imageName_));
 
+		// 出撃するユニットの顔 (CmpWarUnit が画像名で引く。大戦を出るたびに WarResourceLoader.Clear で捨てる)
+		foreach (WarUnitData unit in this.deckList_[0])
+		{
+			yield return base.StartCoroutine(this._LoadUnitFaceSprite(unit.data_.master_.imgName_));
+		}
+
+		// コンボボーナスとボーナスターン看板の数字・文字
+		if (this.combo_effect_ != null)
+		{
+			yield return base.StartCoroutine(this.combo_effect_.Load());
+		}
+		if (this.signboard_fever_ != null)
+		{
+			yield return base.StartCoroutine(this.signboard_fever_.Load());
+		}
+
 		this.SetState(CmpWarScene.STATE.CREATE_FIELD);
 	}
 
@@ -122,6 +139,28 @@ public partial class CmpWarScene
 				_data.CloseBundle();
 				WarData.GetInstance().AddIconSprite(_data.ImgName, _data.GetIconSprite());
 			}
+			res = true;
+		});
+		while (!res)
+		{
+			yield return 0;
+		}
+	}
+
+	/// <summary>
+	/// ユニットの大戦用の顔を読み込んで WarResourceLoader に登録する (登録済みならそのまま)
+	/// </summary>
+	private IEnumerator _LoadUnitFaceSprite(string _imgName)
+	{
+		Dictionary<string, Sprite> faces = WarResourceLoader.GetInstance().spr_unit_face_;
+		if (string.IsNullOrEmpty(_imgName) || faces.ContainsKey(_imgName))
+		{
+			yield break;
+		}
+		bool res = false;
+		UnitAsset.Load(_imgName, (UnitAsset _data) => {
+			faces[_imgName] = (_data.isSuccess() && _data.ReadWarSprite()) ? _data.GetWarSprite() : null;
+			_data.CloseBundle();
 			res = true;
 		});
 		while (!res)
