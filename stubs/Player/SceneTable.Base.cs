@@ -107,8 +107,8 @@ namespace Player
 				Child<UILabel>(nameFrame, "Name").text = CmpFacilitySceneMain.GetFacilityName(type);
 				Child<UILabel>(Node(nameFrame, "LevelFrame"), "Value");
 				Button(item.gameObject, "Touch", item, "TapFacility");
-				Node(item.gameObject, "ProIcon");
-				Node(item.gameObject, "ProMaxIcon");
+				Child<UISprite>(item.gameObject, "ProIcon");
+				Child<UISprite>(item.gameObject, "ProMaxIcon");
 			}
 
 			main.treeParent_ = Node(uiRoot, "Tree");
@@ -180,7 +180,6 @@ namespace Player
 				// the name line each unit gets: its name, and its level in "Level"
 				maxLevel.preName_ = Child<UILabel>(frame, "preName_").gameObject;
 				Child<UILabel>(maxLevel.preName_, "Level");
-				maxLevel.preName_.SetActive(false);
 				return;
 			}
 

@@ -560,6 +560,10 @@ namespace GameServer
 
 		#endregion
 
+		#region buy/food
+
+		#endregion
+
 		#region rules
 
 		private static long Now()
@@ -632,7 +636,7 @@ namespace GameServer
 			{
 				_player.Presents.Add(new Present
 				{
-					PresentId = _player.Presents.Select(p => p.PresentId).DefaultIfEmpty().Max() + 1,
+					PresentId = _player.Presents.Concat(_player.PresentHistory).Select(p => p.PresentId).DefaultIfEmpty().Max() + 1,
 					FromType = _fromType,
 					Type = (int?)reward["type"] ?? 0,
 					Id = (int?)reward["id"] ?? 0,
