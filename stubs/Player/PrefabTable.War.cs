@@ -16,12 +16,7 @@ namespace Player
 				go.AddComponent<CmpTerritoryField>();
 				go.AddComponent<BoxCollider2D>();
 			};
-			// the notices the war's notice manager loads (CmpWarNoticeManager.PrefabList / WarPrefabList)
-			_prefabs["Prefabs/Hunting/Parts/NoticeEffect_Lose"] = go => go.AddComponent<CmpNoticeLose>().noticeType_ = CmpNoticeLose.NoticeType.Lose;
-			_prefabs["Prefabs/Hunting/Parts/NoticeEffect_Escape"] = go => go.AddComponent<CmpNoticeLose>().noticeType_ = CmpNoticeLose.NoticeType.Escape;
-			_prefabs["Prefabs/Hunting/Parts/NoticeEffect_Timeup"] = go => go.AddComponent<CmpNoticeLose>().noticeType_ = CmpNoticeLose.NoticeType.Timeup;
-			_prefabs["Prefabs/Hunting/Parts/NoticeEffect_Clear"] = go => go.AddComponent<CmpNoticeWave>().noticeType_ = CmpNoticeWave.NoticeType.Clear;
-			_prefabs["Prefabs/Hunting/Parts/NoticeEffect_Win"] = go => go.AddComponent<CmpNoticeWave>().noticeType_ = CmpNoticeWave.NoticeType.Win;
+			// the war's own notices (CmpWarNoticeManager.WarPrefabList; the hunt's, which it loads too, are the battle's table's)
 			_prefabs["Prefabs/War/NoticeEffect_Wave"] = go => go.AddComponent<CmpWarNoticeStart>();
 			_prefabs["Prefabs/War/NoticeEffect_Fever"] = go => go.AddComponent<CmpWarNoticeFever>();
 

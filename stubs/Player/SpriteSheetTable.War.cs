@@ -1,7 +1,6 @@
-// Stand-in for the import settings of the territory war's sprite sheets (and the notice sheets it shares with the hunt):
-// the names of the sprites the war's code looks up in each.
+// Stand-in for the import settings of the territory war's sprite sheets whose sprites are not named as Unity slices a
+// sheet ("<sheet>_<n>", which every other sheet yields): the names the war's code looks up in them.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Player
 {
@@ -18,18 +17,6 @@ namespace Player
 			}
 			moji2.AddRange(new[] { "war_moji2_blue_dot", "war_moji2_blue_plus", "war_moji2_blue_second", WarResourceLoader.WARMOJI_COMBO, WarResourceLoader.WARMOJI_CHANGE, WarResourceLoader.WARMOJI_WILDCORD });
 			_sheets["war_ui/war_moji2"] = moji2.ToArray();
-			// WarResourceLoader (SPR_PUTI): a mark for each colour (but none and all), then for each species (but the wild card)
-			_sheets["war_ui/war_puti"] = Numbered("war_puti", 7 + 3).ToArray();
-			// the damage digits of each colour
-			foreach (string color in new[] { "red", "blue", "gray", "yellow" })
-			{
-				_sheets["Image/Sprite/UI/number_bold_" + color] = Numbered("number_bold_" + color, 10).ToArray();
-			}
-			// the notices' backgrounds (CmpNoticeLose: top, middle, bottom) and the words of the war (CmpNoticeEffectBase.WarTextTable)
-			_sheets["hunt_notice_effect/hunt_lose"] = Numbered("hunt_lose", 3).ToArray();
-			_sheets["hunt_notice_effect/hunt_escape"] = Numbered("hunt_escape", 3).ToArray();
-			_sheets["hunt_notice_effect/hunt_timeover"] = Numbered("hunt_timeover", 3).ToArray();
-			_sheets["hunt_notice_effect/" + CmpNoticeEffectBase.WarTextSpriteName] = CmpNoticeEffectBase.WarTextTable;
 		}
 	}
 }

@@ -31,14 +31,5 @@ namespace Player
 			string[] names;
 			return sheets_.TryGetValue(_path, out names) ? names : null;
 		}
-
-		/// <summary>The names a sheet sliced by Unity gets: the sheet's name and the slice's number ("sheet_0", "sheet_1", …).</summary>
-		public static IEnumerable<string> Numbered(string _sheet, int _count)
-		{
-			for (int i = 0; i < _count; i++)
-			{
-				yield return _sheet + "_" + i;
-			}
-		}
 	}
 }

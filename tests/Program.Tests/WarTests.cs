@@ -153,10 +153,6 @@ namespace Program.Tests
 		{
 			using (PlayerSession session = AtTheMap())
 			{
-				foreach (Party party in Game.Server.State.Player.Parties)
-				{
-					party.DeckId = 0;
-				}
 				session.Run("touch TerritoryFields/TerritoryField(Clone)#0");
 				session.Run("frames 30");
 				session.Run("tap CmpTerritoryAttackWindow.OnClickAttackBtn");
