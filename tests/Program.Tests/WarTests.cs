@@ -11,12 +11,20 @@ namespace Program.Tests
 	[Collection("player")]
 	public class WarTests
 	{
-		/// <summary>The map of a returning player who has played the war's tutorial, once its fields are up.</summary>
+		/// <summary>
+		/// The map of a returning player who has played the war's tutorial, reached from HomeScene's war button (tapped once
+		/// the home has loaded and enabled it), once its fields are up.
+		/// </summary>
 		static PlayerSession AtTheMap()
 		{
 			PlayerSession session = PlayerSession.ReturningPlayer();
 			Game.Server.State.Player.TutorialFlag = TutorialManager.BitFlag(Game.Server.State.Player.TutorialFlag, TutorialManager.InGameType.War, true);
-			session.Run("scene TerritoryScene");
+			Assert.True(session.RunUntil(() =>
+			{
+				session.Run("tap CmpHomeScene.TapWarButton");
+				session.Run("frames 30");
+				return Application.loadedLevelName == "TerritoryScene";
+			}, 40), session.Run("show"));
 			Assert.True(session.RunUntil(() => session.Run("show").Contains("WarInfo/labelTitle_:"), 1200), session.Run("show"));
 			return session;
 		}

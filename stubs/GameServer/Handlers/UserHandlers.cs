@@ -1,4 +1,5 @@
 // Stands in for the game's server: user/basic/… and user/status/get, and the user_basic / user_status objects other replies carry.
+using System;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -78,7 +79,7 @@ namespace GameServer
 			return null;
 		}
 
-		/// <summary>API.UserStatusData: user_status, full_recovery_datetime (seconds until stamina is full), war_phase_status when war_info is 1.</summary>
+		/// <summary>API.UserStatusData: user_status, full_recovery_datetime (seconds until stamina is full), war_phase_status (the war's status, WarHandlers.StatusOf) when war_info is 1.</summary>
 		private static JsonObject GetStatus(Request _req)
 		{
 			PlayerState player = _req.Player;
@@ -89,7 +90,9 @@ namespace GameServer
 			};
 			if (_req.Int("war_info") == 1)
 			{
-				reply["war_phase_status"] = player.WarPhaseStatus;
+				int phase;
+				int finishSecond;
+				reply["war_phase_status"] = _req.State.Seed.War == null ? player.WarPhaseStatus : WarHandlers.StatusOf(_req.State.Seed.War, DateTime.Now, out phase, out finishSecond);
 			}
 			return reply;
 		}
