@@ -16,14 +16,54 @@ namespace Player
 				go.AddComponent<CmpTerritoryField>();
 				go.AddComponent<BoxCollider2D>();
 			};
-			// the notices the war's notice manager loads (CmpWarNoticeManager.PrefabList / WarPrefabList)
-			_prefabs["Prefabs/Hunting/Parts/NoticeEffect_Lose"] = go => go.AddComponent<CmpNoticeLose>().noticeType_ = CmpNoticeLose.NoticeType.Lose;
-			_prefabs["Prefabs/Hunting/Parts/NoticeEffect_Escape"] = go => go.AddComponent<CmpNoticeLose>().noticeType_ = CmpNoticeLose.NoticeType.Escape;
-			_prefabs["Prefabs/Hunting/Parts/NoticeEffect_Timeup"] = go => go.AddComponent<CmpNoticeLose>().noticeType_ = CmpNoticeLose.NoticeType.Timeup;
-			_prefabs["Prefabs/Hunting/Parts/NoticeEffect_Clear"] = go => go.AddComponent<CmpNoticeWave>().noticeType_ = CmpNoticeWave.NoticeType.Clear;
-			_prefabs["Prefabs/Hunting/Parts/NoticeEffect_Win"] = go => go.AddComponent<CmpNoticeWave>().noticeType_ = CmpNoticeWave.NoticeType.Win;
+			// the war's own notices (CmpWarNoticeManager.WarPrefabList; the hunt's, which it loads too, are the battle's table's)
 			_prefabs["Prefabs/War/NoticeEffect_Wave"] = go => go.AddComponent<CmpWarNoticeStart>();
 			_prefabs["Prefabs/War/NoticeEffect_Fever"] = go => go.AddComponent<CmpWarNoticeFever>();
+
+			// the war battle's field (its attribute frame the units are dropped on, its friend and enemy groups), unit and ability
+			_prefabs["Prefabs/War/WarBattleField"] = go =>
+			{
+				CmpWarBattleField field = go.AddComponent<CmpWarBattleField>();
+				field.obj_attribute_ = WarPart(go, "attribute");
+				field.obj_attribute_.AddComponent<CmpWarBattleFieldAttribute>();
+				field.obj_attribute_.AddComponent<BoxCollider2D>();
+				field.obj_friend_ = WarPart(go, "friend");
+				field.obj_enemy_ = WarPart(go, "enemy");
+				for (int i = 0; i < 3; i++)
+				{
+					WarPart(field.obj_friend_, "unit" + i).AddComponent<CmpWarBattleFieldUnit>();
+					WarPart(field.obj_enemy_, "unit" + i).AddComponent<CmpWarBattleFieldUnit>().VECTOR_ATTACK = -1;
+				}
+			};
+			_prefabs["Prefabs/War/WarUnit"] = go =>
+			{
+				go.AddComponent<CmpWarUnit>();
+				go.AddComponent<BoxCollider2D>();
+				WarPart(go, "attribute");
+				WarPart(go, "face");
+				WarPart(go, "species");
+			};
+			_prefabs["Prefabs/War/WarAbilityIcon2"] = go =>
+			{
+				go.AddComponent<CmpWarAbilityIcon2>();
+				go.AddComponent<BoxCollider2D>();
+				go.AddComponent<SpriteRenderer>();
+			};
+			// the effects of a hit (WarResourceLoader): the attack flashes, the enemies flying off, the damage's balls flying to the gauge
+			_prefabs["Prefabs/War/WarEffectAttackS"] = go => go.AddComponent<SpriteRenderer>();
+			_prefabs["Prefabs/War/WarEffectAttackM"] = go => go.AddComponent<SpriteRenderer>();
+			_prefabs["Prefabs/War/WarFlyingGoblin"] = go =>
+			{
+				go.AddComponent<SpriteRenderer>();
+				go.AddComponent<CmpWarEffectDamageEscUnit>();
+			};
+			_prefabs["Prefabs/War/WarDamage"] = go => go.AddComponent<CmpWarDamage>();
+			_prefabs["Prefabs/War/WarBall"] = go =>
+			{
+				go.AddComponent<SpriteRenderer>();
+				go.AddComponent<CmpWarBall>();
+			};
+			_prefabs["Prefabs/War/WarGageEffect"] = go => go.AddComponent<SpriteRenderer>();
 
 			// the lines of the war information's ranking and reward lists
 			_prefabs["Prefabs/Territory/TerritoryInfo/ScrollItemRanking"] = go => go.AddComponent<CmpTerritoryInfoRankingScrollItem>();
@@ -39,6 +79,12 @@ namespace Player
 				WarRewardIcons(go, RewardIcons, out item.iconSprites_, out item.iconUnitSprite_, out item.iconValues_, out item.iconRaritySprites_, out item.iconTypeSprites_, out item.iconTouchList_, out item.dragScrollViewList_);
 				item.iconNameList_ = new string[RewardIcons];
 			};
+		}
+
+		/// <summary>A sprite part of a war prefab, found by its name.</summary>
+		static GameObject WarPart(GameObject _parent, string _name)
+		{
+			return SceneTable.Child<SpriteRenderer>(_parent, _name).gameObject;
 		}
 
 		/// <summary>The rewards a line of the reward list shows.</summary>
