@@ -15,7 +15,9 @@ namespace Player
 				moji2.Add("war_moji2_blue" + i);
 				moji2.Add("war_moji2_red" + i);
 			}
-			moji2.AddRange(new[] { "war_moji2_blue_dot", "war_moji2_blue_plus", "war_moji2_blue_second", WarResourceLoader.WARMOJI_COMBO, WarResourceLoader.WARMOJI_CHANGE, WarResourceLoader.WARMOJI_WILDCORD });
+			// WarResourceLoader's WARMOJI_COMBO, WARMOJI_CHANGE, WARMOJI_WILDCORD, written out: reading them would build
+			// WarResourceLoader, whose constructor loads sheets from this table while it is being made
+			moji2.AddRange(new[] { "war_moji2_blue_dot", "war_moji2_blue_plus", "war_moji2_blue_second", "war_moji2_combo", "war_moji2_change", "war_moji2_wildcard" });
 			_sheets["war_ui/war_moji2"] = moji2.ToArray();
 		}
 	}

@@ -37,6 +37,10 @@ namespace GameServer
 		/// <summary>The slots of an ability deck (CmpAbilityMyFormation makes ten).</summary>
 		private const int AbilitySlots = 10;
 
+		/// <summary>The stage the tutorial's hunts start with (CmpHuntingStoryScene.TutorialHuntingStart); TutorialState.End.</summary>
+		private const int TutorialStageId = 100;
+		private const int TutorialEnd = 21;
+
 		public static void Register(GameServer _server)
 		{
 			_server.Add("hunt/status/list", StatusList);
@@ -354,6 +358,11 @@ namespace GameServer
 			int stageId = _req.Int("stage_id");
 			int areaId = _req.Int("area_id");
 			JsonObject stage;
+			if (stageId == TutorialStageId && player.TutorialStatus != TutorialEnd && HuntHandlers.StageOfArea(state, areaId) != null)
+			{
+				// the tutorial's hunts (CmpHuntingStoryScene.TutorialHuntingStart) name the tutorial's stage and an area of the first stage
+				stageId = (int)HuntHandlers.StageOfArea(state, areaId)["id"];
+			}
 			JsonObject area = PlayableArea(_req, stageId, areaId, out stage);
 			JsonObject map = HuntHandlers.HuntingMap(state, areaId);
 			if (map == null)

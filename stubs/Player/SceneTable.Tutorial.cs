@@ -1,0 +1,73 @@
+// Stand-in for the scene files of the new player's tutorial that only the tutorial reaches (LogoProductionScene,
+// NameRegistrationScene): what their code looks up that the files would hold.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Player
+{
+	public static partial class SceneTable
+	{
+		static void ScenesTutorial(Dictionary<string, Action> _scenes)
+		{
+			_scenes["LogoProductionScene"] = LogoProductionScene;
+			_scenes["NameRegistrationScene"] = NameRegistrationScene;
+		}
+
+		/// <summary>
+		/// LogoProductionScene: the title logo, whose alpha tween (off until the scene's Init turns it on) calls
+		/// EndFadeTitleLogo when it has faded in; the particles and the full-screen touch area (a button wired to
+		/// OnTouchScreen) hidden until then.
+		/// </summary>
+		static void LogoProductionScene()
+		{
+			Scene<CmpLogoProductionScene>("LogoProductionScene", scene =>
+			{
+				GameObject logo = Child<UI2DSprite>(scene.gameObject, "TitleLogo").gameObject;
+				TweenAlpha tween = logo.AddComponent<TweenAlpha>();
+				tween.from = 0f;
+				tween.to = 1f;
+				tween.duration = 1f;
+				tween.enabled = false;
+				EventDelegate.Add(tween.onFinished, scene.EndFadeTitleLogo);
+				scene.titleLogoTween_ = tween;
+				scene.particle_ = new GameObject("Particle");
+				scene.particle_.transform.SetParent(scene.transform, false);
+				scene.particle_.SetActive(false);
+				UIButton touch = Child<UIButton>(scene.gameObject, "TouchScreen");
+				EventDelegate.Add(touch.onClick, scene.OnTouchScreen);
+				Child<UILabel>(touch.gameObject, "Label").text = "TOUCH SCREEN";
+				scene.touchScreen_ = touch.gameObject;
+				scene.touchScreen_.SetActive(false);
+			});
+		}
+
+		/// <summary>
+		/// NameRegistrationScene: the name window laid open in the scene as the tutorial's (isTutorial_), its name frame
+		/// shown and its complete and error frames hidden; its OK button wired to OnClickOKButton.
+		/// </summary>
+		static void NameRegistrationScene()
+		{
+			Scene<CmpNameRegistrationScene>("NameRegistrationScene", scene =>
+			{
+				CmpNickNameSettingWindow window = Child<CmpNickNameSettingWindow>(scene.transform.parent.gameObject, "NickNameSettingWindow");
+				window.isTutorial_ = true;
+				GameObject input = new GameObject("frameInputName_");
+				input.transform.SetParent(window.transform, false);
+				window.frameInputName_ = input;
+				window.inputText_ = Child<UIInput>(input, "inputText_");
+				window.inputText_.label = Child<UILabel>(window.inputText_.gameObject, "Label");
+				UIButton ok = Child<UIButton>(input, "OKButton");
+				EventDelegate.Add(ok.onClick, window.OnClickOKButton);
+				Child<UILabel>(ok.gameObject, "Label").text = "決定";
+				window.frameComplete_ = new GameObject("frameComplete_");
+				window.frameComplete_.transform.SetParent(window.transform, false);
+				window.frameComplete_.SetActive(false);
+				window.frameError_ = new GameObject("frameError_");
+				window.frameError_.transform.SetParent(window.transform, false);
+				window.frameError_.SetActive(false);
+				scene.cmpNickNameSettingWindow_ = window;
+			});
+		}
+	}
+}
