@@ -118,6 +118,11 @@ namespace GameServer
 		{
 			PlayerState player = _req.Player;
 			_stage = StageRow(_req.State, _stageId);
+			if (AreaRow(_stage, _areaId) == null)
+			{
+				// the area's own stage (area ids are unique; the endless gate may send a stage id of its own)
+				_stage = HuntHandlers.StageOfArea(_req.State, _areaId);
+			}
 			JsonObject area = AreaRow(_stage, _areaId);
 			if (area == null || (int?)_stage["open"] != 1
 				|| ((int?)_stage["unlock_type"] ?? 0) != 0 && Status(player.HuntStages, _stageId) == 0
