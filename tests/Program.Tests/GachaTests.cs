@@ -256,6 +256,42 @@ namespace Program.Tests
 			}
 		}
 
+		/// <summary>
+		/// Fusing ブレイズヒール takes 200 food of the 50 held: the food-lack window offers a stone for 1000 food
+		/// (service_setting's buy_food_per_sstone); buying turns it into food.
+		/// </summary>
+		[Fact]
+		public void BuyFoodWithStones()
+		{
+			using (PlayerSession session = PlayerSession.ReturningPlayer(p => p.Food = 50))
+			{
+				session.Run("tap UI Root/Footer/child_ability_");
+				Assert.True(session.RunUntilScene("AbilityTopScene", 300));
+				session.Run("tap CmpFooterMenu.OnClick_Ability_Fusion");
+				Assert.True(session.RunUntilScene("AbilityFusionScene", 600));
+				Assert.True(session.RunUntil(() => Commands.Show().Contains("label_name_: ブレイズヒール"), 600));
+				session.Run("frames 10");
+				// a touch on the fusion list's item (pressed and released in place)
+				GameObject item = EnginePlayer.AllObjects().Select(o => o.GetComponent<CmpAbilityFusionItem>())
+					.First(i => i != null && i.transform.parent.name == "Grid" && i.label_name_.text == "ブレイズヒール").gameObject;
+				item.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+				item.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+				item.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				ShowWhen(session, "UI Root/FusionUseWindow(Clone)/Window/Cost/FoodValue");
+				session.Run("tap UI Root/FusionUseWindow(Clone)/Window/FusionButton");
+				string shown = ShowWhen(session, "UI Root/FoodLackWindow(Clone)/labelExplain_");
+				Assert.Contains("UI Root/FoodLackWindow(Clone)/labelExplain_: 食糧が不足していますが\\n精霊石を1000食糧に変換しますか？", shown);
+				Assert.Contains("UI Root/FoodLackWindow(Clone)/labelCostStoneNum_: ×1", shown);
+
+				session.Run("tap UI Root/FoodLackWindow(Clone)/Window/BuyButton");
+				shown = ShowWhen(session, "UI Root/Dialog(Clone)/Window/HeaderBg/HeaderTitle");
+				Assert.Contains("UI Root/Dialog(Clone)/Window/HeaderBg/HeaderTitle: 食糧への変換完了", shown);
+				Assert.Contains("UI Root/Food/label_now: 1050", shown);
+				Assert.Equal(1050, Server.Food);
+				Assert.Equal(9, Server.SstoneFree);
+			}
+		}
+
 		/// <summary>Opens the shop from the gacha item and taps its first product (5 stones): the age confirmation opens.</summary>
 		static void OpenShopAndAgeConfirmation(PlayerSession _session)
 		{
