@@ -239,7 +239,7 @@ namespace Program.Tests
 				Opened<CmpUIGoldLackWindow>(session);
 				string shown = session.Run("show");
 				Assert.Contains("labelCostStoneNum_: ×1", shown);
-				Assert.Contains("BuyButton/Label: 1000ゴルドに変換", shown);
+				Assert.Contains("labelBuyButton_: 1000ゴルドに変換", shown);
 				session.Run("tap UI Root/GoldLackWindow(Clone)/Window/BuyButton");
 				Assert.True(session.RunUntil(() => Server().Money == 1500 && Singleton<UserDataManager>.instance.Gold == 1500, 600), Commands.Show());
 				Assert.Equal(9, Server().SstoneFree);
