@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using GameServer;
 using Player;
@@ -201,6 +202,53 @@ namespace Program.Tests
 				session.Run("touch TerritoryFields/TerritoryField(Clone)#1");
 				session.Run("frames 30");
 				Assert.Contains("labelRivalName_: ベルタ", session.Run("show"));
+			}
+		}
+
+		/// <summary>
+		/// Once the rivals' fields are taken the boss shows on the map; beating it gives its reward once (the first-result
+		/// window, the present box) and, back on the map, the completion notice leads on to the territory's extension: the
+		/// next level's fields with new rivals.
+		/// </summary>
+		[Fact]
+		public void BeatingTheBossExtendsTheTerritory()
+		{
+			using (PlayerSession session = AtTheMap())
+			{
+				foreach (WarMatch match in Game.Server.State.Player.War.Matches)
+				{
+					match.Status = 1;
+				}
+				session.Run("tap CmpTerritorySignbordWarInfo.OnTapInfo");
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("InfoView/textDescriptionText_:"), 600), session.Run("show"));
+				session.Run("tap CmpTerritoryInfoScene.OnClickButtonReturn");
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("WarInfo/labelTitle_:"), 1200), session.Run("show"));
+				session.Run("frames 300");
+				session.Run("touch TerritoryFields/TerritoryField(Clone)#3");
+				session.Run("frames 30");
+				Assert.Contains("labelBossName_: 砦の守将ガルム", session.Run("show"));
+				session.Run("tap CmpTerritoryAttackWindow.OnClickAttackBtn");
+				Assert.True(session.RunUntil(() => Application.loadedLevelName == "WarScene", 600), session.Run("show"));
+
+				PlayRound(session, 0f);
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("ResultWindow/textExp_:"), 20000), session.Run("show"));
+				session.Run("tap CmpWarResultWindow.OnTapBtnOK");
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("FirstResultWindow/gridReword_/WarRewardItem(Clone)/labelName_: 精霊石"), 600), session.Run("show"));
+				PlayerState player = Game.Server.State.Player;
+				Assert.Equal(2, player.War.ExtensionLevel);
+				Assert.Contains(player.Presents, p => p.FromType == 4 && p.Type == 6 && p.Volume == 5);
+
+				session.Run("tap CmpWarFarstResultWinodw.OnTapBtnOK");
+				Assert.True(session.RunUntil(() => Application.loadedLevelName == "TerritoryScene", 600), session.Run("show"));
+				CmpTerritoryScene map = null;
+				FieldInfo state = typeof(CmpTerritoryScene).GetField("state_", BindingFlags.Instance | BindingFlags.NonPublic);
+				Assert.True(session.RunUntil(() => (map = Commands.FindComponent("CmpTerritoryScene") as CmpTerritoryScene) != null
+					&& (CmpTerritoryScene.STATE)state.GetValue(map) == CmpTerritoryScene.STATE.SUPPRESSION_COMPLETION, 6000), session.Run("show"));
+				session.Run("tap CmpTerritoryScene.OnTapNextBtn");
+				Assert.True(session.RunUntil(() => (CmpTerritoryScene.STATE)state.GetValue(map) == CmpTerritoryScene.STATE.WAIT, 12000), session.Run("show"));
+				session.Run("touch TerritoryFields/TerritoryField(Clone)#0");
+				session.Run("frames 30");
+				Assert.Contains("labelRivalName_: ドミナ", session.Run("show"));
 			}
 		}
 
