@@ -20,8 +20,8 @@ namespace Player
 
 		/// <summary>
 		/// TerritoryScene: the map (background and the fields, sprites of the world read by the touch manager), the sign-boards,
-		/// the food and gold bars, the simple ranking, the footer, the attack window and the notices; its UI is split
-		/// into DefaultUI, BlankUI and EffectUI (found by name).
+		/// the food and gold bars, the simple ranking (a panel that slides, with its line's prefab), the footer, the attack
+		/// window and the notices; its UI is split into DefaultUI, BlankUI and EffectUI (found by name).
 		/// </summary>
 		static void TerritoryScene()
 		{
@@ -40,6 +40,8 @@ namespace Player
 				scene.cmpWarPhaseRanking_ = Child<CmpTerritorySignbordPhaseRanking>(defaultUi, "PhaseRanking");
 				scene.cmpWarPhasePoints_ = Child<CmpTerritorySignbordPhasePoints>(defaultUi, "PhasePoints");
 				scene.cmpSimpleRanking_ = Child<CmpSimpleRanking>(defaultUi, "SimpleRanking");
+				scene.cmpSimpleRanking_.gameObject.AddComponent<CmpUITweenControl>();
+				scene.cmpSimpleRanking_.simpleRankingItemPlefab_ = EnginePlayer.MakePrefab("SimpleRankingItem", go => go.AddComponent<CmpSimpleRankingItem>());
 				scene.cmpFooterMenu_ = Child<CmpFooterMenu>(defaultUi, "Footer");
 				scene.cmpTerriroryAttackWindow_ = WarAttackWindow(root);
 				scene.noticeManager_ = Child<CmpWarNoticeManager>(root, "NoticeManager");

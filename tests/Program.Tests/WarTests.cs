@@ -253,14 +253,23 @@ namespace Program.Tests
 		}
 
 		/// <summary>
-		/// The map's war information board opens WarInfoScene: the war's details, schedule and the player's records; its ranking
-		/// (points, highest first) and its rewards (by rank); back returns to the map.
+		/// The map's ranking button slides out the group's phase ranking; its war information board opens WarInfoScene: the war's
+		/// details, schedule and the player's records; its ranking (points, highest first) and its rewards (by rank); back
+		/// returns to the map.
 		/// </summary>
 		[Fact]
 		public void WarInformationShowsTheRankingAndTheRewards()
 		{
 			using (PlayerSession session = AtTheMap())
 			{
+				session.Run("frames 30");
+				session.Run("tap CmpSimpleRanking.OnButton");
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("SimpleRankingItem(Clone)/NameTextLabel_"), 600), session.Run("show"));
+				string simple = session.Run("show");
+				Assert.Contains("SimpleRanking/TitleTextLabel_: フェーズランキング(グループ1)", simple);
+				Assert.Contains("SimpleRankingItem(Clone)/NameTextLabel_: 豪傑クロウ", simple);
+				Assert.Contains("SimpleRankingItem(Clone)/PointTextLabel_: 60[00ff00]pt", simple);
+
 				session.Run("tap CmpTerritorySignbordWarInfo.OnTapInfo");
 				Assert.True(session.RunUntil(() => session.Run("show").Contains("InfoView/textDescriptionText_:"), 600), session.Run("show"));
 				string info = session.Run("show");
