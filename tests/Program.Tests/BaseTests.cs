@@ -54,11 +54,21 @@ namespace Program.Tests
 			Assert.True(_session.RunUntil(() => !Dialog.DialogManager.OpenDialogs().Any(), 600));
 		}
 
-		/// <summary>The returning player on the base, its facilities shown.</summary>
-		PlayerSession OnTheBase()
+		/// <summary>
+		/// The returning player on the base (the home's footer leads there), its facilities shown; _before changes the
+		/// server's player first.
+		/// </summary>
+		PlayerSession OnTheBase(Action<PlayerState> _before = null)
 		{
 			PlayerSession session = PlayerSession.ReturningPlayer();
-			session.Run("scene FacilityScene");
+			Assert.Equal("HomeScene", Application.loadedLevelName);
+			if (_before != null)
+			{
+				_before(Game.Server.State.Player);
+			}
+			Loaded(session);
+			session.Run("tap UI Root/Footer/child_base_");
+			Assert.True(session.RunUntilScene("FacilityScene", 600));
 			ShowWhen(session, "UI Root/Facility/Base/NameFrame/LevelFrame/Value");
 			Loaded(session);
 			return session;
@@ -179,6 +189,31 @@ namespace Program.Tests
 			}
 		}
 
+		/// <summary>The gold-lack window turns the missing gold's spirit stones into gold; then the base's level-up goes through.</summary>
+		[Fact]
+		public void BuyTheMissingGoldThenBuild()
+		{
+			using (PlayerSession session = OnTheBase())
+			{
+				session.Run("tap UI Root/Facility/Base/Touch");
+				ShowWhen(session, "UI Root/BaseConstructionWindow(Clone)/Window/CostWindow/UseGold");
+				session.Run("tap UI Root/BaseConstructionWindow(Clone)/Window/YesButton");
+				string shown = ShowWhen(session, "UI Root/GoldLackWindow(Clone)/labelCostStoneNum_");
+				Assert.Equal("×3", Label(shown, "UI Root/GoldLackWindow(Clone)/labelCostStoneNum_"));
+				session.Run("tap CmpUIGoldLackWindow.OnClickBuyButton");
+				shown = ShowWhen(session, "UI Root/Dialog(Clone)/textLabel_");
+				Assert.Equal("8000", Label(shown, "UI Root/State/Gold/label_now"));
+				Assert.Equal("8000", Label(shown, "UI Root/BaseConstructionWindow(Clone)/Window/CostWindow/UseGold"));
+				Assert.Equal(7, Player(session).Sstone);
+				session.Run("tap UI Root/BaseConstructionWindow(Clone)/Window/YesButton");
+				shown = ShowWhen(session, "UI Root/Facility/Base/TimeBoard/Value");
+				Assert.Equal("0", Label(shown, "UI Root/State/Gold/label_now"));
+				Assert.Matches(@"^2時間[01]分$", Label(shown, "UI Root/Facility/Base/TimeBoard/Value"));
+				Assert.Equal(0, Player(session).Money);
+				Assert.NotEqual(0, Facility(session, 1).BuildEnd);
+			}
+		}
+
 		/// <summary>While the safe levels up, tapping the food storage says another facility is being built, and nothing more is built.</summary>
 		[Fact]
 		public void OneBuildingAtATime()
@@ -200,12 +235,8 @@ namespace Program.Tests
 		[Fact]
 		public void TooFewStonesForTheShortcut()
 		{
-			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			using (PlayerSession session = OnTheBase(p => p.SstoneFree = 3))
 			{
-				Player(session).SstoneFree = 3;
-				session.Run("scene FacilityScene");
-				ShowWhen(session, "UI Root/Facility/Base/NameFrame/LevelFrame/Value");
-				Loaded(session);
 				UpgradeSafe(session);
 				session.Run("tap UI Root/Facility/Safe/Touch");
 				ShowWhen(session, "UI Root/FacilityActionWindow(Clone)/Window/PositiveButton/Label");
@@ -224,16 +255,16 @@ namespace Program.Tests
 		[Fact]
 		public void TrainingBringsAUnitToItsCap()
 		{
-			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			using (PlayerSession session = OnTheBase(p =>
 			{
-				Player(session).Facilities.Add(new OwnFacility { Type = 8, Level = 1, ProductionStart = 1700000000 });
+				p.Facilities.Add(new OwnFacility { Type = 8, Level = 1, ProductionStart = 1700000000 });
+				OwnUnit unit = p.Units.First(u => u.Id == 3);
+				unit.Lv = 1;
+				unit.Exp = 0;
+				unit.LvCap = 2;
+			}))
+			{
 				OwnUnit archer = Player(session).Units.First(u => u.Id == 3);
-				archer.Lv = 1;
-				archer.Exp = 0;
-				archer.LvCap = 2;
-				session.Run("scene FacilityScene");
-				ShowWhen(session, "UI Root/Facility/Base/NameFrame/LevelFrame/Value");
-				Loaded(session);
 				Assert.True(session.RunUntil(() => Commands.FindByPath("UI Root/Facility/Place/ProMaxIcon").activeInHierarchy, 60));
 				session.Run("tap UI Root/Facility/Place/Touch");
 				string shown = ShowWhen(session, "UI Root/MaxLevelUnitWindow(Clone)/Window/UnitScrollView/Scroll View/Grid/preName_(Clone)");

@@ -1,6 +1,6 @@
-// Stands in for the game's server: the player's units and what is done with them (unit/…), their equipment
-// (equip/list, equip/attach), the materials fed to them (material/list), the parties that mark deck members
-// (party/list) and gold bought with spirit stones (buy/gold, the gold-lack window).
+// Stands in for the game's server: the player's units and what is done with them (unit/list, protect, sell, blend,
+// powerup, evolution), equipment put on a unit (equip/attach) and the parties that mark deck members (party/list).
+// (unit/history and buy/gold are the gacha area's, equip/list and material/list the smithy's.)
 // Every change is applied to the player state with the master data's values (seed.json "masters").
 using System;
 using System.Collections.Generic;
@@ -192,7 +192,8 @@ namespace GameServer
 		/// {base_ownunit_id, type (PowerUpType), use_ownunit_ids | use_material_id + volume | use_fitment_id + volume}:
 		/// the fed units (or materials, or equipment) and the gold are taken and the base unit gains their experience
 		/// (as CmpUnitStrengthenExeSceneMain counts it); a unit of the same picture raises the level cap and passes on
-		/// its colour; a material adds its powers to the unit's log → {unit, success_type}.
+		/// its colour; a material adds its powers to the unit's log → {unit, success_type}. A material or equipment fed to the
+		/// player character is left for ability/mpower/convert, which the client sends next for it and which takes it.
 		/// </summary>
 		private static JsonObject PowerUp(Request _req)
 		{
@@ -276,7 +277,11 @@ namespace GameServer
 					throw Invalid("強化の種類が正しくありません。");
 			}
 			PayMoney(player, cost);
-			take();
+			// the player character's material or equipment is taken by the conversion the client asks for next (ability/mpower/convert)
+			if (_req.Int("type") == 1 || (int?)baseMaster["chara_id"] != 0)
+			{
+				take();
+			}
 			baseUnit.LvCap = Math.Min(baseUnit.LvCap + capPlus, MaxLevel);
 			baseUnit.Exp += exp;
 			baseUnit.Lv = Math.Max(baseUnit.Lv, Level(_req.State, baseMaster, baseUnit.Exp, baseUnit.LvCap));
