@@ -65,6 +65,10 @@ namespace Player
 			};
 			_prefabs["Prefabs/War/WarGageEffect"] = go => go.AddComponent<SpriteRenderer>();
 
+			// the tutorial's pointers at what to tap: on a sprite of the world and on a widget
+			_prefabs["Prefabs/Tutorial/TutorialEmphasis"] = go => go.AddComponent<CmpTutorialEmphasis>();
+			_prefabs["Prefabs/Tutorial/TutorialEmphasisNgUi"] = go => go.AddComponent<CmpTutorialEmphasisNgUi>();
+
 			// the lines of the war information's ranking and reward lists
 			_prefabs["Prefabs/Territory/TerritoryInfo/ScrollItemRanking"] = go => go.AddComponent<CmpTerritoryInfoRankingScrollItem>();
 			_prefabs["Prefabs/Territory/TerritoryInfo/ScrollItemReward"] = go =>
