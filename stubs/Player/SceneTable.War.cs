@@ -42,7 +42,7 @@ namespace Player
 				scene.cmpSimpleRanking_ = Child<CmpSimpleRanking>(defaultUi, "SimpleRanking");
 				scene.cmpSimpleRanking_.gameObject.AddComponent<CmpUITweenControl>();
 				scene.cmpSimpleRanking_.simpleRankingItemPlefab_ = EnginePlayer.MakePrefab("SimpleRankingItem", go => go.AddComponent<CmpSimpleRankingItem>());
-				scene.cmpFooterMenu_ = Child<CmpFooterMenu>(defaultUi, "Footer");
+				scene.cmpFooterMenu_ = Footer(defaultUi, CmpFooterMenu.STATUS.DEFAULT);
 				scene.cmpTerriroryAttackWindow_ = WarAttackWindow(root);
 				scene.noticeManager_ = Child<CmpWarNoticeManager>(root, "NoticeManager");
 				scene.objTeritoryFieldParent_ = new GameObject("TerritoryFields");
