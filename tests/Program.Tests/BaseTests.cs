@@ -330,6 +330,8 @@ namespace Program.Tests
 				session.Run("tap CmpUICheckCreateEquipNumWindow.OnClickCreateButton");
 				shown = ShowWhen(session, "UI Root/Dialog(Clone)/textLabel_");
 				Assert.Equal("鉄の剣を\\n1個作成しました。", Label(shown, "UI Root/Dialog(Clone)/textLabel_"));
+				session.RunUntil(() => Label(session.Run("show"), "UI Root/MainPanel/EquipCreate/labelEquipNum_") == "2", 300);
+				shown = session.Run("show");
 				Assert.Equal("4900", Label(shown, "UI Root/Gold/label_now"));
 				Assert.Equal("2", Label(shown, "UI Root/MainPanel/EquipCreate/labelEquipNum_"));
 				Assert.Equal(2, Player(session).Fitments.First(f => f.Id == 1).Num);
