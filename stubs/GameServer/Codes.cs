@@ -42,6 +42,26 @@ namespace GameServer
 		public const int FriendRequestAlready = 12001;
 		/// <summary>ERR_FRIEND_ALREDY_FRIEND.</summary>
 		public const int FriendAlready = 12004;
+		/// <summary>ERR_FRIEND_INVALID_TARGET_ID: friend/eliminate of a player who is not a friend.</summary>
+		public const int FriendInvalidTarget = 12002;
+		/// <summary>ERR_FRIEND_NO_REQUEST: friend/request/cancel of a request never sent.</summary>
+		public const int FriendNoRequest = 12003;
+		/// <summary>ERR_FRIEND_REQUEST_NOT_FOUND: friend/notification/respond to a request the player does not have.</summary>
+		public const int FriendRequestNotFound = 12005;
+		/// <summary>ERR_GUILD_ALREADY_MEMBER: create, join or invite of a player already in a guild.</summary>
+		public const int GuildAlreadyMember = 14001;
+		/// <summary>ERR_GUILD_NOT_MEMBER: a guild action of a player (or on a member) not in the guild.</summary>
+		public const int GuildNotMember = 14005;
+		/// <summary>ERR_GUILD_ALREADY_BREAKUP: a guild that is broken up (or never was).</summary>
+		public const int GuildAlreadyBreakup = 14007;
+		/// <summary>ERR_GUILD_ALREADY_REQUEST: a join request (or change of master) already waiting.</summary>
+		public const int GuildAlreadyRequest = 14008;
+		/// <summary>ERR_GUILD_BECAUSE_MASTER: the master cannot be removed nor withdraw.</summary>
+		public const int GuildBecauseMaster = 14012;
+		/// <summary>ERR_GUILD_ALREADY_INVITE: the player is already invited.</summary>
+		public const int GuildAlreadyInvite = 14014;
+		/// <summary>ERR_GUILD_MASTER_ALREADY_CHANGED: a change of master answered after the guild's master changed.</summary>
+		public const int GuildMasterAlreadyChanged = 14016;
 		/// <summary>ERR_USER_NOT_ENOUGH_SSTONE: too few spirit stones (gold bought, equipment kept back).</summary>
 		public const int UserNotEnoughSstone = 6002;
 		/// <summary>ERR_UNIT_NOT_ENOUGH_MONEY: too little gold for a blend, strengthening or evolution.</summary>

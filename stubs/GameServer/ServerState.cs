@@ -40,6 +40,8 @@ namespace GameServer
 		/// <summary>The other players (friends and mercenaries): user_id, name, mercenary_level, guild, last_access, their leader unit.</summary>
 		/// <summary>Other players (user_id, name, mercenary_level, unit {unit_id, lv, fitment_id}): hunt helpers and friend-request targets.</summary>
 		public JsonArray Others { get; set; }
+		/// <summary>The guilds of the world at the start (guild/…); changed by the players, kept in ServerState.Guilds.</summary>
+		public List<GuildState> Guilds { get; set; } = new List<GuildState>();
 	}
 
 	/// <summary>The one player: account, user_basic, user_status and belongings.</summary>
@@ -138,6 +140,11 @@ namespace GameServer
 		// friends
 		/// <summary>The players a friend request was sent to.</summary>
 		public List<int> FriendRequests { get; set; } = new List<int>();
+		/// <summary>The players whose friend request waits for the player's answer (friend/notification/list).</summary>
+		public List<int> FriendNotifications { get; set; } = new List<int>();
+		/// <summary>The greetings other players sent the player (chat/list), and those the player sent (chat/send).</summary>
+		public List<ChatMessageState> ChatMessages { get; set; } = new List<ChatMessageState>();
+		public List<ChatMessageState> SentChatMessages { get; set; } = new List<ChatMessageState>();
 	}
 
 	/// <summary>An owned unit, as unit/list sends it (API.UnitData).</summary>
@@ -282,6 +289,8 @@ namespace GameServer
 		public PlayerState Player { get; set; }
 		/// <summary>The id the next sign-up gets.</summary>
 		public int NextUserId { get; set; }
+		/// <summary>The guilds (the seed's, and those the player made), with their members and notices.</summary>
+		public List<GuildState> Guilds { get; set; } = new List<GuildState>();
 		/// <summary>signup/pre handed out: id → (check_id, key), waiting for signup/exec.</summary>
 		internal Dictionary<int, (int CheckId, string Key)> PendingSignups { get; } = new Dictionary<int, (int, string)>();
 
@@ -290,6 +299,7 @@ namespace GameServer
 		{
 			Seed seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(_seedPath), JsonOptions);
 			ServerState state = new ServerState { Seed = seed, Player = Copy(seed.Player) };
+			state.Guilds = JsonSerializer.Deserialize<List<GuildState>>(JsonSerializer.Serialize(seed.Guilds, JsonOptions), JsonOptions);
 			state.NextUserId = state.Player.UserId + 1;
 			return state;
 		}
@@ -300,11 +310,15 @@ namespace GameServer
 			Saved saved = JsonSerializer.Deserialize<Saved>(File.ReadAllText(_statePath), JsonOptions);
 			Player = saved.Player;
 			NextUserId = saved.NextUserId;
+			if (saved.Guilds != null)
+			{
+				Guilds = saved.Guilds;
+			}
 		}
 
 		public void Save(string _statePath)
 		{
-			File.WriteAllText(_statePath, JsonSerializer.Serialize(new Saved { Player = Player, NextUserId = NextUserId }, JsonOptions));
+			File.WriteAllText(_statePath, JsonSerializer.Serialize(new Saved { Player = Player, NextUserId = NextUserId, Guilds = Guilds }, JsonOptions));
 		}
 
 		/// <summary>A deep copy (new players are made from the template this way).</summary>
@@ -330,6 +344,7 @@ namespace GameServer
 		{
 			public int NextUserId { get; set; }
 			public PlayerState Player { get; set; }
+			public List<GuildState> Guilds { get; set; }
 		}
 	}
 }
@@ -434,6 +449,68 @@ namespace GameServer
 	{
 		public int KeyNum { get; set; }
 		public int RivalId { get; set; }
+		public int Status { get; set; }
+	}
+}
+
+namespace GameServer
+{
+	/// <summary>A greeting (chat_message_list's num) from one player to another.</summary>
+	public sealed class ChatMessageState
+	{
+		public int Id { get; set; }
+		public int FromUserId { get; set; }
+		public int ToUserId { get; set; }
+		public int MsgNum { get; set; }
+		/// <summary>Unix seconds it was sent.</summary>
+		public long SendDatetime { get; set; }
+	}
+
+	/// <summary>A guild (API.Guild): its settings, master, members and notices.</summary>
+	public sealed class GuildState
+	{
+		/// <summary>Status: 1 active, 2 broken up (the numbers are picked here; the client does not read them).</summary>
+		public const int Active = 1;
+		public const int BrokenUp = 2;
+
+		public int Id { get; set; }
+		public string Name { get; set; }
+		/// <summary>The mercenary level a player needs to join (GuildData.Statics.GUILD_JOIN_CONDITION_INT).</summary>
+		public int JoinCondition { get; set; }
+		/// <summary>GuildData.Statics.GUILD_POLICY_INT.</summary>
+		public int Policy { get; set; }
+		public int MasterUserId { get; set; }
+		public long Created { get; set; }
+		public int Status { get; set; } = Active;
+		public List<GuildMemberState> Members { get; set; } = new List<GuildMemberState>();
+		public List<GuildNotice> Notices { get; set; } = new List<GuildNotice>();
+	}
+
+	public sealed class GuildMemberState
+	{
+		public int UserId { get; set; }
+		/// <summary>Unix seconds the member joined.</summary>
+		public long Created { get; set; }
+	}
+
+	/// <summary>A guild notice: a join request (from the applicant), an invitation or a change of master (from the master), until answered.</summary>
+	public sealed class GuildNotice
+	{
+		public const int JoinRequest = 1;
+		public const int Invite = 2;
+		public const int ChangeMaster = 3;
+
+		/// <summary>Status: waiting, then accepted, denied or cancelled (the client's RespondType numbers for the answers).</summary>
+		public const int Waiting = 0;
+		public const int Accepted = 1;
+		public const int Denied = 2;
+		public const int Cancelled = 3;
+
+		public int Id { get; set; }
+		public int Type { get; set; }
+		public int FromUserId { get; set; }
+		public int ToUserId { get; set; }
+		public long Created { get; set; }
 		public int Status { get; set; }
 	}
 }

@@ -1,7 +1,7 @@
 // Stands in for the game's server: what the home screen and the screens it opens call (the present box and its history,
-// missions, stamina bought with stones, material power, friend requests), each answered from and applied to the player's state.
+// missions, stamina bought with stones, material power), each answered from and applied to the player's state.
 // unit/list, party/list, material/list, equip/list, buy/gold and war/myTitle, which other areas call too, are answered by
-// UnitHandlers, SmithyHandlers, GachaHandlers and WarHandlers.
+// UnitHandlers, SmithyHandlers, GachaHandlers and WarHandlers; friend/notification/list by SocialHandlers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -66,7 +66,6 @@ namespace GameServer
 
 		public static void Register(GameServer _server)
 		{
-			_server.Add("friend/notification/list", FriendRequests);
 			_server.Add("user/status/stamina/recovery", StaminaRecovery);
 			_server.Add("mission/list", MissionList);
 			_server.Add("mission/accept", MissionAccept);
@@ -89,12 +88,6 @@ namespace GameServer
 				list.Add(new JsonObject { ["id"] = id, ["num"] = power == null ? 0 : power.Num });
 			}
 			return list;
-		}
-
-		/// <summary>{requests}: friend requests waiting for the player; the server keeps one player, so nobody else can have sent one.</summary>
-		private static JsonObject FriendRequests(Request _req)
-		{
-			return new JsonObject { ["requests"] = new JsonArray() };
 		}
 
 		#endregion
