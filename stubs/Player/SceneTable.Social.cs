@@ -168,8 +168,212 @@ namespace Player
 
 		#region GuildScene
 
+		/// <summary>
+		/// GuildScene: the main panel with the six menus (each pointed at the scene, with its buttons and the objects its code
+		/// shows or fills), the scene filter, the back button, the title, the dialogs' parents, the footer, and the windows
+		/// (scene objects, moved out of view until opened), each pointed at the scene and at the windows it opens.
+		/// </summary>
 		static void GuildScene()
 		{
+			Scene<CmpGuildScene>("GuildScene", scene =>
+			{
+				GameObject root = scene.transform.parent.gameObject;
+				Footer(root, CmpFooterMenu.STATUS.BASE);
+				scene.sceneFilter_ = Obj(root, "SceneFilter");
+				scene.mainPanel_ = At<UIPanel>(root, "MainPanel").gameObject;
+				scene.backButton_ = SocialButton(root, "BackButton", "戻る", scene, "OnClickBackButton");
+				scene.sceneTitle_ = Obj(root, "SceneTitle");
+				scene.sceneTitleLabel_ = Label(scene.sceneTitle_, "Label");
+				scene.parentDialog_ = Obj(root, "DialogParent");
+				scene.parentDialogSabs_ = Obj(root, "DialogParentSabs");
+
+				GameObject windows = Obj(root, "Windows");
+				CmpUIGuildMemberWindow member = GuildWindow<CmpUIGuildMemberWindow>(windows, scene);
+				member.windowRequest_ = GuildWindow<CmpUIGuildSendRequestWindow>(windows, scene);
+				member.windowCancel_ = GuildWindow<CmpUIGuildCancelRequestWindow>(windows, scene);
+				member.buttonRequest_ = SocialButton(Obj(member.gameObject, "RequestButton"), member, "OnClickButtonRequest").gameObject;
+				member.buttonCancel_ = SocialButton(Obj(member.gameObject, "CancelButton"), member, "OnClickButtonCancel").gameObject;
+				CmpUIGuildWithdrawWindow withdraw = GuildWindow<CmpUIGuildWithdrawWindow>(windows, scene);
+				withdraw.windowCantWithdraw_ = GuildWindow<CmpUIGuildCantWithdrawWindow>(windows, scene);
+
+				CmpGuildSceneTop top = At<CmpGuildSceneTop>(scene.mainPanel_, "Top");
+				scene.menuTop_ = top;
+				top.scene_ = scene;
+				top.windowWithdraw_ = withdraw;
+				top.windowMember_ = member;
+				top.menuAffiliation_ = Obj(top.gameObject, "Affiliation");
+				top.guildNameLabel_ = Label(top.menuAffiliation_, "GuildName");
+				top.buttonGuildSetting_ = SocialButton(top.menuAffiliation_, "SettingButton", "ギルド設定", top, "OnClickButtonSetting").GetComponent<UIButton>();
+				SocialButton(top.menuAffiliation_, "MemberButton", "メンバー一覧", top, "OnClickButtonMember");
+				SocialButton(top.menuAffiliation_, "InviteButton", "ギルド招待", top, "OnClickButtonInvitation");
+				SocialButton(top.menuAffiliation_, "WithdrawButton", "脱退", top, "OnClickButtonWithdraw");
+				top.menuNotAffiliation_ = Obj(top.gameObject, "NotAffiliation");
+				SocialButton(top.menuNotAffiliation_, "SearchButton", "条件で検索", top, "OnClickButtonSearch");
+				SocialButton(top.menuNotAffiliation_, "CreateButton", "ギルドを作成する", top, "OnClickButtonCreate");
+				top.menuClaimed_ = Obj(top.gameObject, "Claimed");
+				SocialButton(top.menuClaimed_, "CheckButton", "加入希望一覧", top, "OnClickButtonCheck");
+				top.menuClaimedList_ = Obj(top.gameObject, "ClaimedList");
+				top.gridGuildList_ = At<UIGrid>(top.menuClaimedList_, "Scroll View/Grid");
+				top.objListParent_ = top.gridGuildList_.gameObject;
+
+				CmpGuildSceneSearch search = At<CmpGuildSceneSearch>(scene.mainPanel_, "Search");
+				scene.menuSearch_ = search;
+				search.scene_ = scene;
+				search.windowMember_ = member;
+				search.windowSearch_ = GuildWindow<CmpUIGuildSearchWindow>(windows, scene);
+				search.menuTop_ = Obj(search.gameObject, "Top");
+				SocialButton(search.menuTop_, "Condition", null, search, "OnClickWindowTop");
+				search.labelName_ = Label(search.menuTop_, "Condition/Name");
+				search.labelJoinCondition_ = Label(search.menuTop_, "Condition/JoinCondition");
+				search.labelPolicy_ = Label(search.menuTop_, "Condition/Policy");
+				search.gridGuildList_ = At<UIGrid>(search.menuTop_, "Scroll View/Grid");
+				search.objListParent_ = search.gridGuildList_.gameObject;
+
+				CmpGuildSceneSetting setting = At<CmpGuildSceneSetting>(scene.mainPanel_, "Setting");
+				scene.menuSetting_ = setting;
+				setting.scene_ = scene;
+				setting.menuSetting_ = Obj(setting.gameObject, "Menu");
+				setting.inputGuildName_ = SocialInput(setting.menuSetting_, "Name/Input");
+				setting.inputGuildNameHint_ = Label(setting.menuSetting_, "Name/Hint");
+				setting.inputGuildNameHint_.text = "ギルド名を入力";
+				setting.labelJoinCondition_ = Label(setting.menuSetting_, "JoinCondition/Value");
+				SocialButton(setting.menuSetting_, "JoinCondition/Left", null, setting, "OnClickJoinConditionLeft");
+				SocialButton(setting.menuSetting_, "JoinCondition/Right", null, setting, "OnClickJoinConditionRight");
+				setting.labelPolicy_ = Label(setting.menuSetting_, "Policy/Value");
+				SocialButton(setting.menuSetting_, "Policy/Left", null, setting, "OnClickPolicyLeft");
+				SocialButton(setting.menuSetting_, "Policy/Right", null, setting, "OnClickPolicyRight");
+				setting.buttonCreate_ = SocialButton(setting.gameObject, "CreateButton", "作成する", setting, "OnClickButtonCreate").GetComponent<UIButton>();
+				setting.buttonSetting_ = SocialButton(setting.gameObject, "SettingButton", "変更する", setting, "OnClickButtonSetting").GetComponent<UIButton>();
+
+				CmpGuildSceneMaster master = At<CmpGuildSceneMaster>(scene.mainPanel_, "Master");
+				scene.menuGuildMaster_ = master;
+				master.scene_ = scene;
+				master.prefabUnitInfoWindow_ = PrefabTable.Get(CmpUnitInfoWindow.prefabPath);
+				master.windowBreakup_ = GuildWindow<CmpUIGuildBreakupWindow>(windows, scene);
+				master.windowEliminate_ = GuildWindow<CmpUIGuildEliminateWindow>(windows, scene);
+				master.windowChangeMaster_ = GuildWindow<CmpUIGuildChangeMasterWindow>(windows, scene);
+				master.windowJoinedManage_ = GuildWindow<CmpUIGuildJoinedManageWindow>(windows, scene);
+				master.menuTop_ = Obj(master.gameObject, "Top");
+				SocialButton(master.menuTop_, "JoinManageButton", "入団管理", master, "OnClickButtonJoinManage");
+				SocialButton(master.menuTop_, "SettingButton", "ギルド情報編集", master, "OnClickButtonSetting");
+				SocialButton(master.menuTop_, "EliminateButton", "メンバー除名", master, "OnClickButtonEliminate");
+				SocialButton(master.menuTop_, "ChangeMasterButton", "ギルドマスター交代", master, "OnClickButtonChangeMaster");
+				SocialButton(master.menuTop_, "BreakUpButton", "ギルド解散", master, "OnClickButtonBreakUp");
+				master.menuSelectMember_ = Obj(master.gameObject, "SelectMember");
+				master.gridMemberList_ = At<UIGrid>(master.menuSelectMember_, "Scroll View/Grid");
+				master.objListParent_ = master.gridMemberList_.gameObject;
+				master.menuJoinedManage_ = Obj(master.gameObject, "JoinedManage");
+				master.labelJoinedManageTop_ = Label(master.menuJoinedManage_, "Title");
+				master.labelMemberNum_ = Label(master.menuJoinedManage_, "MemberNum/Value");
+				master.gridJoinedManageList_ = At<UIGrid>(master.menuJoinedManage_, "Scroll View/Grid");
+				master.objJoinedManageListParent_ = master.gridJoinedManageList_.gameObject;
+				master.bottomFrameRequest_ = Obj(master.menuJoinedManage_, "BottomRequest");
+				SocialButton(master.bottomFrameRequest_, "DenialButton", "拒否", master, "OnClickButtonDenial");
+				SocialButton(master.bottomFrameRequest_, "ApprovalButton", "承認", master, "OnClickButtonApproval");
+				SocialButton(master.bottomFrameRequest_, "ToInviteButton", "招待一覧", master, "OnClickButtonToInvite");
+				master.bottomFrameInvite_ = Obj(master.menuJoinedManage_, "BottomInvite");
+				SocialButton(master.bottomFrameInvite_, "CancelButton", "取り消し", master, "OnClickButtonCancel");
+				SocialButton(master.bottomFrameInvite_, "ToRequestButton", "入団申請一覧", master, "OnClickButtonToRequest");
+
+				CmpGuildSceneInvite invite = At<CmpGuildSceneInvite>(scene.mainPanel_, "Invite");
+				scene.menuInvite_ = invite;
+				invite.scene_ = scene;
+				invite.windowUserNotFind_ = GuildWindow<CmpUIUserNotFindWindow>(windows, scene);
+				invite.windowUserInvited_ = GuildWindow<CmpUIUserInvitedWindow>(windows, scene);
+				invite.windowInviteSend_ = GuildWindow<CmpUIGuildInviteSendWindow>(windows, scene);
+				invite.menuTop_ = Obj(invite.gameObject, "Top");
+				invite.myIdFrame_ = Obj(invite.menuTop_, "MyId");
+				invite.labelMyId_ = Label(invite.myIdFrame_, "Value");
+				invite.inputInviteId_ = SocialInput(invite.menuTop_, "Input");
+				invite.inputInviteIdHint_ = Label(invite.menuTop_, "Hint");
+				invite.inputInviteIdHint_.text = "IDを入力";
+				SocialButton(invite.menuTop_, "SearchButton", "検索", invite, "OnClickSearchButton");
+				invite.gridInviteList_ = At<UIGrid>(invite.menuTop_, "Scroll View/Grid");
+				invite.objListParent_ = invite.gridInviteList_.gameObject;
+
+				CmpGuildSceneMemberList members = At<CmpGuildSceneMemberList>(scene.mainPanel_, "MemberList");
+				scene.menuMemberList_ = members;
+				members.scene_ = scene;
+				members.prefabUnitInfoWindow_ = PrefabTable.Get(CmpUnitInfoWindow.prefabPath);
+				members.menuTop_ = Obj(members.gameObject, "Top");
+				members.labelGuildName_ = Label(members.menuTop_, "GuildName");
+				members.gridMemberList_ = At<UIGrid>(members.menuTop_, "Scroll View/Grid");
+				members.objListParent_ = members.gridMemberList_.gameObject;
+			});
+		}
+
+		/// <summary>
+		/// The buttons of each guild window ("name:handler"); a window's labels, lists and inputs are the blank objects of its
+		/// fields (the windows stay in the scene out of view, so their buttons carry no captions to show).
+		/// </summary>
+		static readonly Dictionary<Type, string[]> guildWindowButtons_ = new Dictionary<Type, string[]>
+		{
+			{ typeof(CmpUIGuildSearchWindow), new[] { "SearchButton:OnClickSearchButton", "StopButton:OnClickStopButton", "CloseButton:OnClickCloseButton",
+				"JoinConditionLeft:OnClickJoinConditionLeft", "JoinConditionRight:OnClickJoinConditionRight", "PolicyLeft:OnClickPolicyLeft", "PolicyRight:OnClickPolicyRight" } },
+			{ typeof(CmpUIGuildMemberWindow), new[] { "CloseButton:OnClickCloseButton" } },
+			{ typeof(CmpUIGuildSendRequestWindow), new[] { "RequestButton:OnClickRequestButton", "StopButton:OnClickStopButton", "CloseButton:OnClickCloseButton" } },
+			{ typeof(CmpUIGuildCancelRequestWindow), new[] { "CancelButton:OnClickCancelButton", "StopButton:OnClickStopButton", "CloseButton:OnClickCloseButton" } },
+			{ typeof(CmpUIGuildWithdrawWindow), new[] { "WithdrawButton:OnClickWithdrawButton", "StopButton:OnClickStopButton", "CloseButton:OnClickCloseButton" } },
+			{ typeof(CmpUIGuildCantWithdrawWindow), new[] { "ToMasterButton:OnClickButtonToMasterTop", "CloseButton:OnClickCloseButton" } },
+			{ typeof(CmpUIGuildBreakupWindow), new[] { "BreakupButton:OnClickBreakupButton", "StopButton:OnClickStopButton", "CloseButton:OnClickCloseButton" } },
+			{ typeof(CmpUIGuildEliminateWindow), new[] { "EliminateButton:OnClickEliminateButton", "StopButton:OnClickStopButton", "CloseButton:OnClickCloseButton" } },
+			{ typeof(CmpUIGuildChangeMasterWindow), new[] { "ChangeMasterButton:OnClickChangeMasterButton", "StopButton:OnClickStopButton", "CloseButton:OnClickCloseButton" } },
+			{ typeof(CmpUIGuildJoinedManageWindow), new[] { "DoneButton:OnClickDoneButton", "StopButton:OnClickStopButton", "CloseButton:OnClickCloseButton" } },
+			{ typeof(CmpUIUserNotFindWindow), new[] { "CloseButton:OnClickCloseButton" } },
+			{ typeof(CmpUIUserInvitedWindow), new[] { "CloseButton:OnClickCloseButton" } },
+			{ typeof(CmpUIGuildInviteSendWindow), new[] { "CloseButton:OnClickCloseButton" } },
+		};
+
+		/// <summary>A guild window, a scene object named after its class (without "CmpUI"), pointed at the scene where it has such a field.</summary>
+		static T GuildWindow<T>(GameObject _parent, CmpGuildScene _scene) where T : CmpUIWindow
+		{
+			T window = At<T>(_parent, typeof(T).Name.Replace("CmpUI", string.Empty));
+			System.Reflection.FieldInfo field = typeof(T).GetField("baseScene_");
+			if (field != null)
+			{
+				field.SetValue(window, _scene);
+			}
+			return window;
+		}
+
+		/// <summary>A guild window's buttons (the done button's caption is its labelDoneButton_, set by its code).</summary>
+		static void PartsGuildWindows(Component _cmp)
+		{
+			string[] buttons;
+			if (_cmp == null || !guildWindowButtons_.TryGetValue(_cmp.GetType(), out buttons) || _cmp.transform.Find("CloseButton") != null)
+			{
+				return;
+			}
+			foreach (string button in buttons)
+			{
+				string[] parts = button.Split(':');
+				SocialButton(Obj(_cmp.gameObject, parts[0]), (MonoBehaviour)_cmp, parts[1]);
+			}
+			CmpUIGuildJoinedManageWindow manage = _cmp as CmpUIGuildJoinedManageWindow;
+			if (manage != null)
+			{
+				manage.labelDoneButton_ = Label(Obj(_cmp.gameObject, "DoneButton"), "Label");
+			}
+		}
+
+		/// <summary>The guild lists' items: a tap on the item, and on a member's or invitee's detail button; an invitee's detail shows the unit info window.</summary>
+		static void PartsGuildItems(Component _cmp)
+		{
+			if (_cmp is CmpGuildItem && _cmp.GetComponent<UIButton>() == null)
+			{
+				SocialButton(_cmp.gameObject, (MonoBehaviour)_cmp, "OnItemClick");
+			}
+			else if (_cmp is CmpGuildMemberItem && _cmp.GetComponent<UIButton>() == null)
+			{
+				SocialButton(_cmp.gameObject, (MonoBehaviour)_cmp, "OnItemClick");
+				SocialButton(Obj(_cmp.gameObject, "DetailButton"), (MonoBehaviour)_cmp, "OnItemDetailClick");
+			}
+			else if (_cmp is CmpGuildInviteItem && _cmp.GetComponent<UIButton>() == null)
+			{
+				SocialButton(_cmp.gameObject, (MonoBehaviour)_cmp, "OnItemClick");
+				SocialButton(Obj(_cmp.gameObject, "DetailButton"), (MonoBehaviour)_cmp, "OnClickDetail");
+				((CmpGuildInviteItem)_cmp).prefabUnitInfoWindow_ = PrefabTable.Get(CmpUnitInfoWindow.prefabPath);
+			}
 		}
 
 		#endregion

@@ -173,5 +173,166 @@ namespace Program.Tests
 		}
 
 		#endregion
+
+		#region guilds
+
+		/// <summary>The returning player in the guild scene, entered from the base's guild building, its top menu shown.</summary>
+		static PlayerSession InGuildScene(System.Action<PlayerState> _player = null)
+		{
+			PlayerSession session = PlayerSession.ReturningPlayer(_player);
+			session.Run("frames 60");
+			session.Run("tap UI Root/Footer/child_base_");
+			Assert.True(session.RunUntilScene("FacilityScene", 600));
+			ShowWhen(session, "UI Root/Facility/Guild/NameFrame/LevelFrame/Value");
+			Assert.True(session.RunUntil(() => !Dialog.DialogManager.OpenDialogs().Any(), 600));
+			session.Run("tap UI Root/Facility/Guild/Touch");
+			Assert.True(session.RunUntilScene("GuildScene", 600));
+			ShowWhen(session, "UI Root/MainPanel/Top/");
+			return session;
+		}
+
+		const string Top = "UI Root/MainPanel/Top/";
+
+		/// <summary>Whether the guild window (a scene object named after its class) is open: active and moved into view.</summary>
+		static bool Opened(string _window)
+		{
+			CmpUIWindow window = Commands.FindByPath("UI Root/Windows/" + _window)?.GetComponent<CmpUIWindow>();
+			return window != null && window.gameObject.activeInHierarchy && window.transform.localPosition.y == 0f
+				&& (window.state_ == CmpUIWindow.State.Open || window.state_ == CmpUIWindow.State.View);
+		}
+
+		/// <summary>Taps a button of a guild window once the window is open.</summary>
+		static void TapInWindow(PlayerSession _session, string _window, string _button)
+		{
+			Assert.True(_session.RunUntil(() => Opened(_window), 300), _window + " did not open:\n" + _session.Run("show"));
+			_session.Run("frames 20");
+			_session.Run("tap UI Root/Windows/" + _window + "/" + _button);
+		}
+
+		static GuildState ServerGuild(int _id)
+		{
+			return Game.Server.State.Guilds.Single(g => g.Id == _id);
+		}
+
+		/// <summary>
+		/// Creating a guild (the create button waits for a name): the player is its master and only member. The master edits
+		/// its policy, sees its members, and cannot withdraw (the window says so and leads to the master's menu), so breaks it up.
+		/// </summary>
+		[Fact]
+		public void CreateGuildChangePolicySeeMembersThenLeave()
+		{
+			using (PlayerSession session = InGuildScene())
+			{
+				session.Run("tap " + Top + "NotAffiliation/CreateButton");
+				Assert.Contains("UI Root/SceneTitle/Label: ギルド作成", ShowWhen(session, "UI Root/MainPanel/Setting/CreateButton"));
+				session.Run("tap UI Root/MainPanel/Setting/CreateButton");
+				session.Run("frames 30");
+				Assert.Single(Game.Server.State.Guilds);
+
+				session.Run("input CmpGuildSceneSetting.inputGuildName_ 蒼の旅団");
+				session.Run("tap CmpGuildSceneSetting.OnInputGuildName");
+				session.Run("tap UI Root/MainPanel/Setting/CreateButton");
+				string shown = ShowWhen(session, Top + "Affiliation/GuildName");
+				Assert.Contains(Top + "Affiliation/GuildName: 蒼の旅団", shown);
+				Assert.Contains(Top + "Affiliation/SettingButton/Label: ギルド設定", shown);
+				GuildState guild = ServerGuild(2);
+				Assert.Equal(new[] { 1, 1, 1 }, new[] { guild.MasterUserId, guild.JoinCondition, guild.Policy });
+				Assert.Equal(new[] { 1 }, guild.Members.Select(m => m.UserId));
+
+				session.Run("tap " + Top + "Affiliation/SettingButton");
+				session.Run("frames 10");
+				session.Run("tap UI Root/MainPanel/Master/Top/SettingButton");
+				session.Run("frames 10");
+				session.Run("tap UI Root/MainPanel/Setting/Menu/Policy/Right");
+				session.Run("frames 2");
+				Assert.Contains("UI Root/MainPanel/Setting/Menu/Policy/Value: 初心者歓迎", session.Run("show"));
+				session.Run("tap UI Root/MainPanel/Setting/SettingButton");
+				Assert.Contains("UI Root/SceneTitle/Label: ギルドマスター", ShowWhen(session, "UI Root/MainPanel/Master/Top/SettingButton"));
+				Assert.Equal(2, guild.Policy);
+
+				session.Run("tap UI Root/BackButton");
+				session.Run("frames 10");
+				session.Run("tap " + Top + "Affiliation/MemberButton");
+				shown = ShowWhen(session, "MemberItem_0/labelMemberName_");
+				Assert.Contains("UI Root/MainPanel/MemberList/Top/GuildName: 蒼の旅団", shown);
+				Assert.Contains("UI Root/MainPanel/MemberList/Top/Scroll View/Grid/MemberItem_0/labelMemberName_: テストユーザー", shown);
+				Assert.DoesNotContain("MemberItem_1", shown);
+
+				session.Run("tap UI Root/BackButton");
+				session.Run("frames 10");
+				session.Run("tap " + Top + "Affiliation/WithdrawButton");
+				TapInWindow(session, "GuildWithdrawWindow", "WithdrawButton");
+				TapInWindow(session, "GuildCantWithdrawWindow", "ToMasterButton");
+				Assert.Equal(new[] { 1 }, guild.Members.Select(m => m.UserId));
+				Assert.True(session.RunUntil(() => Commands.Show().Contains("UI Root/MainPanel/Master/Top/BreakUpButton"), 300));
+				session.Run("tap UI Root/MainPanel/Master/Top/BreakUpButton");
+				TapInWindow(session, "GuildBreakupWindow", "BreakupButton");
+				ShowWhen(session, Top + "NotAffiliation/CreateButton");
+				Assert.Equal(GuildState.BrokenUp, guild.Status);
+				Assert.Empty(guild.Members);
+			}
+		}
+
+		/// <summary>
+		/// The seeded guild is found by the search's conditions; its window shows its master and members, and a join request
+		/// waits for the master (the top menu shows it as asked, the list of guilds asked shows it). Once its master accepts
+		/// (the server's own answer, standing for that player), the player is a member there; a member withdraws.
+		/// </summary>
+		[Fact]
+		public void JoinSeededGuild()
+		{
+			using (PlayerSession session = InGuildScene())
+			{
+				session.Run("tap " + Top + "NotAffiliation/SearchButton");
+				session.Run("frames 10");
+				session.Run("tap UI Root/MainPanel/Search/Top/Condition");
+				TapInWindow(session, "GuildSearchWindow", "SearchButton");
+				const string Found = "UI Root/MainPanel/Search/Top/Scroll View/Grid/GuildItem_0";
+				Assert.Contains(Found + "/labelGuildName_: 暁の傭兵団", ShowWhen(session, Found + "/labelGuildName_"));
+				Assert.DoesNotContain("GuildItem_1", session.Run("show"));
+
+				session.Run("tap " + Found);
+				Assert.True(session.RunUntil(() => Opened("GuildMemberWindow"), 300));
+				string shown = session.Run("show");
+				Assert.Contains("UI Root/Windows/GuildMemberWindow/labelMemberName_: カイ", shown);
+				Assert.Contains("UI Root/Windows/GuildMemberWindow/labelMemberNum_: 現在の所属団員数：2", shown);
+				TapInWindow(session, "GuildMemberWindow", "RequestButton");
+				TapInWindow(session, "GuildSendRequestWindow", "RequestButton");
+				ShowWhen(session, Top + "Claimed/CheckButton");
+				GuildState guild = ServerGuild(1);
+				GuildNotice request = Assert.Single(guild.Notices);
+				Assert.Equal(new[] { GuildNotice.JoinRequest, 1, 3, GuildNotice.Waiting }, new[] { request.Type, request.FromUserId, request.ToUserId, request.Status });
+
+				session.Run("tap " + Top + "Claimed/CheckButton");
+				shown = ShowWhen(session, "ClaimedList/Scroll View/Grid/GuildItem_0/labelGuildName_");
+				Assert.Contains("UI Root/SceneTitle/Label: 申請済みギルド", shown);
+				Assert.Contains(Top + "ClaimedList/Scroll View/Grid/GuildItem_0/labelGuildName_: 暁の傭兵団", shown);
+
+				SocialHandlers.AnswerJoinRequest(Game.Server.State, guild, request, SocialHandlers.RespondAccept);
+				session.Run("tap UI Root/Footer/child_base_");
+				Assert.True(session.RunUntilScene("FacilityScene", 600));
+				ShowWhen(session, "UI Root/Facility/Guild/NameFrame/LevelFrame/Value");
+				Assert.True(session.RunUntil(() => !Dialog.DialogManager.OpenDialogs().Any(), 600));
+				session.Run("tap UI Root/Facility/Guild/Touch");
+				Assert.True(session.RunUntilScene("GuildScene", 600));
+				shown = ShowWhen(session, Top + "Affiliation/GuildName");
+				Assert.Contains(Top + "Affiliation/GuildName: 暁の傭兵団", shown);
+				Assert.DoesNotContain(Top + "Affiliation/SettingButton", shown);
+				session.Run("tap " + Top + "Affiliation/MemberButton");
+				shown = ShowWhen(session, "MemberItem_2/labelMemberName_");
+				Assert.Contains("Grid/MemberItem_0/labelMemberName_: カイ", shown);
+				Assert.Contains("Grid/MemberItem_1/labelMemberName_: ソラ", shown);
+				Assert.Contains("Grid/MemberItem_2/labelMemberName_: テストユーザー", shown);
+
+				session.Run("tap UI Root/BackButton");
+				session.Run("frames 10");
+				session.Run("tap " + Top + "Affiliation/WithdrawButton");
+				TapInWindow(session, "GuildWithdrawWindow", "WithdrawButton");
+				ShowWhen(session, Top + "NotAffiliation/SearchButton");
+				Assert.Equal(new[] { 3, 5 }, guild.Members.Select(m => m.UserId));
+			}
+		}
+
+		#endregion
 	}
 }
