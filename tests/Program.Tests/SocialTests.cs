@@ -172,23 +172,70 @@ namespace Program.Tests
 			}
 		}
 
+		/// <summary>
+		/// Asking a friend is the scene's own check (it reads the friend list: nothing is sent); asking a player twice is the
+		/// server's refusal (12001), which the scene explains. Only the first request is kept.
+		/// </summary>
+		[Fact]
+		public void RequestToFriendOrTwiceIsRefused()
+		{
+			using (PlayerSession session = InFriendScene())
+			{
+				session.Run("tap UI Root/TopTab/Search");
+				ShowWhen(session, "UI Root/IDSearch/MyID/Value");
+				session.Run("input CmpFriendSceneMain.inputText_ 100000002");
+				session.Run("tap UI Root/IDSearch/SearchButton");
+				ShowWhen(session, SearchItem + "/Frame/Name/Value: リオ");
+				session.Run("tap " + SearchItem + "/Frame/Button/Search/Yes");
+				Assert.Contains("フレンド申請 / このプレイヤーはすでにフレンドに\\nなっています。 [positive:OK]", ShowWhen(session, "dialog:"));
+				Assert.Empty(Server.FriendRequests);
+				session.Run("tap UI Root/Dialog(Clone)/positiveButton_");
+				session.Run("frames 30");
+
+				session.Run("input CmpFriendSceneMain.inputText_ 100000003");
+				session.Run("tap UI Root/IDSearch/SearchButton");
+				ShowWhen(session, SearchItem + "/Frame/Name/Value: カイ");
+				session.Run("tap " + SearchItem + "/Frame/Button/Search/Yes");
+				Confirm(session, "申請を送りました");
+				session.Run("tap UI Root/Dialog(Clone)/positiveButton_");
+				session.Run("frames 30");
+				session.Run("tap " + SearchItem + "/Frame/Button/Search/Yes");
+				string shown = Confirm(session, "すでに\\nフレンド申請を送信しています。");
+				Assert.Contains("フレンド申請 / このプレイヤーはすでに\\nフレンド申請を送信しています。 [positive:OK]", shown);
+				Assert.Equal(new[] { 3 }, Server.FriendRequests);
+			}
+		}
+
 		#endregion
 
 		#region guilds
 
-		/// <summary>The returning player in the guild scene, entered from the base's guild building, its top menu shown.</summary>
-		static PlayerSession InGuildScene(System.Action<PlayerState> _player = null)
+		/// <summary>
+		/// The returning player in the guild scene, entered from the base's guild building, its top menu shown; _world, when
+		/// given, changes the server's world once the player has logged in.
+		/// </summary>
+		static PlayerSession InGuildScene(System.Action _world = null)
 		{
-			PlayerSession session = PlayerSession.ReturningPlayer(_player);
+			PlayerSession session = PlayerSession.ReturningPlayer();
+			if (_world != null)
+			{
+				_world();
+			}
 			session.Run("frames 60");
-			session.Run("tap UI Root/Footer/child_base_");
-			Assert.True(session.RunUntilScene("FacilityScene", 600));
-			ShowWhen(session, "UI Root/Facility/Guild/NameFrame/LevelFrame/Value");
-			Assert.True(session.RunUntil(() => !Dialog.DialogManager.OpenDialogs().Any(), 600));
-			session.Run("tap UI Root/Facility/Guild/Touch");
-			Assert.True(session.RunUntilScene("GuildScene", 600));
-			ShowWhen(session, "UI Root/MainPanel/Top/");
+			EnterGuildScene(session);
 			return session;
+		}
+
+		/// <summary>To the base with the footer, then into the guild scene through its building.</summary>
+		static void EnterGuildScene(PlayerSession _session)
+		{
+			_session.Run("tap UI Root/Footer/child_base_");
+			Assert.True(_session.RunUntilScene("FacilityScene", 600));
+			ShowWhen(_session, "UI Root/Facility/Guild/NameFrame/LevelFrame/Value");
+			Assert.True(_session.RunUntil(() => !Dialog.DialogManager.OpenDialogs().Any(), 600));
+			_session.Run("tap UI Root/Facility/Guild/Touch");
+			Assert.True(_session.RunUntilScene("GuildScene", 600));
+			ShowWhen(_session, "UI Root/MainPanel/Top/");
 		}
 
 		const string Top = "UI Root/MainPanel/Top/";
@@ -309,12 +356,7 @@ namespace Program.Tests
 				Assert.Contains(Top + "ClaimedList/Scroll View/Grid/GuildItem_0/labelGuildName_: 暁の傭兵団", shown);
 
 				SocialHandlers.AnswerJoinRequest(Game.Server.State, guild, request, SocialHandlers.RespondAccept);
-				session.Run("tap UI Root/Footer/child_base_");
-				Assert.True(session.RunUntilScene("FacilityScene", 600));
-				ShowWhen(session, "UI Root/Facility/Guild/NameFrame/LevelFrame/Value");
-				Assert.True(session.RunUntil(() => !Dialog.DialogManager.OpenDialogs().Any(), 600));
-				session.Run("tap UI Root/Facility/Guild/Touch");
-				Assert.True(session.RunUntilScene("GuildScene", 600));
+				EnterGuildScene(session);
 				shown = ShowWhen(session, Top + "Affiliation/GuildName");
 				Assert.Contains(Top + "Affiliation/GuildName: 暁の傭兵団", shown);
 				Assert.DoesNotContain(Top + "Affiliation/SettingButton", shown);
@@ -330,6 +372,144 @@ namespace Program.Tests
 				TapInWindow(session, "GuildWithdrawWindow", "WithdrawButton");
 				ShowWhen(session, Top + "NotAffiliation/SearchButton");
 				Assert.Equal(new[] { 3, 5 }, guild.Members.Select(m => m.UserId));
+			}
+		}
+
+		/// <summary>A guild of the player's own (id 2, the player its master and only member), made on the server.</summary>
+		static GuildState OwnGuild()
+		{
+			GuildState guild = new GuildState { Id = 2, Name = "蒼の旅団", JoinCondition = 1, Policy = 1, MasterUserId = 1, Status = GuildState.Active };
+			guild.Members.Add(new GuildMemberState { UserId = 1 });
+			Game.Server.State.Guilds.Add(guild);
+			return guild;
+		}
+
+		/// <summary>
+		/// The master invites by ID: an empty ID is the scene's own check (nothing is asked), an unknown one the server's
+		/// "not found" (13001, its window), a known one is invited (the server keeps the invitation) and a second invitation is
+		/// refused (14014, its window). The master's invitation list shows it, and the master takes it back.
+		/// </summary>
+		[Fact]
+		public void InviteByIdAndItsRefusals()
+		{
+			GuildState guild = null;
+			using (PlayerSession session = InGuildScene(() => guild = OwnGuild()))
+			{
+				session.Run("tap " + Top + "Affiliation/InviteButton");
+				const string Invite = "UI Root/MainPanel/Invite/Top/";
+				Assert.Contains(Invite + "MyId/Value: 1", ShowWhen(session, Invite + "MyId/Value"));
+
+				session.Run("tap " + Invite + "SearchButton");
+				session.Run("frames 60");
+				Assert.False(Opened("UserNotFindWindow"));
+				session.Run("input CmpGuildSceneInvite.inputInviteId_ 999");
+				session.Run("tap " + Invite + "SearchButton");
+				Assert.True(session.RunUntil(() => Opened("UserNotFindWindow"), 300));
+				TapInWindow(session, "UserNotFindWindow", "CloseButton");
+
+				session.Run("input CmpGuildSceneInvite.inputInviteId_ 100000004");
+				session.Run("tap " + Invite + "SearchButton");
+				Assert.Contains(Invite + "Scroll View/Grid/InviteItem_0/labelInviteUserName_: ミナ", ShowWhen(session, "InviteItem_0/labelInviteUserName_"));
+				Assert.DoesNotContain(Invite + "MyId/Value", session.Run("show"));
+				session.Run("tap " + Invite + "Scroll View/Grid/InviteItem_0");
+				TapInWindow(session, "GuildInviteSendWindow", "CloseButton");
+				GuildNotice invitation = Assert.Single(guild.Notices);
+				Assert.Equal(new[] { GuildNotice.Invite, 1, 4, GuildNotice.Waiting }, new[] { invitation.Type, invitation.FromUserId, invitation.ToUserId, invitation.Status });
+				session.Run("frames 30");
+				session.Run("tap " + Invite + "Scroll View/Grid/InviteItem_0");
+				TapInWindow(session, "UserInvitedWindow", "CloseButton");
+				Assert.Single(guild.Notices);
+
+				session.Run("tap UI Root/BackButton");
+				session.Run("frames 10");
+				session.Run("tap " + Top + "Affiliation/SettingButton");
+				session.Run("frames 10");
+				session.Run("tap UI Root/MainPanel/Master/Top/JoinManageButton");
+				ShowWhen(session, "UI Root/MainPanel/Master/JoinedManage/MemberNum/Value");
+				session.Run("tap UI Root/MainPanel/Master/JoinedManage/BottomRequest/ToInviteButton");
+				const string Listed = "UI Root/MainPanel/Master/JoinedManage/Scroll View/Grid/JoinedManageItem_0";
+				string shown = ShowWhen(session, Listed + "/labelMemberName_");
+				Assert.Contains("UI Root/MainPanel/Master/JoinedManage/Title: 招待一覧", shown);
+				Assert.Contains(Listed + "/labelMemberName_: ミナ", shown);
+				session.Run("tap " + Listed);
+				session.Run("tap UI Root/MainPanel/Master/JoinedManage/BottomInvite/CancelButton");
+				Assert.True(session.RunUntil(() => Opened("GuildJoinedManageWindow"), 300));
+				Assert.Contains("UI Root/Windows/GuildJoinedManageWindow/labelHeader_: 招待を取り消してよろしいですか", session.Run("show"));
+				TapInWindow(session, "GuildJoinedManageWindow", "DoneButton");
+				Assert.True(session.RunUntil(() => invitation.Status == GuildNotice.Cancelled, 300));
+			}
+		}
+
+		/// <summary>
+		/// The master's menu: a join request waiting (another player's) is approved from the join management (the player joins
+		/// the guild on the server); the master cannot remove itself (14012, the scene says so) but removes that member.
+		/// </summary>
+		[Fact]
+		public void MasterApprovesRequestAndRemovesMember()
+		{
+			GuildState guild = null;
+			using (PlayerSession session = InGuildScene(() =>
+			{
+				guild = OwnGuild();
+				guild.Notices.Add(new GuildNotice { Id = 1, Type = GuildNotice.JoinRequest, FromUserId = 4, ToUserId = 1, Status = GuildNotice.Waiting });
+			}))
+			{
+				session.Run("tap " + Top + "Affiliation/SettingButton");
+				session.Run("frames 10");
+				session.Run("tap UI Root/MainPanel/Master/Top/JoinManageButton");
+				const string Listed = "UI Root/MainPanel/Master/JoinedManage/Scroll View/Grid/JoinedManageItem_0";
+				string shown = ShowWhen(session, Listed + "/labelMemberName_");
+				Assert.Contains("UI Root/MainPanel/Master/JoinedManage/Title: 入団申請一覧", shown);
+				Assert.Contains(Listed + "/labelMemberName_: ミナ", shown);
+				Assert.Contains("UI Root/MainPanel/Master/JoinedManage/MemberNum/Value: 1", shown);
+				session.Run("tap " + Listed);
+				session.Run("tap UI Root/MainPanel/Master/JoinedManage/BottomRequest/ApprovalButton");
+				TapInWindow(session, "GuildJoinedManageWindow", "DoneButton");
+				Assert.True(session.RunUntil(() => Commands.Show().Contains("UI Root/MainPanel/Master/JoinedManage/MemberNum/Value: 2"), 600));
+				Assert.Equal(new[] { 1, 4 }, guild.Members.Select(m => m.UserId));
+				Assert.Equal(GuildNotice.Accepted, guild.Notices[0].Status);
+
+				session.Run("tap UI Root/BackButton");
+				session.Run("frames 10");
+				session.Run("tap UI Root/MainPanel/Master/Top/EliminateButton");
+				const string Members = "UI Root/MainPanel/Master/SelectMember/Scroll View/Grid/MemberItem_";
+				ShowWhen(session, Members + "1/labelMemberName_");
+				session.Run("tap " + Members + "0");
+				TapInWindow(session, "GuildEliminateWindow", "EliminateButton");
+				Assert.Contains("メンバー除名 / ギルドマスターは除名できません。 [positive:OK]", ShowWhen(session, "dialog:"));
+				session.Run("tap UI Root/DialogParentSabs/Dialog(Clone)/positiveButton_");
+				session.Run("frames 30");
+				Assert.Equal(new[] { 1, 4 }, guild.Members.Select(m => m.UserId));
+				session.Run("tap " + Members + "1");
+				TapInWindow(session, "GuildEliminateWindow", "EliminateButton");
+				Assert.True(session.RunUntil(() => guild.Members.Count == 1, 600));
+				Assert.Equal(new[] { 1 }, guild.Members.Select(m => m.UserId));
+			}
+		}
+
+		/// <summary>
+		/// A guild asking for a higher mercenary level than the player's is found with that condition, but the server refuses
+		/// the join request (18011); the scene shows the error with its code and no request waits.
+		/// </summary>
+		[Fact]
+		public void JoinRequestBelowJoinConditionIsRefused()
+		{
+			using (PlayerSession session = InGuildScene(() => Game.Server.State.Guilds[0].JoinCondition = 10))
+			{
+				session.Run("tap " + Top + "NotAffiliation/SearchButton");
+				session.Run("frames 10");
+				session.Run("tap UI Root/MainPanel/Search/Top/Condition");
+				TapInWindow(session, "GuildSearchWindow", "JoinConditionRight");
+				session.Run("tap UI Root/Windows/GuildSearchWindow/SearchButton");
+				const string Found = "UI Root/MainPanel/Search/Top/Scroll View/Grid/GuildItem_0";
+				string shown = ShowWhen(session, Found + "/labelGuildName_");
+				Assert.Contains(Found + "/labelJoinCondition_: 傭兵団Lv10以上", shown);
+				session.Run("tap " + Found);
+				TapInWindow(session, "GuildMemberWindow", "RequestButton");
+				TapInWindow(session, "GuildSendRequestWindow", "RequestButton");
+				shown = ShowWhen(session, "dialog:");
+				Assert.Contains("エラーコード：18011", shown);
+				Assert.Empty(ServerGuild(1).Notices);
 			}
 		}
 
