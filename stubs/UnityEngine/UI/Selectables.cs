@@ -6,7 +6,24 @@ namespace UnityEngine.UI
 {
 	public class Toggle : MonoBehaviour
 	{
-		public bool isOn { get; set; }
+		[System.Serializable]
+		public class ToggleEvent : UnityEvent<bool> { }
+
+		bool isOn_;
+
+		/// <summary>Turned on or off; a change calls onValueChanged (what a scene wires to its handler).</summary>
+		public bool isOn
+		{
+			get { return isOn_; }
+			set
+			{
+				if (isOn_ == value) return;
+				isOn_ = value;
+				onValueChanged.Invoke(value);
+			}
+		}
+
+		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
 	}
 
 	public class InputField : MonoBehaviour
@@ -26,7 +43,21 @@ namespace UnityEngine.UI
 		[System.Serializable]
 		public class DropdownEvent : UnityEvent<int> { }
 
+		int value_;
+
 		public List<OptionData> options { get; set; } = new List<OptionData>();
 		public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
+
+		/// <summary>The index of the option chosen; choosing another calls onValueChanged with it.</summary>
+		public int value
+		{
+			get { return value_; }
+			set
+			{
+				if (value_ == value) return;
+				value_ = value;
+				onValueChanged.Invoke(value);
+			}
+		}
 	}
 }

@@ -2166,11 +2166,13 @@ namespace API
 
 			body.Put ("wave_data", string.Empty);
 
-			Dictionary <string,object>[] units = new Dictionary<string, object>[_unit.Length];
-			for(int i=0;i<_unit.Length;++i){
-				units[i] = _unit[i].CreateContent();
+			if (_unit != null) {
+				Dictionary <string,object>[] units = new Dictionary<string, object>[_unit.Length];
+				for(int i=0;i<_unit.Length;++i){
+					units[i] = _unit[i].CreateContent();
+				}
+				body.Put("units",units);
 			}
-			body.Put("units",units);
 			if(_friend != null){
 				body.Put("friend",_friend.CreateContent());
 			}

@@ -1,0 +1,203 @@
+using System;
+using System.Linq;
+using GameServer;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+	/// <summary>The debug menu (DebugScene) and the scenes it opens.</summary>
+	[Collection("player")]
+	public class DebugTests
+	{
+		const string OperationLog = "UI Root/DebugOperationScene/logText_: ";
+
+		static PlayerState Server
+		{
+			get { return Game.Server.State.Player; }
+		}
+
+		/// <summary>The returning player logged in on the title (its start button shown), then the title's debug button.</summary>
+		static PlayerSession DebugMenuFromTitle(Action<PlayerState> _player = null)
+		{
+			PlayerSession session = PlayerSession.WithSavedUser("1", "seedpassword1");
+			if (_player != null)
+			{
+				_player(Server);
+			}
+			session.RunUntilScene("TitleScene", 1200);
+			session.Run("frames 60");
+			session.Run("tap CmpTitleScene.OnTouchScreen");
+			Assert.True(session.RunUntilTitleStarts(6000), session.Run("show"));
+			session.Run("tap CmpTitleScene.OnTapButtonDebug");
+			Assert.True(session.RunUntilScene("DebugScene", 600), session.Run("show"));
+			session.Run("frames 5");
+			return session;
+		}
+
+		/// <summary>The returning player at home, then the home's debug button.</summary>
+		static PlayerSession DebugMenuFromHome(Action<PlayerState> _player = null)
+		{
+			PlayerSession session = PlayerSession.ReturningPlayer(_player);
+			Assert.Equal("HomeScene", Application.loadedLevelName);
+			session.Run("frames 120");
+			session.Run("tap CmpHomeScene.OnClick_Debug");
+			Assert.True(session.RunUntilScene("DebugScene", 600), session.Run("show"));
+			session.Run("frames 5");
+			return session;
+		}
+
+		/// <summary>From the debug menu, the operation scene: chooses the operation (its index in the list), types the value and sends it; returns the log once answered.</summary>
+		static string Operate(PlayerSession _session, int _operation, string _value)
+		{
+			_session.Run("tap CmpDebugScene.OnTapButtonDebugOperation");
+			Assert.True(_session.RunUntilScene("DebugOperationScene", 300));
+			_session.Run("frames 5");
+			if (_operation != 0)
+			{
+				_session.Run("input CmpDebugOperationScene.typeListMenu_ " + _operation);
+			}
+			if (_value != null)
+			{
+				_session.Run("input CmpDebugOperationScene.numInputField_ " + _value);
+			}
+			_session.Run("tap CmpDebugOperationScene.OnTapButtonSend");
+			_session.RunUntil(() => Commands.Show().Contains("通信成功") || Commands.Show().Contains("通信失敗"), 600);
+			return _session.Run("show");
+		}
+
+		/// <summary>
+		/// The title's debug button opens the menu (showing the server); the operation scene adds gold on the server; back in
+		/// the menu (which, come back to, returns to its default, HomeScene) and back again, the home shows the new gold.
+		/// </summary>
+		[Fact]
+		public void DebugMenuFromTitleAddsGoldSeenAtHome()
+		{
+			using (PlayerSession session = DebugMenuFromTitle(p => p.Money = 1000))
+			{
+				Assert.Contains("UI Root/DebugScene/serverText_: 接続先:本番", session.Run("show"));
+				string shown = Operate(session, (int)CmpDebugOperationScene.RequestType.Gold, "5000");
+				Assert.Contains(OperationLog + "送信 type:4(ゴルド) value:5000\\n通信開始\\n通信成功\\n", shown);
+				Assert.Equal(6000, Server.Money);
+
+				session.Run("tap CmpDebugOperationScene.OnTapButtonBack");
+				Assert.True(session.RunUntilScene("DebugScene", 300));
+				session.Run("frames 5");
+				session.Run("tap CmpDebugScene.OnTapButtonBack");
+				Assert.True(session.RunUntilScene("HomeScene", 600), session.Run("show"));
+				Assert.True(session.RunUntil(() => Commands.Show().Contains("UI Root/status/Gold/label_now: 6000"), 1200), session.Run("show"));
+			}
+		}
+
+		/// <summary>From the home: an operation sent with no value goes as 0 (the scene's own check); the server adds nothing.</summary>
+		[Fact]
+		public void OperationWithEmptyValueSendsZero()
+		{
+			using (PlayerSession session = DebugMenuFromHome(p => p.Stamina = 7))
+			{
+				string shown = Operate(session, 0, null);
+				Assert.Contains(OperationLog + "送信 type:1(スタミナ) value:0\\n通信開始\\n通信成功\\n", shown);
+				Assert.Equal(7, Server.Stamina);
+			}
+		}
+
+		/// <summary>"ユニット付与" gives the unit of the master id sent; an id the master lacks is refused (the log says the call failed).</summary>
+		[Fact]
+		public void AddUnitGivesTheMasterUnitAndRefusesAnUnknownId()
+		{
+			using (PlayerSession session = DebugMenuFromHome())
+			{
+				int units = Server.Units.Count;
+				Assert.Contains("通信成功", Operate(session, (int)CmpDebugOperationScene.RequestType.AddUnit, "5"));
+				Assert.Equal(units + 1, Server.Units.Count);
+				Assert.Equal(5, Server.Units.Last().UnitId);
+
+				session.Run("tap CmpDebugOperationScene.OnTapButtonBack");
+				Assert.True(session.RunUntilScene("DebugScene", 300));
+				Assert.Contains("通信失敗", Operate(session, (int)CmpDebugOperationScene.RequestType.AddUnit, "999"));
+				Assert.Equal(units + 1, Server.Units.Count);
+			}
+		}
+
+		/// <summary>
+		/// The debug war party lists every unit but the player's at 0 (the shipped default); counts raised and lowered add
+		/// up in the total; submit saves them and the party opens again with them; the enemy party is kept apart.
+		/// </summary>
+		[Fact]
+		public void DebugWarPartyEditedAndSaved()
+		{
+			using (PlayerSession session = DebugMenuFromHome())
+			{
+				const string Scroll = "UI Root/DebugWarPartyScene/scrollView_/DebugWarUnitLabel(Clone)";
+				session.Run("tap CmpDebugScene.OnTapButtonWarParty");
+				Assert.True(session.RunUntilScene("DebugWarPartyScene", 300));
+				session.Run("frames 5");
+				string shown = session.Run("show");
+				Assert.Contains(Scroll + "/name: 剣士", shown);
+				Assert.DoesNotContain("/name: 主人公", shown);
+				Assert.Contains("UI Root/DebugWarPartyScene/partyNum_: 合計　0 体", shown);
+
+				// 剣士 (the first) up twice, 弓兵 (the second) up, down, up
+				session.Run("tap " + Scroll + "/up#0");
+				session.Run("tap " + Scroll + "/up#0");
+				session.Run("tap " + Scroll + "/up#1");
+				session.Run("tap " + Scroll + "/down#1");
+				session.Run("tap " + Scroll + "/down#1");
+				session.Run("tap " + Scroll + "/up#1");
+				shown = session.Run("show");
+				Assert.Contains("UI Root/DebugWarPartyScene/partyNum_: 合計　3 体", shown);
+				session.Run("tap CmpDebugWarPartyScene.OnTapBtnSubmit");
+				Assert.True(session.RunUntilScene("DebugScene", 300));
+				Assert.Equal("{\"2\":2,\"3\":1,\"4\":0,\"5\":0,\"6\":0}", SaveDataManager.GetInstance().Get(SaveData.SD_STR.debug_war_party));
+				Assert.Null(SaveDataManager.GetInstance().Get(SaveData.SD_STR.debug_war_party_enemy));
+
+				session.Run("frames 5");
+				session.Run("tap CmpDebugScene.OnTapButtonWarParty");
+				Assert.True(session.RunUntilScene("DebugWarPartyScene", 300));
+				session.Run("frames 5");
+				shown = session.Run("show");
+				Assert.Contains(Scroll + "/num: 2", shown);
+				Assert.Contains("UI Root/DebugWarPartyScene/partyNum_: 合計　3 体", shown);
+			}
+		}
+
+		/// <summary>
+		/// The automatic hunt loop (DebugHuntingLevelupScene) on the debug area: each round takes a mercenary, starts, clears
+		/// the waves and the area and ends the hunt. With stamina for two rounds, two are played (their gold earned) and
+		/// the third start is refused for stamina, which ends the loop.
+		/// </summary>
+		[Fact]
+		public void HuntLoopRunsTwoRoundsUntilStaminaRunsOut()
+		{
+			using (PlayerSession session = DebugMenuFromHome(p => { p.Stamina = 2; p.Money = 1000; }))
+			{
+				int gold = (int)HuntHandlers.HuntingMap(Game.Server.State, 10000)["gold"];
+				session.Run("tap CmpDebugScene.OnTapButtonDebugHuntingLevelup");
+				Assert.True(session.RunUntilScene("DebugHuntingLevelupScene", 300));
+				session.Run("frames 5");
+				session.Run("tap CmpDebugHuntingLevelupScene.OnStart");
+				Assert.True(session.RunUntil(() => Server.Stamina == 0 && Server.Hunt == null && !Commands.Show().Contains("LoadingDialog"), 3000), session.Run("show"));
+				session.Run("frames 60");
+				Assert.Equal(1000 + 2 * gold, Server.Money);
+				Assert.Contains(10000, Server.ClearedAreas);
+				Assert.Null(Server.Hunt);
+				Assert.DoesNotContain("LoadingDialog", session.Run("show"));
+			}
+		}
+
+		/// <summary>"Clear all": the device's saved data (the user too) and local databases are deleted and the game starts again at BootScene.</summary>
+		[Fact]
+		public void ClearAllReturnsToBootWithNoSavedUser()
+		{
+			using (PlayerSession session = DebugMenuFromHome())
+			{
+				Assert.NotNull(SaveDataManager.GetInstance().Get(SaveData.SD_STR.user_id));
+				session.Run("tap CmpDebugScene.OnTapButtonClearCash");
+				Assert.True(session.RunUntilScene("BootScene", 300), session.Run("show"));
+				Assert.Null(SaveDataManager.GetInstance().Get(SaveData.SD_STR.user_id));
+				Assert.Null(SaveDataManager.GetInstance().Get(SaveData.SD_STR.user_password));
+			}
+		}
+	}
+}
