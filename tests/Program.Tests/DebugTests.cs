@@ -163,6 +163,41 @@ namespace Program.Tests
 		}
 
 		/// <summary>
+		/// The debug hunting party (a saved one naming the player at the centre): a cell's unit chosen from the list; without
+		/// the player the party is not saved and the scene stays; with the player again it is saved and the menu returns.
+		/// </summary>
+		[Fact]
+		public void DebugHuntingPartySavedOnlyWithThePlayer()
+		{
+			using (PlayerSession session = DebugMenuFromHome())
+			{
+				const string Editor = "UI Root/panel_base/edit/DebugHuntingPartyEditor(Clone)/";
+				const string Label = "UI Root/panel_list/Scroll View/pos_label/DebugHuntingUnitLabel(Clone)#";
+				SaveDataManager.GetInstance().Set(SaveData.SD_STR.debug_hunting_party, "{\"4\":{\"id\":\"1\",\"lv\":5}}");
+				session.Run("tap CmpDebugScene.OnTapButtonHuntingParty");
+				Assert.True(session.RunUntilScene("DebugHuntingPartyScene", 300));
+				session.Run("frames 5");
+				Assert.Equal("主人公", Commands.FindByPath(Editor + "unit/text_unit_#4").GetComponent<UILabel>().text);
+				Assert.Equal("5", Commands.FindByPath(Editor + "text_lv_/label#4").GetComponent<UILabel>().text);
+
+				session.Run("tap " + Editor + "unit#0");
+				Assert.Contains("pos_label/DebugHuntingUnitLabel(Clone)/text_name_: 剣士", session.Run("show"));
+				session.Run("tap " + Label + "1");
+				Assert.Equal("剣士", Commands.FindByPath(Editor + "unit/text_unit_#0").GetComponent<UILabel>().text);
+				session.Run("tap " + Editor + "remove#4");
+				session.Run("tap CmpDebugHuntingPartyScene.OnTapButtonSubmit");
+				session.Run("frames 30");
+				Assert.Equal("DebugHuntingPartyScene", Application.loadedLevelName);
+
+				session.Run("tap " + Editor + "unit#4");
+				session.Run("tap " + Label + "0");
+				session.Run("tap CmpDebugHuntingPartyScene.OnTapButtonSubmit");
+				Assert.True(session.RunUntilScene("DebugScene", 300));
+				Assert.Equal("{\"0\":{\"id\":\"2\",\"lv\":1},\"4\":{\"id\":\"1\",\"lv\":1}}", SaveDataManager.GetInstance().Get(SaveData.SD_STR.debug_hunting_party));
+			}
+		}
+
+		/// <summary>
 		/// The automatic hunt loop (DebugHuntingLevelupScene) on the debug area: each round takes a mercenary, starts, clears
 		/// the waves and the area and ends the hunt. With stamina for two rounds, two are played (their gold earned) and
 		/// the third start is refused for stamina, which ends the loop.
@@ -184,6 +219,79 @@ namespace Program.Tests
 				Assert.Null(Server.Hunt);
 				Assert.DoesNotContain("LoadingDialog", session.Run("show"));
 			}
+		}
+
+		/// <summary>
+		/// The menu's toggles set the hunt's damage display (V2 when on) and the endless-dungeon skip; back, the skip count
+		/// typed is kept (only while the skip is on), and the menu opened again shows what was set.
+		/// </summary>
+		[Fact]
+		public void TogglesSetDamageTypeAndEndlessSkipWithItsCount()
+		{
+			using (PlayerSession session = DebugMenuFromHome())
+			{
+				UserDataManager user = Singleton<UserDataManager>.instance;
+				session.Run("input CmpDebugScene.toggle_ true");
+				Assert.Equal(UserDataManager.HuntDamageType.V2, user.HDT);
+				session.Run("input CmpDebugScene.numInputField_ 4");
+				session.Run("tap CmpDebugScene.OnTapButtonSoundTest");
+				Assert.True(session.RunUntilScene("DebugSoundScene", 300));
+				session.Run("tap DebugSoundScene.OnTapBackButton");
+				Assert.True(session.RunUntilScene("DebugScene", 300));
+				session.Run("frames 5");
+				session.Run("tap CmpDebugScene.OnTapButtonBack");
+				Assert.True(session.RunUntilScene("HomeScene", 600));
+				Assert.Equal(0, user.EDS_Index);
+
+				session.Run("frames 120");
+				session.Run("tap CmpHomeScene.OnClick_Debug");
+				Assert.True(session.RunUntilScene("DebugScene", 600));
+				session.Run("frames 5");
+				CmpDebugScene menu = (CmpDebugScene)Commands.FindComponent("CmpDebugScene");
+				Assert.True(menu.toggle_.isOn);
+				session.Run("input CmpDebugScene.EDStoggle_ true");
+				Assert.True(user.EDS);
+				session.Run("input CmpDebugScene.numInputField_ 4");
+				session.Run("tap CmpDebugScene.OnTapButtonBack");
+				Assert.Equal(4, user.EDS_Index);
+			}
+		}
+
+		/// <summary>
+		/// The sound test, opened from the title before it has loaded the game's sounds: an item loads its BGM, its play
+		/// button plays it (an audio source of the sound manager), stop fades it out.
+		/// </summary>
+		[Fact]
+		public void SoundTestPlaysAndStopsABgm()
+		{
+			using (PlayerSession session = new PlayerSession())
+			{
+				session.RunUntilScene("TitleScene", 1200);
+				session.Run("frames 30");
+				session.Run("tap CmpTitleScene.OnTapButtonDebug");
+				Assert.True(session.RunUntilScene("DebugScene", 600));
+				session.Run("frames 5");
+				const string Item = "UI Root/DebugSoundScene/items_/BGM_bgm003/";
+				session.Run("tap CmpDebugScene.OnTapButtonSoundTest");
+				Assert.True(session.RunUntilScene("DebugSoundScene", 300));
+				// the buttons hide until the item's sound is loaded
+				session.Run("frames 2");
+				Assert.False(Commands.FindByPath(Item + "PlayButton").activeSelf);
+				Assert.True(session.RunUntil(() => Commands.FindByPath(Item + "PlayButton").activeSelf, 600), session.Run("show"));
+				Assert.Contains(Item + "NameLabel: BGM : bgm003", session.Run("show"));
+				session.Run("tap " + Item + "PlayButton");
+				session.Run("frames 60");
+				Assert.True(Playing("bgm003"));
+				session.Run("tap " + Item + "StopButton");
+				session.Run("frames 90");
+				Assert.False(Playing("bgm003"));
+			}
+		}
+
+		/// <summary>Whether an audio source plays the clip of this name.</summary>
+		static bool Playing(string _clip)
+		{
+			return EnginePlayer.AllObjects().SelectMany(o => o.GetComponents<AudioSource>()).Any(a => a.isPlaying && a.clip != null && a.clip.name.EndsWith(_clip));
 		}
 
 		/// <summary>"Clear all": the device's saved data (the user too) and local databases are deleted and the game starts again at BootScene.</summary>
