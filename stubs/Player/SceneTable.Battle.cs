@@ -32,6 +32,8 @@ namespace Player
 			camera.tag = "MainCamera";
 			camera.AddComponent<Camera>();
 			camera.AddComponent<CmpCameraZoom>();
+			// the touch manager that turns the finger's touches on the field into the touch area's events (a unit dragged)
+			new GameObject("TouchManager").AddComponent<CmpTouchManager>();
 
 			UiRoot();
 			BattleNode(new GameObject("RootObject"), "Script").AddComponent<CmpHuntingScene>();
@@ -65,7 +67,10 @@ namespace Player
 			scene.gimmickManager_ = Child<Battle.CmpGimmickManager>(field, "GimmickManager");
 			scene.cmpCameraScroll_ = Child<Battle.CmpCameraScroll>(field, "CameraScroll");
 			scene.cmpCameraScroll_.targetCamera_ = camera;
-			Child<CmpHuntingTouchAction>(field, "TouchArea").scene_ = scene;
+			CmpHuntingTouchAction touchArea = Child<CmpHuntingTouchAction>(field, "TouchArea");
+			touchArea.scene_ = scene;
+			// the area the touch manager hands the field's touches to covers the whole field
+			touchArea.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(100f, 100f);
 
 			GameObject ui = GameObject.Find("UI Root");
 			GameObject hud = BattleNode(ui, "Hunting");
@@ -109,7 +114,8 @@ namespace Player
 			GameObject mesh = BattleNode(squares.gameObject, "Mesh");
 			mesh.AddComponent<MeshFilter>();
 			mesh.AddComponent<MeshRenderer>();
-			mesh.AddComponent<CmpPolygonMeshCreator>();
+			// the square's texture is CmpSquares.SizeWidth × SizeHeight pixels: the squares are laid that far apart
+			mesh.AddComponent<CmpPolygonMeshCreator>().textureSize_ = new Vector2(Battle.CmpSquares.SizeWidth, Battle.CmpSquares.SizeHeight);
 			squares.gameObject.AddComponent<CmpSquareColorManager>().prefab_ = PrefabTable.Get("Prefabs/Hunting/SquareColorItem");
 		}
 
