@@ -10,6 +10,8 @@ public class UICamera : MonoBehaviour
 	public class MouseOrTouch
 	{
 		public Vector2 totalDelta;
+		/// <summary>The object being dragged by this touch (a drag-drop item or its copy).</summary>
+		public GameObject dragged;
 	}
 
 	static readonly List<UICamera> list_ = new List<UICamera>();

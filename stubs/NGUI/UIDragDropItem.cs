@@ -1,6 +1,8 @@
 // Stand-in for part of the NGUI plug-in: UIDragDropItem, an item that can be dragged (or a copy of it, with
 // cloneOnDrag) and dropped. It follows the OnPress / OnDragStart / OnDrag / OnDragEnd events NGUI's camera
-// sends; the object under the touch at release is not known here, so the drop surface is null.
+// sends; while dragged it is held by the drag-drop root (UIDragDropRoot.root) when the scene has one, and the
+// touch's dragged object is the item (or its copy); the object under the touch at release is not known here,
+// so the drop surface is null.
 using UnityEngine;
 
 public class UIDragDropItem : MonoBehaviour
@@ -101,6 +103,10 @@ public class UIDragDropItem : MonoBehaviour
 			UIDragDropItem item = clone.GetComponent<UIDragDropItem>();
 			if (item != null)
 			{
+				if (mTouch != null)
+				{
+					mTouch.dragged = clone;
+				}
 				item.mTouch = mTouch;
 				item.mPressed = true;
 				item.mDragging = true;
@@ -110,6 +116,10 @@ public class UIDragDropItem : MonoBehaviour
 		}
 		else
 		{
+			if (mTouch != null)
+			{
+				mTouch.dragged = gameObject;
+			}
 			mDragging = true;
 			OnDragDropStart();
 		}
@@ -148,6 +158,10 @@ public class UIDragDropItem : MonoBehaviour
 		if (mTrans == null)
 		{
 			mTrans = transform;
+		}
+		if (UIDragDropRoot.root != null)
+		{
+			mTrans.parent = UIDragDropRoot.root;
 		}
 	}
 

@@ -13,17 +13,21 @@ namespace Player
 		{
 			_prefabs["Image/Atlas/HuntUI"] = go => go.AddComponent<UIAtlas>();
 
-			// a player ability in the list: the icon (with its drag item and button) that CmpPlayerAbility.Awake finds below it
+			// a player ability in the list: the drag item (a button in the list's scroll; a copy of it is dragged, holding
+			// its icon and type frame) that CmpPlayerAbility.Awake finds below it
 			_prefabs["Prefabs/Hunting/Parts/AbilityItem"] = go =>
 			{
 				CmpPlayerAbility ability = go.AddComponent<CmpPlayerAbility>();
-				GameObject icon = new GameObject("icon");
-				icon.transform.SetParent(go.transform, false);
-				icon.AddComponent<UISprite>();
-				icon.AddComponent<BoxCollider>();
-				icon.AddComponent<UIButton>();
-				icon.AddComponent<UIDragScrollView>();
-				icon.AddComponent<CmpAbilityDragItem>().abilityControl_ = ability;
+				GameObject item = Node(go, "DragItem");
+				item.AddComponent<UISprite>();
+				item.AddComponent<BoxCollider>();
+				item.AddComponent<UIButton>();
+				item.AddComponent<UIDragScrollView>();
+				CmpAbilityDragItem drag = item.AddComponent<CmpAbilityDragItem>();
+				drag.abilityControl_ = ability;
+				drag.cloneOnDrag = true;
+				Node(item, "icon").AddComponent<UISprite>();
+				Node(item, "TypeFlame").AddComponent<UISprite>();
 			};
 			// the holder a player ability's effect plays in (CmpPlayerManager.CreatePlayerAbilityEffect)
 			_prefabs["Prefabs/Hunting/Parts/Effect"] = go => go.AddComponent<Battle.CmpPlayerAbilityEffect>();

@@ -81,10 +81,15 @@ namespace Player
 			Battle.CmpPlayerManager player = Child<Battle.CmpPlayerManager>(hud, "PlayerManager");
 			scene.playerManager_ = player;
 			player.huntingScene_ = scene;
-			CmpAbilityDragControll drag = Child<CmpAbilityDragControll>(player.gameObject, "DragControl");
+			// the drag control is also the drag-drop root that holds a dragged ability (nothing else below it)
+			CmpAbilityDragControll drag = Child<CmpAbilityDragControll>(hud, "DragControl");
+			drag.gameObject.AddComponent<CmpUIDragDropRoot>();
+			drag.gameObject.AddComponent<UIDragDropRoot>();
 			drag.cmpSquares_ = scene.cmpSquares_;
 			drag.cmpPlayerManager_ = player;
 			drag.cmpUnitManager_ = scene.unitManager_;
+			drag.arrow_ = Child<CmpGuideArrow>(hud, "GuideArrow");
+			drag.shortageEffect_ = Child<Battle.CmpAbilityShortageEffect>(hud, "ShortageEffect");
 			player.dragControl_ = drag;
 			player.abilityEffectArea_ = BattleNode(field, "AbilityEffectArea");
 			drag.abilityEffectArea_ = player.abilityEffectArea_;

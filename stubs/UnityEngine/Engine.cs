@@ -336,8 +336,9 @@ namespace UnityEngine
 			}
 			finally
 			{
-				EndScope();
+				// the template is complete: what its scope's end awakens (the scene's pending components) is in the scene
 				prefabBuild_--;
+				EndScope();
 			}
 			return go;
 		}

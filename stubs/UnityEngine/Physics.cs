@@ -1,5 +1,6 @@
 // Stands in for part of Unity's engine: colliders, rigidbodies, Physics2D raycasts and LayerMask.
-// There is no physics world: colliders hold their shape, raycasts hit nothing and triggers never fire.
+// There is no physics world: colliders hold their shape and triggers never fire; a 2D raycast hits the
+// active 2D box colliders of the masked layers that its ray passes through (boxes axis-aligned, nearest first).
 // Rigidbody2D (its own file) moves its object plainly under gravity and the forces added to it.
 using System.Collections.Generic;
 
@@ -46,10 +47,59 @@ namespace UnityEngine
 
 	public static class Physics2D
 	{
-		/// <summary>Nothing is there to hit: always an empty hit.</summary>
+		/// <summary>The nearest active 2D box collider of a masked layer that the ray (a point when direction is zero) meets.</summary>
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
 		{
-			return new RaycastHit2D();
+			RaycastHit2D best = new RaycastHit2D();
+			float bestT = float.MaxValue;
+			foreach (GameObject obj in Engine.objects_.ToArray())
+			{
+				if (obj == null || !obj.activeInHierarchy || obj.layer < 0 || (layerMask & (1 << obj.layer)) == 0)
+				{
+					continue;
+				}
+				foreach (BoxCollider2D box in obj.GetComponents<BoxCollider2D>())
+				{
+					if (!box.enabled)
+					{
+						continue;
+					}
+					Vector3 scale = obj.transform.lossyScale;
+					Vector3 pos = obj.transform.position;
+					float cx = pos.x + box.offset.x * scale.x, cy = pos.y + box.offset.y * scale.y;
+					float hx = Mathf.Abs(box.size.x * scale.x) / 2f, hy = Mathf.Abs(box.size.y * scale.y) / 2f;
+					float t;
+					if (HitBox(origin, direction, distance, cx - hx, cx + hx, cy - hy, cy + hy, out t) && t < bestT)
+					{
+						bestT = t;
+						best = new RaycastHit2D { collider = box };
+					}
+				}
+			}
+			return best;
+		}
+
+		// slab test of the ray (origin + direction * t, 0 <= t <= distance) against an axis-aligned box
+		static bool HitBox(Vector2 o, Vector2 d, float distance, float minX, float maxX, float minY, float maxY, out float hitT)
+		{
+			float tMin = 0f, tMax = (d.x == 0f && d.y == 0f) ? 0f : distance;
+			hitT = 0f;
+			float[] origin = { o.x, o.y }, dir = { d.x, d.y }, min = { minX, minY }, max = { maxX, maxY };
+			for (int i = 0; i < 2; i++)
+			{
+				if (Mathf.Abs(dir[i]) < 1e-6f)
+				{
+					if (origin[i] < min[i] || origin[i] > max[i]) return false;
+					continue;
+				}
+				float t1 = (min[i] - origin[i]) / dir[i], t2 = (max[i] - origin[i]) / dir[i];
+				if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; }
+				tMin = System.Math.Max(tMin, t1);
+				tMax = System.Math.Min(tMax, t2);
+				if (tMin > tMax) return false;
+			}
+			hitT = tMin;
+			return true;
 		}
 	}
 
