@@ -18,6 +18,12 @@ namespace Player
 				UiRoot();
 				BattleNode(new GameObject("RootObject"), "Script").AddComponent<HuntingResultScene>();
 			};
+			_scenes["HuntingEndlessResultScene"] = () =>
+			{
+				GameObject ui = UiRoot();
+				CmpHuntingEndlessResultSceneMain main = BattleNode(new GameObject("RootObject"), "Script").AddComponent<CmpHuntingEndlessResultSceneMain>();
+				main.cmpResultWindow_ = Child<CmpHuntEndlessResulWindowt>(BattleNode(ui, "Result"), "ResultWindow");
+			};
 		}
 
 		#region HuntingScene

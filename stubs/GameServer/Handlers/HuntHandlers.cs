@@ -235,7 +235,7 @@ namespace GameServer
 			PlayerState player = _req.Player;
 			ServerState state = _req.State;
 			int floor = Math.Max(1, _req.Body["start_floor_index"] == null ? 1 : _req.Int("start_floor_index"));
-			JsonObject reply = EndlessReply(state, player, _req.Int("area_id"), floor, _req.Int("deck_unit"), _req.Int("deck_ability"));
+			JsonObject reply = EndlessReply(state, player, _req.Int("area_id"), floor, _req.Int("deck_ability"));
 			player.EndlessHunt = (JsonObject)reply.DeepClone();
 			player.EndlessHunt["current_status"] = StatusHunting;
 			player.EndlessHunt["floor_score"] = 0;
@@ -244,8 +244,9 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// {floor_index, add_enemy_score, floor_data, endless_dungeon_code, param1…5, hash_key}: the floor is cleared;
-		/// answers the next floors' stage data (next_floor_index) as the start does.
+		/// {floor_index, add_enemy_score, floor_data, endless_dungeon_code, param1…5, hash_key}: the floor is cleared.
+		/// Answers next_floor_index, and after the last floor of a stage (every fifth) the next five floors' stage data
+		/// as the start does.
 		/// </summary>
 		private static JsonObject EndlessFloorClear(Request _req)
 		{
@@ -254,15 +255,22 @@ namespace GameServer
 			int floor = _req.Int("floor_index");
 			hunt["enemy_score"] = ((int?)hunt["enemy_score"] ?? 0) + _req.Int("add_enemy_score");
 			hunt["max_floor"] = Math.Max((int?)hunt["max_floor"] ?? 0, floor);
-			JsonObject reply = EndlessReply(_req.State, player, (int)hunt["area_id"], floor + 1, (int)hunt["deck_unit"], (int)hunt["deck_ability"]);
-			reply["endless_dungeon_code"] = (string)hunt["endless_dungeon_code"];
-			reply["deck_flag"] = (int?)hunt["deck_flag"] ?? 0;
-			reply["floor_data"] = _req.Str("floor_data");
-			foreach (KeyValuePair<string, JsonNode> pair in reply)
-			{
-				hunt[pair.Key] = pair.Value == null ? null : pair.Value.DeepClone();
-			}
+			hunt["floor_data"] = _req.Str("floor_data");
+			hunt["next_floor_index"] = floor + 1;
 			hunt["current_status"] = StatusHunting;
+			JsonObject reply = new JsonObject { ["next_floor_index"] = floor + 1 };
+			if (floor % EndlessFloorsPerStage == 0)
+			{
+				JsonObject next = EndlessReply(_req.State, player, (int)hunt["area_id"], floor + 1, (int)hunt["deck_ability"]);
+				next["endless_dungeon_code"] = (string)hunt["endless_dungeon_code"];
+				next["deck_unit"] = (int?)hunt["deck_unit"] ?? 0;
+				next["deck_flag"] = (int?)hunt["deck_flag"] ?? 0;
+				foreach (KeyValuePair<string, JsonNode> pair in next)
+				{
+					reply[pair.Key] = pair.Value == null ? null : pair.Value.DeepClone();
+					hunt[pair.Key] = pair.Value == null ? null : pair.Value.DeepClone();
+				}
+			}
 			return reply;
 		}
 
@@ -298,37 +306,37 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// {floor_index, add_enemy_score, end_type, …}: the run is over. The floors cleared earn gold and exp
-		/// (EndlessGoldPerFloor, EndlessExpPerFloor); answers what EndlessResultNeedData reads.
+		/// {floor_index, add_enemy_score, end_type, …}: the run is over. Each floor cleared earns EndlessGoldPerFloor gold
+		/// and EndlessExpPerFloor mercenary exp; answers what EndlessResultNeedData reads (the floor reached, the enemies
+		/// defeated, how many other players reached it, the earnings and the records before this run).
 		/// </summary>
 		private static JsonObject EndlessEnd(Request _req)
 		{
 			PlayerState player = _req.Player;
 			JsonObject hunt = EndlessPlaying(_req);
 			int startFloor = (int?)hunt["start_floor_index"] ?? 1;
-			int reached = Math.Max((int?)hunt["max_floor"] ?? 0, _req.Int("floor_index"));
-			int cleared = Math.Max(0, (int?)hunt["max_floor"] ?? 0) == 0 ? 0 : (int)hunt["max_floor"] - startFloor + 1;
+			int cleared = Math.Max(0, ((int?)hunt["max_floor"] ?? startFloor - 1) - startFloor + 1);
+			int reached = Math.Max(1, _req.Int("floor_index"));
 			int enemies = ((int?)hunt["enemy_score"] ?? 0) + _req.Int("add_enemy_score");
 			int gold = cleared * EndlessGoldPerFloor;
 			int exp = cleared * EndlessExpPerFloor;
 			player.Money = Math.Min(player.MoneyMax, player.Money + gold);
 			GainMercenaryExp(_req.State, player, exp);
-			bool newFloor = reached > player.EndlessBestFloor;
-			bool newEnemy = enemies > player.EndlessBestEnemies;
+			JsonObject reply = new JsonObject
+			{
+				["exp"] = exp,
+				["gold"] = gold,
+				["current_floor"] = reached,
+				["enemy_score"] = enemies,
+				["floor_user_count"] = 0,
+				["max_floor_old"] = player.EndlessBestFloor,
+				["max_enemy_score_old"] = player.EndlessBestEnemies,
+			};
 			player.EndlessBestFloor = Math.Max(player.EndlessBestFloor, reached);
 			player.EndlessBestEnemies = Math.Max(player.EndlessBestEnemies, enemies);
 			EndPlay(player, PlayStatus.EndlessDungeon);
 			player.EndlessHunt = null;
-			return new JsonObject
-			{
-				["floor_index"] = reached,
-				["enemy_score"] = enemies,
-				["clear_count"] = 0,
-				["gold"] = gold,
-				["m_exp"] = exp,
-				["new_floor"] = newFloor ? 1 : 0,
-				["new_enemy"] = newEnemy ? 1 : 0,
-			};
+			return reply;
 		}
 
 		public const int EndlessGoldPerFloor = 100;
@@ -345,7 +353,7 @@ namespace GameServer
 		}
 
 		/// <summary>The endless dungeon's start data from floor _floor: five floors, their enemies ("floor", "boss") and the decks' units.</summary>
-		private static JsonObject EndlessReply(ServerState _state, PlayerState _player, int _areaId, int _floor, int _deckUnit, int _deckAbility)
+		private static JsonObject EndlessReply(ServerState _state, PlayerState _player, int _areaId, int _floor, int _deckAbility)
 		{
 			int firstFloor = (_floor - 1) / EndlessFloorsPerStage * EndlessFloorsPerStage;
 			JsonArray enemyRows = new JsonArray();
