@@ -52,11 +52,11 @@ namespace GameServer
 			int areaId = _req.Int("area_id");
 			JsonObject map = HuntingMap(state, areaId);
 			JsonObject area = Area(state, areaId);
-			if (map == null || area == null)
+			if (map == null)
 			{
 				throw new ServerError(ErrorCode.HuntAreaNotPlayable, "このエリアは遊べません。");
 			}
-			int stamina = (int?)area["stamina"] ?? 0;
+			int stamina = (int?)area?["stamina"] ?? 0;
 			if (player.Stamina < stamina)
 			{
 				throw new ServerError(ErrorCode.StaminaShortage, "スタミナが足りません。");
@@ -182,10 +182,10 @@ namespace GameServer
 			ServerState state = _req.State;
 			JsonObject hunt = Playing(player.Hunt);
 			JsonObject reply = new JsonObject();
-			if ((int?)hunt["current_status"] == StatusResult)
+			int areaId = (int?)hunt["hunting_map"]?["area_id"] ?? 0;
+			JsonObject map = HuntingMap(state, areaId);
+			if ((int?)hunt["current_status"] == StatusResult && map != null)
 			{
-				int areaId = (int)hunt["hunting_map"]["area_id"];
-				JsonObject map = HuntingMap(state, areaId);
 				if (_req.Int("gamble_exec_flag") == 1 && ((int?)map["gamble"] ?? 0) == 1)
 				{
 					JsonArray gamble = (JsonArray)(hunt["area_drop"] ?? new JsonArray()).DeepClone();
@@ -358,7 +358,10 @@ namespace GameServer
 			int firstFloor = (_floor - 1) / EndlessFloorsPerStage * EndlessFloorsPerStage;
 			JsonArray enemyRows = new JsonArray();
 			JsonArray waves = new JsonArray();
-			List<JsonObject> pool = _state.MasterRows("hunt_enemy_list").ToList();
+			// the dungeon's enemies (endless_enemy_list): two of its normal ones on each floor in turn, its boss alone on every fifth
+			JsonObject endlessList = (JsonObject)_state.Seed.Masters["endless_enemy_list"];
+			List<int> normal = ((JsonArray)endlessList["normal"]).Select(n => (int)n).ToList();
+			List<int> bosses = ((JsonArray)endlessList["boss"]).Select(n => (int)n).ToList();
 			int tempId = 1;
 			for (int f = firstFloor + 1; f <= firstFloor + EndlessFloorsPerStage; f++)
 			{
@@ -367,7 +370,7 @@ namespace GameServer
 				int count = bossFloor ? 1 : 2;
 				for (int i = 0; i < count; i++)
 				{
-					JsonObject row = bossFloor ? pool.First(r => (int?)r["role"] == 1) : pool.Where(r => (int?)r["role"] != 1).ElementAt((f + i) % pool.Count(r => (int?)r["role"] != 1));
+					JsonObject row = _state.MasterRow("hunt_enemy_list", bossFloor ? bosses[f / EndlessFloorsPerStage % bosses.Count] : normal[(f + i) % normal.Count]);
 					JsonObject endless = (JsonObject)row.DeepClone();
 					endless["floor"] = f;
 					endless["boss"] = bossFloor ? 1 : 0;

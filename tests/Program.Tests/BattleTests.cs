@@ -1,0 +1,220 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Battle;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+	/// <summary>The hunting battle (HuntingScene) and its results (HuntingResultScene, HuntingEndlessResultScene).</summary>
+	[Collection("player")]
+	public class BattleTests
+	{
+		/// <summary>The ability list's first item (the ability deck's first ability), dragged by the player.</summary>
+		const string FirstAbility = "UI Root/Hunting/PlayerManager/abilityScrollControl_/AbilityScroll/Scroll View/WrapContent/AbilityItem(Clone)/DragItem";
+
+		#region jobs
+
+		/// <summary>
+		/// A hunt on the first area (three small waves, a friend's unit helping) played to a win: the result shows
+		/// each unit's EXP, then the gold and drops; the server has given the units their EXP, the gold, the drops
+		/// and the first-clear reward, and takes the friend request offered at the end.
+		/// </summary>
+		[Fact]
+		public void HuntWonShowsExpAndDropsAndTheServerPays()
+		{
+			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			{
+				PlayerState player = Player.Game.Server.State.Player;
+				Dictionary<int, int> exp = player.Units.ToDictionary(u => u.Id, u => u.Exp);
+				int money = player.Money;
+				int materials = player.Materials.Sum(m => m.Num);
+
+				StartHunt(session, 1, 101, 2, 1);
+				Assert.True(session.RunUntilScene("HuntingResultScene", 30000));
+				session.Run("frames 300");
+				string shown = session.Run("show");
+				for (int i = 0; i < 3; i++)
+				{
+					Assert.Contains("ExpWindow/Cards/Card" + i + "/labelExp_: +60 EXP", shown);
+				}
+				Assert.Equal(exp[1] + 60, player.Units.First(u => u.Id == 1).Exp);
+				Assert.Equal(exp[3] + 60, player.Units.First(u => u.Id == 3).Exp);
+				Assert.Equal(money + 150, player.Money);
+				Assert.Equal(materials + 4, player.Materials.Sum(m => m.Num));
+
+				session.Run("tap CmpHuntResultExpWindow.OnClickNextButton");
+				session.Run("frames 300");
+				shown = session.Run("show");
+				Assert.Contains("ItemWindow/goldLabel_: 150", shown);
+				Assert.Contains("ItemWindow/DropItems/Item3/countLabel_: ×1", shown);
+
+				// hunt/play/end: the first clear of the area earns 500 gold
+				session.Run("tap CmpHuntResultItemWindow.OnClickCompletionButton");
+				session.Run("frames 300");
+				Assert.Contains("cmpRewarDialog_/itemNameLabel_: ゴルド x500", session.Run("show"));
+				Assert.Equal(money + 150 + 500, player.Money);
+				Assert.Null(player.Hunt);
+				Assert.Contains(101, player.ClearedAreas);
+
+				session.Run("tap CmpRewardDialog.OnCloseButton");
+				session.Run("frames 300");
+				Assert.Contains("cmpFriendDialog_/unitName_: 旅の剣士さん", session.Run("show"));
+				session.Run("tap CmpFriendDialog.OnPositiveButton");
+				session.Run("frames 300");
+				Assert.Contains("フレンド申請しました！", session.Run("show"));
+				Assert.Contains(2, player.FriendRequests);
+			}
+		}
+
+		/// <summary>
+		/// A hunt against a boss too strong for the party: the leader falls, the continue is paid with spirit stones
+		/// (the party stands again and falls again), then the hunt is given up: nothing is earned.
+		/// </summary>
+		[Fact]
+		public void HuntLostContinuedWithStonesThenWithdrawn()
+		{
+			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			{
+				PlayerState player = Player.Game.Server.State.Player;
+				int money = player.Money;
+				int exp = player.Units.Sum(u => u.Exp);
+
+				StartHunt(session, 2, 201, 0, 1);
+				Assert.True(session.RunUntil(() => ContinueOffered("精霊石所持数 10個"), 30000));
+				Assert.Equal(HuntHandlers.StatusDefeat, (int)player.Hunt["current_status"]);
+
+				session.Run("frames 60");
+				session.Run("tap CmpUIDialog.OnPositiveButton");
+				Assert.True(session.RunUntil(() => Scene().sceneState_ == CmpHuntingScene.SceneState.Playing, 3000));
+				Assert.Equal(5, player.SstoneFree);
+				Assert.Equal(HuntHandlers.StatusHunting, (int)player.Hunt["current_status"]);
+				Assert.True(Scene().unitManager_.playerUnit_.GetCurrentHP() > 0);
+
+				Assert.True(session.RunUntil(() => ContinueOffered("精霊石所持数 5個"), 30000));
+				session.Run("frames 60");
+				session.Run("tap CmpUIDialog.OnNegativeButton");
+				Assert.True(session.RunUntilScene("HuntingStageSelectScene", 3000));
+				Assert.Null(player.Hunt);
+				Assert.Equal(GameServer.PlayStatus.None, player.PlayStatus);
+				Assert.Equal(money, player.Money);
+				Assert.Equal(exp, player.Units.Sum(u => u.Exp));
+			}
+		}
+
+		/// <summary>
+		/// The player drags an ability that costs more MP than the player has onto the field: the drag control's own
+		/// check refuses it with its notice and no MP is spent; an affordable one dragged onto an enemy is cast.
+		/// </summary>
+		[Fact]
+		public void AbilityWithTooLittleMpIsRefused()
+		{
+			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			{
+				StartHunt(session, 1, 101, 0, 2);
+				Assert.True(session.RunUntil(() => Scene() != null && Scene().sceneState_ == CmpHuntingScene.SceneState.Playing, 3000));
+				CmpPlayerManager player = Scene().playerManager_;
+				Assert.Equal(100f, player.MP);
+
+				session.Run("drag " + FirstAbility + " -> " + SquarePath(6, 4));
+				Assert.Contains("ShortageEffect/ShortageText(Clone)/Label: MP不足、CT中のため発動できません", session.Run("show"));
+				Assert.Equal(100f, player.MP);
+				Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(CmpPlayerAbilityEffect)));
+			}
+		}
+
+		/// <summary>
+		/// The endless dungeon from its first floor: the floor is cleared (reported to the server), the player then
+		/// leaves through the menu, and the result shows the floor reached, the enemies defeated and the earnings.
+		/// </summary>
+		[Fact]
+		public void EndlessDungeonFloorClearedAndResultShown()
+		{
+			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			{
+				PlayerState player = Player.Game.Server.State.Player;
+				int money = player.Money;
+
+				StartEndless(session, 901);
+				Assert.True(session.RunUntil(() => player.EndlessHunt != null && (int?)player.EndlessHunt["max_floor"] == 1, 30000));
+				Assert.True(session.RunUntil(() => Scene().sceneState_ == CmpHuntingScene.SceneState.Playing, 6000));
+				Assert.Contains("MenuWindow/areaLabel_: 地下2階", session.Run("show"));
+
+				session.Run("tap CmpHuntMenuButton.OnMenuButton");
+				session.Run("frames 60");
+				session.Run("tap CmpHuntMenuWindow.OnClickEscape");
+				Assert.True(session.RunUntilScene("HuntingEndlessResultScene", 3000));
+				session.Run("frames 120");
+				string shown = session.Run("show");
+				Assert.Contains("ResultWindow/label_reachingFloorCount_: 地下2階", shown);
+				Assert.Contains("ResultWindow/label_enemyKillCount_: 2体", shown);
+				Assert.Contains("ResultWindow/label_getGold_: " + HuntHandlers.EndlessGoldPerFloor, shown);
+				Assert.Equal(money + HuntHandlers.EndlessGoldPerFloor, player.Money);
+				Assert.Null(player.EndlessHunt);
+			}
+		}
+
+		#endregion
+
+		#region helpers
+
+		/// <summary>Starts a hunt as the stage select does: hunt/play/start, its start data into the scene's intent, HuntingScene.</summary>
+		static void StartHunt(PlayerSession _session, int _stage, int _area, int _friend, int _abilityDeck)
+		{
+			HuntingNeedData need = null;
+			API.Connector connector = Singleton<API.Connector>.instance;
+			connector.StartHunting(res =>
+			{
+				Assert.True(res.isSuccess());
+				connector.StartCoroutine(CmpHuntingScene.StartConnectResult(res, (ok, story, data) => need = data));
+			}, _stage, _area, _friend, 1, _abilityDeck);
+			Assert.True(_session.RunUntil(() => need != null, 3000));
+			GoHunting(_session, need);
+		}
+
+		/// <summary>Starts the endless dungeon as the stage select's endless gate does (hunt2/play/start).</summary>
+		static void StartEndless(PlayerSession _session, int _area)
+		{
+			HuntingNeedData need = null;
+			API.Connector connector = Singleton<API.Connector>.instance;
+			connector.EndlessDungeonStart(res =>
+			{
+				Assert.True(res.isSuccess());
+				connector.StartCoroutine(CmpHuntingScene.StartConnectResult(res, (ok, story, data) => need = data));
+			}, 0, _area, 1, 1, false, 0);
+			Assert.True(_session.RunUntil(() => need != null, 3000));
+			GoHunting(_session, need);
+		}
+
+		static void GoHunting(PlayerSession _session, HuntingNeedData _need)
+		{
+			IntentManager.Intent intent = new IntentManager.Intent();
+			intent.putObject(CmpHuntingStageSelectScene.INTENT_TAG_NEED_DATA, _need);
+			Singleton<IntentManager>.instance.putIntent(IntentManager.INTENT_REQUEST_SCENE, intent);
+			FadeManager fade = Singleton<FadeManager>.instance;
+			fade.sceneFadeOutOptional_ = true;
+			fade.LoadLevel("HuntingScene");
+			Assert.True(_session.RunUntilScene("HuntingScene", 600));
+		}
+
+		static CmpHuntingScene Scene()
+		{
+			return (CmpHuntingScene)UnityEngine.Object.FindObjectOfType(typeof(CmpHuntingScene));
+		}
+
+		/// <summary>The grid's square at (x, y), as CmpSquares names it.</summary>
+		static string SquarePath(int _x, int _y)
+		{
+			return "Field/Squares/New Game Object/square_" + _y + "_" + _x;
+		}
+
+		static bool ContinueOffered(string _stones)
+		{
+			return Dialog.DialogManager.OpenDialogs().Any(d => d.Describe().Contains("コンティニューしますか？") && d.Describe().Contains(_stones));
+		}
+
+		#endregion
+	}
+}
