@@ -18,6 +18,13 @@ namespace Player
 				UiRoot();
 				BattleNode(new GameObject("RootObject"), "Script").AddComponent<HuntingResultScene>();
 			};
+			// the joint-attack cut-in, loaded over the battle: its overlay hidden until a cut-in starts
+			_scenes["HuntingEffectScene"] = () =>
+			{
+				CmpHuntingEffectScene effect = new GameObject("HuntingEffectScene").AddComponent<CmpHuntingEffectScene>();
+				effect.rootObject_ = BattleNode(effect.gameObject, "Root");
+				effect.rootObject_.SetActive(false);
+			};
 			_scenes["HuntingEndlessResultScene"] = () =>
 			{
 				GameObject ui = UiRoot();
@@ -242,6 +249,25 @@ namespace Player
 			{
 				Child<CmpDropItem>(window.dropItemParent_, "Item" + i);
 			}
+		}
+
+		/// <summary>
+		/// A dialog's buttons (negative, positive, close) call its handlers, as its prefab wires them, so that the
+		/// player can tap them by their path.
+		/// </summary>
+		static void PartsDialogButtons(Component _cmp)
+		{
+			CmpUIDialog dialog = _cmp as CmpUIDialog;
+			if (dialog == null || dialog.positiveButton_ != null)
+			{
+				return;
+			}
+			dialog.negativeButton_ = Child<UIButton>(dialog.gameObject, "negativeButton_");
+			dialog.negativeButton_.onClick.Add(new EventDelegate(dialog.OnNegativeButton));
+			dialog.positiveButton_ = Child<UIButton>(dialog.gameObject, "positiveButton_");
+			dialog.positiveButton_.onClick.Add(new EventDelegate(dialog.OnPositiveButton));
+			dialog.closeButton_ = Child<UIButton>(dialog.gameObject, "closeButton_");
+			dialog.closeButton_.onClick.Add(new EventDelegate(dialog.OnCloseButton));
 		}
 
 		#endregion

@@ -158,7 +158,135 @@ namespace Program.Tests
 
 		#endregion
 
+		#region rules
+
+		/// <summary>
+		/// On the training ground (a ghost that evades almost everything, eight seconds on the clock), through the live
+		/// units: a hit deals attack × power − defence ÷ 2 (× 1.5 when critical); against an evasion far above the
+		/// attacker's hit rate 75% of attacks on an enemy land, 35% of those on a party unit; a buff changes a status
+		/// for its time and then wears off;
+		/// a unit's hit positions hold the enemies in its range and no others; and when the clock runs out the wave
+		/// is lost (the defeat is reported and a continue offered).
+		/// </summary>
+		[Fact]
+		public void DamageHitRateBuffsTargetingAndTimeOver()
+		{
+			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			{
+				StartHunt(session, 9, 9001, 0, 1);
+				Assert.True(session.RunUntil(() => Scene() != null && Scene().sceneState_ == CmpHuntingScene.SceneState.Playing, 3000));
+				CmpBattleUnitManager units = Scene().unitManager_;
+				CmpBattlePartyUnit hero = units.playerUnit_;
+				CmpBattleEnemyUnit ghost = (CmpBattleEnemyUnit)units.enemyUnits_[0];
+				UnitAbility slash = PartyAction(hero);
+
+				// damage: attack × power − defence ÷ 2, × 1.5 when critical (a passive hit: no hit roll)
+				float raw = hero.GetStatusAttack() * slash.GetPower() - ghost.GetStatusDeffence() / 2f;
+				float before = ghost.GetCurrentHP();
+				ghost.ActAbility(hero, slash, false);
+				float damage = before - ghost.GetCurrentHP();
+				Assert.True(damage == Mathf.Max(1, Mathf.FloorToInt(raw)) || damage == Mathf.Max(1, Mathf.FloorToInt(raw * 1.5f)), "damage " + damage + " for " + raw);
+
+				// hit rate against an enemy: 100 + (hit − evasion) ÷ 4 percent, at least 75
+				Assert.InRange(HitShare(hero, ghost, slash, 400), 0.65, 0.85);
+
+				// buffs, for two seconds: the ghost's evasion × 0 lets every attack land; the hero's attack × 1.5;
+				// the hero's evasion × 20 far beyond the ghost's hit rate: against a party unit 100 + (hit − evasion)
+				// × 0.65 percent, at least 35, land
+				ghost.buffManager_.CreateDurationBuffEffect(new[] { Effect(AddEffectData.TYPE.CHANGE_EVA, "0", 2) });
+				hero.buffManager_.CreateDurationBuffEffect(new[] { Effect(AddEffectData.TYPE.CHANGE_ATK, "1.5", 2), Effect(AddEffectData.TYPE.CHANGE_EVA, "20", 2) });
+				Assert.Equal(1.0, HitShare(hero, ghost, slash, 40));
+				Assert.Equal(hero.status_.GetAttack() * 1.5f, hero.GetStatusAttack(), 3);
+				UnitAbility touch = new UnitAbility();
+				touch.SettingData(UnitType.Enemy, ghost.status_.unitActionList_[0]);
+				Assert.InRange(HitShare(ghost, hero, touch, 200), 0.22, 0.48);
+				session.Run("frames 180");
+				Assert.False(ghost.buffManager_.HasBuff(AddEffectData.TYPE.CHANGE_EVA));
+				Assert.False(hero.buffManager_.HasBuff(AddEffectData.TYPE.CHANGE_EVA));
+				Assert.Equal(hero.status_.GetAttack(), hero.GetStatusAttack(), 3);
+
+				// targeting: the archer next to the ghost finds it in range; the swordsman two squares behind does not
+				foreach (CmpBattlePartyUnit unit in UnityEngine.Object.FindObjectsOfType(typeof(CmpBattlePartyUnit)))
+				{
+					HuntingAITarget.AreaTarget[] hits = HuntingAITarget.Targetting.GetHitPositions(unit, PartyAction(unit));
+					bool reaches = HuntingAITarget.Targetting.GetUnitList(hits).Contains(ghost);
+					Assert.Equal(Math.Abs(unit.currentPos_.x - ghost.currentPos_.x) + Math.Abs(unit.currentPos_.y - ghost.currentPos_.y) <= 1, reaches);
+				}
+
+				// time over: the wave is lost, the defeat reported, a continue offered
+				Assert.True(session.RunUntil(() => ContinueOffered("精霊石所持数 10個"), 30000));
+				Assert.Contains("WaveInfo/timerLabel_: 残り0:00", session.Run("show"));
+				Assert.Equal(HuntHandlers.StatusDefeat, (int)Player.Game.Server.State.Player.Hunt["current_status"]);
+			}
+		}
+
+		/// <summary>
+		/// A wave ends only when its enemies are gone: not while one lives, nor while a defeated one is still falling;
+		/// then the wave clear is reported to the server and the next wave begins.
+		/// </summary>
+		[Fact]
+		public void WaveEndsWhenItsEnemiesHaveFallen()
+		{
+			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			{
+				StartHunt(session, 1, 101, 0, 1);
+				Assert.True(session.RunUntil(() => Scene() != null && Scene().sceneState_ == CmpHuntingScene.SceneState.Playing, 3000));
+				CmpBattleUnitManager units = Scene().unitManager_;
+				CmpBattleEnemyUnit slime = (CmpBattleEnemyUnit)units.enemyUnits_[0];
+				Assert.False(units.CheckEnemyComplete());
+
+				UnitAbility slash = PartyAction(units.playerUnit_);
+				while (!slime.CheckIsDeath())
+				{
+					slime.ActAbility(units.playerUnit_, slash, false);
+				}
+				Assert.False(units.CheckEnemyComplete());
+				Assert.True(session.RunUntil(() => units.CheckEnemyComplete(), 600));
+				Assert.True(session.RunUntil(() => Player.Game.Server.State.Player.Hunt["wave_data"] != null, 600));
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("WaveInfo/waveRoundLabel_: Wave 2 / 3"), 1200));
+			}
+		}
+
+		#endregion
+
 		#region helpers
+
+		/// <summary>The unit's own action (its first), as its ability slot makes it.</summary>
+		static UnitAbility PartyAction(CmpBattleUnitBase _unit)
+		{
+			UnitAbility ability = new UnitAbility();
+			ability.SettingData(UnitType.Party, _unit.status_.unitActionList_[0]);
+			return ability;
+		}
+
+		/// <summary>The share of _count active attacks that land (take HP).</summary>
+		static double HitShare(CmpBattleUnitBase _attacker, CmpBattleUnitBase _target, UnitAbility _ability, int _count)
+		{
+			int hits = 0;
+			for (int i = 0; i < _count; i++)
+			{
+				float before = _target.GetCurrentHP();
+				_target.ActAbility(_attacker, _ability, true);
+				if (_target.GetCurrentHP() < before)
+				{
+					hits++;
+				}
+			}
+			return (double)hits / _count;
+		}
+
+		/// <summary>An added effect (buff) as the master data gives it: certain, for _seconds.</summary>
+		static AddEffectData Effect(AddEffectData.TYPE _type, string _param, int _seconds)
+		{
+			return new AddEffectData(new JsonData(new Dictionary<string, object>
+			{
+				["type"] = (int)_type,
+				["rate"] = 100,
+				["time"] = _seconds,
+				["param1"] = _param,
+				["param2"] = "0",
+			}));
+		}
 
 		/// <summary>Starts a hunt as the stage select does: hunt/play/start, its start data into the scene's intent, HuntingScene.</summary>
 		static void StartHunt(PlayerSession _session, int _stage, int _area, int _friend, int _abilityDeck)
