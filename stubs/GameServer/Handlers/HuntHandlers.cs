@@ -77,11 +77,11 @@ namespace GameServer
 			return reply;
 		}
 
-		/// <summary>{wave_index, wave_data}: the wave is cleared; the hunt goes on from the next wave.</summary>
+		/// <summary>{wave_index (the wave cleared), wave_data}: the hunt goes on from the next wave (the wave_index a recovery starts from).</summary>
 		private static JsonObject WaveClear(Request _req)
 		{
 			JsonObject hunt = Playing(_req.Player.Hunt);
-			hunt["wave_index"] = _req.Int("wave_index");
+			hunt["wave_index"] = _req.Int("wave_index") + 1;
 			hunt["wave_data"] = _req.Str("wave_data");
 			hunt.Remove("save_data");
 			hunt["current_status"] = StatusHunting;
