@@ -29,6 +29,15 @@ namespace GameServer
 		public PlayerState NewPlayer { get; set; }
 		/// <summary>The player the server knows from the start.</summary>
 		public PlayerState Player { get; set; }
+		/// <summary>The territory war the world holds (war/…); null when none.</summary>
+		public WarWorld War { get; set; }
+		/// <summary>mission/list: the missions (API.MissionInfo's fields, with their id) the players' mission statuses refer to.</summary>
+		public JsonArray MissionInfos { get; set; }
+		/// <summary>The login bonus of each day a player logs in ({item_type, item_id, item_count}), in turn, from the first again after the last.</summary>
+		public JsonArray LoginBonuses { get; set; }
+		/// <summary>What the hunting endpoints serve beyond the masters: per-area rewards and maps, enemies, area bonuses, scenarios.</summary>
+		public JsonObject Hunt { get; set; }
+		/// <summary>The other players (friends and mercenaries): user_id, name, mercenary_level, guild, last_access, their leader unit.</summary>
 		/// <summary>Other players (user_id, name, mercenary_level, unit {unit_id, lv, fitment_id}): hunt helpers and friend-request targets.</summary>
 		public JsonArray Others { get; set; }
 	}
@@ -90,21 +99,35 @@ namespace GameServer
 		public List<int> UnitHistory { get; set; } = new List<int>();
 		/// <summary>The store order ids whose purchase/exec granted stones (a receipt grants once).</summary>
 		public List<string> PurchaseOrders { get; set; } = new List<string>();
+		/// <summary>The base's facilities (facility/status), one per built or building type.</summary>
+		public List<OwnFacility> Facilities { get; set; } = new List<OwnFacility>();
+		/// <summary>The day (yyyy-MM-dd, Japan time) of the last login bonus given; null before the first.</summary>
+		public string LoginBonusDate { get; set; }
+		/// <summary>The login bonuses given so far (bonus_login_count) and the days logged in (total_login_count).</summary>
+		public int LoginBonusCount { get; set; }
+		public int TotalLoginCount { get; set; }
+		/// <summary>Presents taken out of the box (accepted, eaten or scrapped), newest last: present/history.</summary>
+		public List<Present> PresentHistory { get; set; } = new List<Present>();
+		/// <summary>The player's material power per power type (ability/mpower/list's material_power_list), raised by eating presents.</summary>
+		public List<MaterialPower> MaterialPowers { get; set; } = new List<MaterialPower>();
+
+		/// <summary>Progress of the hunting stages and areas (hunt/status/list): the ones opened, with their STATUS.</summary>
+		public List<HuntStatus> HuntStages { get; set; } = new List<HuntStatus>();
+		public List<HuntStatus> HuntAreas { get; set; } = new List<HuntStatus>();
+		/// <summary>The scenarios read (hunt/scenario/history), in order.</summary>
+		public List<int> ScenarioHistory { get; set; } = new List<int>();
+		/// <summary>The user ids of the player's friends.</summary>
+		public List<int> Friends { get; set; } = new List<int>();
+		/// <summary>The endless dungeon's record (hunt2/status).</summary>
+		public EndlessRecord Endless { get; set; } = new EndlessRecord();
 
 		/// <summary>The reply of the hunt being played (with its current_status), answered again by hunt/play/recovery; null when none.</summary>
 		public JsonObject Hunt { get; set; }
 		/// <summary>The same for the endless dungeon (hunt2/…).</summary>
 		public JsonObject EndlessHunt { get; set; }
+		/// <summary>The player's part in the territory war (matched at its first war/status); null before.</summary>
+		public PlayerWar War { get; set; }
 
-		// hunting records
-		/// <summary>The areas cleared at least once (their first-clear reward is given once).</summary>
-		public List<int> ClearedAreas { get; set; } = new List<int>();
-		/// <summary>The endless dungeon's best floor and most enemies defeated in one run.</summary>
-		public int EndlessBestFloor { get; set; }
-		public int EndlessBestEnemies { get; set; }
-
-		// friends
-		public List<int> FriendIds { get; set; } = new List<int>();
 		/// <summary>The players a friend request was sent to.</summary>
 		public List<int> FriendRequests { get; set; } = new List<int>();
 	}
@@ -139,6 +162,21 @@ namespace GameServer
 		public int Id { get; set; }
 	}
 
+	/// <summary>A hunting stage's or area's progress: STATUS 1 open, 2 played, 3 cleared, 4 completed.</summary>
+	public sealed class HuntStatus
+	{
+		public int Id { get; set; }
+		public int Status { get; set; }
+	}
+
+	/// <summary>The endless dungeon's record: runs, enemies defeated (score), deepest floor.</summary>
+	public sealed class EndlessRecord
+	{
+		public int PlayCount { get; set; }
+		public int EnemyScore { get; set; }
+		public int MaxFloor { get; set; }
+	}
+
 	/// <summary>A set of abilities taken to a hunt.</summary>
 	public sealed class AbilityDeck
 	{
@@ -160,6 +198,21 @@ namespace GameServer
 		public int Id { get; set; }
 		public int Num { get; set; }
 		public int Flag { get; set; }
+		/// <summary>How many were ever sold to the smithy (opens its recipes).</summary>
+		public int SellVolume { get; set; }
+		/// <summary>How many the smithy keeps from what was sold (spent by equip/make).</summary>
+		public int StockVolume { get; set; }
+	}
+
+	/// <summary>A facility of the base (facility_list type 1 home … 10 guild).</summary>
+	public sealed class OwnFacility
+	{
+		public int Type { get; set; }
+		public int Level { get; set; }
+		/// <summary>Unix seconds its building or level-up ends; 0 when none is under way.</summary>
+		public long BuildEnd { get; set; }
+		/// <summary>Unix seconds its production (farm, hot spring, training) started.</summary>
+		public long ProductionStart { get; set; }
 	}
 
 	/// <summary>Owned equipment (API.FitmentData, web form).</summary>
@@ -171,6 +224,13 @@ namespace GameServer
 		public int Open { get; set; }
 		public int EatFlg { get; set; }
 		public int MakeFlag { get; set; }
+	}
+
+	/// <summary>The player's material power of one type (material_power_list: id, num).</summary>
+	public sealed class MaterialPower
+	{
+		public int Id { get; set; }
+		public int Num { get; set; }
 	}
 
 	/// <summary>A present in the box (API.PresentData).</summary>
@@ -185,6 +245,10 @@ namespace GameServer
 		public string Message { get; set; }
 		public long TimeGet { get; set; }
 		public long TimeLimit { get; set; }
+		/// <summary>When it left the box (0 while in it).</summary>
+		public long TimeOutput { get; set; }
+		/// <summary>How it left the box (API.PresentData.OutputType: 1 accepted, 2 scrapped, 3 eaten); 0 while in it.</summary>
+		public int OutputType { get; set; }
 	}
 
 	/// <summary>A mission's progress (API.MissionStatusList).</summary>
@@ -259,5 +323,109 @@ namespace GameServer
 			public int NextUserId { get; set; }
 			public PlayerState Player { get; set; }
 		}
+	}
+}
+
+namespace GameServer
+{
+	/// <summary>
+	/// The territory war of the world (seed.json "war"): its schedule, the fields of each extension level,
+	/// the boss of each level, the other players taking part, the rewards and the points a result is worth.
+	/// </summary>
+	public sealed class WarWorld
+	{
+		public int Id { get; set; }
+		public string Name { get; set; }
+		public string Description { get; set; }
+		public string FieldImageName { get; set; }
+		public string HeaderImageName { get; set; }
+		/// <summary>Unix times the war is held between.</summary>
+		public long StartDate { get; set; }
+		public long EndDate { get; set; }
+		/// <summary>The daily phases, as hhmm from and to (WarData reads phase_scheduleN / phase_schedule_endN).</summary>
+		public List<WarPhase> Phases { get; set; } = new List<WarPhase>();
+		/// <summary>The player's group (my_result.ranking_group) and its class, 1 (D) to 5 (S), that costs and rewards are scaled by.</summary>
+		public int RankingGroup { get; set; }
+		public int GroupClass { get; set; }
+		/// <summary>Points a battle's result_type (0 lose, 1 narrow, 2 victory, 3 great victory) is worth.</summary>
+		public List<int> ResultPoints { get; set; } = new List<int>();
+		/// <summary>war/myTitle of a player who has no other (war_title_list id).</summary>
+		public int TitleId { get; set; }
+		public List<WarField> Fields { get; set; } = new List<WarField>();
+		public List<WarBoss> Bosses { get; set; } = new List<WarBoss>();
+		public List<WarRival> Rivals { get; set; } = new List<WarRival>();
+		/// <summary>reward.ranking_reward / phase_reward ({range_from, range_to, reward_list}) and point_reward ({point, reward_list}), as the client reads them.</summary>
+		public JsonArray RankingReward { get; set; }
+		public JsonArray PhaseReward { get; set; }
+		public JsonArray PointReward { get; set; }
+	}
+
+	public sealed class WarPhase
+	{
+		public int Start { get; set; }
+		public int End { get; set; }
+	}
+
+	/// <summary>A field of the map: its id within its extension level (the boss's is the last), whether the boss holds it, its position "x,y,z".</summary>
+	public sealed class WarField
+	{
+		public int Level { get; set; }
+		public int Id { get; set; }
+		public int Boss { get; set; }
+		public string Pos { get; set; }
+	}
+
+	/// <summary>The boss of an extension level (reward.enemy_reward) and what beating it the first time gives ({type, id, volume}).</summary>
+	public sealed class WarBoss
+	{
+		public int ExtensionLevel { get; set; }
+		public string Name { get; set; }
+		public string Image { get; set; }
+		public int TotalHp { get; set; }
+		public int TotalDef { get; set; }
+		public JsonArray Reward { get; set; }
+	}
+
+	/// <summary>Another player taking part in the war: its leader unit, strength and records.</summary>
+	public sealed class WarRival
+	{
+		public int Id { get; set; }
+		public string UserName { get; set; }
+		public int UnitId { get; set; }
+		public int UnitLevel { get; set; }
+		public int MercenaryLevel { get; set; }
+		public int TotalHp { get; set; }
+		public int TotalDef { get; set; }
+		public int TotalPoint { get; set; }
+		public int PhasePoint { get; set; }
+		public int ThrowCount { get; set; }
+		public int ComboCount { get; set; }
+	}
+
+	/// <summary>The player's war: the level reached, the rivals matched on its fields, what is taken, the records and the battle being played.</summary>
+	public sealed class PlayerWar
+	{
+		public int WarId { get; set; }
+		public int ExtensionLevel { get; set; }
+		/// <summary>The rivals on the fields of the level: key_num (the field) → rival id and whether it is beaten.</summary>
+		public List<WarMatch> Matches { get; set; } = new List<WarMatch>();
+		public bool BossCleared { get; set; }
+		/// <summary>The extension levels whose boss has been beaten (its reward is given once).</summary>
+		public List<int> BossesBeaten { get; set; } = new List<int>();
+		public int Phase { get; set; }
+		public int TotalPoint { get; set; }
+		public int PhasePoint { get; set; }
+		public int ThrowCount { get; set; }
+		public int ComboCount { get; set; }
+		public int TitleId { get; set; }
+		/// <summary>The rival being fought (0 the boss); null when no battle is on.</summary>
+		public int? BattleRivalId { get; set; }
+	}
+
+	public sealed class WarMatch
+	{
+		public int KeyNum { get; set; }
+		public int RivalId { get; set; }
+		public int Status { get; set; }
 	}
 }

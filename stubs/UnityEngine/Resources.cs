@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Resources: text/bytes assets read from files under EnginePlayer.ResourceFolders,
-// prefabs from EnginePlayer.PrefabTable, art and sound as blank placeholders named after their path.
+// prefabs from EnginePlayer.PrefabTable, art and sound as blank placeholders named after their path (a sprite sheet's
+// sprites named by EnginePlayer.SpriteSheets).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -44,9 +45,13 @@ namespace UnityEngine
 			}
 			if (typeof(T) == typeof(Sprite))
 			{
-				// a sprite sheet: its sub-sprites, named as Unity slices a sheet ("<sheet>_<n>"), all blank
-				for (int i = 0; i < SpriteSheetLength; i++)
-					l.Add((T)(Object)new Sprite { name = LastPart(path) + "_" + i });
+				// a sprite sheet: the sprites cut out of it, blank, under the names the player's sprite-sheet table
+				// gives them, else named as Unity slices a sheet ("<sheet>_<n>")
+				var sheet = EnginePlayer.SpriteSheets != null ? EnginePlayer.SpriteSheets(path) : null;
+				if (sheet != null)
+					foreach (var n in sheet) l.Add((T)(Object)new Sprite { name = n });
+				else
+					for (int i = 0; i < SpriteSheetLength; i++) l.Add((T)(Object)new Sprite { name = LastPart(path) + "_" + i });
 				return l.ToArray();
 			}
 			var one = Load<T>(path);

@@ -18,9 +18,10 @@ namespace Program.Tests
 		#region jobs
 
 		/// <summary>
-		/// A hunt on the first area (three small waves, a friend's unit helping) played to a win: the result shows
-		/// each unit's EXP, then the gold and drops; the server has given the units their EXP, the gold, the drops
-		/// and the first-clear reward, and takes the friend request offered at the end.
+		/// A hunt on a small stage (a slime, then a small boss; another player's unit helping) played to a win: the result shows
+		/// each unit's EXP, then the gold and drops; the server has given the units their EXP, the gold and the drops.
+		/// The hunt's end earns the area's first-clear reward, then its completion with its reward, and the friend
+		/// request offered at the end reaches the server.
 		/// </summary>
 		[Fact]
 		public void HuntWonShowsExpAndDropsAndTheServerPays()
@@ -30,42 +31,50 @@ namespace Program.Tests
 				PlayerState player = Player.Game.Server.State.Player;
 				Dictionary<int, int> exp = player.Units.ToDictionary(u => u.Id, u => u.Exp);
 				int money = player.Money;
+				int stones = player.SstoneFree;
 				int materials = player.Materials.Sum(m => m.Num);
 
-				StartHunt(session, 1, 101, 2, 1);
+				StartHunt(session, 9, 901, 3, 0);
 				Assert.True(session.RunUntilScene("HuntingResultScene", 30000));
 				session.Run("frames 300");
 				string shown = session.Run("show");
 				for (int i = 0; i < 3; i++)
 				{
-					Assert.Contains("ExpWindow/Cards/Card" + i + "/labelExp_: +60 EXP", shown);
+					Assert.Contains("ExpWindow/Cards/Card" + i + "/labelExp_: +50 EXP", shown);
 				}
-				Assert.Equal(exp[1] + 60, player.Units.First(u => u.Id == 1).Exp);
-				Assert.Equal(exp[3] + 60, player.Units.First(u => u.Id == 3).Exp);
-				Assert.Equal(money + 150, player.Money);
-				Assert.Equal(materials + 4, player.Materials.Sum(m => m.Num));
+				Assert.Equal(exp[1] + 50, player.Units.First(u => u.Id == 1).Exp);
+				Assert.Equal(exp[3] + 50, player.Units.First(u => u.Id == 3).Exp);
+				Assert.Equal(money + 100, player.Money);
+				Assert.Equal(materials + 2, player.Materials.Sum(m => m.Num));
 
 				session.Run("tap CmpHuntResultExpWindow.OnClickNextButton");
 				session.Run("frames 300");
 				shown = session.Run("show");
-				Assert.Contains("ItemWindow/goldLabel_: 150", shown);
-				Assert.Contains("ItemWindow/DropItems/Item3/countLabel_: ×1", shown);
+				Assert.Contains("ItemWindow/goldLabel_: 100", shown);
+				Assert.Contains("ItemWindow/DropItems/Item1/countLabel_: ×1", shown);
 
-				// hunt/play/end: the first clear of the area earns 500 gold
+				// hunt/play/end: the area's first clear earns 500 gold, its completion 5 spirit stones
 				session.Run("tap CmpHuntResultItemWindow.OnClickCompletionButton");
 				session.Run("frames 300");
 				Assert.Contains("cmpRewarDialog_/itemNameLabel_: ゴルド x500", session.Run("show"));
-				Assert.Equal(money + 150 + 500, player.Money);
+				Assert.Equal(money + 100 + 500, player.Money);
+				Assert.Equal(stones + 5, player.SstoneFree);
 				Assert.Null(player.Hunt);
-				Assert.Contains(101, player.ClearedAreas);
+				Assert.Equal(HuntPrepHandlers.StatusComplete, player.HuntAreas.First(a => a.Id == 901).Status);
+				Assert.Equal(HuntPrepHandlers.StatusOpen, player.HuntAreas.First(a => a.Id == 902).Status);
 
 				session.Run("tap CmpRewardDialog.OnCloseButton");
 				session.Run("frames 300");
-				Assert.Contains("cmpFriendDialog_/unitName_: 旅の剣士さん", session.Run("show"));
+				Assert.Contains("completeWindow_/labelAreaName_: はじめての狩り\\n完全制覇！", session.Run("show"));
+				session.Run("tap CmpCmpleteWindow.OnTapScreen");
+				session.Run("frames 300");
+				session.Run("tap CmpRewardDialog.OnCloseButton");
+				session.Run("frames 300");
+				Assert.Contains("cmpFriendDialog_/unitName_: カイさん", session.Run("show"));
 				session.Run("tap CmpFriendDialog.OnPositiveButton");
 				session.Run("frames 300");
 				Assert.Contains("フレンド申請しました！", session.Run("show"));
-				Assert.Contains(2, player.FriendRequests);
+				Assert.Contains(3, player.FriendRequests);
 			}
 		}
 
@@ -82,7 +91,7 @@ namespace Program.Tests
 				int money = player.Money;
 				int exp = player.Units.Sum(u => u.Exp);
 
-				StartHunt(session, 2, 201, 0, 1);
+				StartHunt(session, 1, 101, 0, 0);
 				Assert.True(session.RunUntil(() => ContinueOffered("精霊石所持数 10個"), 30000));
 				Assert.Equal(HuntHandlers.StatusDefeat, (int)player.Hunt["current_status"]);
 
@@ -113,12 +122,12 @@ namespace Program.Tests
 		{
 			using (PlayerSession session = PlayerSession.ReturningPlayer())
 			{
-				StartHunt(session, 1, 101, 0, 2);
+				StartHunt(session, 9, 901, 0, 4);
 				Assert.True(session.RunUntil(() => Scene() != null && Scene().sceneState_ == CmpHuntingScene.SceneState.Playing, 3000));
 				CmpPlayerManager player = Scene().playerManager_;
 				Assert.Equal(100f, player.MP);
 
-				session.Run("drag " + FirstAbility + " -> " + SquarePath(6, 4));
+				session.Run("drag " + FirstAbility + " to " + SquarePath(6, 4));
 				Assert.Contains("ShortageEffect/ShortageText(Clone)/Label: MP不足、CT中のため発動できません", session.Run("show"));
 				Assert.Equal(100f, player.MP);
 				Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(CmpPlayerAbilityEffect)));
@@ -137,7 +146,7 @@ namespace Program.Tests
 				PlayerState player = Player.Game.Server.State.Player;
 				int money = player.Money;
 
-				StartEndless(session, 901);
+				StartEndless(session, 3, 301);
 				Assert.True(session.RunUntil(() => player.EndlessHunt != null && (int?)player.EndlessHunt["max_floor"] == 1, 30000));
 				Assert.True(session.RunUntil(() => Scene().sceneState_ == CmpHuntingScene.SceneState.Playing, 6000));
 				Assert.Contains("MenuWindow/areaLabel_: 地下2階", session.Run("show"));
@@ -173,7 +182,7 @@ namespace Program.Tests
 		{
 			using (PlayerSession session = PlayerSession.ReturningPlayer())
 			{
-				StartHunt(session, 9, 9001, 0, 1);
+				StartHunt(session, 9, 902, 0, 0);
 				Assert.True(session.RunUntil(() => Scene() != null && Scene().sceneState_ == CmpHuntingScene.SceneState.Playing, 3000));
 				CmpBattleUnitManager units = Scene().unitManager_;
 				CmpBattlePartyUnit hero = units.playerUnit_;
@@ -229,7 +238,7 @@ namespace Program.Tests
 		{
 			using (PlayerSession session = PlayerSession.ReturningPlayer())
 			{
-				StartHunt(session, 1, 101, 0, 1);
+				StartHunt(session, 9, 901, 0, 0);
 				Assert.True(session.RunUntil(() => Scene() != null && Scene().sceneState_ == CmpHuntingScene.SceneState.Playing, 3000));
 				CmpBattleUnitManager units = Scene().unitManager_;
 				CmpBattleEnemyUnit slime = (CmpBattleEnemyUnit)units.enemyUnits_[0];
@@ -243,7 +252,7 @@ namespace Program.Tests
 				Assert.False(units.CheckEnemyComplete());
 				Assert.True(session.RunUntil(() => units.CheckEnemyComplete(), 600));
 				Assert.True(session.RunUntil(() => Player.Game.Server.State.Player.Hunt["wave_data"] != null, 600));
-				Assert.True(session.RunUntil(() => session.Run("show").Contains("WaveInfo/waveRoundLabel_: Wave 2 / 3"), 1200));
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("WaveInfo/waveRoundLabel_: Wave 2 / 2"), 1200));
 			}
 		}
 
@@ -297,13 +306,13 @@ namespace Program.Tests
 			{
 				Assert.True(res.isSuccess());
 				connector.StartCoroutine(CmpHuntingScene.StartConnectResult(res, (ok, story, data) => need = data));
-			}, _stage, _area, _friend, 1, _abilityDeck);
+			}, _stage, _area, _friend, 0, _abilityDeck);
 			Assert.True(_session.RunUntil(() => need != null, 3000));
 			GoHunting(_session, need);
 		}
 
 		/// <summary>Starts the endless dungeon as the stage select's endless gate does (hunt2/play/start).</summary>
-		static void StartEndless(PlayerSession _session, int _area)
+		static void StartEndless(PlayerSession _session, int _stage, int _area)
 		{
 			HuntingNeedData need = null;
 			API.Connector connector = Singleton<API.Connector>.instance;
@@ -311,7 +320,7 @@ namespace Program.Tests
 			{
 				Assert.True(res.isSuccess());
 				connector.StartCoroutine(CmpHuntingScene.StartConnectResult(res, (ok, story, data) => need = data));
-			}, 0, _area, 1, 1, false, 0);
+			}, _stage, _area, 0, 0, false, 0);
 			Assert.True(_session.RunUntil(() => need != null, 3000));
 			GoHunting(_session, need);
 		}

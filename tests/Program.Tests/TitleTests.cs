@@ -30,7 +30,7 @@ namespace Program.Tests
 				Assert.Equal(player.UserId.ToString(), SavedUserId());
 				Assert.Equal(player.Password, SavedPassword());
 				// the master data is in the local database
-				Assert.Equal(5, MasterUnitData.ReLoad().Count);
+				Assert.Equal(Player.Game.Server.State.Seed.Masters["unit_list"].AsArray().Count, MasterUnitData.ReLoad().Count);
 
 				session.Run("tap CmpTitleScene.OnTapButtonHome");
 				session.RunUntil(() => Application.loadedLevelName != "TitleScene", 600);
@@ -152,7 +152,7 @@ namespace Program.Tests
 				player.PlayStatus = _playStatus;
 				if (_playStatus == GameServer.PlayStatus.NowHunting)
 				{
-					player.Hunt = new System.Text.Json.Nodes.JsonObject { ["current_status"] = (int)HuntCurrentStatus.Result };
+					player.Hunt = new System.Text.Json.Nodes.JsonObject { ["current_status"] = (int)HuntCurrentStatus.Result, ["hunting_map"] = new System.Text.Json.Nodes.JsonObject { ["area_id"] = 101 } };
 				}
 				session.RunUntilScene("TitleScene", 1200);
 				session.Run("frames 60");

@@ -36,16 +36,12 @@ namespace GameServer
 		{
 			_server.Add("unit/list", List);
 			_server.Add("party/list", Parties);
-			_server.Add("unit/history", History);
 			_server.Add("unit/protect", Protect);
 			_server.Add("unit/sell", Sell);
 			_server.Add("unit/blend", Blend);
 			_server.Add("unit/powerup", PowerUp);
 			_server.Add("unit/evolution", Evolution);
-			_server.Add("equip/list", Fitments);
 			_server.Add("equip/attach", Attach);
-			_server.Add("material/list", Materials);
-			_server.Add("buy/gold", BuyGold);
 		}
 
 		#region replies
@@ -98,12 +94,6 @@ namespace GameServer
 				});
 			}
 			return new JsonObject { ["deck"] = decks };
-		}
-
-		/// <summary>{history: unit master ids ever owned} (the dictionary marks them).</summary>
-		private static JsonObject History(Request _req)
-		{
-			return new JsonObject { ["history"] = new JsonArray(Owned(_req.Player).Select(i => (JsonNode)i).ToArray()) };
 		}
 
 		#endregion
@@ -358,23 +348,6 @@ namespace GameServer
 
 		#region equipment, materials, gold
 
-		/// <summary>{fitments: [{id, num, flag, open, eat_flg, make_flag}]} (API.FitmentData, web form).</summary>
-		private static JsonObject Fitments(Request _req)
-		{
-			return new JsonObject
-			{
-				["fitments"] = new JsonArray(_req.Player.Fitments.Select(f => (JsonNode)new JsonObject
-				{
-					["id"] = f.Id,
-					["num"] = f.Num,
-					["flag"] = f.Flag,
-					["open"] = f.Open,
-					["eat_flg"] = f.EatFlg,
-					["make_flag"] = f.MakeFlag,
-				}).ToArray()),
-			};
-		}
-
 		/// <summary>
 		/// {ownunit_id, equip_id, use_sstone}: one of the owned equipment goes on the unit; the one it wore is lost,
 		/// or kept back in stock for spirit stones (use_sstone 1; the player character keeps it free).
@@ -409,35 +382,6 @@ namespace GameServer
 			return null;
 		}
 
-		/// <summary>{materials: [{id, num, flag}]} (API.MaterialData, web form).</summary>
-		private static JsonObject Materials(Request _req)
-		{
-			return new JsonObject
-			{
-				["materials"] = new JsonArray(_req.Player.Materials.Select(m => (JsonNode)new JsonObject
-				{
-					["id"] = m.Id,
-					["num"] = m.Num,
-					["flag"] = m.Flag,
-				}).ToArray()),
-			};
-		}
-
-		/// <summary>{sstone_count}: that many spirit stones (free ones first) become buy_gold_per_sstone gold each → {money, sstone_free, sstone_paid}.</summary>
-		private static JsonObject BuyGold(Request _req)
-		{
-			PlayerState player = _req.Player;
-			int count = _req.Int("sstone_count");
-			if (count <= 0)
-			{
-				throw Invalid("精霊石の数が正しくありません。");
-			}
-			int perStone = (int?)_req.State.Seed.Masters["service_setting"]?["buy_gold_per_sstone"] ?? 0;
-			PayStones(player, count);
-			player.Money = Math.Min(player.Money + perStone * count, player.MoneyMax);
-			return new JsonObject { ["money"] = player.Money, ["sstone_free"] = player.SstoneFree, ["sstone_paid"] = player.SstonePaid };
-		}
-
 		#endregion
 
 		#region rules
@@ -459,7 +403,7 @@ namespace GameServer
 
 		private static void AddHistory(PlayerState _player, int _unitId)
 		{
-			foreach (int id in Owned(_player).Concat(new[] { _unitId }).Where(i => !_player.UnitHistory.Contains(i)).ToList())
+			foreach (int id in Owned(_player).Concat(new[] { _unitId }).Distinct().Where(i => !_player.UnitHistory.Contains(i)).ToList())
 			{
 				_player.UnitHistory.Add(id);
 			}
