@@ -34,7 +34,7 @@ namespace Program.Tests
 				int stones = player.SstoneFree;
 				int materials = player.Materials.Sum(m => m.Num);
 
-				StartHunt(session, 9, 901, 3, 0);
+				StartHunt(session, 9, 9001, 3, 0);
 				Assert.True(session.RunUntilScene("HuntingResultScene", 30000));
 				session.Run("frames 300");
 				string shown = session.Run("show");
@@ -60,8 +60,8 @@ namespace Program.Tests
 				Assert.Equal(money + 100 + 500, player.Money);
 				Assert.Equal(stones + 5, player.SstoneFree);
 				Assert.Null(player.Hunt);
-				Assert.Equal(HuntPrepHandlers.StatusComplete, player.HuntAreas.First(a => a.Id == 901).Status);
-				Assert.Equal(HuntPrepHandlers.StatusOpen, player.HuntAreas.First(a => a.Id == 902).Status);
+				Assert.Equal(HuntPrepHandlers.StatusComplete, player.HuntAreas.First(a => a.Id == 9001).Status);
+				Assert.Equal(HuntPrepHandlers.StatusOpen, player.HuntAreas.First(a => a.Id == 9002).Status);
 
 				session.Run("tap CmpRewardDialog.OnCloseButton");
 				session.Run("frames 300");
@@ -91,7 +91,7 @@ namespace Program.Tests
 				int money = player.Money;
 				int exp = player.Units.Sum(u => u.Exp);
 
-				StartHunt(session, 1, 101, 0, 0);
+				StartHunt(session, 2, 201, 0, 0);
 				Assert.True(session.RunUntil(() => ContinueOffered("精霊石所持数 10個"), 30000));
 				Assert.Equal(HuntHandlers.StatusDefeat, (int)player.Hunt["current_status"]);
 
@@ -122,7 +122,7 @@ namespace Program.Tests
 		{
 			using (PlayerSession session = PlayerSession.ReturningPlayer())
 			{
-				StartHunt(session, 9, 901, 0, 4);
+				StartHunt(session, 9, 9001, 0, 4);
 				Assert.True(session.RunUntil(() => Scene() != null && Scene().sceneState_ == CmpHuntingScene.SceneState.Playing, 3000));
 				CmpPlayerManager player = Scene().playerManager_;
 				Assert.Equal(100f, player.MP);
@@ -146,7 +146,7 @@ namespace Program.Tests
 				PlayerState player = Player.Game.Server.State.Player;
 				int money = player.Money;
 
-				StartEndless(session, 3, 301);
+				StartEndless(session, 90, 901);
 				Assert.True(session.RunUntil(() => player.EndlessHunt != null && (int?)player.EndlessHunt["max_floor"] == 1, 30000));
 				Assert.True(session.RunUntil(() => Scene().sceneState_ == CmpHuntingScene.SceneState.Playing, 6000));
 				Assert.Contains("MenuWindow/areaLabel_: 地下2階", session.Run("show"));
@@ -182,7 +182,7 @@ namespace Program.Tests
 		{
 			using (PlayerSession session = PlayerSession.ReturningPlayer())
 			{
-				StartHunt(session, 9, 902, 0, 0);
+				StartHunt(session, 9, 9002, 0, 0);
 				Assert.True(session.RunUntil(() => Scene() != null && Scene().sceneState_ == CmpHuntingScene.SceneState.Playing, 3000));
 				CmpBattleUnitManager units = Scene().unitManager_;
 				CmpBattlePartyUnit hero = units.playerUnit_;
@@ -238,7 +238,7 @@ namespace Program.Tests
 		{
 			using (PlayerSession session = PlayerSession.ReturningPlayer())
 			{
-				StartHunt(session, 9, 901, 0, 0);
+				StartHunt(session, 9, 9001, 0, 0);
 				Assert.True(session.RunUntil(() => Scene() != null && Scene().sceneState_ == CmpHuntingScene.SceneState.Playing, 3000));
 				CmpBattleUnitManager units = Scene().unitManager_;
 				CmpBattleEnemyUnit slime = (CmpBattleEnemyUnit)units.enemyUnits_[0];

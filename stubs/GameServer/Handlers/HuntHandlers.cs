@@ -1,12 +1,14 @@
 // Stands in for the game's server: the hunt's course and results (hunt/play/waveclear|areaclear|defeat|continue|withdraw|end),
 // the endless dungeon's floors and end (hunt2/play/waveclear|defeat|continue|end) and the friend request offered after a
-// hunt (friend/request/create). The hunt being played is kept in Player.Hunt (Player.EndlessHunt): the start reply
-// (HuntPrepHandlers' hunt/play/start, hunt2/play/start) with its current_status, answered again by hunt/play/recovery
-// and hunt/play/continue. What an area earns is seed.json's "hunt" areas' (gold, exp, mercenary_exp, gamble,
-// first_reward, complete_reward), its drops hunt_stage_list's drop_list.
+// hunt (friend/request/create), and the battle's world that the starts (HuntPrepHandlers' hunt/play/start and
+// hunt2/play/start) answer: each area's map (hunting_map_list), the enemies and their actions, the party. The hunt being
+// played is kept in Player.Hunt (Player.EndlessHunt): the start reply with its current_status, answered again by
+// hunt/play/recovery and hunt/play/continue.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -17,17 +19,9 @@ namespace GameServer
 		public const int StatusHunting = 1;
 		public const int StatusDefeat = 2;
 		public const int StatusResult = 3;
-		/// <summary>HuntCurrentStatus.EndlessResult: a deck fell, waiting for the next.</summary>
-		public const int StatusEndlessDeckLost = 2;
 
 		/// <summary>Floors of one endless-dungeon stage (EndlessDungeonStage: five floors from firstFloorIndex + 1).</summary>
 		public const int EndlessFloorsPerStage = 5;
-		/// <summary>What each endless floor cleared earns: gold, and mercenary exp.</summary>
-		public const int EndlessGoldPerFloor = 100;
-		public const int EndlessExpPerFloor = 10;
-
-		/// <summary>HuntingStage.BONUS_TYPE gold: the area's gold × 1.5.</summary>
-		const int BonusGold = 2;
 
 		public static void Register(GameServer _server)
 		{
@@ -58,9 +52,8 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// {wave_index, units, friend}: the area is cleared. Each unit of the party gets the area's exp, the player its gold
-		/// (× 1.5 under a gold bonus) and mercenary exp, and each defeated enemy's drop box one of the area's drops.
-		/// Answers drop, gamble, exp, gold, m_exp.
+		/// {wave_index, units, friend}: the area is cleared. Each unit of the party gets the area's exp, the player its
+		/// gold and mercenary exp, and each defeated enemy's drop box one of the area's drops. Answers drop, gamble, exp, gold, m_exp.
 		/// </summary>
 		private static JsonObject AreaClear(Request _req)
 		{
@@ -71,14 +64,11 @@ namespace GameServer
 			{
 				throw new ServerError(ErrorCode.HuntNotPlaying, "狩り中ではありません。");
 			}
-			JsonObject play = AreaPlay(state, AreaOf(hunt));
-			int exp = (int?)play?["exp"] ?? 0;
-			int gold = (int?)play?["gold"] ?? 0;
-			if (hunt["area_bonus"] is JsonArray bonuses && bonuses.Any(b => (int)b == BonusGold))
-			{
-				gold = gold * 3 / 2;
-			}
-			int mercenaryExp = (int?)play?["mercenary_exp"] ?? 0;
+			int areaId = (int)hunt["hunting_map"]["area_id"];
+			JsonObject map = HuntingMap(state, areaId);
+			int exp = (int?)map["exp"] ?? 0;
+			int gold = (int?)map["gold"] ?? 0;
+			int mercenaryExp = (int?)map["m_exp"] ?? 0;
 
 			foreach (JsonObject unit in ((JsonArray)hunt["units"]).OfType<JsonObject>())
 			{
@@ -91,15 +81,15 @@ namespace GameServer
 			player.Money = Math.Min(player.MoneyMax, player.Money + gold);
 			GainMercenaryExp(state, player, mercenaryExp);
 
-			JsonArray drops = Drops(state, AreaOf(hunt), DropBoxes(hunt));
-			Grant(player, drops);
+			JsonArray drops = Drops(state, map, DropBoxes(map));
+			Grant(state, player, drops);
 
 			hunt["current_status"] = StatusResult;
 			hunt["area_drop"] = drops.DeepClone();
 			return new JsonObject
 			{
 				["drop"] = drops,
-				["gamble"] = ((int?)play?["gamble"] ?? 0) == 1,
+				["gamble"] = ((int?)map["gamble"] ?? 0) == 1,
 				["exp"] = exp,
 				["gold"] = gold,
 				["m_exp"] = mercenaryExp,
@@ -115,10 +105,7 @@ namespace GameServer
 			return null;
 		}
 
-		/// <summary>
-		/// {sstone_count}: the continue's spirit stones (service_setting's sstone_hunt_continue) are spent, free ones first,
-		/// and the party stands again. Answers the hunt again with sstone_count.
-		/// </summary>
+		/// <summary>{sstone_count}: spirit stones are spent (free ones first) and the party stands again. Answers the hunt again with sstone_count.</summary>
 		private static JsonObject Continue(Request _req)
 		{
 			PlayerState player = _req.Player;
@@ -132,9 +119,7 @@ namespace GameServer
 			{
 				throw new ServerError(ErrorCode.UserNotEnoughSstone, "精霊石が足りません。");
 			}
-			int free = Math.Min(player.SstoneFree, cost);
-			player.SstoneFree -= free;
-			player.SstonePaid -= cost - free;
+			SpendStones(player, cost);
 			hunt["current_status"] = StatusHunting;
 			JsonObject reply = (JsonObject)hunt.DeepClone();
 			reply["sstone_count"] = player.Sstone;
@@ -161,27 +146,27 @@ namespace GameServer
 			ServerState state = _req.State;
 			JsonObject hunt = Playing(player.Hunt);
 			JsonObject reply = new JsonObject();
-			int areaId = AreaOf(hunt);
-			JsonObject play = AreaPlay(state, areaId);
-			if ((int?)hunt["current_status"] == StatusResult && play != null)
+			int areaId = (int?)hunt["hunting_map"]?["area_id"] ?? 0;
+			JsonObject map = HuntingMap(state, areaId);
+			if ((int?)hunt["current_status"] == StatusResult && map != null)
 			{
-				if (_req.Int("gamble_exec_flag") == 1 && ((int?)play["gamble"] ?? 0) == 1)
+				if (_req.Int("gamble_exec_flag") == 1 && ((int?)map["gamble"] ?? 0) == 1)
 				{
 					JsonArray gamble = (JsonArray)(hunt["area_drop"] ?? new JsonArray()).DeepClone();
-					Grant(player, gamble);
+					Grant(state, player, gamble);
 					reply["drop"] = gamble;
 				}
 				HuntStatus status = player.HuntAreas.FirstOrDefault(a => a.Id == areaId);
 				if (status == null || status.Status < HuntPrepHandlers.StatusClear)
 				{
-					if (play["first_reward"] is JsonObject first)
+					if (map["first_reward"] is JsonObject first)
 					{
-						Grant(player, new JsonArray(first.DeepClone()));
+						Grant(state, player, new JsonArray(first.DeepClone()));
 						reply["first_reward"] = first.DeepClone();
 					}
-					if (play["complete_reward"] is JsonObject whole)
+					if (map["complete_reward"] is JsonObject whole)
 					{
-						Grant(player, new JsonArray(whole.DeepClone()));
+						Grant(state, player, new JsonArray(whole.DeepClone()));
 						reply["complete_reward"] = whole.DeepClone();
 					}
 					HuntPrepHandlers.RaiseStatus(player.HuntAreas, areaId, HuntPrepHandlers.StatusComplete);
@@ -203,6 +188,19 @@ namespace GameServer
 			return reply;
 		}
 
+		/// <summary>The stage's area that follows (order_num + 1), or null.</summary>
+		private static JsonObject NextArea(ServerState _state, int _areaId)
+		{
+			JsonObject stage = StageOfArea(_state, _areaId);
+			if (stage == null)
+			{
+				return null;
+			}
+			List<JsonObject> areas = stage["areas"].AsArray().OfType<JsonObject>().ToList();
+			int order = (int?)areas.First(a => (int?)a["id"] == _areaId)["order_num"] ?? 0;
+			return areas.FirstOrDefault(a => (int?)a["order_num"] == order + 1);
+		}
+
 		#endregion
 
 		#region endless dungeon
@@ -214,6 +212,7 @@ namespace GameServer
 		/// </summary>
 		private static JsonObject EndlessFloorClear(Request _req)
 		{
+			PlayerState player = _req.Player;
 			JsonObject hunt = EndlessPlaying(_req);
 			int floor = _req.Int("floor_index");
 			if (hunt["start_floor_index"] == null)
@@ -229,11 +228,17 @@ namespace GameServer
 			{
 				return new JsonObject { ["next_floor_index"] = floor + 1 };
 			}
-			JsonObject stageData = EndlessStageData(_req.State, (int)hunt["stage_data"]["stage_id"], (int)hunt["stage_data"]["area_id"], floor + 1);
-			hunt["stage_data"] = stageData;
-			hunt["hunt_enemy_list"] = EndlessEnemyMasters(_req.State, stageData, floor + 1);
+			JsonObject reply = EndlessReply(_req.State, player, (int)hunt["stage_data"]["area_id"], floor + 1, (int)hunt["deck_unit"], (int)hunt["deck_ability"]);
+			foreach (string key in new[] { "endless_dungeon_code", "deck_unit", "deck_flag", "start_floor_index", "enemy_score", "max_floor" })
+			{
+				reply[key] = hunt[key] == null ? null : hunt[key].DeepClone();
+			}
+			foreach (KeyValuePair<string, JsonNode> pair in reply)
+			{
+				hunt[pair.Key] = pair.Value == null ? null : pair.Value.DeepClone();
+			}
 			hunt.Remove("floor_data");
-			return (JsonObject)hunt.DeepClone();
+			return reply;
 		}
 
 		/// <summary>{save_data, endless_dungeon_code, hash_key}: the deck fell; deck_flag marks the decks used up.</summary>
@@ -244,11 +249,14 @@ namespace GameServer
 			int flag = ((int?)hunt["deck_flag"] ?? 0) | (1 << deck);
 			hunt["deck_flag"] = flag;
 			hunt["save_data"] = _req.Str("save_data");
-			hunt["current_status"] = StatusEndlessDeckLost;
+			hunt["current_status"] = HuntCurrentStatusEndlessResult;
 			return new JsonObject { ["deck_flag"] = flag };
 		}
 
-		/// <summary>{endless_dungeon_code}: the next deck goes out; answers the hunt again as the start does (5020 when none is left).</summary>
+		/// <summary>HuntCurrentStatus.EndlessResult: a deck fell, waiting for the next.</summary>
+		public const int HuntCurrentStatusEndlessResult = 2;
+
+		/// <summary>{endless_dungeon_code}: the next deck goes out; answers the hunt again as the start does.</summary>
 		private static JsonObject EndlessContinue(Request _req)
 		{
 			JsonObject hunt = EndlessPlaying(_req);
@@ -298,6 +306,9 @@ namespace GameServer
 			return reply;
 		}
 
+		public const int EndlessGoldPerFloor = 100;
+		public const int EndlessExpPerFloor = 10;
+
 		private static JsonObject EndlessPlaying(Request _req)
 		{
 			JsonObject hunt = _req.Player.EndlessHunt;
@@ -308,51 +319,78 @@ namespace GameServer
 			return hunt;
 		}
 
-		/// <summary>
-		/// The endless dungeon's stage_data from floor _floor: its stage's five floors, each one of the area's map waves in
-		/// turn (EndlessDungeonStage places the enemies on each floor's terrain).
-		/// </summary>
-		public static JsonObject EndlessStageData(ServerState _state, int _stageId, int _areaId, int _floor)
+		/// <summary>The endless dungeon's start data from floor _floor: five floors, their enemies ("floor", "boss") and the decks' units.</summary>
+		internal static JsonObject EndlessReply(ServerState _state, PlayerState _player, int _areaId, int _floor, int _deckUnit, int _deckAbility)
 		{
-			JsonObject play = AreaPlay(_state, _areaId);
-			int first = (_floor - 1) / EndlessFloorsPerStage * EndlessFloorsPerStage;
-			JsonArray source = play["map"]["waves"].AsArray();
-			JsonObject map = (JsonObject)play["map"].DeepClone();
-			map["waves"] = new JsonArray(Enumerable.Range(0, EndlessFloorsPerStage).Select(i => source[(first + i) % source.Count].DeepClone()).ToArray());
-			return HuntPrepHandlers.HuntingMap(_stageId, _areaId, map);
-		}
-
-		/// <summary>
-		/// The masters of an endless stage's enemies, one for each floor it stands on: with the floor and whether it is the
-		/// floor's boss (rank 1), as MasterEnemyData.CreateEndlessDataId and EndlessDungeonStage name them.
-		/// </summary>
-		public static JsonArray EndlessEnemyMasters(ServerState _state, JsonObject _stageData, int _floor)
-		{
-			int first = (_floor - 1) / EndlessFloorsPerStage * EndlessFloorsPerStage;
-			JsonArray rows = new JsonArray();
-			JsonArray waves = _stageData["wave_info"]["waves"].AsArray();
-			for (int i = 0; i < waves.Count; i++)
+			int firstFloor = (_floor - 1) / EndlessFloorsPerStage * EndlessFloorsPerStage;
+			JsonArray enemyRows = new JsonArray();
+			JsonArray waves = new JsonArray();
+			// the dungeon's enemies (endless_enemy_list): two of its normal ones on each floor in turn, its boss alone on every fifth
+			JsonObject endlessList = (JsonObject)_state.Seed.Masters["endless_enemy_list"];
+			List<int> normal = endlessList["normal"].AsArray().Select(n => (int)n).ToList();
+			List<int> bosses = endlessList["boss"].AsArray().Select(n => (int)n).ToList();
+			int tempId = 1;
+			for (int f = firstFloor + 1; f <= firstFloor + EndlessFloorsPerStage; f++)
 			{
-				foreach (JsonObject enemy in waves[i]["enemies"].AsArray().OfType<JsonObject>())
+				bool bossFloor = f % EndlessFloorsPerStage == 0;
+				JsonArray enemies = new JsonArray();
+				int count = bossFloor ? 1 : 2;
+				for (int i = 0; i < count; i++)
 				{
-					int boss = (int?)enemy["rank"] == 1 ? 1 : 0;
-					int floor = first + i + 1;
-					if (rows.OfType<JsonObject>().Any(r => (int)r["id"] == (int)enemy["id"] && (int)r["floor"] == floor && (int)r["boss"] == boss))
+					JsonObject row = _state.MasterRow("hunt_enemy_list", bossFloor ? bosses[f / EndlessFloorsPerStage % bosses.Count] : normal[(f + i) % normal.Count]);
+					JsonObject endless = (JsonObject)row.DeepClone();
+					endless["floor"] = f;
+					endless["boss"] = bossFloor ? 1 : 0;
+					if (!enemyRows.OfType<JsonObject>().Any(e => (int)e["id"] == (int)endless["id"] && (int)e["floor"] == f && (int)e["boss"] == (int)endless["boss"]))
 					{
-						continue;
+						enemyRows.Add(endless);
 					}
-					JsonObject master = _state.Seed.Hunt["enemies"].AsArray().OfType<JsonObject>().FirstOrDefault(e => (int)e["id"] == (int)enemy["id"]);
-					if (master == null)
-					{
-						continue;
-					}
-					JsonObject row = (JsonObject)master.DeepClone();
-					row["floor"] = floor;
-					row["boss"] = boss;
-					rows.Add(row);
+					enemies.Add(new JsonObject { ["temp_id"] = tempId++, ["id"] = (int)row["id"], ["rank"] = bossFloor ? 1 : 9 });
 				}
+				waves.Add(new JsonObject { ["enemies"] = enemies });
 			}
-			return rows;
+
+			JsonObject units = new JsonObject();
+			JsonArray unitList = new JsonArray();
+			for (int d = 0; d < _player.Parties.Count; d++)
+			{
+				JsonArray deckUnits = PartyUnits(_player, _player.Parties[d].DeckId, unitList, _state);
+				units[d.ToString()] = deckUnits;
+			}
+			JsonObject reply = new JsonObject
+			{
+				["stage_data"] = new JsonObject
+				{
+					["stage_id"] = 0,
+					["area_id"] = _areaId,
+					["main_info"] = new JsonObject
+					{
+						["background"] = "stage_endless",
+						["bgm_normal"] = "bgm005",
+						["bgm_boss"] = "bgm006",
+						["time"] = 180,
+						["squares"] = new JsonObject { ["width"] = 16, ["height"] = 10 },
+					},
+					["wave_info"] = new JsonObject { ["waves"] = waves },
+				},
+				["next_floor_index"] = _floor,
+				["start_floor_index"] = _floor,
+				["area_id"] = _areaId,
+				["hunt_enemy_list"] = enemyRows,
+				["enemy_ability_list"] = Referenced(_state, "enemy_ability_list", enemyRows, "ability_attack", "ability_cure", "ability_obstruct", "ability_support", "ability_special"),
+				["party_ability_list"] = PartyAbilities(_state),
+				["unit_list"] = unitList,
+				["units"] = units,
+				["deck_unit"] = 0,
+				["deck_ability"] = _deckAbility,
+				["deck_flag"] = 0,
+				["endless_dungeon_code"] = Convert.ToHexStringLower(RandomNumberGenerator.GetBytes(8)),
+				["abilities"] = AbilityDeck(_player, _deckAbility),
+				["ability_list"] = AbilityMasters(_state, AbilityDeck(_player, _deckAbility)),
+				["equip_list"] = EquipMasters(_state, units.SelectMany(p => ((JsonArray)p.Value).OfType<JsonObject>())),
+				["wave_index"] = 0,
+			};
+			return reply;
 		}
 
 		#endregion
@@ -364,7 +402,7 @@ namespace GameServer
 		{
 			PlayerState player = _req.Player;
 			int userId = _req.Int("user_id");
-			if (userId == player.UserId || _req.State.Seed.Others.OfType<JsonObject>().All(o => (int?)o["user_id"] != userId))
+			if (userId == player.UserId || Other(_req.State, userId) == null)
 			{
 				throw new ServerError(ErrorCode.ServiceInvalidParameter, "ユーザーが見つかりません。");
 			}
@@ -384,68 +422,239 @@ namespace GameServer
 
 		#region the world
 
-		/// <summary>What seed.json's hunt.areas holds for an area (gold, exp, mercenary_exp, map, …), or null.</summary>
-		public static JsonObject AreaPlay(ServerState _state, int _areaId)
+		/// <summary>The map of an area (hunting_map_list): stage_id, area_id, main_info, wave_info and what a clear earns.</summary>
+		public static JsonObject HuntingMap(ServerState _state, int _areaId)
 		{
-			return _state.Seed.Hunt["areas"]?[_areaId.ToString()] as JsonObject;
+			return _state.MasterRows("hunting_map_list").FirstOrDefault(m => (int?)m["area_id"] == _areaId);
 		}
 
-		/// <summary>The area a hunt is played in (its hunting_map's area_id), 0 when unknown.</summary>
-		private static int AreaOf(JsonObject _hunt)
+		/// <summary>An area of hunt_stage_list.</summary>
+		public static JsonObject Area(ServerState _state, int _areaId)
 		{
-			return (int?)_hunt["hunting_map"]?["area_id"] ?? 0;
+			JsonObject stage = StageOfArea(_state, _areaId);
+			return stage == null ? null : ((JsonArray)stage["areas"]).OfType<JsonObject>().First(a => (int)a["id"] == _areaId);
 		}
 
-		/// <summary>An area of hunt_stage_list, or null.</summary>
-		private static JsonObject AreaRow(ServerState _state, int _areaId)
+		public static JsonObject StageOfArea(ServerState _state, int _areaId)
 		{
-			return _state.MasterRows("hunt_stage_list").Where(s => s["areas"] is JsonArray).SelectMany(s => s["areas"].AsArray().OfType<JsonObject>())
-				.FirstOrDefault(a => (int?)a["id"] == _areaId);
+			return _state.MasterRows("hunt_stage_list").FirstOrDefault(s => s["areas"] is JsonArray areas && areas.OfType<JsonObject>().Any(a => (int)a["id"] == _areaId));
 		}
 
-		/// <summary>The stage's area that follows (order_num + 1), or null.</summary>
-		private static JsonObject NextArea(ServerState _state, int _areaId)
+		/// <summary>The reply a hunt starts (and continues) from: the map, its enemies, the party, the abilities and equipment.</summary>
+		internal static JsonObject HuntReply(ServerState _state, PlayerState _player, JsonObject _map, JsonArray _units, JsonArray _abilities)
 		{
-			JsonObject stage = _state.MasterRows("hunt_stage_list").FirstOrDefault(s => s["areas"] is JsonArray areas && areas.OfType<JsonObject>().Any(a => (int?)a["id"] == _areaId));
-			if (stage == null)
+			JsonObject hunting = new JsonObject
+			{
+				["stage_id"] = _map["stage_id"].DeepClone(),
+				["area_id"] = _map["area_id"].DeepClone(),
+				["main_info"] = _map["main_info"].DeepClone(),
+				["wave_info"] = _map["wave_info"].DeepClone(),
+			};
+			HashSet<int> enemyIds = new HashSet<int>();
+			foreach (JsonObject wave in ((JsonArray)_map["wave_info"]["waves"]).OfType<JsonObject>())
+			{
+				foreach (JsonObject enemy in ((JsonArray)wave["enemies"]).OfType<JsonObject>())
+				{
+					enemyIds.Add((int)enemy["id"]);
+				}
+			}
+			JsonArray enemyRows = new JsonArray(_state.MasterRows("hunt_enemy_list").Where(r => enemyIds.Contains((int)r["id"])).Select(r => (JsonNode)r.DeepClone()).ToArray());
+			JsonArray unitList = new JsonArray();
+			foreach (JsonObject unit in _units.OfType<JsonObject>())
+			{
+				AddMaster(_state, unitList, (int)unit["unit_id"]);
+			}
+			return new JsonObject
+			{
+				["hunting_map"] = hunting,
+				["hunt_enemy_list"] = enemyRows,
+				["enemy_ability_list"] = Referenced(_state, "enemy_ability_list", enemyRows, "ability_attack", "ability_cure", "ability_obstruct", "ability_support", "ability_special"),
+				["party_ability_list"] = PartyAbilities(_state),
+				["unit_list"] = unitList,
+				["units"] = _units,
+				["abilities"] = _abilities,
+				["ability_list"] = AbilityMasters(_state, _abilities),
+				["equip_list"] = EquipMasters(_state, _units.OfType<JsonObject>()),
+				["area_bonus"] = new JsonArray(),
+			};
+		}
+
+		/// <summary>The rows of a master table whose ids the given rows name in these keys.</summary>
+		private static JsonArray Referenced(ServerState _state, string _table, JsonArray _rows, params string[] _keys)
+		{
+			HashSet<int> ids = new HashSet<int>();
+			foreach (JsonObject row in _rows.OfType<JsonObject>())
+			{
+				foreach (string key in _keys)
+				{
+					int id = (int?)row[key] ?? 0;
+					if (id != 0)
+					{
+						ids.Add(id);
+					}
+				}
+			}
+			return new JsonArray(_state.MasterRows(_table).Where(r => ids.Contains((int)r["id"])).Select(r => (JsonNode)r.DeepClone()).ToArray());
+		}
+
+		/// <summary>The party units' actions (MasterUnitActionData reads the area of effect as "range").</summary>
+		private static JsonArray PartyAbilities(ServerState _state)
+		{
+			JsonArray list = new JsonArray();
+			foreach (JsonObject row in _state.MasterRows("party_ability_list"))
+			{
+				JsonObject copy = (JsonObject)row.DeepClone();
+				copy["range"] = (int?)row["attack_range"] ?? 0;
+				list.Add(copy);
+			}
+			return list;
+		}
+
+		internal static void AddMaster(ServerState _state, JsonArray _unitList, int _unitId)
+		{
+			if (_unitList.OfType<JsonObject>().Any(u => (int)u["id"] == _unitId))
+			{
+				return;
+			}
+			JsonObject row = _state.MasterRow("unit_list", _unitId);
+			if (row != null)
+			{
+				_unitList.Add(row.DeepClone());
+			}
+		}
+
+		private static JsonArray AbilityMasters(ServerState _state, JsonArray _abilities)
+		{
+			HashSet<int> ids = new HashSet<int>(_abilities.Select(a => (int)a));
+			return new JsonArray(_state.MasterRows("ability_list").Where(r => ids.Contains((int)r["id"])).Select(r => (JsonNode)r.DeepClone()).ToArray());
+		}
+
+		private static JsonArray EquipMasters(ServerState _state, IEnumerable<JsonObject> _units)
+		{
+			HashSet<int> ids = new HashSet<int>(_units.Select(u => (int?)u["fitment_id"] ?? 0).Where(id => id != 0));
+			return new JsonArray(_state.MasterRows("equip_list").Where(r => ids.Contains((int)r["id"])).Select(r => (JsonNode)r.DeepClone()).ToArray());
+		}
+
+		/// <summary>The party of a deck (by deck_id, else by index) as API.UnitData with current {hp (full), mp, position (cell 0–8)}.</summary>
+		internal static JsonArray PartyUnits(PlayerState _player, int _deck, JsonArray _unitList, ServerState _state)
+		{
+			Party party = _player.Parties.FirstOrDefault(p => p.DeckId == _deck)
+				?? (0 <= _deck && _deck < _player.Parties.Count ? _player.Parties[_deck] : _player.Parties.FirstOrDefault());
+			JsonArray units = new JsonArray();
+			if (party == null)
+			{
+				return units;
+			}
+			for (int cell = 0; cell < party.Cells.Count; cell++)
+			{
+				PartyCell c = party.Cells[cell];
+				OwnUnit own = (c.Type == 1 || c.Type == 2) ? _player.Units.FirstOrDefault(u => u.Id == c.Id) : null;
+				if (own == null)
+				{
+					continue;
+				}
+				units.Add(new JsonObject
+				{
+					["id"] = own.Id,
+					["unit_id"] = own.UnitId,
+					["lv"] = own.Lv,
+					["lv_cap"] = own.LvCap,
+					["exp"] = own.Exp,
+					["color"] = own.Color,
+					["fitment_id"] = own.FitmentId,
+					["lock"] = own.Lock,
+					["current"] = new JsonObject { ["hp"] = FullHp(_state, own), ["mp"] = 100, ["position"] = cell },
+				});
+				if (_unitList != null)
+				{
+					AddMaster(_state, _unitList, own.UnitId);
+				}
+			}
+			return units;
+		}
+
+		/// <summary>AllInOneUnitData's HP at a level: (max_hp − hp) × (lv − 1) ÷ 99 + hp, and the equipment's hp.</summary>
+		public static int FullHp(ServerState _state, OwnUnit _unit)
+		{
+			JsonObject master = _state.MasterRow("unit_list", _unit.UnitId);
+			if (master == null)
+			{
+				return 1;
+			}
+			int hp = (int)master["hp"];
+			int maxHp = (int)master["max_hp"];
+			int value = (maxHp - hp) * (_unit.Lv - 1) / 99 + hp;
+			JsonObject equip = _unit.FitmentId == 0 ? null : _state.MasterRow("equip_list", _unit.FitmentId);
+			return value + ((int?)equip?["hp"] ?? 0);
+		}
+
+		internal static JsonArray AbilityDeck(PlayerState _player, int _deck)
+		{
+			AbilityDeck deck = _player.AbilityDecks.FirstOrDefault(d => d.DeckId == _deck)
+				?? (0 <= _deck && _deck < _player.AbilityDecks.Count ? _player.AbilityDecks[_deck] : _player.AbilityDecks.FirstOrDefault());
+			return deck == null ? new JsonArray() : new JsonArray(deck.Abilities.Select(a => (JsonNode)a).ToArray());
+		}
+
+		/// <summary>The helper of another player (API.FriendlyTroops): its leader unit at full HP in the party's middle back cell.</summary>
+		internal static JsonObject Friend(ServerState _state, int _userId)
+		{
+			JsonObject other = Other(_state, _userId);
+			if (other == null || !(other["leader"] is JsonObject unit))
 			{
 				return null;
 			}
-			List<JsonObject> areas = stage["areas"].AsArray().OfType<JsonObject>().ToList();
-			int order = (int?)areas.First(a => (int?)a["id"] == _areaId)["order_num"] ?? 0;
-			return areas.FirstOrDefault(a => (int?)a["order_num"] == order + 1);
+			OwnUnit own = new OwnUnit { UnitId = (int)unit["unit_id"], Lv = (int?)unit["lv"] ?? 1, FitmentId = (int?)unit["fitment_id"] ?? 0 };
+			return new JsonObject
+			{
+				["user_id"] = _userId,
+				["user_name"] = (string)other["name"],
+				["unit_id"] = own.UnitId,
+				["lv"] = own.Lv,
+				["fitment_id"] = own.FitmentId,
+				["friend_flag"] = _state.Player.Friends.Contains(_userId) ? 1 : 0,
+				["current"] = new JsonObject { ["hp"] = FullHp(_state, own), ["position"] = FriendCell },
+			};
+		}
+
+		/// <summary>The cell a helper stands in (the back row's middle).</summary>
+		public const int FriendCell = 3;
+
+		/// <summary>Another player of the seed ("others": user_id, name, mercenary_level, leader {unit_id, lv, fitment_id}).</summary>
+		public static JsonObject Other(ServerState _state, int _userId)
+		{
+			return _state.Seed.Others == null ? null : _state.Seed.Others.OfType<JsonObject>().FirstOrDefault(o => (int?)o["user_id"] == _userId);
 		}
 
 		#endregion
 
 		#region rewards
 
-		/// <summary>
-		/// Each enemy of the hunt's map leaves a drop box (CmpBattleUnitManager.GetDropRank): rank 3 for a boss (rank 1, or
-		/// role BOSS in its master), 2 for rank 2, else 1.
-		/// </summary>
-		private static List<int> DropBoxes(JsonObject _hunt)
+		/// <summary>Each enemy of the map leaves a drop box: rank 3 for a boss (rank 1 or role BOSS), 2 for rank 2, else 1 (CmpBattleUnitManager.GetDropRank).</summary>
+		private static List<int> DropBoxes(JsonObject _map)
 		{
-			HashSet<int> bosses = new HashSet<int>((_hunt["hunt_enemy_list"] as JsonArray ?? new JsonArray()).OfType<JsonObject>()
-				.Where(e => (int?)e["role"] == 1).Select(e => (int)e["id"]));
 			List<int> boxes = new List<int>();
-			foreach (JsonObject wave in _hunt["hunting_map"]["wave_info"]["waves"].AsArray().OfType<JsonObject>())
+			foreach (JsonObject wave in ((JsonArray)_map["wave_info"]["waves"]).OfType<JsonObject>())
 			{
-				foreach (JsonObject enemy in wave["enemies"].AsArray().OfType<JsonObject>())
+				foreach (JsonObject enemy in ((JsonArray)wave["enemies"]).OfType<JsonObject>())
 				{
 					int rank = (int?)enemy["rank"] ?? 0;
-					boxes.Add(rank == 1 || bosses.Contains((int)enemy["id"]) ? 3 : rank == 2 ? 2 : 1);
+					boxes.Add(rank == 1 ? 3 : rank == 2 ? 2 : 1);
 				}
 			}
 			return boxes;
 		}
 
 		/// <summary>One of the area's drops (hunt_stage_list drop_list, in turn) for each box, volume 1, with the box's rank.</summary>
-		private static JsonArray Drops(ServerState _state, int _areaId, List<int> _boxes)
+		private static JsonArray Drops(ServerState _state, JsonObject _map, List<int> _boxes)
 		{
-			List<JsonObject> table = AreaRow(_state, _areaId)?["drop_list"] is JsonArray list ? list.OfType<JsonObject>().ToList() : new List<JsonObject>();
+			JsonObject area = Area(_state, (int)_map["area_id"]);
+			List<JsonObject> table = area?["drop_list"] is JsonArray list ? list.OfType<JsonObject>().ToList() : new List<JsonObject>();
 			JsonArray drops = new JsonArray();
-			for (int i = 0; table.Count > 0 && i < _boxes.Count; i++)
+			if (table.Count == 0)
+			{
+				return drops;
+			}
+			for (int i = 0; i < _boxes.Count; i++)
 			{
 				JsonObject item = table[i % table.Count];
 				drops.Add(new JsonObject { ["rank"] = _boxes[i], ["type"] = (int)item["type"], ["id"] = (int)item["id"], ["volume"] = 1 });
@@ -454,7 +663,7 @@ namespace GameServer
 		}
 
 		/// <summary>Rewards (RewardData.TYPE: 1 unit, 2 material, 3 equipment, 4 gold, 5 food, 6 spirit stone, 7 friend point, 8 facility stuff) into the player's belongings.</summary>
-		private static void Grant(PlayerState _player, JsonArray _rewards)
+		internal static void Grant(ServerState _state, PlayerState _player, JsonArray _rewards)
 		{
 			foreach (JsonObject reward in _rewards.OfType<JsonObject>())
 			{
@@ -497,13 +706,22 @@ namespace GameServer
 		public static void GainExp(ServerState _state, OwnUnit _unit, int _exp)
 		{
 			JsonObject master = _state.MasterRow("unit_list", _unit.UnitId);
-			JsonArray table = _state.Seed.Masters["unit_exp_list"]?[((int?)master?["exp_group_id"] ?? 1).ToString()] as JsonArray;
+			string group = ((int?)master?["exp_group_id"] ?? 1).ToString();
+			JsonArray table = _state.Seed.Masters["unit_exp_list"]?[group] as JsonArray;
 			_unit.Exp += _exp;
-			if (table != null)
+			if (table == null)
 			{
-				int level = table.Count(step => (int)step <= _unit.Exp);
-				_unit.Lv = Math.Max(_unit.Lv, Math.Min(_unit.LvCap, level));
+				return;
 			}
+			int lv = 1;
+			for (int i = 0; i < table.Count; i++)
+			{
+				if ((int)table[i] <= _unit.Exp)
+				{
+					lv = i + 1;
+				}
+			}
+			_unit.Lv = Math.Min(Math.Max(_unit.Lv, lv), _unit.LvCap);
 		}
 
 		/// <summary>Mercenary exp; the level and the stamina maximum follow mercenary_exp_list.</summary>
@@ -516,8 +734,17 @@ namespace GameServer
 				{
 					_player.MercenaryLevel = (int)row["level"];
 					_player.StaminaMax = (int)row["stamina"];
+					_player.Stamina = Math.Max(_player.Stamina, _player.StaminaMax);
 				}
 			}
+		}
+
+		/// <summary>Free stones go first.</summary>
+		private static void SpendStones(PlayerState _player, int _count)
+		{
+			int free = Math.Min(_player.SstoneFree, _count);
+			_player.SstoneFree -= free;
+			_player.SstonePaid -= _count - free;
 		}
 
 		#endregion
