@@ -130,14 +130,6 @@ namespace GameServer
 		/// <summary>The player's part in the territory war (matched at its first war/status); null before.</summary>
 		public PlayerWar War { get; set; }
 
-		// hunting records
-		/// <summary>The areas cleared at least once (their first-clear reward is given once).</summary>
-		public List<int> ClearedAreas { get; set; } = new List<int>();
-		/// <summary>The endless dungeon's best floor and most enemies defeated in one run.</summary>
-		public int EndlessBestFloor { get; set; }
-		public int EndlessBestEnemies { get; set; }
-
-		// friends
 		/// <summary>The players a friend request was sent to.</summary>
 		public List<int> FriendRequests { get; set; } = new List<int>();
 		/// <summary>The players whose friend request waits for the player's answer (friend/notification/list).</summary>

@@ -18,6 +18,19 @@ namespace Player
 				UiRoot();
 				BattleNode(new GameObject("RootObject"), "Script").AddComponent<HuntingResultScene>();
 			};
+			// the joint-attack cut-in, loaded over the battle: its overlay hidden until a cut-in starts
+			_scenes["HuntingEffectScene"] = () =>
+			{
+				CmpHuntingEffectScene effect = new GameObject("HuntingEffectScene").AddComponent<CmpHuntingEffectScene>();
+				effect.rootObject_ = BattleNode(effect.gameObject, "Root");
+				effect.rootObject_.SetActive(false);
+			};
+			_scenes["HuntingEndlessResultScene"] = () =>
+			{
+				GameObject ui = UiRoot();
+				CmpHuntingEndlessResultSceneMain main = BattleNode(new GameObject("RootObject"), "Script").AddComponent<CmpHuntingEndlessResultSceneMain>();
+				main.cmpResultWindow_ = Child<CmpHuntEndlessResulWindowt>(BattleNode(ui, "Result"), "ResultWindow");
+			};
 		}
 
 		#region HuntingScene
@@ -86,10 +99,15 @@ namespace Player
 			Battle.CmpPlayerManager player = Child<Battle.CmpPlayerManager>(hud, "PlayerManager");
 			scene.playerManager_ = player;
 			player.huntingScene_ = scene;
-			CmpAbilityDragControll drag = Child<CmpAbilityDragControll>(player.gameObject, "DragControl");
+			// the drag control is also the drag-drop root that holds a dragged ability (nothing else below it)
+			CmpAbilityDragControll drag = Child<CmpAbilityDragControll>(hud, "DragControl");
+			drag.gameObject.AddComponent<CmpUIDragDropRoot>();
+			drag.gameObject.AddComponent<UIDragDropRoot>();
 			drag.cmpSquares_ = scene.cmpSquares_;
 			drag.cmpPlayerManager_ = player;
 			drag.cmpUnitManager_ = scene.unitManager_;
+			drag.arrow_ = Child<CmpGuideArrow>(hud, "GuideArrow");
+			drag.shortageEffect_ = Child<Battle.CmpAbilityShortageEffect>(hud, "ShortageEffect");
 			player.dragControl_ = drag;
 			player.abilityEffectArea_ = BattleNode(field, "AbilityEffectArea");
 			drag.abilityEffectArea_ = player.abilityEffectArea_;
@@ -237,6 +255,25 @@ namespace Player
 			{
 				Child<CmpDropItem>(window.dropItemParent_, "Item" + i);
 			}
+		}
+
+		/// <summary>
+		/// A dialog's buttons (negative, positive, close) call its handlers, as its prefab wires them, so that the
+		/// player can tap them by their path.
+		/// </summary>
+		static void PartsDialogButtons(Component _cmp)
+		{
+			CmpUIDialog dialog = _cmp as CmpUIDialog;
+			if (dialog == null || dialog.positiveButton_ != null)
+			{
+				return;
+			}
+			dialog.negativeButton_ = Child<UIButton>(dialog.gameObject, "negativeButton_");
+			dialog.negativeButton_.onClick.Add(new EventDelegate(dialog.OnNegativeButton));
+			dialog.positiveButton_ = Child<UIButton>(dialog.gameObject, "positiveButton_");
+			dialog.positiveButton_.onClick.Add(new EventDelegate(dialog.OnPositiveButton));
+			dialog.closeButton_ = Child<UIButton>(dialog.gameObject, "closeButton_");
+			dialog.closeButton_.onClick.Add(new EventDelegate(dialog.OnCloseButton));
 		}
 
 		#endregion

@@ -595,6 +595,14 @@ namespace Battle
 				return;
 			}
 
+			// 前の狩りの終わりに Delete されたパッシブ管理は、アビリティを付ける前 (パッシブなし) の値から始める
+			if (CmpPassiveManager.instance != null && CmpPassiveManager.instance.GetParam() == null)
+			{
+				UnitPlayerAbilitySlot noPassive = new UnitPlayerAbilitySlot();
+				noPassive.Initialize();
+				CmpPassiveManager.instance.SetPassiveAbility(null, noPassive);
+			}
+
 			foreach (SettingPartyUnit setting in unitList_)
 			{
 				if (setting == null || setting.cmpUnit_ != null || setting.unitData_ == null)

@@ -68,7 +68,6 @@ namespace GameServer
 				case Operation.ClearHuntingStage:
 					player.HuntStages.Clear();
 					player.HuntAreas.Clear();
-					player.ClearedAreas.Clear();
 					break;
 				case Operation.ClearMission:
 					foreach (MissionStatus mission in player.Missions)

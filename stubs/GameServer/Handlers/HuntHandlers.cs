@@ -1,7 +1,9 @@
-// Stands in for the game's server: the hunt and its results (hunt/play/start|waveclear|areaclear|defeat|continue|withdraw|end),
-// the endless dungeon (hunt2/play/start|waveclear|defeat|continue|end) and the friend request offered after a hunt
-// (friend/request/create). The hunt being played is kept in Player.Hunt (Player.EndlessHunt): the start reply with its
-// current_status, answered again by hunt/play/recovery and hunt/play/continue.
+// Stands in for the game's server: the hunt's course and results (hunt/play/waveclear|areaclear|defeat|continue|withdraw|end),
+// the endless dungeon's floors and end (hunt2/play/waveclear|defeat|continue|end) and the friend request offered after a
+// hunt (friend/request/create), and the battle's world that the starts (HuntPrepHandlers' hunt/play/start and
+// hunt2/play/start) answer: each area's map (hunting_map_list), the enemies and their actions, the party. The hunt being
+// played is kept in Player.Hunt (Player.EndlessHunt): the start reply with its current_status, answered again by
+// hunt/play/recovery and hunt/play/continue.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,48 +40,11 @@ namespace GameServer
 
 		#region hunt
 
-		/// <summary>
-		/// {stage_id, area_id, friend_id, deck_unit, deck_ability}: spends the area's stamina and answers what
-		/// CmpHuntingScene.StartConnectResult reads: the map, its enemies and their actions, the party's units and
-		/// their masters, the ability deck, the equipment.
-		/// </summary>
-		private static JsonObject Start(Request _req)
-		{
-			PlayerState player = _req.Player;
-			ServerState state = _req.State;
-			int areaId = _req.Int("area_id");
-			JsonObject map = HuntingMap(state, areaId);
-			JsonObject area = Area(state, areaId);
-			if (map == null || area == null)
-			{
-				throw new ServerError(ErrorCode.HuntAreaNotPlayable, "このエリアは遊べません。");
-			}
-			int stamina = (int?)area["stamina"] ?? 0;
-			if (player.Stamina < stamina)
-			{
-				throw new ServerError(ErrorCode.StaminaShortage, "スタミナが足りません。");
-			}
-			player.Stamina -= stamina;
-
-			JsonObject reply = HuntReply(state, player, map, PartyUnits(player, _req.Int("deck_unit"), null, state), AbilityDeck(player, _req.Int("deck_ability")));
-			JsonObject friend = Friend(state, _req.Int("friend_id"));
-			if (friend != null)
-			{
-				reply["friend"] = friend;
-				AddMaster(state, (JsonArray)reply["unit_list"], (int)friend["unit_id"]);
-			}
-			reply["wave_index"] = 0;
-			player.Hunt = (JsonObject)reply.DeepClone();
-			player.Hunt["current_status"] = StatusHunting;
-			player.PlayStatus = PlayStatus.NowHunting;
-			return reply;
-		}
-
-		/// <summary>{wave_index, wave_data}: the wave is cleared; the hunt goes on from the next wave.</summary>
+		/// <summary>{wave_index (the wave cleared), wave_data}: the hunt goes on from the next wave (the wave_index a recovery starts from).</summary>
 		private static JsonObject WaveClear(Request _req)
 		{
 			JsonObject hunt = Playing(_req.Player.Hunt);
-			hunt["wave_index"] = _req.Int("wave_index");
+			hunt["wave_index"] = _req.Int("wave_index") + 1;
 			hunt["wave_data"] = _req.Str("wave_data");
 			hunt.Remove("save_data");
 			hunt["current_status"] = StatusHunting;
@@ -171,8 +136,9 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// {gamble_exec_flag}: the hunt is over. A gamble doubles the area's drops (drop); the first clear of an area
-		/// earns its first_reward, and the clear of a stage's last area its complete_reward.
+		/// {gamble_exec_flag}: the hunt is over. A gamble won doubles the area's drops (drop). The first clear of an area
+		/// (its complete_description, all waves passed, met) completes it: its first_reward and complete_reward are given
+		/// and the stage's next area opens. The help of another player's unit earns friend points.
 		/// </summary>
 		private static JsonObject End(Request _req)
 		{
@@ -180,36 +146,41 @@ namespace GameServer
 			ServerState state = _req.State;
 			JsonObject hunt = Playing(player.Hunt);
 			JsonObject reply = new JsonObject();
-			if ((int?)hunt["current_status"] == StatusResult)
+			int areaId = (int?)hunt["hunting_map"]?["area_id"] ?? 0;
+			JsonObject map = HuntingMap(state, areaId);
+			if ((int?)hunt["current_status"] == StatusResult && map != null)
 			{
-				int areaId = (int)hunt["hunting_map"]["area_id"];
-				JsonObject map = HuntingMap(state, areaId);
 				if (_req.Int("gamble_exec_flag") == 1 && ((int?)map["gamble"] ?? 0) == 1)
 				{
 					JsonArray gamble = (JsonArray)(hunt["area_drop"] ?? new JsonArray()).DeepClone();
 					Grant(state, player, gamble);
 					reply["drop"] = gamble;
 				}
-				if (!player.ClearedAreas.Contains(areaId))
+				HuntStatus status = player.HuntAreas.FirstOrDefault(a => a.Id == areaId);
+				if (status == null || status.Status < HuntPrepHandlers.StatusClear)
 				{
-					player.ClearedAreas.Add(areaId);
 					if (map["first_reward"] is JsonObject first)
 					{
 						Grant(state, player, new JsonArray(first.DeepClone()));
 						reply["first_reward"] = first.DeepClone();
 					}
-					JsonObject stage = StageOfArea(state, areaId);
-					bool complete = stage != null && ((JsonArray)stage["areas"]).OfType<JsonObject>().All(a => player.ClearedAreas.Contains((int)a["id"]));
-					if (complete && map["complete_reward"] is JsonObject whole)
+					if (map["complete_reward"] is JsonObject whole)
 					{
 						Grant(state, player, new JsonArray(whole.DeepClone()));
 						reply["complete_reward"] = whole.DeepClone();
 					}
+					HuntPrepHandlers.RaiseStatus(player.HuntAreas, areaId, HuntPrepHandlers.StatusComplete);
+					JsonObject next = NextArea(state, areaId);
+					if (next != null)
+					{
+						HuntPrepHandlers.RaiseStatus(player.HuntAreas, (int)next["id"], HuntPrepHandlers.StatusOpen);
+					}
 				}
-				if (hunt["friend"] is JsonObject)
+				if (hunt["friend"] is JsonObject friend)
 				{
-					reply["friend_point"] = FriendPointPerHelp;
-					player.FriendPoint += FriendPointPerHelp;
+					int point = (int?)state.Seed.Hunt[player.Friends.Contains((int)friend["user_id"]) ? "friend_point_friend" : "friend_point_other"] ?? 0;
+					reply["friend_point"] = point;
+					player.FriendPoint += point;
 				}
 			}
 			EndPlay(player, PlayStatus.NowHunting);
@@ -217,33 +188,56 @@ namespace GameServer
 			return reply;
 		}
 
-		/// <summary>Friend points the help of another player's unit earns.</summary>
-		public const int FriendPointPerHelp = 5;
+		/// <summary>The stage's area that follows (order_num + 1), or null.</summary>
+		private static JsonObject NextArea(ServerState _state, int _areaId)
+		{
+			JsonObject stage = StageOfArea(_state, _areaId);
+			if (stage == null)
+			{
+				return null;
+			}
+			List<JsonObject> areas = stage["areas"].AsArray().OfType<JsonObject>().ToList();
+			int order = (int?)areas.First(a => (int?)a["id"] == _areaId)["order_num"] ?? 0;
+			return areas.FirstOrDefault(a => (int?)a["order_num"] == order + 1);
+		}
 
 		#endregion
 
 		#region endless dungeon
 
 		/// <summary>
-		/// {floor_index, add_enemy_score, floor_data, endless_dungeon_code, param1…5, hash_key}: the floor is cleared;
-		/// answers the next floors' stage data (next_floor_index) as the start does.
+		/// {floor_index, add_enemy_score, floor_data, endless_dungeon_code, param1…5, hash_key}: the floor is cleared.
+		/// Answers next_floor_index, and after the last floor of a stage (every fifth) the start data again with the next
+		/// five floors' stage data.
 		/// </summary>
 		private static JsonObject EndlessFloorClear(Request _req)
 		{
 			PlayerState player = _req.Player;
 			JsonObject hunt = EndlessPlaying(_req);
 			int floor = _req.Int("floor_index");
+			if (hunt["start_floor_index"] == null)
+			{
+				hunt["start_floor_index"] = floor;
+			}
 			hunt["enemy_score"] = ((int?)hunt["enemy_score"] ?? 0) + _req.Int("add_enemy_score");
 			hunt["max_floor"] = Math.Max((int?)hunt["max_floor"] ?? 0, floor);
-			JsonObject reply = EndlessReply(_req.State, player, (int)hunt["area_id"], floor + 1, (int)hunt["deck_unit"], (int)hunt["deck_ability"]);
-			reply["endless_dungeon_code"] = (string)hunt["endless_dungeon_code"];
-			reply["deck_flag"] = (int?)hunt["deck_flag"] ?? 0;
-			reply["floor_data"] = _req.Str("floor_data");
+			hunt["floor_data"] = _req.Str("floor_data");
+			hunt["next_floor_index"] = floor + 1;
+			hunt["current_status"] = StatusHunting;
+			if (floor % EndlessFloorsPerStage != 0)
+			{
+				return new JsonObject { ["next_floor_index"] = floor + 1 };
+			}
+			JsonObject reply = EndlessReply(_req.State, player, (int)hunt["stage_data"]["area_id"], floor + 1, (int)hunt["deck_unit"], (int)hunt["deck_ability"]);
+			foreach (string key in new[] { "endless_dungeon_code", "deck_unit", "deck_flag", "start_floor_index", "enemy_score", "max_floor" })
+			{
+				reply[key] = hunt[key] == null ? null : hunt[key].DeepClone();
+			}
 			foreach (KeyValuePair<string, JsonNode> pair in reply)
 			{
 				hunt[pair.Key] = pair.Value == null ? null : pair.Value.DeepClone();
 			}
-			hunt["current_status"] = StatusHunting;
+			hunt.Remove("floor_data");
 			return reply;
 		}
 
@@ -279,37 +273,37 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// {floor_index, add_enemy_score, end_type, …}: the run is over. The floors cleared earn gold and exp
-		/// (EndlessGoldPerFloor, EndlessExpPerFloor); answers what EndlessResultNeedData reads.
+		/// {floor_index, add_enemy_score, end_type, …}: the run is over. Each floor cleared earns EndlessGoldPerFloor gold
+		/// and EndlessExpPerFloor mercenary exp; answers what EndlessResultNeedData reads (the floor reached, the enemies
+		/// defeated, how many other players reached it, the earnings and the records before this run), and keeps the records.
 		/// </summary>
 		private static JsonObject EndlessEnd(Request _req)
 		{
 			PlayerState player = _req.Player;
 			JsonObject hunt = EndlessPlaying(_req);
 			int startFloor = (int?)hunt["start_floor_index"] ?? 1;
-			int reached = Math.Max((int?)hunt["max_floor"] ?? 0, _req.Int("floor_index"));
-			int cleared = Math.Max(0, (int?)hunt["max_floor"] ?? 0) == 0 ? 0 : (int)hunt["max_floor"] - startFloor + 1;
+			int cleared = Math.Max(0, ((int?)hunt["max_floor"] ?? startFloor - 1) - startFloor + 1);
+			int reached = Math.Max(1, _req.Int("floor_index"));
 			int enemies = ((int?)hunt["enemy_score"] ?? 0) + _req.Int("add_enemy_score");
 			int gold = cleared * EndlessGoldPerFloor;
 			int exp = cleared * EndlessExpPerFloor;
 			player.Money = Math.Min(player.MoneyMax, player.Money + gold);
 			GainMercenaryExp(_req.State, player, exp);
-			bool newFloor = reached > player.EndlessBestFloor;
-			bool newEnemy = enemies > player.EndlessBestEnemies;
-			player.EndlessBestFloor = Math.Max(player.EndlessBestFloor, reached);
-			player.EndlessBestEnemies = Math.Max(player.EndlessBestEnemies, enemies);
+			JsonObject reply = new JsonObject
+			{
+				["exp"] = exp,
+				["gold"] = gold,
+				["current_floor"] = reached,
+				["enemy_score"] = enemies,
+				["floor_user_count"] = 0,
+				["max_floor_old"] = player.Endless.MaxFloor,
+				["max_enemy_score_old"] = player.Endless.EnemyScore,
+			};
+			player.Endless.MaxFloor = Math.Max(player.Endless.MaxFloor, reached);
+			player.Endless.EnemyScore = Math.Max(player.Endless.EnemyScore, enemies);
 			EndPlay(player, PlayStatus.EndlessDungeon);
 			player.EndlessHunt = null;
-			return new JsonObject
-			{
-				["floor_index"] = reached,
-				["enemy_score"] = enemies,
-				["clear_count"] = 0,
-				["gold"] = gold,
-				["m_exp"] = exp,
-				["new_floor"] = newFloor ? 1 : 0,
-				["new_enemy"] = newEnemy ? 1 : 0,
-			};
+			return reply;
 		}
 
 		public const int EndlessGoldPerFloor = 100;
@@ -331,7 +325,10 @@ namespace GameServer
 			int firstFloor = (_floor - 1) / EndlessFloorsPerStage * EndlessFloorsPerStage;
 			JsonArray enemyRows = new JsonArray();
 			JsonArray waves = new JsonArray();
-			List<JsonObject> pool = _state.MasterRows("hunt_enemy_list").ToList();
+			// the dungeon's enemies (endless_enemy_list): two of its normal ones on each floor in turn, its boss alone on every fifth
+			JsonObject endlessList = (JsonObject)_state.Seed.Masters["endless_enemy_list"];
+			List<int> normal = endlessList["normal"].AsArray().Select(n => (int)n).ToList();
+			List<int> bosses = endlessList["boss"].AsArray().Select(n => (int)n).ToList();
 			int tempId = 1;
 			for (int f = firstFloor + 1; f <= firstFloor + EndlessFloorsPerStage; f++)
 			{
@@ -340,7 +337,7 @@ namespace GameServer
 				int count = bossFloor ? 1 : 2;
 				for (int i = 0; i < count; i++)
 				{
-					JsonObject row = bossFloor ? pool.First(r => (int?)r["role"] == 1) : pool.Where(r => (int?)r["role"] != 1).ElementAt((f + i) % pool.Count(r => (int?)r["role"] != 1));
+					JsonObject row = _state.MasterRow("hunt_enemy_list", bossFloor ? bosses[f / EndlessFloorsPerStage % bosses.Count] : normal[(f + i) % normal.Count]);
 					JsonObject endless = (JsonObject)row.DeepClone();
 					endless["floor"] = f;
 					endless["boss"] = bossFloor ? 1 : 0;
