@@ -215,7 +215,7 @@ namespace Program.Tests
 				Assert.True(session.RunUntil(() => Server.Stamina == 0 && Server.Hunt == null && !Commands.Show().Contains("LoadingDialog"), 3000), session.Run("show"));
 				session.Run("frames 60");
 				Assert.Equal(1000 + 2 * gold, Server.Money);
-				Assert.Contains(10000, Server.ClearedAreas);
+				Assert.Contains(Server.HuntAreas, a => a.Id == 10000 && a.Status >= HuntPrepHandlers.StatusClear);
 				Assert.Null(Server.Hunt);
 				Assert.DoesNotContain("LoadingDialog", session.Run("show"));
 			}
