@@ -15,6 +15,24 @@ namespace Player
 		}
 
 		/// <summary>
+		/// The hunt's tutorial notes (CmpTutorialInfoWindow, in HuntingScene's tutorial UI): its OK and close buttons, wired
+		/// to OnCloseButton.
+		/// </summary>
+		static void PartsTutorialInfoWindow(Component _cmp)
+		{
+			CmpTutorialInfoWindow window = _cmp as CmpTutorialInfoWindow;
+			if (window == null || window.okButton_ != null)
+			{
+				return;
+			}
+			window.okButton_ = Child<UIButton>(window.gameObject, "OkButton");
+			EventDelegate.Add(window.okButton_.onClick, window.OnCloseButton);
+			Child<UILabel>(window.okButton_.gameObject, "Label").text = "OK";
+			window.closeButton_ = Child<UIButton>(window.gameObject, "CloseButton");
+			EventDelegate.Add(window.closeButton_.onClick, window.OnCloseButton);
+		}
+
+		/// <summary>
 		/// LogoProductionScene: the title logo, whose alpha tween (off until the scene's Init turns it on) calls
 		/// EndFadeTitleLogo when it has faded in; the particles and the full-screen touch area (a button wired to
 		/// OnTouchScreen) hidden until then.
