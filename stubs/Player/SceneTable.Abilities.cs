@@ -148,7 +148,9 @@ namespace Player
 				trigger.onRelease.Add(new EventDelegate(window, "ReleaseButton"));
 			}
 			window.preMyMaterialItem_ = EnginePlayer.MakePrefab("MaterialPowerItem", go => go.AddComponent<CmpMaterialPowerItem>());
-			window.objResultWindow_ = Child<CmpAbilityLearningResultWindow>(window.gameObject, "ResultWindow");
+			// beside the window, not in it: the result stays up when the window closes (its material used up)
+			GameObject resultParent = window.transform.parent != null ? window.transform.parent.gameObject : window.gameObject;
+			window.objResultWindow_ = Child<CmpAbilityLearningResultWindow>(resultParent, "ResultWindow");
 			window.objResultWindow_.gameObject.SetActive(false);
 		}
 

@@ -33,6 +33,38 @@ namespace Player
 		}
 
 		/// <summary>
+		/// The tutorial's pointers a scene holds (its objTutorial_): one object with the named pointers under it, each hidden
+		/// until the tutorial shows it.
+		/// </summary>
+		static GameObject TutorialPointers(GameObject _parent, params string[] _pointers)
+		{
+			GameObject tutorial = new GameObject("objTutorial_");
+			tutorial.transform.SetParent(_parent.transform, false);
+			foreach (string name in _pointers)
+			{
+				GameObject pointer = new GameObject(name);
+				pointer.transform.SetParent(tutorial.transform, false);
+				pointer.SetActive(false);
+			}
+			return tutorial;
+		}
+
+		/// <summary>AbilityLearningScene's tutorial pointers: on the material to choose ("Select") and on the decide button ("Enter").</summary>
+		static void PartsTutorialAbilityLearning(Component _cmp)
+		{
+			CmpAbilityLearningSceneMain scene = _cmp as CmpAbilityLearningSceneMain;
+			if (scene != null && scene.objTutorial_ == null)
+			{
+				scene.objTutorial_ = TutorialPointers(scene.gameObject, "Select", "Enter");
+			}
+			CmpAbilityLearningWindow window = _cmp as CmpAbilityLearningWindow;
+			if (window != null && window.objTutorial_ == null)
+			{
+				window.objTutorial_ = TutorialPointers(window.gameObject, "Select", "Enter");
+			}
+		}
+
+		/// <summary>
 		/// LogoProductionScene: the title logo, whose alpha tween (off until the scene's Init turns it on) calls
 		/// EndFadeTitleLogo when it has faded in; the particles and the full-screen touch area (a button wired to
 		/// OnTouchScreen) hidden until then.

@@ -51,9 +51,9 @@ namespace Program.Tests
 				Assert.Contains(PowerRow + "/label_numMaterial_: 15", shown);
 
 				// a touch shows the rest of the result's text at once, the next closes it
-				session.Run("touch " + Window + "/ResultWindow");
-				session.Run("touch " + Window + "/ResultWindow");
-				Assert.True(session.RunUntil(() => !Commands.FindByPath(Window + "/ResultWindow").activeSelf, 3000));
+				session.Run("touch UI Root/ResultWindow");
+				session.Run("touch UI Root/ResultWindow");
+				Assert.True(session.RunUntil(() => !Commands.FindByPath("UI Root/ResultWindow").activeSelf, 3000));
 			}
 		}
 

@@ -131,6 +131,11 @@ namespace GameServer
 					}
 				}
 			}
+			if (learned.Count > 0)
+			{
+				// the tutorial's ability learning (CmpAbilityLearningWindow.Result) ends with an ability learned
+				TutorialHandlers.Step(player, 7);
+			}
 			return new JsonObject
 			{
 				["cost_gold"] = cost,
