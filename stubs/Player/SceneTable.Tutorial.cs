@@ -65,6 +65,32 @@ namespace Player
 		}
 
 		/// <summary>
+		/// HuntingAbilityFormationScene's tutorial panel ("Formation/TutorialPanel", shown while the tutorial leads to the deck):
+		/// the deck's panel under it, a button wired to TapFomationButton.
+		/// </summary>
+		static void PartsTutorialAbilityFormation(Component _cmp)
+		{
+			CmpAbilityFormationSceneMain main = _cmp as CmpAbilityFormationSceneMain;
+			if (main == null || main.transform.Find("Formation/TutorialPanel/FormationButton") != null)
+			{
+				return;
+			}
+			HuntButton(HuntPath(main.gameObject, "Formation/TutorialPanel"), "FormationButton", main.TapFomationButton).gameObject.AddComponent<BoxCollider>();
+		}
+
+		/// <summary>
+		/// The ability and unit lists' drag area ("draggable", a UIDragScrollView), which the formation scenes' tutorials
+		/// turn off while they lead the player.
+		/// </summary>
+		static void PartsTutorialListDraggable(Component _cmp)
+		{
+			if ((_cmp is CmpAbilityScrollView || _cmp is CmpUnitScrollView) && _cmp.transform.Find("draggable") == null)
+			{
+				Child<UIDragScrollView>(_cmp.gameObject, "draggable");
+			}
+		}
+
+		/// <summary>
 		/// LogoProductionScene: the title logo, whose alpha tween (off until the scene's Init turns it on) calls
 		/// EndFadeTitleLogo when it has faded in; the particles and the full-screen touch area (a button wired to
 		/// OnTouchScreen) hidden until then.

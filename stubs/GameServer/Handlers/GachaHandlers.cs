@@ -133,6 +133,8 @@ namespace GameServer
 				item["outputType"] = 0;
 				presents.Add(item);
 			}
+			// the tutorial's first gacha (CmpGatshaSceneMain) takes the tutorial on
+			TutorialHandlers.Step(player, 19);
 			return new JsonObject { ["presents"] = presents, ["user_status"] = UserHandlers.UserStatus(player) };
 		}
 

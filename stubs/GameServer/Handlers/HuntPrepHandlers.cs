@@ -291,6 +291,8 @@ namespace GameServer
 			}
 			player.Parties.RemoveAll(p => p.DeckId == deckId);
 			player.Parties.Add(new Party { DeckId = deckId, Cells = saved });
+			// the tutorial's party (CmpHuntingPartyFormationSceneMain) takes the tutorial on
+			TutorialHandlers.Step(player, 20);
 			return null;
 		}
 
@@ -343,6 +345,8 @@ namespace GameServer
 			}
 			player.AbilityDecks.RemoveAll(d => d.DeckId == deckId);
 			player.AbilityDecks.Add(new AbilityDeck { DeckId = deckId, Abilities = abilities });
+			// the tutorial's first ability deck (CmpAbilityFormationScene._SaveFormation) takes the tutorial on
+			TutorialHandlers.Step(player, 8);
 			return null;
 		}
 

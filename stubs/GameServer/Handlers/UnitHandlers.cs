@@ -293,6 +293,8 @@ namespace GameServer
 				baseUnit.MaterialPowerMap[pair.Key] = now + pair.Value;
 			}
 			// CmpUnitStrengthenResultWindow shows "upb_up" + success_type; 1 is a plain success
+			// the tutorial's unit strengthening (CmpUnitStrengthenExeUnitSceneMain) takes the tutorial on
+			TutorialHandlers.Step(player, 18);
 			return new JsonObject { ["unit"] = UnitJson(baseUnit), ["success_type"] = 1 };
 		}
 
