@@ -206,6 +206,7 @@ namespace Player
 			view.grid_.cellHeight = 190f;
 			UnitTree(go, "Scroll Bar:UIScrollBar", "nounit", "sort_label/Label:UILabel");
 			CmpUnitScrollViewChange change = UnitPart<CmpUnitScrollViewChange>(go, "btn_change");
+			change.gameObject.AddComponent<BoxCollider>();
 			change.scrollView_ = scroll;
 			change.cmpScrollView_ = view;
 			UnitButton(change.gameObject, change, "OnTap");
@@ -222,7 +223,7 @@ namespace Player
 			UnitButton(UnitTree(view.window_sort_, "btn_close"), view, "OnTap_SortClose");
 			UnitButton(UnitTree(view.window_sort_, "btn_all_on"), view, "OnTap_BulkSwitchOn");
 			UnitButton(UnitTree(view.window_sort_, "btn_all_off"), view, "OnTap_BulkSwitchOff");
-			UnitButton(UnitTree(go, "btn_sort"), view, "OnTap_SortOpen");
+			UnitButton(UnitTree(go, "btn_sort:BoxCollider"), view, "OnTap_SortOpen");
 			view.window_sort_.SetActive(false);
 			view.rightToggle_ = UnitTree(go, "rightToggle");
 			foreach (CmpUnitScrollView.LABEL_SWITCH race in new[] { CmpUnitScrollView.LABEL_SWITCH.switch_spe_human, CmpUnitScrollView.LABEL_SWITCH.switch_spe_demihuman, CmpUnitScrollView.LABEL_SWITCH.switch_spe_beast, CmpUnitScrollView.LABEL_SWITCH.switch_spe_all })

@@ -235,6 +235,7 @@ public class CmpAbilityDragControll : MonoBehaviour, DragItemListener
 					SquareStayInfo stay10 = cmpSquares_.GetSquareInfo( pos );
 					if( stay10 != null && stay10.currentUnit_ != null && stay10.currentUnit_.unitType_ == UnitType.Enemy )
 					{
+						Singleton<UserDataManager>.instance.tutorial.NextTutorialState();
 					}
 					else
 					{
@@ -254,6 +255,7 @@ public class CmpAbilityDragControll : MonoBehaviour, DragItemListener
 					SquareStayInfo stay11 = cmpSquares_.GetSquareInfo( pos );
 					if( stay11 != null && stay11.currentUnit_ != null && stay11.currentUnit_.unitType_ == UnitType.Enemy )
 					{
+						Singleton<UserDataManager>.instance.tutorial.NextTutorialState();
 					}
 					else
 					{
