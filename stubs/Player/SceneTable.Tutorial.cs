@@ -91,6 +91,35 @@ namespace Player
 		}
 
 		/// <summary>
+		/// HuntingPartyScene's tutorial panel ("Party/TutorialPanel", shown while the tutorial leads to the party): the
+		/// party's panel under it, a button wired to TapFomationButton.
+		/// </summary>
+		static void PartsTutorialHuntingParty(Component _cmp)
+		{
+			CmpHuntingPartySceneMain panel = _cmp as CmpHuntingPartySceneMain;
+			if (panel == null || panel.transform.Find("Party/TutorialPanel/FormationButton") != null)
+			{
+				return;
+			}
+			HuntButton(HuntPath(panel.gameObject, "Party/TutorialPanel"), "FormationButton", panel.TapFomationButton).gameObject.AddComponent<BoxCollider>();
+		}
+
+		/// <summary>
+		/// A unit item's "FormationSelect" mark (shown on a unit placed in the party, CmpHuntingPartyFormationMyUnit), hidden
+		/// until then.
+		/// </summary>
+		static void PartsUnitItemFormationSelect(Component _cmp)
+		{
+			CmpUnitItem item = _cmp as CmpUnitItem;
+			if (item != null && item.transform.Find("FormationSelect") == null)
+			{
+				GameObject mark = new GameObject("FormationSelect");
+				mark.transform.SetParent(item.transform, false);
+				mark.SetActive(false);
+			}
+		}
+
+		/// <summary>
 		/// LogoProductionScene: the title logo, whose alpha tween (off until the scene's Init turns it on) calls
 		/// EndFadeTitleLogo when it has faded in; the particles and the full-screen touch area (a button wired to
 		/// OnTouchScreen) hidden until then.
