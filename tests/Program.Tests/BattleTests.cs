@@ -127,7 +127,7 @@ namespace Program.Tests
 				CmpPlayerManager player = Scene().playerManager_;
 				Assert.Equal(100f, player.MP);
 
-				session.Run("drag " + FirstAbility + " to " + SquarePath(6, 4));
+				session.Run("drag " + FirstAbility + " -> " + SquarePath(6, 4));
 				Assert.Contains("ShortageEffect/ShortageText(Clone)/Label: MP不足、CT中のため発動できません", session.Run("show"));
 				Assert.Equal(100f, player.MP);
 				Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(CmpPlayerAbilityEffect)));

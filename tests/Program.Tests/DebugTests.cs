@@ -149,7 +149,7 @@ namespace Program.Tests
 				Assert.Contains("UI Root/DebugWarPartyScene/partyNum_: 合計　3 体", shown);
 				session.Run("tap CmpDebugWarPartyScene.OnTapBtnSubmit");
 				Assert.True(session.RunUntilScene("DebugScene", 300));
-				Assert.Equal("{\"2\":2,\"3\":1,\"4\":0,\"5\":0,\"6\":0,\"314\":0,\"315\":0,\"145\":0}", SaveDataManager.GetInstance().Get(SaveData.SD_STR.debug_war_party));
+				Assert.Equal("{\"2\":2,\"3\":1,\"4\":0,\"5\":0,\"6\":0}", SaveDataManager.GetInstance().Get(SaveData.SD_STR.debug_war_party));
 				Assert.Null(SaveDataManager.GetInstance().Get(SaveData.SD_STR.debug_war_party_enemy));
 
 				session.Run("frames 5");
@@ -215,7 +215,7 @@ namespace Program.Tests
 				Assert.True(session.RunUntil(() => Server.Stamina == 0 && Server.Hunt == null && !Commands.Show().Contains("LoadingDialog"), 3000), session.Run("show"));
 				session.Run("frames 60");
 				Assert.Equal(1000 + 2 * gold, Server.Money);
-				Assert.Contains(Server.HuntAreas, a => a.Id == 10000 && a.Status >= HuntPrepHandlers.StatusClear);
+				Assert.Contains(Server.HuntAreas, a => a.Id == 10000 && a.Status == HuntPrepHandlers.StatusComplete);
 				Assert.Null(Server.Hunt);
 				Assert.DoesNotContain("LoadingDialog", session.Run("show"));
 			}
