@@ -149,7 +149,7 @@ namespace Program.Tests
 				Assert.Contains("UI Root/DebugWarPartyScene/partyNum_: 合計　3 体", shown);
 				session.Run("tap CmpDebugWarPartyScene.OnTapBtnSubmit");
 				Assert.True(session.RunUntilScene("DebugScene", 300));
-				Assert.Equal("{\"2\":2,\"3\":1,\"4\":0,\"5\":0,\"6\":0}", SaveDataManager.GetInstance().Get(SaveData.SD_STR.debug_war_party));
+				Assert.Equal("{\"2\":2,\"3\":1,\"4\":0,\"5\":0,\"6\":0,\"314\":0,\"315\":0,\"145\":0}", SaveDataManager.GetInstance().Get(SaveData.SD_STR.debug_war_party));
 				Assert.Null(SaveDataManager.GetInstance().Get(SaveData.SD_STR.debug_war_party_enemy));
 
 				session.Run("frames 5");
