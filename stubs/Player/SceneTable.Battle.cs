@@ -99,6 +99,8 @@ namespace Player
 			Battle.CmpPlayerManager player = Child<Battle.CmpPlayerManager>(hud, "PlayerManager");
 			scene.playerManager_ = player;
 			player.huntingScene_ = scene;
+			// the charge gauge a held ability fills (the tutorial's charge lesson waits for it)
+			player.cmpAbilityCharge_ = Child<CmpAbilityCharge>(hud, "AbilityCharge");
 			// the drag control is also the drag-drop root that holds a dragged ability (nothing else below it)
 			CmpAbilityDragControll drag = Child<CmpAbilityDragControll>(hud, "DragControl");
 			drag.gameObject.AddComponent<CmpUIDragDropRoot>();
@@ -210,7 +212,7 @@ namespace Player
 
 		/// <summary>
 		/// HuntingResultScene's file: the EXP window and the item window under "UI Root", the root the gamble dice is
-		/// shown in, the dialog parent, the reward, friend and area-complete windows.
+		/// shown in, the dialog parent, the new-unit window, the reward, friend and area-complete windows.
 		/// </summary>
 		static void PartsHuntingResultScene(Component _cmp)
 		{
@@ -225,6 +227,12 @@ namespace Player
 			scene.itemWindow_ = Child<CmpHuntResultItemWindow>(result, "ItemWindow");
 			scene.gambleDiceRoot_ = BattleNode(result, "GambleDice");
 			scene.dialogParent_ = BattleNode(ui, "Dialogs").transform;
+			// a new unit dropped is shown by the gacha's new-unit window, hidden until then (CmpNewUnitControl.RequestShow)
+			scene.cmpNewUnitControl_ = Child<CmpNewUnitControl>(result, "NewUnitControl");
+			GameObject newUnit = BattleNode(scene.cmpNewUnitControl_.gameObject, "GetNewUnit");
+			GatshaNewUnit(newUnit);
+			newUnit.SetActive(false);
+			scene.cmpNewUnitControl_.cmpGetNewUnit_ = newUnit.GetComponent<CmpGetNewUnit>();
 		}
 
 		/// <summary>The EXP window holds a card for each cell of a party (nine), found by CmpHuntResultExpWindow.Awake.</summary>

@@ -30,10 +30,12 @@ namespace Program.Tests
 		/// registration (an empty name gets the window's own answer; the name is saved with the tutorial's state 2), the
 		/// first hunt (ウーダー moved left, the notes read, リアーネ moved right, won) and its result; the ability learning
 		/// (鉄鉱石 consumed, パワースラッシュ learned: the server takes the tutorial to 8), the first ability deck (the
-		/// server takes it to 9), and the second hunt's first lesson (the ability dropped on an enemy).
+		/// server takes it to 9); the second hunt's lessons (the ability dropped on an enemy, then held until charged and
+		/// dropped), lost to the forest's lord; the third hunt, won (見習い兵 and 剣士 dropped); ウーダー strengthened with
+		/// 見習い兵 (the server takes the tutorial to 19), the first gacha (to 20), the party (to End), and home.
 		/// </summary>
 		[Fact]
-		public void NewPlayerRunsTheTutorialFromSignUpToTheSecondHunt()
+		public void NewPlayerRunsTheTutorialFromSignUpToHome()
 		{
 			using (PlayerSession session = NewPlayer())
 			{
@@ -92,32 +94,40 @@ namespace Program.Tests
 				ReadStory(session, "9021");
 				TapWhenShown(session, InfoOk);
 				ReadStory(session, "9022");
-			}
-		}
+				// the charge lesson: the ability held until its gauge is full, then dropped on an enemy
+				ChargeAbilityOntoEnemy(session);
+				ReadStory(session, "9023");
+				Assert.True(session.RunUntil(() => Server.TutorialStatus == (int)TutorialState.State_12, 3000), session.Run("show"));
+				ReadStory(session, "9024");
+				TapWhenShown(session, InfoOk);
+				ReadStory(session, "9025");
+				// the forest's lord beats the party: the hunt ends, the tutorial goes on with the next story
+				Assert.True(session.RunUntilScene("HuntingStoryScene", 6000), session.Run("show"));
+				Assert.Equal((int)TutorialState.State_13, Server.TutorialStatus);
+				ReadStory(session, "9026");
+				Assert.True(session.RunUntilScene("HuntingScene", 1200), session.Run("show"));
+				Assert.Equal(103, (int)Server.Hunt["hunting_map"]["area_id"]);
 
-		/// <summary>
-		/// A player who stopped at the unit strengthening (the server's tutorial state 18, with the units and stones the
-		/// hunts gave) starts again there and runs the tutorial to its end: ウーダー strengthened with 見習い兵 (the server
-		/// takes the tutorial to 19), the first gacha (to 20), the party (to End), and home.
-		/// </summary>
-		[Fact]
-		public void TutorialResumedAtStrengtheningEndsAtHome()
-		{
-			using (PlayerSession session = NewPlayer())
-			{
-				Server.Name = "ハンター";
-				Server.TutorialStatus = (int)TutorialState.State_18;
-				Server.SstoneFree = 5;
-				Server.Units.Add(new OwnUnit { Id = 4, UnitId = 145, Lv = 1, LvCap = 30 });
-				Server.Units.Add(new OwnUnit { Id = 5, UnitId = 2, Lv = 1, LvCap = 30 });
-				Game.Server.State.Save(Path.Combine(session.DataDir, "server-state.json"));
-				Restart(session);
+				// the third hunt: the notes between the waves read, won
+				ReadStory(session, "9027");
+				foreach (TutorialState state in new[] { TutorialState.State_15, TutorialState.State_16 })
+				{
+					Assert.True(session.RunUntil(() => Server.TutorialStatus == (int)state, 3000), session.Run("show"));
+					ReadStory(session, state == TutorialState.State_15 ? "9028" : "9030");
+					TapWhenShown(session, InfoOk);
+					ReadStory(session, state == TutorialState.State_15 ? "9029" : "9031");
+				}
+				Assert.True(session.RunUntil(() => Server.TutorialStatus == (int)TutorialState.State_17, 3000), session.Run("show"));
+				ReadStory(session, "9032");
+				TapWhenShown(session, InfoOk);
+				HuntResult(session);
+				Assert.Equal((int)TutorialState.State_18, Server.TutorialStatus);
+				Assert.Equal(HuntPrepHandlers.StatusComplete, Server.HuntAreas.Find(a => a.Id == 103).Status);
+				ReadStory(session, "9033");
+
 				// the rare gacha's pool narrowed to 魔術師, a unit the player never had (its result shows it as new)
 				JsonObject rare = Game.Server.State.Seed.Gachas.OfType<JsonObject>().First(g => (int)g["gashapon_id"] == 2);
 				rare["pool"] = new JsonArray(new JsonObject { ["unit_id"] = 4, ["rate"] = 1 });
-
-				Assert.Equal("HuntingStoryScene", Application.loadedLevelName);
-				ReadStory(session, "9033");
 
 				// unit strengthening: ウーダー, then 見習い兵 fed to it
 				Assert.True(session.RunUntilScene("UnitStrengthenScene", 1200), session.Run("show"));
@@ -138,11 +148,12 @@ namespace Program.Tests
 
 				// the first gacha: one draw of the rare gacha with the five stones
 				Assert.True(session.RunUntilScene("GatshaScene", 1200), session.Run("show"));
+				int stones = Server.Sstone;
 				ReadStory(session, "9038");
 				TapWhenShown(session, "UI Root/MainWindow/0/PlayButton/Stone/One");
 				TapWhenShown(session, "UI Root/GatshaConfirmationWindow(Clone)/Window/YesButton");
 				Assert.True(session.RunUntilScene("GatshaResultScene", 600), session.Run("show"));
-				Assert.Equal(0, Server.Sstone);
+				Assert.Equal(stones - 5, Server.Sstone);
 				Assert.Equal((int)TutorialState.State_20, Server.TutorialStatus);
 				Assert.True(session.RunUntil(() => session.Run("show").Contains("UI Root/GetNewUnit(Clone)/label_unitName_: 魔術師"), 5000), session.Run("show"));
 				session.Run("tap CmpGetNewUnit.CreateUnitInfo");
@@ -274,17 +285,24 @@ namespace Program.Tests
 			ReadStory(_session, "9011");
 			TapWhenShown(_session, InfoOk);
 
+			HuntResult(_session);
+		}
+
+		/// <summary>A won hunt's result, its windows closed, to the tutorial's next story.</summary>
+		static void HuntResult(PlayerSession _session)
+		{
 			Assert.True(_session.RunUntilScene("HuntingResultScene", 1200), _session.Run("show"));
-			_session.Run("frames 200");
-			_session.Run("tap CmpHuntResultExpWindow.OnClickNextButton");
-			_session.Run("frames 200");
-			_session.Run("tap CmpHuntResultItemWindow.OnClickCompletionButton");
-			_session.Run("frames 200");
-			_session.Run("tap CmpRewardDialog.OnCloseButton");
-			_session.Run("frames 200");
-			_session.Run("tap CmpCmpleteWindow.OnTapScreen");
-			_session.Run("frames 200");
-			_session.Run("tap CmpRewardDialog.OnCloseButton");
+			// the windows in turn: EXP, items (a new unit's window and its info among them), rewards, area complete
+			string[] closers = { "CmpUnitInfoWindow.OnTap_Close", "CmpGetNewUnit.CreateUnitInfo_Hunt", "CmpHuntResultExpWindow.OnClickNextButton", "CmpHuntResultItemWindow.OnClickCompletionButton", "CmpRewardDialog.OnCloseButton", "CmpCmpleteWindow.OnTapScreen" };
+			for (int i = 0; i < 30 && Application.loadedLevelName == "HuntingResultScene"; i++)
+			{
+				_session.Run("frames 200");
+				string closer = closers.FirstOrDefault(c => Shown(Commands.FindComponent(c.Substring(0, c.IndexOf('.')))));
+				if (closer != null)
+				{
+					_session.Run("tap " + closer);
+				}
+			}
 			Assert.True(_session.RunUntilScene("HuntingStoryScene", 1200), _session.Run("show"));
 		}
 
@@ -337,6 +355,47 @@ namespace Program.Tests
 		/// <summary>Drags the ability list's first ability onto the first enemy standing (the hunt's ability lesson).</summary>
 		static void UseAbilityOnEnemy(PlayerSession _session)
 		{
+			Assert.Equal("", _session.Run("drag " + FirstAbility + " -> " + EnemySquare(_session)));
+		}
+
+		/// <summary>
+		/// Holds the ability list's first ability until its charge is full (the tutorial's next step), then drags it onto
+		/// the first enemy standing, in one touch.
+		/// </summary>
+		static void ChargeAbilityOntoEnemy(PlayerSession _session)
+		{
+			Assert.True(_session.RunUntil(() => Singleton<UserDataManager>.instance.CompareTutorial(TutorialState.State_11, 3), 600), _session.Run("show"));
+			_session.Run("frames 30");
+			GameObject item = Commands.FindByPath(FirstAbility);
+			UICamera.MouseOrTouch touch = new UICamera.MouseOrTouch();
+			UICamera.currentTouch = touch;
+			UICamera.currentTouchID = 0;
+			try
+			{
+				item.SendMessage("OnPress", true);
+				Assert.True(_session.RunUntil(() => Singleton<UserDataManager>.instance.CompareTutorial(TutorialState.State_11, 4), 600), _session.Run("show"));
+				item.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+				EnginePlayer.Frame();
+				GameObject dragged = touch.dragged != null ? touch.dragged : item;
+				Vector3 move = Commands.FindByPath(EnemySquare(_session)).transform.position - dragged.transform.position;
+				touch.totalDelta = new Vector2(move.x, move.y);
+				dragged.SendMessage("OnDrag", touch.totalDelta);
+				EnginePlayer.Frame();
+				dragged.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+				item.SendMessage("OnPress", false);
+				EnginePlayer.Frame();
+			}
+			finally
+			{
+				UICamera.currentTouch = null;
+				UICamera.currentTouchID = -1;
+			}
+			Assert.True(Singleton<UserDataManager>.instance.CompareTutorial(TutorialState.State_11, 5), _session.Run("show"));
+		}
+
+		/// <summary>The square the first enemy standing stands on.</summary>
+		static string EnemySquare(PlayerSession _session)
+		{
 			Battle.CmpBattleUnitBase enemy = null;
 			foreach (GameObject obj in EnginePlayer.AllObjects())
 			{
@@ -347,7 +406,7 @@ namespace Program.Tests
 				}
 			}
 			Assert.True(enemy != null, _session.Run("show"));
-			Assert.Equal("", _session.Run("drag " + FirstAbility + " to Field/Squares/New Game Object/square_" + enemy.currentPos_.y + "_" + enemy.currentPos_.x));
+			return "Field/Squares/New Game Object/square_" + enemy.currentPos_.y + "_" + enemy.currentPos_.x;
 		}
 
 		/// <summary>Drags the ability _name from the ability list onto the deck's first slot (AbilityFormationScene).</summary>
@@ -401,6 +460,12 @@ namespace Program.Tests
 		{
 			Assert.True(_session.RunUntil(() => Shown(_path) && !Singleton<FadeManager>.instance.IsFade(), 900), _session.Run("show"));
 			_session.Run("tap " + _path);
+		}
+
+		/// <summary>A window is shown: active, and not moved off the screen (CmpNewUnitControl.SetVisible).</summary>
+		static bool Shown(Component _window)
+		{
+			return _window != null && _window.gameObject.activeInHierarchy && _window.transform.parent.localPosition.x == 0f;
 		}
 
 		static bool Shown(string _path)
