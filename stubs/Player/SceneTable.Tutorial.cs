@@ -65,17 +65,30 @@ namespace Player
 		}
 
 		/// <summary>
-		/// HuntingAbilityFormationScene's tutorial panel ("Formation/TutorialPanel", shown while the tutorial leads to the deck):
-		/// the deck's panel under it, a button wired to TapFomationButton.
+		/// The tutorial panel of HuntingAbilityFormationScene ("Formation/TutorialPanel") and of HuntingPartyScene
+		/// ("Party/TutorialPanel"), shown while the tutorial leads to the deck or the party: a button under it wired to the
+		/// panel's TapFomationButton.
 		/// </summary>
-		static void PartsTutorialAbilityFormation(Component _cmp)
+		static void PartsTutorialFormationPanel(Component _cmp)
 		{
-			CmpAbilityFormationSceneMain main = _cmp as CmpAbilityFormationSceneMain;
-			if (main == null || main.transform.Find("Formation/TutorialPanel/FormationButton") != null)
+			CmpAbilityFormationSceneMain abilities = _cmp as CmpAbilityFormationSceneMain;
+			if (abilities != null)
 			{
-				return;
+				TutorialPanelButton(abilities, "Formation/TutorialPanel", abilities.TapFomationButton);
 			}
-			HuntButton(HuntPath(main.gameObject, "Formation/TutorialPanel"), "FormationButton", main.TapFomationButton).gameObject.AddComponent<BoxCollider>();
+			CmpHuntingPartySceneMain party = _cmp as CmpHuntingPartySceneMain;
+			if (party != null)
+			{
+				TutorialPanelButton(party, "Party/TutorialPanel", party.TapFomationButton);
+			}
+		}
+
+		static void TutorialPanelButton(Component _panel, string _path, EventDelegate.Callback _onClick)
+		{
+			if (_panel.transform.Find(_path + "/FormationButton") == null)
+			{
+				HuntButton(HuntPath(_panel.gameObject, _path), "FormationButton", _onClick).gameObject.AddComponent<BoxCollider>();
+			}
 		}
 
 		/// <summary>
@@ -88,20 +101,6 @@ namespace Player
 			{
 				Child<UIDragScrollView>(_cmp.gameObject, "draggable");
 			}
-		}
-
-		/// <summary>
-		/// HuntingPartyScene's tutorial panel ("Party/TutorialPanel", shown while the tutorial leads to the party): the
-		/// party's panel under it, a button wired to TapFomationButton.
-		/// </summary>
-		static void PartsTutorialHuntingParty(Component _cmp)
-		{
-			CmpHuntingPartySceneMain panel = _cmp as CmpHuntingPartySceneMain;
-			if (panel == null || panel.transform.Find("Party/TutorialPanel/FormationButton") != null)
-			{
-				return;
-			}
-			HuntButton(HuntPath(panel.gameObject, "Party/TutorialPanel"), "FormationButton", panel.TapFomationButton).gameObject.AddComponent<BoxCollider>();
 		}
 
 		/// <summary>

@@ -3,6 +3,7 @@
 // name: what the files would hold beyond blank objects.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Player
@@ -154,6 +155,27 @@ namespace Player
 		}
 
 		/// <summary>A button on the object whose click calls the method of the target, as the scene wires it.</summary>
+		/// <summary>
+		/// A list's sort window ("window_sort", hidden until the list's _sortButton opens it with OnTap_SortOpen): a button
+		/// named after each value of the _labels enums, each handing itself to OnTap_switch, and its close and all-on/off
+		/// buttons.
+		/// </summary>
+		static GameObject SortWindow(MonoBehaviour _view, string _sortButton, params Type[] _labels)
+		{
+			GameObject window = UnitTree(_view.gameObject, "window_sort");
+			foreach (string name in _labels.SelectMany(Enum.GetNames))
+			{
+				GameObject button = UnitTree(window, name + ":UISprite");
+				UnitButton(button, _view, "OnTap_switch").parameters[0].obj = button;
+			}
+			UnitButton(UnitTree(window, "btn_close"), _view, "OnTap_SortClose");
+			UnitButton(UnitTree(window, "btn_all_on"), _view, "OnTap_BulkSwitchOn");
+			UnitButton(UnitTree(window, "btn_all_off"), _view, "OnTap_BulkSwitchOff");
+			UnitButton(UnitTree(_view.gameObject, _sortButton), _view, "OnTap_SortOpen");
+			window.SetActive(false);
+			return window;
+		}
+
 		static EventDelegate UnitButton(GameObject _obj, MonoBehaviour _target, string _method)
 		{
 			UIButton button = _obj.GetComponent<UIButton>() ?? _obj.AddComponent<UIButton>();
@@ -210,21 +232,7 @@ namespace Player
 			change.scrollView_ = scroll;
 			change.cmpScrollView_ = view;
 			UnitButton(change.gameObject, change, "OnTap");
-			view.window_sort_ = UnitTree(go, "window_sort");
-			List<string> sortButtons = new List<string>(Enum.GetNames(typeof(CmpUnitScrollView.LABEL_SWITCH)));
-			sortButtons.AddRange(Enum.GetNames(typeof(CmpUnitScrollView.LABEL_SORT_TARGET)));
-			sortButtons.AddRange(Enum.GetNames(typeof(CmpUnitScrollView.LABEL_SORT)));
-			foreach (string name in sortButtons)
-			{
-				// each button hands itself to OnTap_switch
-				GameObject button = UnitTree(view.window_sort_, name + ":UISprite");
-				UnitButton(button, view, "OnTap_switch").parameters[0].obj = button;
-			}
-			UnitButton(UnitTree(view.window_sort_, "btn_close"), view, "OnTap_SortClose");
-			UnitButton(UnitTree(view.window_sort_, "btn_all_on"), view, "OnTap_BulkSwitchOn");
-			UnitButton(UnitTree(view.window_sort_, "btn_all_off"), view, "OnTap_BulkSwitchOff");
-			UnitButton(UnitTree(go, "btn_sort:BoxCollider"), view, "OnTap_SortOpen");
-			view.window_sort_.SetActive(false);
+			view.window_sort_ = SortWindow(view, "btn_sort:BoxCollider", typeof(CmpUnitScrollView.LABEL_SWITCH), typeof(CmpUnitScrollView.LABEL_SORT_TARGET), typeof(CmpUnitScrollView.LABEL_SORT));
 			view.rightToggle_ = UnitTree(go, "rightToggle");
 			foreach (CmpUnitScrollView.LABEL_SWITCH race in new[] { CmpUnitScrollView.LABEL_SWITCH.switch_spe_human, CmpUnitScrollView.LABEL_SWITCH.switch_spe_demihuman, CmpUnitScrollView.LABEL_SWITCH.switch_spe_beast, CmpUnitScrollView.LABEL_SWITCH.switch_spe_all })
 			{
@@ -590,20 +598,7 @@ namespace Player
 			CmpFitmentScrollViewChange change = UnitPart<CmpFitmentScrollViewChange>(go, "btn_change");
 			change.scrollView_ = scroll;
 			UnitButton(change.gameObject, change, "OnTap");
-			view.window_sort_ = UnitTree(go, "window_sort");
-			List<string> sortButtons = new List<string>(Enum.GetNames(typeof(CmpFitmentScrollView.LABEL_SWITCH)));
-			sortButtons.AddRange(Enum.GetNames(typeof(CmpFitmentScrollView.LABEL_SORT_TARGET)));
-			sortButtons.AddRange(Enum.GetNames(typeof(CmpFitmentScrollView.LABEL_SORT)));
-			foreach (string name in sortButtons)
-			{
-				GameObject button = UnitTree(view.window_sort_, name + ":UISprite");
-				UnitButton(button, view, "OnTap_switch").parameters[0].obj = button;
-			}
-			UnitButton(UnitTree(view.window_sort_, "btn_close"), view, "OnTap_SortClose");
-			UnitButton(UnitTree(view.window_sort_, "btn_all_on"), view, "OnTap_BulkSwitchOn");
-			UnitButton(UnitTree(view.window_sort_, "btn_all_off"), view, "OnTap_BulkSwitchOff");
-			UnitButton(UnitTree(go, "btn_sort"), view, "OnTap_SortOpen");
-			view.window_sort_.SetActive(false);
+			view.window_sort_ = SortWindow(view, "btn_sort", typeof(CmpFitmentScrollView.LABEL_SWITCH), typeof(CmpFitmentScrollView.LABEL_SORT_TARGET), typeof(CmpFitmentScrollView.LABEL_SORT));
 			view.fitmentItem_ = Template("UnitFitmentItem", item =>
 			{
 				item.AddComponent<BoxCollider>();

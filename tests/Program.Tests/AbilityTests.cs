@@ -251,15 +251,7 @@ namespace Program.Tests
 		/// <summary>The seeded returning player, with this much gold on the server when it logs in, logged in through the title.</summary>
 		static PlayerSession ReturningPlayerWithMoney(int _money)
 		{
-			PlayerSession session = PlayerSession.WithSavedUser("1", "seedpassword1");
-			Player.Game.Server.State.Player.Money = _money;
-			session.RunUntilScene("TitleScene", 1200);
-			session.Run("frames 60");
-			session.Run("tap CmpTitleScene.OnTouchScreen");
-			Assert.True(session.RunUntilTitleStarts(6000), session.Run("show"));
-			session.Run("tap CmpTitleScene.OnTapButtonHome");
-			session.RunUntil(() => Application.loadedLevelName != "TitleScene", 600);
-			return session;
+			return PlayerSession.ReturningPlayer(p => p.Money = _money);
 		}
 	}
 }

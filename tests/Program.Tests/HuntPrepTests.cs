@@ -313,20 +313,13 @@ namespace Program.Tests
 				string[] pages = { "森の奥で大きな影を見たという者がいる。", "森の主かもしれない。", "用心して進むんだ。" };
 				foreach (string page in pages)
 				{
-					Assert.True(session.RunUntil(() => StoryText() == page, 600), session.Run("show"));
+					Assert.True(session.RunUntil(() => PlayerSession.StoryText() == page, 600), session.Run("show"));
 					Assert.Contains("cmpNameWindow_/nameLabel_: 案内人", session.Run("show"));
 					session.Run("frames 30");
 					session.Run("tap UI Root/AdventurePanel/screenPanel_");
 				}
 				Assert.True(session.RunUntilScene("HuntingScene", 600), session.Run("show"));
 			}
-		}
-
-		/// <summary>The text the story player shows (its uGUI text).</summary>
-		static string StoryText()
-		{
-			GameObject text = Commands.FindByPath("UI Root/AdventurePanel/cmpWindow_/mainText_");
-			return text == null ? string.Empty : text.GetComponent<UnityEngine.UI.Text>().text.Replace("<size=30px><color=#00000000>.</color></size>", "").Replace("\n", "");
 		}
 
 		/// <summary>
@@ -349,7 +342,7 @@ namespace Program.Tests
 				Assert.Null(Commands.FindByPath(Scene + "Main/StoryScrollView/Grid/storyItem2"));
 
 				session.Run("tap " + story);
-				Assert.True(session.RunUntil(() => StoryText() == "はじまりの森へ", 600), session.Run("show"));
+				Assert.True(session.RunUntil(() => PlayerSession.StoryText() == "はじまりの森へ", 600), session.Run("show"));
 				Assert.Equal(1000f, Commands.FindByPath(Scene + "Main").transform.localPosition.y);
 				session.Run("tap UI Root/AdventurePanel/cmpSkip_");
 				Assert.True(session.RunUntil(() => Commands.FindByPath("UI Root/AdventurePanel") == null, 600), session.Run("show"));

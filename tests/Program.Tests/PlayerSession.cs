@@ -40,17 +40,37 @@ namespace Program.Tests
 			{
 				_player(Game.Server.State.Player);
 			}
-			session.RunUntilScene("TitleScene", 1200);
-			session.Run("frames 60");
-			session.Run("tap CmpTitleScene.OnTouchScreen");
-			if (!session.RunUntilTitleStarts(6000))
+			if (!session.StartFromTitle())
 			{
 				session.Dispose();
 				throw new InvalidOperationException("the title did not finish loading:\n" + Commands.Show());
 			}
-			session.Run("tap CmpTitleScene.OnTapButtonHome");
-			session.RunUntil(() => Application.loadedLevelName != "TitleScene", 600);
 			return session;
+		}
+
+		/// <summary>
+		/// The title started by a logged-in device: its screen touched, its loading waited for, its start button tapped, and
+		/// frames run until the title hands over; false where the title did not finish loading.
+		/// </summary>
+		public bool StartFromTitle()
+		{
+			RunUntilScene("TitleScene", 1200);
+			Run("frames 60");
+			Run("tap CmpTitleScene.OnTouchScreen");
+			if (!RunUntilTitleStarts(6000))
+			{
+				return false;
+			}
+			Run("tap CmpTitleScene.OnTapButtonHome");
+			RunUntil(() => Application.loadedLevelName != "TitleScene", 600);
+			return true;
+		}
+
+		/// <summary>The text the story player shows (its uGUI text, without the spacing marks).</summary>
+		public static string StoryText()
+		{
+			GameObject text = Commands.FindByPath("UI Root/AdventurePanel/cmpWindow_/mainText_");
+			return text == null ? string.Empty : text.GetComponent<UnityEngine.UI.Text>().text.Replace("<size=30px><color=#00000000>.</color></size>", "").Replace("\n", "");
 		}
 
 		/// <summary>The program started on a device that has this user id and password saved (as Connector saves them).</summary>

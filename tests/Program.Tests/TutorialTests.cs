@@ -194,11 +194,11 @@ namespace Program.Tests
 				ToNameRegistration(session);
 				RegisterName(session, "ハンター");
 				Assert.True(session.RunUntilScene("HuntingStoryScene", 600), session.Run("show"));
-				Assert.True(session.RunUntil(() => StoryText() == "（シナリオ9003）", 900), session.Run("show"));
+				Assert.True(session.RunUntil(() => PlayerSession.StoryText() == "（シナリオ9003）", 900), session.Run("show"));
 
 				Restart(session);
 				Assert.Equal("HuntingStoryScene", Application.loadedLevelName);
-				Assert.True(session.RunUntil(() => StoryText() == "（シナリオ9003）", 900), session.Run("show"));
+				Assert.True(session.RunUntil(() => PlayerSession.StoryText() == "（シナリオ9003）", 900), session.Run("show"));
 				Assert.Equal("ハンター", Server.Name);
 			}
 		}
@@ -226,12 +226,8 @@ namespace Program.Tests
 		static void Restart(PlayerSession _session)
 		{
 			_session.Restart();
-			_session.RunUntilScene("TitleScene", 1200);
-			_session.Run("frames 60");
-			_session.Run("tap CmpTitleScene.OnTouchScreen");
-			Assert.True(_session.RunUntilTitleStarts(6000), _session.Run("show"));
-			_session.Run("tap CmpTitleScene.OnTapButtonHome");
-			Assert.True(_session.RunUntil(() => Application.loadedLevelName != "TitleScene", 600), _session.Run("show"));
+			Assert.True(_session.StartFromTitle(), _session.Run("show"));
+			Assert.NotEqual("TitleScene", Application.loadedLevelName);
 		}
 
 		/// <summary>From the first story to the name registration: the story, the logo show (a tap), the second story.</summary>
@@ -337,7 +333,7 @@ namespace Program.Tests
 		/// <summary>Waits for the tutorial story _scenario in the story player (its placeholder text) and reads it to its end with a tap.</summary>
 		static void ReadStory(PlayerSession _session, string _scenario)
 		{
-			Assert.True(_session.RunUntil(() => StoryText() == "（シナリオ" + _scenario + "）", 900), _session.Run("show"));
+			Assert.True(_session.RunUntil(() => PlayerSession.StoryText() == "（シナリオ" + _scenario + "）", 900), _session.Run("show"));
 			_session.Run("frames 30");
 			_session.Run("tap " + StoryPanel);
 		}
@@ -480,13 +476,6 @@ namespace Program.Tests
 		{
 			Assert.True(_session.RunUntil(() => Commands.Show().Contains(_text), 900), _session.Run("show"));
 			return _session.Run("show");
-		}
-
-		/// <summary>The text the story player shows (its uGUI text, without the spacing marks).</summary>
-		static string StoryText()
-		{
-			GameObject text = Commands.FindByPath("UI Root/AdventurePanel/cmpWindow_/mainText_");
-			return text == null ? string.Empty : text.GetComponent<UnityEngine.UI.Text>().text.Replace("<size=30px><color=#00000000>.</color></size>", "").Replace("\n", "");
 		}
 
 		#endregion

@@ -37,9 +37,8 @@ namespace GameServer
 		/// <summary>The slots of an ability deck (CmpAbilityMyFormation makes ten).</summary>
 		private const int AbilitySlots = 10;
 
-		/// <summary>The stage the tutorial's hunts start with (CmpHuntingStoryScene.TutorialHuntingStart); TutorialState.End.</summary>
+		/// <summary>The stage the tutorial's hunts start with (CmpHuntingStoryScene.TutorialHuntingStart).</summary>
 		private const int TutorialStageId = 100;
-		private const int TutorialEnd = 21;
 
 		public static void Register(GameServer _server)
 		{
@@ -367,7 +366,7 @@ namespace GameServer
 			int stageId = _req.Int("stage_id");
 			int areaId = _req.Int("area_id");
 			JsonObject stage;
-			if (stageId == TutorialStageId && player.TutorialStatus != TutorialEnd && HuntHandlers.StageOfArea(state, areaId) != null)
+			if (stageId == TutorialStageId && player.TutorialStatus != TutorialHandlers.End && HuntHandlers.StageOfArea(state, areaId) != null)
 			{
 				// the tutorial's hunts (CmpHuntingStoryScene.TutorialHuntingStart) name the tutorial's stage and an area of the first stage
 				stageId = (int)HuntHandlers.StageOfArea(state, areaId)["id"];
