@@ -30,10 +30,12 @@ namespace Player
 				mix.objUnitMixSelect_ = UnitTree(mix.gameObject, "UnitMixSelect");
 				mix.unitScrollView_ = UnitPart<CmpUnitScrollView>(mix.objUnitMixSelect_, "UnitScrollView");
 				mix.cmpConfimationWindow_ = UnitPart<CmpUIUnitMixConfirmWindow>(mix.gameObject, "UnitMixConfirmWindow");
+				UnitButton(UnitTree(mix.gameObject, "BackButton:BoxCollider"), mix, "TapBackButton");
 			});
 			_scenes["UnitDictionaryScene"] = () => UnitScene<CmpUnitDictionarySceneMain>(CmpFooterMenu.STATUS.UNIT, dictionary =>
 			{
 				dictionary.gameObject.AddComponent<CmpUnitDictionaryDelegate>();
+				UnitButton(UnitTree(dictionary.gameObject, "BackButton:BoxCollider"), dictionary, "TapBackButton");
 			});
 			_scenes["UnitStrengthenScene"] = () => UnitScene<CmpUnitStrengthenSceneMain>(CmpFooterMenu.STATUS.FORMATION, strengthen =>
 			{

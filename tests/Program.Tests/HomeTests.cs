@@ -280,5 +280,48 @@ namespace Program.Tests
 				Assert.True(session.RunUntilScene("UnitTopScene", 300));
 			}
 		}
+
+		/// <summary>
+		/// その他's entries: the blend, the dictionary and the scenario re-read open their scenes and their back buttons return
+		/// to the menu; the help window shows its questions and opens the web help; the notification settings turn the news off
+		/// (user/basic/set) on OK.
+		/// </summary>
+		[Fact]
+		public void OtherMenuEntriesOpenAndReturn()
+		{
+			using (PlayerSession session = AtHome())
+			{
+				string[] entries = { "UnitMix", "UnitDictionary", "ScenarioReread" };
+				string[] backs = { "RootObject/Script/BackButton", "RootObject/Script/BackButton", "UI Root/RootObject/Script/Main/BackButton" };
+				for (int i = 0; i < entries.Length; i++)
+				{
+					Assert.True(session.OpenFromOtherMenu(entries[i], entries[i] + "Scene"), Commands.Show());
+					session.Run("frames 120");
+					session.Run("tap " + backs[i]);
+					Assert.True(session.RunUntilScene("OtherMenuScene", 600), Commands.Show());
+					session.Run("tap UI Root/Footer/child_home_");
+					Assert.True(session.RunUntilScene("HomeScene", 600));
+				}
+				session.Run("tap UI Root/right_menu/menu/etc");
+				Assert.True(session.RunUntilScene("OtherMenuScene", 600));
+				session.Run("frames 30");
+				session.Run("tap UI Root/Menu/Help");
+				CmpUIHelpWindow help = (CmpUIHelpWindow)Object.FindObjectOfType(typeof(CmpUIHelpWindow));
+				Assert.True(session.RunUntil(() => help.state_ == CmpUIWindow.State.View, 300));
+				Assert.Contains("UI Root/HelpWindow/Top/QandA: Q. スタミナはどうすれば回復しますか？", session.Run("show"));
+				session.Run("tap UI Root/HelpWindow/Top/ToHelp");
+				Assert.True(session.RunUntil(() => CustomWebView.WebViewDialogManager.Dialogs.Any(d => d.Url == CmpUIHelpWindow.HelpUrl && !d.Destroyed), 300));
+				session.Run("tap UI Root/HelpWindow/Back");
+				Assert.True(session.RunUntil(() => help.state_ == CmpUIWindow.State.View && help.fieldTop_.activeSelf, 300));
+
+				session.Run("tap UI Root/Menu/NotificationSetting");
+				CmpNotificationSettingWindow notification = (CmpNotificationSettingWindow)Object.FindObjectOfType(typeof(CmpNotificationSettingWindow));
+				Assert.True(session.RunUntil(() => notification.state_ == CmpUIWindow.State.View, 300));
+				Assert.True(notification.infoToggle_.value);
+				session.Run("tap UI Root/NotificationSettingWindow/Info");
+				session.Run("tap UI Root/NotificationSettingWindow/OK");
+				Assert.True(session.RunUntil(() => Game.Server.State.Player.PushNoticeFlag == 0 && notification.state_ == CmpUIWindow.State.Close, 600), Commands.Show());
+			}
+		}
 	}
 }

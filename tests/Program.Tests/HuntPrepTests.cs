@@ -331,7 +331,7 @@ namespace Program.Tests
 		{
 			using (PlayerSession session = PlayerSession.ReturningPlayer())
 			{
-				session.Run("scene ScenarioRereadScene");
+				Assert.True(session.OpenFromOtherMenu("ScenarioReread", "ScenarioRereadScene"), session.Run("show"));
 				session.Run("frames 300");
 				string chapter = Scene + "Main/ChapterScrollView/Grid/ChapterItem(Clone)";
 				Assert.Contains(chapter + "/label_chapterName_: はじまり", session.Run("show"));

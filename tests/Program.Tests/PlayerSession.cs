@@ -134,6 +134,23 @@ namespace Program.Tests
 			return Application.loadedLevelName == _scene;
 		}
 
+		/// <summary>
+		/// From the home: its menu's その他 (OtherMenuScene) and the menu's entry, until the entry's scene is loaded; false where
+		/// it was not.
+		/// </summary>
+		public bool OpenFromOtherMenu(string _entry, string _scene)
+		{
+			Run("frames 60");
+			Run("tap UI Root/right_menu/menu/etc");
+			if (!RunUntilScene("OtherMenuScene", 600))
+			{
+				return false;
+			}
+			Run("frames 30");
+			Run("tap UI Root/Menu/" + _entry);
+			return RunUntilScene(_scene, 600);
+		}
+
 		public void Dispose()
 		{
 			Game.Shutdown();

@@ -260,7 +260,15 @@ namespace Program.Tests
 		static PlayerSession Open(string _scene)
 		{
 			PlayerSession session = PlayerSession.ReturningPlayer();
-			session.Run("scene " + _scene);
+			// the blend and the dictionary are the home's その他 menu's entries
+			if (_scene == "UnitMixScene" || _scene == "UnitDictionaryScene")
+			{
+				Assert.True(session.OpenFromOtherMenu(_scene.Replace("Scene", ""), _scene), Commands.Show());
+			}
+			else
+			{
+				session.Run("scene " + _scene);
+			}
 			Assert.Equal(_scene, Application.loadedLevelName);
 			Assert.True(session.RunUntil(() => (Items().Count > 0 || _scene == "UnitStrengthenMaterialSelectScene") && !Loading(), 1200), Commands.Show());
 			return session;
