@@ -311,12 +311,12 @@ namespace Player
 
 		#region helpers
 
-		/// <summary>The UI Root of an ability scene with its camera and the footer (術式 selected).</summary>
+		/// <summary>The UI Root of an ability scene with its camera and the common footer (術式 selected).</summary>
 		static GameObject AbilityUiRoot()
 		{
 			GameObject root = UiRoot();
 			Child<UICamera>(root, "Camera").gameObject.AddComponent<Camera>();
-			Child<CmpFooterMenu>(root, "Footer").status_ = CmpFooterMenu.STATUS.ABILITY;
+			Footer(root, CmpFooterMenu.STATUS.ABILITY);
 			return root;
 		}
 

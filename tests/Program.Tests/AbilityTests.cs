@@ -204,12 +204,38 @@ namespace Program.Tests
 			}
 		}
 
-		/// <summary>The ability menu (AbilityTopScene), then the footer's entry to an ability scene, until its list shows _shown.</summary>
+		/// <summary>
+		/// The ability scenes carry the common footer: after the base (FacilityScene) has set the facilities' times, the ability
+		/// menu's footer shows the base's "New" mark and leads on to the fusion and back home.
+		/// </summary>
+		[Fact]
+		public void AbilityFooterLeadsOnAfterTheBase()
+		{
+			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			{
+				session.Run("frames 60");
+				session.Run("tap UI Root/Footer/child_base_");
+				Assert.True(session.RunUntilScene("FacilityScene", 600));
+				session.Run("frames 120");
+				OpenFromFooter(session, "OnClick_Ability_Fusion", "AbilityFusionScene", FusionList + "/label_name_: メテオ");
+				Assert.True(Commands.FindByPath("UI Root/Footer/child_base_/New").activeSelf);
+				session.Run("tap UI Root/Footer/child_home_");
+				Assert.True(session.RunUntilScene("HomeScene", 600));
+			}
+		}
+
+		/// <summary>
+		/// The ability menu (AbilityTopScene, the home footer's 術式), then the footer's entry to an ability scene (its formation
+		/// folder's button that calls _handler), until its list shows _shown.
+		/// </summary>
 		static void OpenFromFooter(PlayerSession _session, string _handler, string _scene, string _shown)
 		{
-			_session.Run("scene AbilityTopScene");
+			_session.Run("frames 60");
+			_session.Run("tap UI Root/Footer/child_ability_");
+			Assert.True(_session.RunUntilScene("AbilityTopScene", 600));
 			_session.Run("frames 10");
-			_session.Run("tap CmpFooterMenu." + _handler);
+			_session.Run("tap UI Root/Footer/child_Formation_");
+			_session.Run("tap UI Root/Footer/child_Formation_/" + _handler.Substring("OnClick_".Length).ToLower());
 			Assert.True(_session.RunUntilScene(_scene, 1200));
 			Assert.True(_session.RunUntil(() => _session.Run("show").Contains(_shown), 600), _session.Run("show"));
 			_session.Run("frames 10");
