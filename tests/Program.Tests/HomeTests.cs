@@ -112,7 +112,7 @@ namespace Program.Tests
 		}
 
 		/// <summary>
-		/// Missions: a cleared mission's reward is claimed on its own (the reward dialog shows it, the server sends it to the present
+		/// Missions: a cleared mission's reward (the list's second) is claimed by its own tap (the reward dialog shows it, the server sends it to the present
 		/// box), then the rest of the cleared ones at once; the mission under way stays.
 		/// </summary>
 		[Fact]
@@ -124,12 +124,15 @@ namespace Program.Tests
 				ShowWhen(session, "MissionItem_0002/LabelTitle_");
 				int presents = Game.Server.State.Player.Presents.Count;
 
-				session.Run("tap CmpMissionItem.OnItemClick");
+				// the second of the list, by its own tap
+				session.Run("tap UI Root/MainPanel/ListNormal/Scroll View/Grid/MissionItem_0001");
 				string shown = ShowWhen(session, "RewardDialog/itemNameLabel_");
-				Assert.Contains("UI Root/RewardDialog/itemNameLabel_: ゴルド x1000", shown);
+				Assert.Contains("UI Root/RewardDialog/itemNameLabel_: ", shown);
 				Assert.Contains("クリア報酬をアイテムボックスに送りました！", shown);
-				Assert.DoesNotContain("狩りを1回クリアしよう", shown);
+				Assert.DoesNotContain("狩りを5回クリアしよう", shown);
+				Assert.Contains("狩りを1回クリアしよう", shown);
 				Assert.Equal(presents + 1, Game.Server.State.Player.Presents.Count);
+				Assert.Equal(HomeHandlers.MissionState.Rewarded, Game.Server.State.Player.Missions.Single(m => m.MissionId == 2).Status);
 
 				session.Run("tap UI Root/RewardDialog/closeButton_");
 				session.Run("frames 30");
