@@ -108,6 +108,10 @@ namespace Player
 				scene.cmpFriendWindow_.buttonWeekly_ = toggles[1].gameObject;
 				scene.cmpFriendWindow_.buttonPeriod_ = toggles[2].gameObject;
 
+				// the endless dungeon's gate: a sprite whose collider takes the tap
+				scene.endlessDungeonGate_ = Child<UI2DSprite>(main, "EndlessDungeonGate");
+				scene.endlessDungeonGate_.gameObject.AddComponent<BoxCollider>();
+				Button(scene.endlessDungeonGate_.gameObject, scene, "OnClickEndlessDungeonGate");
 				scene.partyWindowObject_ = HuntHolder(main, "PartyPanel", "PartyWindow");
 				scene.abilityWindowObject_ = HuntHolder(main, "AbilityPanel", "AbilityWindow");
 			});
@@ -585,7 +589,7 @@ namespace Player
 			}
 		}
 
-		/// <summary>The area information window: dropItemPrefab_ is the drop item's prefab.</summary>
+		/// <summary>The area information window: dropItemPrefab_ is the drop item's prefab (its widget, and its drag moving the drops' scroll view).</summary>
 		static void PartsAreaInfoWindow(Component _cmp)
 		{
 			CmpAreaInfoWindow window = _cmp as CmpAreaInfoWindow;
@@ -593,7 +597,12 @@ namespace Player
 			{
 				return;
 			}
-			window.dropItemPrefab_ = EnginePlayer.MakePrefab("AreaDropItem", p => p.AddComponent<CmpAreaDropItem>());
+			window.dropItemPrefab_ = EnginePlayer.MakePrefab("AreaDropItem", p =>
+			{
+				p.AddComponent<CmpAreaDropItem>();
+				p.AddComponent<UIWidget>();
+				p.AddComponent<UIDragScrollView>();
+			});
 		}
 
 		#endregion

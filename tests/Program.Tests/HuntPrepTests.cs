@@ -169,6 +169,37 @@ namespace Program.Tests
 			}
 		}
 	
+		/// <summary>An area's info button opens its window: the area's clear condition and its drops (森の入口: two materials).</summary>
+		[Fact]
+		public void AreaInfoWindowListsItsDrops()
+		{
+			using (PlayerSession session = StageSelect())
+			{
+				session.Run("tap " + StageItem);
+				session.Run("frames 30");
+				session.Run("tap " + AreaItem + "101/infoBtn_");
+				session.Run("frames 120");
+				Assert.Contains(Scene + "infoWindow_/completeConditionText1_: 全ウェーブを突破する", session.Run("show"));
+				Assert.NotNull(Commands.FindByPath(Scene + "infoWindow_/gridContent_/DropItem_0"));
+				Assert.NotNull(Commands.FindByPath(Scene + "infoWindow_/gridContent_/DropItem_1"));
+				Assert.Null(Commands.FindByPath(Scene + "infoWindow_/gridContent_/DropItem_2"));
+			}
+		}
+
+		/// <summary>The endless dungeon's gate, tapped, opens the dungeon's window (its floors played, play/status).</summary>
+		[Fact]
+		public void EndlessDungeonGateTappedOpensItsWindow()
+		{
+			using (PlayerSession session = StageSelect())
+			{
+				CmpEndlessDungeonWindow window = Commands.FindByPath(Scene + "cmpEndlessDungeonWindow_").GetComponent<CmpEndlessDungeonWindow>();
+				Assert.False(window.isSetHistory_);
+				session.Run("tap " + Scene + "EndlessDungeonGate");
+				Assert.True(session.RunUntil(() => window.isSetHistory_, 600), session.Run("show"));
+				Assert.Contains(Scene + "cmpEndlessDungeonWindow_/ReachingFloorCountLabel_: 地下---階", session.Run("show"));
+			}
+		}
+
 		#region decks
 
 		/// <summary>
