@@ -212,7 +212,7 @@ namespace Player
 		/// The unit scroll view (CmpUnitScrollView.Start and the sort window): its clipping "Scroll View" holding the grid of
 		/// items (five a line, tall enough to show every owned unit), "Scroll Bar", "nounit", the display-mode button
 		/// "btn_change", "sort_label", the sort window's buttons named after each switch, target and order, the race
-		/// toggles, and the item and info-window prefabs.
+		/// toggles (one group), and the item and info-window prefabs.
 		/// </summary>
 		static void PartsUnitScrollView(Component _cmp)
 		{
@@ -240,6 +240,8 @@ namespace Player
 			{
 				UIToggle toggle = UnitPart<UIToggle>(view.rightToggle_, race.ToString());
 				toggle.gameObject.AddComponent<BoxCollider>();
+				// the race tabs are one group: the one tapped on turns the others off
+				toggle.group = 1;
 				// the scene hands each toggle and its value to OnTap_rightToggle
 				EventDelegate onChange = new EventDelegate(view, "OnTap_rightToggle");
 				onChange.parameters[0].obj = toggle;

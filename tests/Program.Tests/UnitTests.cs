@@ -42,6 +42,31 @@ namespace Program.Tests
 			}
 		}
 
+		/// <summary>
+		/// The race tabs act as one group: 亜人 tapped on turns 全て off and lists only the demi-humans; 全て tapped then turns
+		/// 亜人 off and lists every unit again.
+		/// </summary>
+		[Fact]
+		public void RaceTabsActAsOneGroup()
+		{
+			using (PlayerSession session = Open("UnitListScene"))
+			{
+				string tabs = "RootObject/Script/unitScrollView_/rightToggle/";
+				UIToggle all = Commands.FindByPath(tabs + "switch_spe_all").GetComponent<UIToggle>();
+				UIToggle demihuman = Commands.FindByPath(tabs + "switch_spe_demihuman").GetComponent<UIToggle>();
+				session.Run("tap " + tabs + "switch_spe_demihuman");
+				session.Run("frames 30");
+				Assert.False(all.value);
+				Assert.Equal(3, Items().Count);
+				Assert.All(Items(), i => Assert.Equal(UnitParam.SPECIES.DEMIHUMAN, i.data_.master_.species_));
+				session.Run("tap " + tabs + "switch_spe_all");
+				session.Run("frames 30");
+				Assert.True(all.value);
+				Assert.False(demihuman.value);
+				Assert.Equal(10, Items().Count);
+			}
+		}
+
 		/// <summary>A unit locked in its info window (unit/protect) is refused by the sell screen's own check.</summary>
 		[Fact]
 		public void LockedUnitIsRefusedForSale()
