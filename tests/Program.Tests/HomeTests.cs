@@ -267,7 +267,7 @@ namespace Program.Tests
 			}
 		}
 
-		/// <summary>The home's menu and the footer's buttons lead to their scenes (the class-less OtherMenuScene carries the footer on).</summary>
+		/// <summary>The home's menu and the footer's buttons lead to their scenes (OtherMenuScene carries the footer on).</summary>
 		[Fact]
 		public void MenuAndFooterLeadToTheirScenes()
 		{
