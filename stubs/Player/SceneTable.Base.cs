@@ -290,6 +290,18 @@ namespace Player
 			scene.checkScrapMaterialNumWindow_.baseScene_ = scene;
 		}
 
+		/// <summary>A recipe of the create list (Prefabs/Smithy/SelectCreateEquipItem): its button (with its collider) chooses the recipe.</summary>
+		static void PartsSelectCreateEquipItem(Component _cmp)
+		{
+			CmpSelectCreateEquipItem item = _cmp as CmpSelectCreateEquipItem;
+			if (item == null || item.GetComponent<UIButton>() != null)
+			{
+				return;
+			}
+			item.gameObject.AddComponent<BoxCollider>();
+			EventDelegate.Add(item.gameObject.AddComponent<UIButton>().onClick, item.OnItemClick);
+		}
+
 		/// <summary>The sort window's switches, targets and orders: each a button with its sprite (its code swaps their sprite names).</summary>
 		static void PartsSmithySort(Component _cmp)
 		{

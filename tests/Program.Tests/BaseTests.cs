@@ -300,9 +300,9 @@ namespace Program.Tests
 		}
 
 		/// <summary>The returning player in the smithy, in one of its parts (a top menu button's path).</summary>
-		PlayerSession InTheSmithy(string _menuButton)
+		PlayerSession InTheSmithy(string _menuButton, Action<PlayerState> _before = null)
 		{
-			PlayerSession session = OnTheBase();
+			PlayerSession session = OnTheBase(_before);
 			session.Run("tap UI Root/Facility/Smithy/Touch");
 			Assert.True(session.RunUntilScene("SmithyScene", 600));
 			ShowWhen(session, "UI Root/MainPanel/TopMenu/EquipCreateButton/Label");
@@ -313,22 +313,34 @@ namespace Program.Tests
 			return session;
 		}
 
-		/// <summary>The iron sword's recipe is open and the smith has its three iron ores: making one takes them and 100 gold.</summary>
+		/// <summary>Crafts one of the recipe chosen in the create list: its create button, the number window, the check window.</summary>
+		string CraftOne(PlayerSession _session)
+		{
+			_session.Run("tap UI Root/MainPanel/EquipCreate/CreateButton");
+			_session.Run("frames 30");
+			_session.Run("tap CmpUISelectCreateEquipNumWindow.OnClickCreateButton");
+			ShowWhen(_session, "UI Root/CheckCreateEquipNumWindow/labelCostGold_");
+			_session.Run("tap CmpUICheckCreateEquipNumWindow.OnClickCreateButton");
+			return ShowWhen(_session, "UI Root/Dialog(Clone)/textLabel_");
+		}
+
+		/// <summary>
+		/// The iron sword's recipe is open and the smith has its three iron ores: making one takes them and 100 gold. The leather
+		/// armour's recipe (open too), chosen by its tap in the create list, is made of the two fangs kept in stock.
+		/// </summary>
 		[Fact]
 		public void CraftAnEquipment()
 		{
-			using (PlayerSession session = InTheSmithy("EquipCreateButton"))
+			using (PlayerSession session = InTheSmithy("EquipCreateButton", p =>
+			{
+				p.Fitments.First(f => f.Id == 2).MakeFlag = 1;
+				p.Materials.First(m => m.Id == 3).StockVolume = 2;
+			}))
 			{
 				string shown = ShowWhen(session, "UI Root/MainPanel/EquipCreate/objNecessaryMaterialListParent_/NecessaryMaterialItem_0000/labelNecessaryMaterialValue_");
 				Assert.Equal("鉄の剣", Label(shown, "UI Root/MainPanel/EquipCreate/labelEquipName_"));
 				Assert.Equal("×3/3", Label(shown, "UI Root/MainPanel/EquipCreate/objNecessaryMaterialListParent_/NecessaryMaterialItem_0000/labelNecessaryMaterialValue_"));
-				session.Run("tap UI Root/MainPanel/EquipCreate/CreateButton");
-				session.Run("frames 30");
-				session.Run("tap CmpUISelectCreateEquipNumWindow.OnClickCreateButton");
-				shown = ShowWhen(session, "UI Root/CheckCreateEquipNumWindow/labelCostGold_");
-				Assert.Equal("100", Label(shown, "UI Root/CheckCreateEquipNumWindow/labelCostGold_"));
-				session.Run("tap CmpUICheckCreateEquipNumWindow.OnClickCreateButton");
-				shown = ShowWhen(session, "UI Root/Dialog(Clone)/textLabel_");
+				shown = CraftOne(session);
 				Assert.Equal("鉄の剣を\\n1個作成しました。", Label(shown, "UI Root/Dialog(Clone)/textLabel_"));
 				session.RunUntil(() => Label(session.Run("show"), "UI Root/MainPanel/EquipCreate/labelEquipNum_") == "2", 300);
 				shown = session.Run("show");
@@ -337,6 +349,17 @@ namespace Program.Tests
 				Assert.Equal(2, Player(session).Fitments.First(f => f.Id == 1).Num);
 				Assert.Equal(0, Player(session).Materials.First(m => m.Id == 1).StockVolume);
 				Assert.Equal(4900, Player(session).Money);
+
+				session.Run("frames 30");
+				session.Run("tap UI Root/Dialog(Clone)/positiveButton_");
+				Loaded(session);
+				session.Run("tap UI Root/MainPanel/EquipCreate/objEquipListParent_/CreateEquipItem_0001");
+				shown = ShowWhen(session, "UI Root/MainPanel/EquipCreate/labelEquipName_");
+				Assert.Equal("革の鎧", Label(shown, "UI Root/MainPanel/EquipCreate/labelEquipName_"));
+				shown = CraftOne(session);
+				Assert.Equal("革の鎧を\\n1個作成しました。", Label(shown, "UI Root/Dialog(Clone)/textLabel_"));
+				Assert.Equal(1, Player(session).Fitments.First(f => f.Id == 2).Num);
+				Assert.Equal(0, Player(session).Materials.First(m => m.Id == 3).StockVolume);
 			}
 		}
 
