@@ -1,5 +1,7 @@
 // Stand-in for part of the NGUI plug-in: UIInput, a text field: its value (cut to characterLimit) is shown
-// in its label, or the label's own starting text (the hint) while the value is empty.
+// in its label, or the label's own starting text (the hint) while the value is empty; a change of the value runs
+// its onChange delegates.
+using System.Collections.Generic;
 using UnityEngine;
 
 public class UIInput : MonoBehaviour
@@ -9,6 +11,9 @@ public class UIInput : MonoBehaviour
 
 	/// <summary>Most characters the value may hold; 0 for no limit.</summary>
 	public int characterLimit = 0;
+
+	/// <summary>Run when the value changes.</summary>
+	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	[SerializeField] protected string mValue = "";
 
@@ -40,6 +45,7 @@ public class UIInput : MonoBehaviour
 			{
 				mValue = v;
 				UpdateLabel();
+				EventDelegate.Execute(onChange);
 			}
 		}
 	}

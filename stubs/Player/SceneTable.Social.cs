@@ -42,11 +42,15 @@ namespace Player
 			return obj;
 		}
 
-		/// <summary>A text field (its label shows the value, or the hint while empty).</summary>
-		static UIInput SocialInput(GameObject _parent, string _path)
+		/// <summary>A text field (its label shows the value, or the hint while empty); a change of its text calls the target's handler where one is given.</summary>
+		static UIInput SocialInput(GameObject _parent, string _path, MonoBehaviour _target = null, string _onChange = null)
 		{
 			UIInput input = At<UIInput>(_parent, _path);
 			input.label = Label(input.gameObject, "Label");
+			if (_target != null)
+			{
+				EventDelegate.Add(input.onChange, new EventDelegate(_target, _onChange));
+			}
 			return input;
 		}
 
@@ -233,7 +237,7 @@ namespace Player
 				scene.menuSetting_ = setting;
 				setting.scene_ = scene;
 				setting.menuSetting_ = Obj(setting.gameObject, "Menu");
-				setting.inputGuildName_ = SocialInput(setting.menuSetting_, "Name/Input");
+				setting.inputGuildName_ = SocialInput(setting.menuSetting_, "Name/Input", setting, "OnInputGuildName");
 				setting.inputGuildNameHint_ = Label(setting.menuSetting_, "Name/Hint");
 				setting.inputGuildNameHint_.text = "ギルド名を入力";
 				setting.labelJoinCondition_ = Label(setting.menuSetting_, "JoinCondition/Value");
@@ -284,7 +288,7 @@ namespace Player
 				invite.menuTop_ = Obj(invite.gameObject, "Top");
 				invite.myIdFrame_ = Obj(invite.menuTop_, "MyId");
 				invite.labelMyId_ = Label(invite.myIdFrame_, "Value");
-				invite.inputInviteId_ = SocialInput(invite.menuTop_, "Input");
+				invite.inputInviteId_ = SocialInput(invite.menuTop_, "Input", invite, "OnInputInviteId");
 				invite.inputInviteIdHint_ = Label(invite.menuTop_, "Hint");
 				invite.inputInviteIdHint_.text = "IDを入力";
 				SocialButton(invite.menuTop_, "SearchButton", "検索", invite, "OnClickSearchButton");
@@ -336,7 +340,7 @@ namespace Player
 			return window;
 		}
 
-		/// <summary>A guild window's buttons (the done button's caption is its labelDoneButton_, set by its code).</summary>
+		/// <summary>A guild window's buttons (the done button's caption is its labelDoneButton_, set by its code); the search window's name field.</summary>
 		static void PartsGuildWindows(Component _cmp)
 		{
 			string[] buttons;
@@ -353,6 +357,11 @@ namespace Player
 			if (manage != null)
 			{
 				manage.labelDoneButton_ = Label(Obj(_cmp.gameObject, "DoneButton"), "Label");
+			}
+			CmpUIGuildSearchWindow search = _cmp as CmpUIGuildSearchWindow;
+			if (search != null)
+			{
+				search.inputGuildName_ = SocialInput(_cmp.gameObject, "inputGuildName_", search, "OnInputGuildName");
 			}
 		}
 

@@ -262,8 +262,8 @@ namespace Program.Tests
 		}
 
 		/// <summary>
-		/// Creating a guild (the create button waits for a name): the player is its master and only member. The master edits
-		/// its policy, sees its members, and cannot withdraw (the window says so and leads to the master's menu), so breaks it up.
+		/// Creating a guild (the create button waits for a name typed): the player is its master and only member. The master edits
+		/// its policy and types a new name (an empty one turns the change button off), sees its members, and cannot withdraw (the window says so and leads to the master's menu), so breaks it up.
 		/// </summary>
 		[Fact]
 		public void CreateGuildChangePolicySeeMembersThenLeave()
@@ -277,7 +277,6 @@ namespace Program.Tests
 				Assert.Single(Game.Server.State.Guilds);
 
 				session.Run("input CmpGuildSceneSetting.inputGuildName_ 蒼の旅団");
-				session.Run("tap CmpGuildSceneSetting.OnInputGuildName");
 				session.Run("tap UI Root/MainPanel/Setting/CreateButton");
 				string shown = ShowWhen(session, Top + "Affiliation/GuildName");
 				Assert.Contains(Top + "Affiliation/GuildName: 蒼の旅団", shown);
@@ -293,15 +292,20 @@ namespace Program.Tests
 				session.Run("tap UI Root/MainPanel/Setting/Menu/Policy/Right");
 				session.Run("frames 2");
 				Assert.Contains("UI Root/MainPanel/Setting/Menu/Policy/Value: 初心者歓迎", session.Run("show"));
+				// an emptied name turns the change button off; a new one typed turns it on
+				session.Run("input CmpGuildSceneSetting.inputGuildName_ ");
+				Assert.False(Commands.FindByPath("UI Root/MainPanel/Setting/SettingButton").GetComponent<UIButton>().isEnabled);
+				session.Run("input CmpGuildSceneSetting.inputGuildName_ 紅の旅団");
 				session.Run("tap UI Root/MainPanel/Setting/SettingButton");
 				Assert.Contains("UI Root/SceneTitle/Label: ギルドマスター", ShowWhen(session, "UI Root/MainPanel/Master/Top/SettingButton"));
 				Assert.Equal(2, guild.Policy);
+				Assert.Equal("紅の旅団", guild.Name);
 
 				session.Run("tap UI Root/BackButton");
 				session.Run("frames 10");
 				session.Run("tap " + Top + "Affiliation/MemberButton");
 				shown = ShowWhen(session, "MemberItem_0/labelMemberName_");
-				Assert.Contains("UI Root/MainPanel/MemberList/Top/GuildName: 蒼の旅団", shown);
+				Assert.Contains("UI Root/MainPanel/MemberList/Top/GuildName: 紅の旅団", shown);
 				Assert.Contains("UI Root/MainPanel/MemberList/Top/Scroll View/Grid/MemberItem_0/labelMemberName_: テストユーザー", shown);
 				Assert.DoesNotContain("MemberItem_1", shown);
 
@@ -385,7 +389,7 @@ namespace Program.Tests
 		}
 
 		/// <summary>
-		/// The master invites by ID: an empty ID is the scene's own check (nothing is asked), an unknown one the server's
+		/// The master invites by the ID it types (the hint goes): an empty ID is the scene's own check (nothing is asked), an unknown one the server's
 		/// "not found" (13001, its window), a known one is invited (the server keeps the invitation) and a second invitation is
 		/// refused (14014, its window). The master's invitation list shows it, and the master takes it back.
 		/// </summary>
@@ -397,12 +401,15 @@ namespace Program.Tests
 			{
 				session.Run("tap " + Top + "Affiliation/InviteButton");
 				const string Invite = "UI Root/MainPanel/Invite/Top/";
-				Assert.Contains(Invite + "MyId/Value: 1", ShowWhen(session, Invite + "MyId/Value"));
+				string top = ShowWhen(session, Invite + "MyId/Value");
+				Assert.Contains(Invite + "MyId/Value: 1", top);
+				Assert.Contains(Invite + "Hint: IDを入力", top);
 
 				session.Run("tap " + Invite + "SearchButton");
 				session.Run("frames 60");
 				Assert.False(Opened("UserNotFindWindow"));
 				session.Run("input CmpGuildSceneInvite.inputInviteId_ 999");
+				Assert.DoesNotContain(Invite + "Hint: IDを入力", session.Run("show"));
 				session.Run("tap " + Invite + "SearchButton");
 				Assert.True(session.RunUntil(() => Opened("UserNotFindWindow"), 300));
 				TapInWindow(session, "UserNotFindWindow", "CloseButton");
