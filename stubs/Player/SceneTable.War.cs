@@ -142,7 +142,7 @@ namespace Player
 		/// WarScene: the battle's controller on "SceneScript" (found by name), its UI (DefaultUI, BlankUI; the names, the
 		/// enemy's gauge "wavebar", the time gauge, the colour circle, the notices, the result windows) and its world:
 		/// the stands of the units (pos_unit0-4) and of the battle fields (pos_bf0-5) the player drags units onto,
-		/// the exchange button, the balls' target, the camera and the touch manager.
+		/// the exchange and withdraw buttons (and the withdraw's screen), the balls' target, the camera and the touch manager.
 		/// </summary>
 		static void WarScene()
 		{
@@ -197,6 +197,17 @@ namespace Player
 			change.transform.position = new Vector3(6f, WarUnitStandY, 0f);
 			change.AddComponent<BoxCollider2D>();
 			scene.btn_change_ = change;
+			// the withdraw button (a sprite of the world the touch manager reads) and its screen, closed: yes withdraws, no plays on
+			CmpWarSkipBtn skip = new GameObject("btn_skip").AddComponent<CmpWarSkipBtn>();
+			skip.transform.position = new Vector3(6f, -WarUnitStandY, 0f);
+			skip.gameObject.AddComponent<BoxCollider2D>();
+			skip.scene_ = scene;
+			CmpWarSkipScreen skipScreen = Child<CmpWarSkipScreen>(root, "SkipScreen");
+			skipScreen.scene_ = scene;
+			Child<UILabel>(Button(skipScreen.gameObject, "YesButton", skipScreen, "OnTapBtnSkip_Yes").gameObject, "Label").text = "はい";
+			Child<UILabel>(Button(skipScreen.gameObject, "NoButton", skipScreen, "OnTapBtnSkip_No").gameObject, "Label").text = "いいえ";
+			skipScreen.gameObject.SetActive(false);
+			scene.screen_skip_ = skipScreen.gameObject;
 			GameObject fields = new GameObject("BattleFields");
 			for (int i = 0; i < 6; i++)
 			{

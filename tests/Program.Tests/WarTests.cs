@@ -206,6 +206,38 @@ namespace Program.Tests
 		}
 
 		/// <summary>
+		/// The withdraw button of a war battle opens its screen: no plays on, yes withdraws; the battle is saved as lost (no
+		/// points, the field not taken) and the map is shown again.
+		/// </summary>
+		[Fact]
+		public void AWarBattleWithdrawnThroughItsButton()
+		{
+			using (PlayerSession session = AtTheMap())
+			{
+				session.Run("touch TerritoryFields/TerritoryField(Clone)#0");
+				session.Run("frames 30");
+				session.Run("tap CmpTerritoryAttackWindow.OnClickAttackBtn");
+				Assert.True(session.RunUntil(() => Battle() != null && Battle().state_ == CmpWarScene.STATE.WAIT, 6000), session.Run("show"));
+				session.Run("touch btn_skip");
+				Assert.Equal(CmpWarScene.STATE.SKIP, Battle().state_);
+				Assert.Contains("UI Root/SkipScreen/NoButton/Label: いいえ", session.Run("show"));
+				session.Run("tap UI Root/SkipScreen/NoButton");
+				Assert.Equal(CmpWarScene.STATE.WAIT, Battle().state_);
+				Assert.DoesNotContain("UI Root/SkipScreen/", session.Run("show"));
+
+				session.Run("touch btn_skip");
+				session.Run("tap UI Root/SkipScreen/YesButton");
+				Assert.True(session.RunUntil(() => Application.loadedLevelName == "TerritoryScene", 6000), session.Run("show"));
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("WarInfo/labelTitle_:"), 1200), session.Run("show"));
+				PlayerState player = Game.Server.State.Player;
+				Assert.Equal(GameServer.PlayStatus.None, player.PlayStatus);
+				Assert.Null(player.War.BattleRivalId);
+				Assert.Equal(0, player.War.TotalPoint);
+				Assert.Equal(0, player.War.Matches[0].Status);
+			}
+		}
+
+		/// <summary>
 		/// Once the rivals' fields are taken the boss shows on the map; beating it gives its reward once (the first-result
 		/// window, the present box) and, back on the map, the completion notice leads on to the territory's extension: the
 		/// next level's fields with new rivals.
