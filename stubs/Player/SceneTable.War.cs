@@ -92,7 +92,7 @@ namespace Player
 		/// WarInfoScene (CmpTerritoryInfoScene): the main view with its two scroll views (ScrollViewType.ALL and NOT_EVENT_DATE),
 		/// each holding the records, the schedule and the help; the ranking view (its top tabs total and phase, and on its
 		/// list the right tabs points, units sent and combos) and the reward view (a list for each tab: ranking, phase,
-		/// points, bosses).
+		/// points, bosses); each tab's change runs its view's handler.
 		/// </summary>
 		static void WarInfoScene(CmpTerritoryInfoScene _scene)
 		{
@@ -108,26 +108,63 @@ namespace Player
 			_scene.infoView_ = info;
 
 			CmpTerritoryInfoRankingView ranking = Child<CmpTerritoryInfoRankingView>(root, "RankingView");
-			ranking.toggleTop_ = new[] { Child<UIToggle>(ranking.gameObject, "Button_Total"), Child<UIToggle>(ranking.gameObject, "Button_Phase") };
 			CmpTerritoryInfoRankingScroll list = Child<CmpTerritoryInfoRankingScroll>(ranking.gameObject, "RankingScroll");
+			ranking.toggleTop_ = new[] { WarTab(ranking.gameObject, "Button_Total", "総合"), WarTab(ranking.gameObject, "Button_Phase", "グループ") };
+			list.toggleTop_ = ranking.toggleTop_[0];
+			foreach (UIToggle tab in ranking.toggleTop_)
+			{
+				// the top tabs hand OnToggleChangeTop the list, the tab's object and its value
+				WarTabChange(tab, ranking, "OnToggleChangeTop", list, tab.gameObject);
+			}
 			list.toggleRightPanel_ = WarObject(list.gameObject, "ToggleRight");
 			list.toggleRight_ = new[]
 			{
-				Child<UIToggle>(list.toggleRightPanel_, "Button_Point"),
-				Child<UIToggle>(list.toggleRightPanel_, "Button_Throw"),
-				Child<UIToggle>(list.toggleRightPanel_, "Button_Combo"),
+				WarTab(list.toggleRightPanel_, "Button_Point", "勝ち点"),
+				WarTab(list.toggleRightPanel_, "Button_Throw", "投入数"),
+				WarTab(list.toggleRightPanel_, "Button_Combo", "コンボ"),
 			};
+			foreach (UIToggle tab in list.toggleRight_)
+			{
+				WarTabChange(tab, ranking, "OnToggleChangeRight", tab);
+			}
 			ranking.cmpTerritoryInfoRankingScroll_ = list;
 			_scene.rankingView_ = ranking;
 
 			CmpTerritoryInfoRewardView reward = Child<CmpTerritoryInfoRewardView>(root, "RewardView");
 			string[] tabs = { "Ranking", "Phase", "Win", "Expedition" };
+			string[] captions = { "ランキング報酬", "グループ報酬", "勝ち点報酬", "討伐報酬" };
 			reward.RewardScrollList_ = new CmpTerritoryInfoRewardScroll[tabs.Length];
 			for (int i = 0; i < tabs.Length; i++)
 			{
-				reward.RewardScrollList_[i] = Child<CmpTerritoryInfoRewardScroll>(reward.gameObject, "RewardScroll" + tabs[i]);
+				CmpTerritoryInfoRewardScroll scroll = Child<CmpTerritoryInfoRewardScroll>(reward.gameObject, "RewardScroll" + tabs[i]);
+				// each list's tab hands OnToggleChangeTop the list and its value
+				scroll.toggleTop_ = WarTab(reward.gameObject, "Button_" + tabs[i], captions[i]);
+				WarTabChange(scroll.toggleTop_, reward, "OnToggleChangeTop", scroll);
+				reward.RewardScrollList_[i] = scroll;
 			}
 			_scene.rewardView_ = reward;
+		}
+
+		/// <summary>A tab of the war information (a toggle with its collider and caption).</summary>
+		static UIToggle WarTab(GameObject _parent, string _name, string _caption)
+		{
+			UIToggle tab = Child<UIToggle>(_parent, _name);
+			tab.gameObject.AddComponent<BoxCollider>();
+			Child<UILabel>(tab.gameObject, "Label").text = _caption;
+			return tab;
+		}
+
+		/// <summary>A tab's change calls the view's handler with these objects, then the tab's value.</summary>
+		static void WarTabChange(UIToggle _tab, MonoBehaviour _view, string _method, params UnityEngine.Object[] _args)
+		{
+			EventDelegate onChange = new EventDelegate(_view, _method);
+			for (int i = 0; i < _args.Length; i++)
+			{
+				onChange.parameters[i].obj = _args[i];
+			}
+			onChange.parameters[_args.Length].obj = _tab;
+			onChange.parameters[_args.Length].field = "value";
+			_tab.onChange.Add(onChange);
 		}
 
 		#endregion

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using GameServer;
@@ -331,6 +332,55 @@ namespace Program.Tests
 				session.Run("tap CmpTerritoryInfoScene.OnClickButtonReturn");
 				Assert.True(session.RunUntil(() => session.Run("show").Contains("WarInfo/labelTitle_:"), 1200), session.Run("show"));
 				Assert.Contains("scene: TerritoryScene", session.Run("show"));
+			}
+		}
+
+		/// <summary>
+		/// Taps a tab of the war information (UI Root/_tab) until what `show` prints holds each of _lines: once, or twice where
+		/// the code had turned the tab on with its fellows (it sets them all on, counting on NGUI's toggle groups, which the
+		/// stand-in's toggles don't have yet). Returns what `show` printed then.
+		/// </summary>
+		static string Tab(PlayerSession _session, string _tab, params string[] _lines)
+		{
+			string shown = "";
+			for (int i = 0; i < 2 && !_lines.All(shown.Contains); i++)
+			{
+				_session.Run("tap UI Root/" + _tab);
+				_session.RunUntil(() => _lines.All((shown = _session.Run("show")).Contains), 300);
+			}
+			return shown;
+		}
+
+		/// <summary>
+		/// Each ranking tab of the war information (units sent, combos, the group's) and each reward tab (group, points, bosses)
+		/// shows its own list, its title above it.
+		/// </summary>
+		[Fact]
+		public void WarInformationTabsShowTheirLists()
+		{
+			using (PlayerSession session = AtTheMap())
+			{
+				session.Run("tap CmpTerritorySignbordWarInfo.OnTapInfo");
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("InfoView/textDescriptionText_:"), 600), session.Run("show"));
+				session.Run("tap CmpTerritoryInfoScene.OnClickButtonInfoRanking");
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("ScrollItemRanking_5/userNameLabel_"), 600), session.Run("show"));
+				const string Ranked = "RankingView/RankingScroll/uiGrid_/ScrollItemRanking_0/";
+				string shown = Tab(session, "RankingView/RankingScroll/ToggleRight/Button_Throw", "RankingView/infoTitleLabel_: 投入数ランキング", Ranked + "infoValueLabel_: 200");
+				Assert.Contains(Ranked + "infoTitleLabel_: 投入数", shown);
+				shown = Tab(session, "RankingView/RankingScroll/ToggleRight/Button_Combo", "RankingView/infoTitleLabel_: コンボランキング", Ranked + "infoTitleLabel_: コンボ");
+				Assert.Contains(Ranked + "userNameLabel_: ", shown);
+				shown = Tab(session, "RankingView/Button_Phase", "RankingView/infoTitleLabel_: グループランキング", Ranked + "infoValueLabel_: 60");
+				Assert.Contains(Ranked + "userNameLabel_: 豪傑クロウ", shown);
+
+				session.Run("tap CmpTerritoryInfoScene.OnClickButtonReturn");
+				session.Run("tap CmpTerritoryInfoScene.OnClickButtonInfoReward");
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("ScrollItemReward_2/rankLabel_"), 600), session.Run("show"));
+				shown = Tab(session, "RewardView/Button_Phase", "RewardView/infoTitleLabel_: グループ報酬", "RewardScrollPhase/uiGrid_/ScrollItemReward_1/IconFrame1/Value: x3000");
+				Assert.Contains("RewardScrollPhase/uiGrid_/ScrollItemReward_0/IconFrame1/Value: x5000", shown);
+				shown = Tab(session, "RewardView/Button_Win", "RewardView/infoTitleLabel_: 勝ち点報酬", "RewardScrollWin/uiGrid_/ScrollItemReward_1/rankLabel_: 50pt");
+				Assert.Contains("RewardScrollWin/uiGrid_/ScrollItemReward_0/rankLabel_: 100pt", shown);
+				shown = Tab(session, "RewardView/Button_Expedition", "RewardView/infoTitleLabel_: 討伐報酬", "RewardScrollExpedition/uiGrid_/ScrollItemRewardExpedition_1/titleValue_: 1段階");
+				Assert.Contains("RewardScrollExpedition/uiGrid_/ScrollItemRewardExpedition_0/titleValue_: 2段階", shown);
 			}
 		}
 	}
