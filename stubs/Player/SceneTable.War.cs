@@ -109,7 +109,7 @@ namespace Player
 
 			CmpTerritoryInfoRankingView ranking = Child<CmpTerritoryInfoRankingView>(root, "RankingView");
 			CmpTerritoryInfoRankingScroll list = Child<CmpTerritoryInfoRankingScroll>(ranking.gameObject, "RankingScroll");
-			ranking.toggleTop_ = new[] { WarTab(ranking.gameObject, "Button_Total", "総合"), WarTab(ranking.gameObject, "Button_Phase", "グループ") };
+			ranking.toggleTop_ = new[] { WarTab(ranking.gameObject, "Button_Total", "総合", 2), WarTab(ranking.gameObject, "Button_Phase", "グループ", 2) };
 			list.toggleTop_ = ranking.toggleTop_[0];
 			foreach (UIToggle tab in ranking.toggleTop_)
 			{
@@ -119,9 +119,9 @@ namespace Player
 			list.toggleRightPanel_ = WarObject(list.gameObject, "ToggleRight");
 			list.toggleRight_ = new[]
 			{
-				WarTab(list.toggleRightPanel_, "Button_Point", "勝ち点"),
-				WarTab(list.toggleRightPanel_, "Button_Throw", "投入数"),
-				WarTab(list.toggleRightPanel_, "Button_Combo", "コンボ"),
+				WarTab(list.toggleRightPanel_, "Button_Point", "勝ち点", 3),
+				WarTab(list.toggleRightPanel_, "Button_Throw", "投入数", 3),
+				WarTab(list.toggleRightPanel_, "Button_Combo", "コンボ", 3),
 			};
 			foreach (UIToggle tab in list.toggleRight_)
 			{
@@ -138,17 +138,18 @@ namespace Player
 			{
 				CmpTerritoryInfoRewardScroll scroll = Child<CmpTerritoryInfoRewardScroll>(reward.gameObject, "RewardScroll" + tabs[i]);
 				// each list's tab hands OnToggleChangeTop the list and its value
-				scroll.toggleTop_ = WarTab(reward.gameObject, "Button_" + tabs[i], captions[i]);
+				scroll.toggleTop_ = WarTab(reward.gameObject, "Button_" + tabs[i], captions[i], 4);
 				WarTabChange(scroll.toggleTop_, reward, "OnToggleChangeTop", scroll);
 				reward.RewardScrollList_[i] = scroll;
 			}
 			_scene.rewardView_ = reward;
 		}
 
-		/// <summary>A tab of the war information (a toggle with its collider and caption).</summary>
-		static UIToggle WarTab(GameObject _parent, string _name, string _caption)
+		/// <summary>A tab of the war information (a toggle with its collider and caption, in its row's group).</summary>
+		static UIToggle WarTab(GameObject _parent, string _name, string _caption, int _group)
 		{
 			UIToggle tab = Child<UIToggle>(_parent, _name);
+			tab.group = _group;
 			tab.gameObject.AddComponent<BoxCollider>();
 			Child<UILabel>(tab.gameObject, "Label").text = _caption;
 			return tab;

@@ -312,7 +312,7 @@ namespace Program.Tests
 				Assert.Contains("ScrollViewAll/recordView_/nameLabel_: 見習い", info);
 
 				session.Run("tap CmpTerritoryInfoScene.OnClickButtonInfoRanking");
-				Assert.True(session.RunUntil(() => session.Run("show").Contains("ScrollItemRanking_5/userNameLabel_"), 600), session.Run("show"));
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("ScrollItemRanking_5/userNameLabel_") && !session.Run("show").Contains("LoadingDialog"), 600), session.Run("show"));
 				string ranking = session.Run("show");
 				Assert.Contains("RankingView/infoTitleLabel_: 勝ち点ランキング", ranking);
 				Assert.Contains("ScrollItemRanking_0/userNameLabel_: 豪傑クロウ", ranking);
@@ -321,7 +321,7 @@ namespace Program.Tests
 
 				session.Run("tap CmpTerritoryInfoScene.OnClickButtonReturn");
 				session.Run("tap CmpTerritoryInfoScene.OnClickButtonInfoReward");
-				Assert.True(session.RunUntil(() => session.Run("show").Contains("ScrollItemReward_2/rankLabel_"), 600), session.Run("show"));
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("ScrollItemReward_2/rankLabel_") && !session.Run("show").Contains("LoadingDialog"), 600), session.Run("show"));
 				string rewards = session.Run("show");
 				Assert.Contains("RewardView/infoTitleLabel_: ランキング報酬", rewards);
 				Assert.Contains("ScrollItemReward_0/rankLabel_: 1位", rewards);
@@ -336,18 +336,14 @@ namespace Program.Tests
 		}
 
 		/// <summary>
-		/// Taps a tab of the war information (UI Root/_tab) until what `show` prints holds each of _lines: once, or twice where
-		/// the code had turned the tab on with its fellows (it sets them all on, counting on NGUI's toggle groups, which the
-		/// stand-in's toggles don't have yet). Returns what `show` printed then.
+		/// Taps a tab of the war information (UI Root/_tab), then runs frames until what `show` prints holds each of _lines and
+		/// no loading dialog (the tabs take taps again once it is gone); returns it.
 		/// </summary>
 		static string Tab(PlayerSession _session, string _tab, params string[] _lines)
 		{
 			string shown = "";
-			for (int i = 0; i < 2 && !_lines.All(shown.Contains); i++)
-			{
-				_session.Run("tap UI Root/" + _tab);
-				_session.RunUntil(() => _lines.All((shown = _session.Run("show")).Contains), 300);
-			}
+			_session.Run("tap UI Root/" + _tab);
+			Assert.True(_session.RunUntil(() => _lines.All((shown = _session.Run("show")).Contains) && !shown.Contains("LoadingDialog"), 300), shown);
 			return shown;
 		}
 
@@ -363,7 +359,7 @@ namespace Program.Tests
 				session.Run("tap CmpTerritorySignbordWarInfo.OnTapInfo");
 				Assert.True(session.RunUntil(() => session.Run("show").Contains("InfoView/textDescriptionText_:"), 600), session.Run("show"));
 				session.Run("tap CmpTerritoryInfoScene.OnClickButtonInfoRanking");
-				Assert.True(session.RunUntil(() => session.Run("show").Contains("ScrollItemRanking_5/userNameLabel_"), 600), session.Run("show"));
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("ScrollItemRanking_5/userNameLabel_") && !session.Run("show").Contains("LoadingDialog"), 600), session.Run("show"));
 				const string Ranked = "RankingView/RankingScroll/uiGrid_/ScrollItemRanking_0/";
 				string shown = Tab(session, "RankingView/RankingScroll/ToggleRight/Button_Throw", "RankingView/infoTitleLabel_: 投入数ランキング", Ranked + "infoValueLabel_: 200");
 				Assert.Contains(Ranked + "infoTitleLabel_: 投入数", shown);
@@ -374,7 +370,7 @@ namespace Program.Tests
 
 				session.Run("tap CmpTerritoryInfoScene.OnClickButtonReturn");
 				session.Run("tap CmpTerritoryInfoScene.OnClickButtonInfoReward");
-				Assert.True(session.RunUntil(() => session.Run("show").Contains("ScrollItemReward_2/rankLabel_"), 600), session.Run("show"));
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("ScrollItemReward_2/rankLabel_") && !session.Run("show").Contains("LoadingDialog"), 600), session.Run("show"));
 				shown = Tab(session, "RewardView/Button_Phase", "RewardView/infoTitleLabel_: グループ報酬", "RewardScrollPhase/uiGrid_/ScrollItemReward_1/IconFrame1/Value: x3000");
 				Assert.Contains("RewardScrollPhase/uiGrid_/ScrollItemReward_0/IconFrame1/Value: x5000", shown);
 				shown = Tab(session, "RewardView/Button_Win", "RewardView/infoTitleLabel_: 勝ち点報酬", "RewardScrollWin/uiGrid_/ScrollItemReward_1/rankLabel_: 50pt");
