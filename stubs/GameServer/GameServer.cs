@@ -71,6 +71,14 @@ namespace GameServer
 
 		public int Port { get; private set; }
 
+		/// <summary>
+		/// The clock and the random seed a server takes at its start: null, the real clock and an unseeded roll. A test sets
+		/// them before the start, so that the rules of time (stamina, the daily login bonus, the other players' answers) and of
+		/// chance (the gamble) run as the test says.
+		/// </summary>
+		public static Func<DateTimeOffset> Clock { get; set; }
+		public static int? RandomSeed { get; set; }
+
 		/// <summary>seed.json beside the assembly.</summary>
 		public static string SeedPath => Path.Combine(AppContext.BaseDirectory, "seed.json");
 
@@ -83,7 +91,7 @@ namespace GameServer
 		public GameServer(string _statePath)
 		{
 			statePath_ = _statePath;
-			State = ServerState.FromSeed(SeedPath);
+			State = Seeded();
 			if (statePath_ != null && File.Exists(statePath_))
 			{
 				State.LoadSaved(statePath_);
@@ -110,9 +118,18 @@ namespace GameServer
 		{
 			lock (sync_)
 			{
-				State = ServerState.FromSeed(SeedPath);
+				State = Seeded();
 				Save();
 			}
+		}
+
+		/// <summary>A fresh state from the seed, on the clock and dice set for the start.</summary>
+		private static ServerState Seeded()
+		{
+			ServerState state = ServerState.FromSeed(SeedPath);
+			state.Clock = Clock ?? (() => DateTimeOffset.UtcNow);
+			state.Random = RandomSeed.HasValue ? new Random(RandomSeed.Value) : new Random();
+			return state;
 		}
 
 		/// <summary>Listens on _port, or on a free port when it is 0.</summary>
@@ -231,7 +248,9 @@ namespace GameServer
 				{
 					CheckAccessInfo(req);
 				}
+				State.PassTime();
 				JsonObject reply = endpoint.Handler(req) ?? new JsonObject();
+				State.PassTime();
 				reply["result_info"] = new JsonObject { ["code"] = ResultCode.Success };
 				return reply;
 			}

@@ -1,5 +1,6 @@
 // Stands in for the game's server: the world it serves (seed.json) and the one player it keeps.
 // The JSON names are the client's own (snake_case), so the seed file reads like the server's replies.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -70,6 +71,8 @@ namespace GameServer
 		public int PlayStatus { get; set; }
 		public int Stamina { get; set; }
 		public int StaminaMax { get; set; }
+		/// <summary>Unix seconds the stamina's next point started coming back (when it was spent from full, then each point on); 0 while full.</summary>
+		public long StaminaTime { get; set; }
 		public int FriendPoint { get; set; }
 		public int Food { get; set; }
 		public int FoodMax { get; set; }
@@ -283,6 +286,13 @@ namespace GameServer
 		public int NextUserId { get; set; }
 		/// <summary>The guilds (the seed's, and those the player made), with their members and notices.</summary>
 		public List<GuildState> Guilds { get; set; } = new List<GuildState>();
+		/// <summary>The server's clock and dice (GameServer.Clock and GameServer.RandomSeed at the start).</summary>
+		public Func<DateTimeOffset> Clock { get; set; } = () => DateTimeOffset.UtcNow;
+		public Random Random { get; set; } = new Random();
+
+		/// <summary>Unix seconds by the server's clock.</summary>
+		public long Now => Clock().ToUnixTimeSeconds();
+
 		/// <summary>signup/pre handed out: id → (check_id, key), waiting for signup/exec.</summary>
 		internal Dictionary<int, (int CheckId, string Key)> PendingSignups { get; } = new Dictionary<int, (int, string)>();
 
@@ -294,6 +304,14 @@ namespace GameServer
 			state.Guilds = JsonSerializer.Deserialize<List<GuildState>>(JsonSerializer.Serialize(seed.Guilds, JsonOptions), JsonOptions);
 			state.NextUserId = state.Player.UserId + 1;
 			return state;
+		}
+
+		/// <summary>What time brings, before and after each request: the stamina that came back, the other players' answers in guilds.</summary>
+		public void PassTime()
+		{
+			long now = Now;
+			UserHandlers.RecoverStamina(Player, now);
+			SocialHandlers.OthersAnswer(this, now);
 		}
 
 		/// <summary>Puts back the player and id counter written by Save.</summary>

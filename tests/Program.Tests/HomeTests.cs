@@ -46,13 +46,14 @@ namespace Program.Tests
 		}
 
 		/// <summary>
-		/// The first login of the day: the home shows the login bonus (the next of the server's list, put in the present box);
-		/// a tap on the window opens the news (the latest notice's text in the web view) and the home goes on.
+		/// The first login of the day (the day after the seeded player's last bonus): the home shows the login bonus (the next of
+		/// the server's list, put in the present box); a tap on the window opens the news (the latest notice's text in the web
+		/// view) and the home goes on.
 		/// </summary>
 		[Fact]
 		public void LoginBonusWindowThenNews()
 		{
-			using (PlayerSession session = PlayerSession.ReturningPlayer(p => p.LoginBonusDate = null))
+			using (PlayerSession session = PlayerSession.ReturningPlayer(null, PlayerSession.ClockStart.AddDays(1)))
 			{
 				string shown = ShowWhen(session, "readBonus_: 報酬として、精霊石を5個手に入れた!");
 				Assert.Contains("UI Root/LoginBonus/Window/readDay_: 【4日目】", shown);
@@ -81,6 +82,51 @@ namespace Program.Tests
 				Assert.Contains("UI Root/status/Stone/label_now: 5", shown);
 				Assert.Equal(22, Game.Server.State.Player.Stamina);
 				Assert.Equal(5, Game.Server.State.Player.Sstone);
+			}
+		}
+
+		/// <summary>
+		/// Stamina over time: after a hunt on the training ground (3 stamina), the home shows what the server holds; five
+		/// minutes later (the frames played) one point has come back on the server, and the home shows it.
+		/// </summary>
+		[Fact]
+		public void StaminaShownAfterHuntAndRecoveredWithTime()
+		{
+			using (PlayerSession session = AtHome())
+			{
+				const string Stage = "UI Root/RootObject/Script/";
+				session.Run("tap UI Root/Footer/child_hunting_");
+				Assert.True(session.RunUntil(() => Commands.FindByPath(Stage + "StageWindow0/uiGrid_/StageItem_9") != null, 2000), session.Run("show"));
+				session.Run("frames 60");
+				session.Run("tap " + Stage + "StageWindow0/uiGrid_/StageItem_9");
+				session.Run("frames 30");
+				session.Run("tap " + Stage + "AreaWindow/uiGrid_/AreaItem_9001");
+				session.Run("frames 30");
+				session.Run("tap " + Stage + "FriendWindow/uiGrid_/FriendItem_1");
+				session.Run("frames 120");
+				session.Run("tap CmpHuntingPartySceneMain.TapGoButton");
+				session.Run("frames 120");
+				session.Run("tap CmpAbilityFormationSceneMain.TapGoButton");
+				Assert.True(session.RunUntilScene("HuntingResultScene", 30000), session.Run("show"));
+				string[] closers = { "CmpHuntResultExpWindow.OnClickNextButton", "CmpHuntResultItemWindow.OnClickCompletionButton", "CmpRewardDialog.OnCloseButton", "CmpCmpleteWindow.OnTapScreen", "CmpFriendDialog.OnNegativeButton" };
+				for (int i = 0; i < 30 && Application.loadedLevelName == "HuntingResultScene"; i++)
+				{
+					session.Run("frames 200");
+					foreach (string closer in closers)
+					{
+						session.Run("tap " + closer);
+					}
+				}
+				session.Run("tap UI Root/Footer/child_home_");
+				Assert.Contains("UI Root/Stamina/staminaNowLabel_: 19", ShowWhen(session, "UI Root/Party/Detail/Window/Name:"));
+				Assert.Equal(22 - 3, Game.Server.State.Player.Stamina);
+
+				session.Run("frames " + 60 * UserHandlers.StaminaSeconds);
+				session.Run("tap UI Root/Footer/child_hunting_");
+				Assert.True(session.RunUntilScene("HuntingStageSelectScene", 600));
+				session.Run("tap UI Root/Footer/child_home_");
+				Assert.Contains("UI Root/Stamina/staminaNowLabel_: 20", ShowWhen(session, "UI Root/Party/Detail/Window/Name:"));
+				Assert.Equal(22 - 3 + 1, Game.Server.State.Player.Stamina);
 			}
 		}
 

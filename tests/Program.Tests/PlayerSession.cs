@@ -10,13 +10,24 @@ namespace Program.Tests
 	{
 		public string DataDir { get; private set; }
 
-		public PlayerSession(bool _paced = false) : this(null, _paced)
+		/// <summary>
+		/// When the server's clock starts in a test: the day (Japan time) the seeded player last got the login bonus. From there
+		/// it runs with the frames played (a frame 1/60 s), across restarts.
+		/// </summary>
+		public static readonly DateTimeOffset ClockStart = new DateTimeOffset(2026, 12, 1, 12, 0, 0, TimeSpan.FromHours(9));
+
+		/// <summary>The seconds of the runs before the last restart.</summary>
+		double elapsed_;
+
+		public PlayerSession(bool _paced = false) : this(null, _paced, null)
 		{
 		}
 
-		/// <summary>_before runs on the fresh device before the program starts (e.g. to save a user).</summary>
-		PlayerSession(Action _before, bool _paced)
+		/// <summary>_before runs on the fresh device before the program starts (e.g. to save a user); the server's clock starts at _clockStart (else ClockStart).</summary>
+		PlayerSession(Action _before, bool _paced, DateTimeOffset? _clockStart)
 		{
+			DateTimeOffset start = _clockStart ?? ClockStart;
+			GameServer.GameServer.Clock = () => start + TimeSpan.FromSeconds(elapsed_ + Time.unscaledTime);
 			DataDir = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(DataDir);
 			if (_before != null)
@@ -31,11 +42,11 @@ namespace Program.Tests
 		/// <summary>
 		/// The seeded returning player (id and password saved on the device, tutorial finished on the server),
 		/// started and logged in through the title until the title hands over to HomeScene.
-		/// _player, when given, changes the player's state on the server before the login.
+		/// _player, when given, changes the player's state on the server before the login; _clockStart, when given, is when the server's clock starts.
 		/// </summary>
-		public static PlayerSession ReturningPlayer(Action<GameServer.PlayerState> _player = null)
+		public static PlayerSession ReturningPlayer(Action<GameServer.PlayerState> _player = null, DateTimeOffset? _clockStart = null)
 		{
-			PlayerSession session = WithSavedUser("1", "seedpassword1");
+			PlayerSession session = WithSavedUser("1", "seedpassword1", _clockStart);
 			if (_player != null)
 			{
 				_player(Game.Server.State.Player);
@@ -74,18 +85,19 @@ namespace Program.Tests
 		}
 
 		/// <summary>The program started on a device that has this user id and password saved (as Connector saves them).</summary>
-		public static PlayerSession WithSavedUser(string _userId, string _password)
+		public static PlayerSession WithSavedUser(string _userId, string _password, DateTimeOffset? _clockStart = null)
 		{
 			return new PlayerSession(() =>
 			{
 				SaveDataManager.GetInstance().Set(SaveData.SD_STR.user_id, Encryptions.EncodeAES(_userId));
 				SaveDataManager.GetInstance().Set(SaveData.SD_STR.user_password, Encryptions.EncodeAES(_password));
-			}, false);
+			}, false, _clockStart);
 		}
 
 		/// <summary>Ends the program and starts it again on the same device (its storage and server state kept); _between runs in between.</summary>
 		public void Restart(Action _between = null)
 		{
+			elapsed_ += Time.unscaledTime;
 			Game.Shutdown();
 			Application.persistentDataPath = DataDir;
 			if (_between != null)
@@ -137,6 +149,8 @@ namespace Program.Tests
 		public void Dispose()
 		{
 			Game.Shutdown();
+			GameServer.GameServer.Clock = null;
+			GameServer.GameServer.RandomSeed = null;
 		}
 	}
 }

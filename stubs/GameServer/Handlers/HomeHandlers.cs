@@ -105,7 +105,7 @@ namespace GameServer
 		public static void LoginBonus(Request _req, PlayerState _player, JsonObject _reply)
 		{
 			JsonArray bonuses = _req.State.Seed.LoginBonuses;
-			string today = DateTimeOffset.UtcNow.ToOffset(TimeSpan.FromHours(9)).ToString("yyyy-MM-dd");
+			string today = _req.State.Clock().ToOffset(TimeSpan.FromHours(9)).ToString("yyyy-MM-dd");
 			if (bonuses == null || bonuses.Count == 0 || (_player.LoginBonusDate != null && string.CompareOrdinal(_player.LoginBonusDate, today) >= 0))
 			{
 				return;

@@ -38,6 +38,9 @@ namespace GameServer
 			_server.Add("friend/request/create", RequestFriend);
 		}
 
+		/// <summary>The gamble's chance in a hundred of doubling the drops (else they are lost).</summary>
+		public const int GambleWinPercent = 50;
+
 		#region hunt
 
 		/// <summary>{wave_index (the wave cleared), wave_data}: the hunt goes on from the next wave (the wave_index a recovery starts from).</summary>
@@ -136,7 +139,8 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// {gamble_exec_flag}: the hunt is over. A gamble won doubles the area's drops (drop). The first clear of an area
+		/// {gamble_exec_flag}: the hunt is over. The gamble is rolled: won (GambleWinPercent in a hundred), the area's drops are
+		/// doubled (drop); lost, they are taken back and no drop is answered (the result says 失敗しました). The first clear of an area
 		/// (its complete_description, all waves passed, met) completes it: its first_reward and complete_reward are given
 		/// and the stage's next area opens. The help of another player's unit earns friend points.
 		/// </summary>
@@ -153,8 +157,15 @@ namespace GameServer
 				if (_req.Int("gamble_exec_flag") == 1 && ((int?)map["gamble"] ?? 0) == 1)
 				{
 					JsonArray gamble = (JsonArray)(hunt["area_drop"] ?? new JsonArray()).DeepClone();
-					Grant(state, player, gamble);
-					reply["drop"] = gamble;
+					if (state.Random.Next(100) < GambleWinPercent)
+					{
+						Grant(state, player, gamble);
+						reply["drop"] = gamble;
+					}
+					else
+					{
+						TakeBack(player, gamble);
+					}
 				}
 				HuntStatus status = player.HuntAreas.FirstOrDefault(a => a.Id == areaId);
 				if (status == null || status.Status < HuntPrepHandlers.StatusClear)
@@ -698,6 +709,39 @@ namespace GameServer
 					case 6: _player.SstoneFree += volume; break;
 					case 7: _player.FriendPoint += volume; break;
 					case 8: _player.FacilityStuff += volume; break;
+				}
+			}
+		}
+
+		/// <summary>Drops (units, materials, equipment) taken back out of the player's belongings, as a lost gamble loses them.</summary>
+		private static void TakeBack(PlayerState _player, JsonArray _drops)
+		{
+			foreach (JsonObject drop in _drops.OfType<JsonObject>())
+			{
+				int id = (int?)drop["id"] ?? 0;
+				int volume = Math.Max(1, (int?)drop["volume"] ?? 0);
+				switch ((int?)drop["type"] ?? 0)
+				{
+					case 1:
+						for (int i = 0; i < volume; i++)
+						{
+							_player.Units.Remove(_player.Units.LastOrDefault(u => u.UnitId == id));
+						}
+						break;
+					case 2:
+						OwnMaterial material = _player.Materials.FirstOrDefault(m => m.Id == id);
+						if (material != null)
+						{
+							material.Num = Math.Max(0, material.Num - volume);
+						}
+						break;
+					case 3:
+						OwnFitment fitment = _player.Fitments.FirstOrDefault(f => f.Id == id);
+						if (fitment != null)
+						{
+							fitment.Num = Math.Max(0, fitment.Num - volume);
+						}
+						break;
 				}
 			}
 		}

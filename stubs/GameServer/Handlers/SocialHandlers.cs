@@ -47,11 +47,6 @@ namespace GameServer
 			_server.Add("guild/withdraw", GuildWithdraw);
 		}
 
-		static long Now()
-		{
-			return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-		}
-
 		#region players
 
 		/// <summary>Another player of the seed, or null.</summary>
@@ -77,7 +72,7 @@ namespace GameServer
 					["name"] = player.Name,
 					["mercenary_level"] = player.MercenaryLevel,
 					["search_key"] = player.SearchKey,
-					["last_access"] = Now(),
+					["last_access"] = _state.Now,
 					["leader"] = new JsonObject
 					{
 						["unit_id"] = leader?.UnitId ?? 0,
@@ -268,7 +263,7 @@ namespace GameServer
 				FromUserId = player.UserId,
 				ToUserId = userId,
 				MsgNum = msgNum,
-				SendDatetime = Now(),
+				SendDatetime = _req.State.Now,
 			});
 			return null;
 		}
@@ -379,7 +374,7 @@ namespace GameServer
 		static GuildNotice AddNotice(ServerState _state, GuildState _guild, int _type, int _from, int _to)
 		{
 			int last = _state.Guilds.SelectMany(g => g.Notices).Select(n => n.Id).DefaultIfEmpty(0).Max();
-			GuildNotice notice = new GuildNotice { Id = last + 1, Type = _type, FromUserId = _from, ToUserId = _to, Created = Now(), Status = GuildNotice.Waiting };
+			GuildNotice notice = new GuildNotice { Id = last + 1, Type = _type, FromUserId = _from, ToUserId = _to, Created = _state.Now, Status = GuildNotice.Waiting };
 			_guild.Notices.Add(notice);
 			return notice;
 		}
@@ -391,7 +386,7 @@ namespace GameServer
 			{
 				throw new ServerError(ErrorCode.GuildAlreadyMember, "すでにギルドに所属しています。");
 			}
-			_guild.Members.Add(new GuildMemberState { UserId = _userId, Created = Now() });
+			_guild.Members.Add(new GuildMemberState { UserId = _userId, Created = _state.Now });
 			foreach (var waiting in WaitingNotices(_state).Where(n => n.Notice.Type == GuildNotice.JoinRequest && n.Notice.FromUserId == _userId).ToList())
 			{
 				waiting.Notice.Status = GuildNotice.Cancelled;
@@ -412,6 +407,70 @@ namespace GameServer
 			else
 			{
 				_notice.Status = GuildNotice.Denied;
+			}
+		}
+
+		#endregion
+
+		#region guilds: the other players
+
+		/// <summary>Seconds a seeded player takes to answer what was sent to it, or to ask to join the player's guild.</summary>
+		public const int AnswerSeconds = 60;
+
+		/// <summary>Most members a guild holds.</summary>
+		public const int GuildMembersMax = 30;
+
+		/// <summary>
+		/// The seeded players play their part by the guilds' rules once a notice to them has waited AnswerSeconds: a seeded
+		/// guild's master accepts a join request when the applicant meets the join condition and the guild has room, else denies
+		/// it; a seeded player in no guild accepts an invitation (else denies it); a member asked to take over as master does so.
+		/// And, AnswerSeconds after the player made its guild, a seeded player in no guild who meets its join condition asks once
+		/// to join it, one request waiting at a time.
+		/// </summary>
+		public static void OthersAnswer(ServerState _state, long _now)
+		{
+			foreach (var waiting in WaitingNotices(_state).Where(n => n.Notice.Created + AnswerSeconds <= _now && Other(_state, n.Notice.ToUserId) != null).ToList())
+			{
+				GuildState guild = waiting.Guild;
+				GuildNotice notice = waiting.Notice;
+				if (notice.Type == GuildNotice.JoinRequest)
+				{
+					JsonObject applicant = Profile(_state, notice.FromUserId);
+					bool welcome = applicant != null && (int)applicant["mercenary_level"] >= guild.JoinCondition
+						&& guild.Members.Count < GuildMembersMax && GuildOf(_state, notice.FromUserId) == null;
+					AnswerJoinRequest(_state, guild, notice, welcome ? RespondAccept : RespondDeny);
+				}
+				else if (notice.Type == GuildNotice.Invite)
+				{
+					bool free = GuildOf(_state, notice.ToUserId) == null && guild.Members.Count < GuildMembersMax;
+					if (free)
+					{
+						Join(_state, guild, notice.ToUserId);
+					}
+					notice.Status = free ? GuildNotice.Accepted : GuildNotice.Denied;
+				}
+				else if (notice.Type == GuildNotice.ChangeMaster)
+				{
+					bool member = guild.MasterUserId == notice.FromUserId && guild.Members.Any(m => m.UserId == notice.ToUserId);
+					if (member)
+					{
+						guild.MasterUserId = notice.ToUserId;
+					}
+					notice.Status = member ? GuildNotice.Accepted : GuildNotice.Cancelled;
+				}
+			}
+
+			GuildState own = GuildOf(_state, _state.Player.UserId);
+			if (own == null || own.MasterUserId != _state.Player.UserId || own.Created + AnswerSeconds > _now || _state.Seed.Others == null
+				|| own.Notices.Any(n => n.Type == GuildNotice.JoinRequest && n.Status == GuildNotice.Waiting))
+			{
+				return;
+			}
+			JsonObject asking = _state.Seed.Others.OfType<JsonObject>().FirstOrDefault(o => GuildOf(_state, (int)o["user_id"]) == null
+				&& (int)o["mercenary_level"] >= own.JoinCondition && !own.Notices.Any(n => n.FromUserId == (int)o["user_id"] || n.ToUserId == (int)o["user_id"]));
+			if (asking != null)
+			{
+				AddNotice(_state, own, GuildNotice.JoinRequest, (int)asking["user_id"], own.MasterUserId);
 			}
 		}
 
@@ -481,7 +540,7 @@ namespace GameServer
 				JoinCondition = _req.Int("join_condition"),
 				Policy = _req.Int("policy"),
 				MasterUserId = player.UserId,
-				Created = Now(),
+				Created = _req.State.Now,
 				Status = GuildState.Active,
 			};
 			_req.State.Guilds.Add(guild);

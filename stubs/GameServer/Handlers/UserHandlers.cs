@@ -9,6 +9,21 @@ namespace GameServer
 		/// <summary>Seconds one stamina point takes to come back (CmpUIStamina.SetStamina is given 300).</summary>
 		public const int StaminaSeconds = 300;
 
+		/// <summary>
+		/// Gives back the stamina that came back by _now: a point each StaminaSeconds from StaminaTime, up to the max. Stamina
+		/// below the max with no time kept (spent since the last request, or set so) starts coming back from _now.
+		/// </summary>
+		public static void RecoverStamina(PlayerState _player, long _now)
+		{
+			if (_player.Stamina < _player.StaminaMax && _player.StaminaTime != 0)
+			{
+				long points = Math.Max(0, Math.Min((_now - _player.StaminaTime) / StaminaSeconds, _player.StaminaMax - _player.Stamina));
+				_player.Stamina += (int)points;
+				_player.StaminaTime += points * StaminaSeconds;
+			}
+			_player.StaminaTime = _player.Stamina >= _player.StaminaMax ? 0 : _player.StaminaTime == 0 ? _now : _player.StaminaTime;
+		}
+
 		public static void Register(GameServer _server)
 		{
 			_server.Add("user/basic/get", GetBasic);
@@ -79,14 +94,14 @@ namespace GameServer
 			return null;
 		}
 
-		/// <summary>API.UserStatusData: user_status, full_recovery_datetime (seconds until stamina is full), war_phase_status (the war's status, WarHandlers.StatusOf) when war_info is 1.</summary>
+		/// <summary>API.UserStatusData: user_status, full_recovery_datetime (seconds until stamina is full, counted from when its next point started coming back), war_phase_status (the war's status, WarHandlers.StatusOf) when war_info is 1.</summary>
 		private static JsonObject GetStatus(Request _req)
 		{
 			PlayerState player = _req.Player;
 			JsonObject reply = new JsonObject
 			{
 				["user_status"] = UserStatus(player),
-				["full_recovery_datetime"] = player.Stamina >= player.StaminaMax ? 0 : (player.StaminaMax - player.Stamina) * StaminaSeconds,
+				["full_recovery_datetime"] = player.Stamina >= player.StaminaMax ? 0 : (player.StaminaMax - player.Stamina) * StaminaSeconds - (_req.State.Now - player.StaminaTime),
 			};
 			if (_req.Int("war_info") == 1)
 			{
