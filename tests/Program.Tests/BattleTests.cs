@@ -79,6 +79,46 @@ namespace Program.Tests
 		}
 
 		/// <summary>
+		/// The gamble, rolled by the server over several hunts of the training ground: won, the result says so and the drops
+		/// are doubled on the server; lost, it says 失敗しました and the drops are taken back.
+		/// </summary>
+		[Fact]
+		public void GambleWonAndLostOverHunts()
+		{
+			GameServer.GameServer.RandomSeed = 1;
+			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			{
+				PlayerState player = Player.Game.Server.State.Player;
+				List<bool> rolls = new List<bool>();
+				for (int i = 0; i < 5 && rolls.Distinct().Count() < 2; i++)
+				{
+					session.Run("frames 300");
+					int materials = player.Materials.Sum(m => m.Num);
+					session.HuntFromHome(9, 9001, 1);
+					session.Run("frames 300");
+					session.Run("tap CmpHuntResultExpWindow.OnClickNextButton");
+					session.Run("frames 300");
+					session.Run("tap CmpHuntResultItemWindow.OnClickGambleButton");
+					session.Run("frames 60");
+					session.Run("tap UI Root/Result/ItemWindow/cmpGambleDiceDialog_/positiveButton_");
+					Assert.True(session.RunUntil(() => Player.Commands.Show().Contains("ギャンブルダイス / "), 1200));
+					string shown = session.Run("show");
+					bool won = shown.Contains("ギャンブルダイス / 成功しました！ / ドロップ報酬が2倍になります！");
+					Assert.True(won || shown.Contains("ギャンブルダイス / 失敗しました・・・ / 今回のドロップ報酬は失われます。"), shown);
+					// the area's two drops: doubled when won, lost when not
+					Assert.Equal(materials + (won ? 4 : 0), player.Materials.Sum(m => m.Num));
+					rolls.Add(won);
+					session.Run("tap UI Root/Result/ItemWindow/Dialog(Clone)/positiveButton_");
+					session.LeaveHuntResult();
+					session.Run("tap UI Root/Footer/child_home_");
+					Assert.True(session.RunUntilScene("HomeScene", 600));
+				}
+				Assert.Contains(true, rolls);
+				Assert.Contains(false, rolls);
+			}
+		}
+
+		/// <summary>
 		/// A hunt against a boss too strong for the party: the leader falls, the continue is paid with spirit stones
 		/// (the party stands again and falls again), then the hunt is given up: nothing is earned.
 		/// </summary>

@@ -94,29 +94,8 @@ namespace Program.Tests
 		{
 			using (PlayerSession session = AtHome())
 			{
-				const string Stage = "UI Root/RootObject/Script/";
-				session.Run("tap UI Root/Footer/child_hunting_");
-				Assert.True(session.RunUntil(() => Commands.FindByPath(Stage + "StageWindow0/uiGrid_/StageItem_9") != null, 2000), session.Run("show"));
-				session.Run("frames 60");
-				session.Run("tap " + Stage + "StageWindow0/uiGrid_/StageItem_9");
-				session.Run("frames 30");
-				session.Run("tap " + Stage + "AreaWindow/uiGrid_/AreaItem_9001");
-				session.Run("frames 30");
-				session.Run("tap " + Stage + "FriendWindow/uiGrid_/FriendItem_1");
-				session.Run("frames 120");
-				session.Run("tap CmpHuntingPartySceneMain.TapGoButton");
-				session.Run("frames 120");
-				session.Run("tap CmpAbilityFormationSceneMain.TapGoButton");
-				Assert.True(session.RunUntilScene("HuntingResultScene", 30000), session.Run("show"));
-				string[] closers = { "CmpHuntResultExpWindow.OnClickNextButton", "CmpHuntResultItemWindow.OnClickCompletionButton", "CmpRewardDialog.OnCloseButton", "CmpCmpleteWindow.OnTapScreen", "CmpFriendDialog.OnNegativeButton" };
-				for (int i = 0; i < 30 && Application.loadedLevelName == "HuntingResultScene"; i++)
-				{
-					session.Run("frames 200");
-					foreach (string closer in closers)
-					{
-						session.Run("tap " + closer);
-					}
-				}
+				session.HuntFromHome(9, 9001, 1);
+				session.LeaveHuntResult();
 				session.Run("tap UI Root/Footer/child_home_");
 				Assert.Contains("UI Root/Stamina/staminaNowLabel_: 19", ShowWhen(session, "UI Root/Party/Detail/Window/Name:"));
 				Assert.Equal(22 - 3, Game.Server.State.Player.Stamina);

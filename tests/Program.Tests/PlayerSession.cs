@@ -77,6 +77,52 @@ namespace Program.Tests
 			return true;
 		}
 
+		/// <summary>
+		/// From the home, a hunt started as the player starts it: the footer's hunt button, the stage, its area and the helper
+		/// (the _friend-th of the list) chosen, the first unit and ability decks confirmed; frames run until the hunt's result.
+		/// </summary>
+		public void HuntFromHome(int _stage, int _area, int _friend)
+		{
+			const string Stage = "UI Root/RootObject/Script/";
+			Run("tap UI Root/Footer/child_hunting_");
+			if (!RunUntil(() => Commands.FindByPath(Stage + "StageWindow0/uiGrid_/StageItem_" + _stage) != null, 2000))
+			{
+				throw new InvalidOperationException("the stage select did not list the stage:\n" + Commands.Show());
+			}
+			Run("frames 60");
+			Run("tap " + Stage + "StageWindow0/uiGrid_/StageItem_" + _stage);
+			Run("frames 30");
+			Run("tap " + Stage + "AreaWindow/uiGrid_/AreaItem_" + _area);
+			Run("frames 30");
+			Run("tap " + Stage + "FriendWindow/uiGrid_/FriendItem_" + _friend);
+			Run("frames 120");
+			Run("tap CmpHuntingPartySceneMain.TapGoButton");
+			Run("frames 120");
+			Run("tap CmpAbilityFormationSceneMain.TapGoButton");
+			if (!RunUntilScene("HuntingResultScene", 30000))
+			{
+				throw new InvalidOperationException("the hunt did not reach its result:\n" + Commands.Show());
+			}
+		}
+
+		/// <summary>Closes the hunt result's windows in turn (EXP, items, rewards, area complete, the friend request declined) until the stage select is back.</summary>
+		public void LeaveHuntResult()
+		{
+			string[] closers = { "CmpHuntResultExpWindow.OnClickNextButton", "CmpHuntResultItemWindow.OnClickCompletionButton", "CmpRewardDialog.OnCloseButton", "CmpCmpleteWindow.OnTapScreen", "CmpFriendDialog.OnNegativeButton" };
+			for (int i = 0; i < 30 && Application.loadedLevelName == "HuntingResultScene"; i++)
+			{
+				Run("frames 200");
+				foreach (string closer in closers)
+				{
+					Run("tap " + closer);
+				}
+			}
+			if (!RunUntilScene("HuntingStageSelectScene", 600))
+			{
+				throw new InvalidOperationException("the hunt result did not lead back to the stage select:\n" + Commands.Show());
+			}
+		}
+
 		/// <summary>The text the story player shows (its uGUI text, without the spacing marks).</summary>
 		public static string StoryText()
 		{
