@@ -322,8 +322,8 @@ namespace Program.Tests
 
 		/// <summary>
 		/// The seeded guild is found by the search's conditions; its window shows its master and members, and a join request
-		/// waits for the master (the top menu shows it as asked, the list of guilds asked shows it). Once its master accepts
-		/// (the server's own answer, standing for that player), the player is a member there; a member withdraws.
+		/// waits for the master (the top menu shows it as asked, the list of guilds asked shows it). A minute later its master
+		/// has accepted it (the player meets the join condition and there is room): the player is a member there; a member withdraws.
 		/// </summary>
 		[Fact]
 		public void JoinSeededGuild()
@@ -355,8 +355,9 @@ namespace Program.Tests
 				Assert.Contains("UI Root/SceneTitle/Label: 申請済みギルド", shown);
 				Assert.Contains(Top + "ClaimedList/Scroll View/Grid/GuildItem_0/labelGuildName_: 暁の傭兵団", shown);
 
-				SocialHandlers.AnswerJoinRequest(Game.Server.State, guild, request, SocialHandlers.RespondAccept);
+				session.Run("frames " + 60 * SocialHandlers.AnswerSeconds);
 				EnterGuildScene(session);
+				Assert.Equal(GuildNotice.Accepted, request.Status);
 				shown = ShowWhen(session, Top + "Affiliation/GuildName");
 				Assert.Contains(Top + "Affiliation/GuildName: 暁の傭兵団", shown);
 				Assert.DoesNotContain(Top + "Affiliation/SettingButton", shown);
@@ -375,26 +376,30 @@ namespace Program.Tests
 			}
 		}
 
-		/// <summary>A guild of the player's own (id 2, the player its master and only member), made on the server.</summary>
-		static GuildState OwnGuild()
+		/// <summary>The player creates its own guild (id 2) from the top menu, with the name typed in; the top shows it.</summary>
+		static GuildState CreateGuild(PlayerSession _session)
 		{
-			GuildState guild = new GuildState { Id = 2, Name = "蒼の旅団", JoinCondition = 1, Policy = 1, MasterUserId = 1, Status = GuildState.Active };
-			guild.Members.Add(new GuildMemberState { UserId = 1 });
-			Game.Server.State.Guilds.Add(guild);
-			return guild;
+			_session.Run("tap " + Top + "NotAffiliation/CreateButton");
+			ShowWhen(_session, "UI Root/MainPanel/Setting/CreateButton");
+			_session.Run("input CmpGuildSceneSetting.inputGuildName_ 蒼の旅団");
+			_session.Run("tap CmpGuildSceneSetting.OnInputGuildName");
+			_session.Run("tap UI Root/MainPanel/Setting/CreateButton");
+			ShowWhen(_session, Top + "Affiliation/GuildName");
+			return ServerGuild(2);
 		}
 
 		/// <summary>
 		/// The master invites by ID: an empty ID is the scene's own check (nothing is asked), an unknown one the server's
 		/// "not found" (13001, its window), a known one is invited (the server keeps the invitation) and a second invitation is
-		/// refused (14014, its window). The master's invitation list shows it, and the master takes it back.
+		/// refused (14014, its window). The master's invitation list shows it, and the master takes it back. Invited again, the
+		/// player (in no guild) accepts it a minute later and is a member.
 		/// </summary>
 		[Fact]
 		public void InviteByIdAndItsRefusals()
 		{
-			GuildState guild = null;
-			using (PlayerSession session = InGuildScene(() => guild = OwnGuild()))
+			using (PlayerSession session = InGuildScene())
 			{
+				GuildState guild = CreateGuild(session);
 				session.Run("tap " + Top + "Affiliation/InviteButton");
 				const string Invite = "UI Root/MainPanel/Invite/Top/";
 				Assert.Contains(Invite + "MyId/Value: 1", ShowWhen(session, Invite + "MyId/Value"));
@@ -413,12 +418,12 @@ namespace Program.Tests
 				Assert.DoesNotContain(Invite + "MyId/Value", session.Run("show"));
 				session.Run("tap " + Invite + "Scroll View/Grid/InviteItem_0");
 				TapInWindow(session, "GuildInviteSendWindow", "CloseButton");
-				GuildNotice invitation = Assert.Single(guild.Notices);
+				GuildNotice invitation = Assert.Single(guild.Notices, n => n.Type == GuildNotice.Invite);
 				Assert.Equal(new[] { GuildNotice.Invite, 1, 4, GuildNotice.Waiting }, new[] { invitation.Type, invitation.FromUserId, invitation.ToUserId, invitation.Status });
 				session.Run("frames 30");
 				session.Run("tap " + Invite + "Scroll View/Grid/InviteItem_0");
 				TapInWindow(session, "UserInvitedWindow", "CloseButton");
-				Assert.Single(guild.Notices);
+				Assert.Single(guild.Notices, n => n.Type == GuildNotice.Invite);
 
 				session.Run("tap UI Root/BackButton");
 				session.Run("frames 10");
@@ -437,53 +442,96 @@ namespace Program.Tests
 				Assert.Contains("UI Root/Windows/GuildJoinedManageWindow/labelHeader_: 招待を取り消してよろしいですか", session.Run("show"));
 				TapInWindow(session, "GuildJoinedManageWindow", "DoneButton");
 				Assert.True(session.RunUntil(() => invitation.Status == GuildNotice.Cancelled, 300));
+
+				session.Run("frames 30");
+				session.Run("tap UI Root/BackButton");
+				session.Run("frames 10");
+				session.Run("tap UI Root/BackButton");
+				session.Run("frames 10");
+				session.Run("tap " + Top + "Affiliation/InviteButton");
+				ShowWhen(session, Invite + "MyId/Value");
+				session.Run("input CmpGuildSceneInvite.inputInviteId_ 100000004");
+				session.Run("tap " + Invite + "SearchButton");
+				ShowWhen(session, "InviteItem_0/labelInviteUserName_");
+				session.Run("tap " + Invite + "Scroll View/Grid/InviteItem_0");
+				TapInWindow(session, "GuildInviteSendWindow", "CloseButton");
+				session.Run("frames " + 60 * SocialHandlers.AnswerSeconds);
+				session.Run("tap UI Root/BackButton");
+				session.Run("frames 10");
+				session.Run("tap " + Top + "Affiliation/MemberButton");
+				Assert.Contains("Grid/MemberItem_1/labelMemberName_: ミナ", ShowWhen(session, "MemberItem_1/labelMemberName_"));
+				Assert.Equal(new[] { 1, 4 }, guild.Members.Select(m => m.UserId));
 			}
 		}
 
 		/// <summary>
-		/// The master's menu: a join request waiting (another player's) is approved from the join management (the player joins
-		/// the guild on the server); the master cannot remove itself (14012, the scene says so) but removes that member.
+		/// The master's menu: a minute after the guild is made, a seeded player in no guild who meets its join condition (リオ)
+		/// asks to join, and the master approves it from the join management; then another (ミナ) asks and is approved. The
+		/// master cannot remove itself (14012, the scene says so) but removes ミナ, and hands the master role to リオ, who takes
+		/// it a minute later: the player, now a member, withdraws.
 		/// </summary>
 		[Fact]
-		public void MasterApprovesRequestAndRemovesMember()
+		public void MasterApprovesRequestRemovesMemberAndHandsOver()
 		{
-			GuildState guild = null;
-			using (PlayerSession session = InGuildScene(() =>
+			using (PlayerSession session = InGuildScene())
 			{
-				guild = OwnGuild();
-				guild.Notices.Add(new GuildNotice { Id = 1, Type = GuildNotice.JoinRequest, FromUserId = 4, ToUserId = 1, Status = GuildNotice.Waiting });
-			}))
-			{
+				GuildState guild = CreateGuild(session);
+				session.Run("frames " + 60 * SocialHandlers.AnswerSeconds);
 				session.Run("tap " + Top + "Affiliation/SettingButton");
 				session.Run("frames 10");
 				session.Run("tap UI Root/MainPanel/Master/Top/JoinManageButton");
 				const string Listed = "UI Root/MainPanel/Master/JoinedManage/Scroll View/Grid/JoinedManageItem_0";
 				string shown = ShowWhen(session, Listed + "/labelMemberName_");
 				Assert.Contains("UI Root/MainPanel/Master/JoinedManage/Title: 入団申請一覧", shown);
-				Assert.Contains(Listed + "/labelMemberName_: ミナ", shown);
+				Assert.Contains(Listed + "/labelMemberName_: リオ", shown);
 				Assert.Contains("UI Root/MainPanel/Master/JoinedManage/MemberNum/Value: 1", shown);
 				session.Run("tap " + Listed);
 				session.Run("tap UI Root/MainPanel/Master/JoinedManage/BottomRequest/ApprovalButton");
 				TapInWindow(session, "GuildJoinedManageWindow", "DoneButton");
 				Assert.True(session.RunUntil(() => Commands.Show().Contains("UI Root/MainPanel/Master/JoinedManage/MemberNum/Value: 2"), 600));
-				Assert.Equal(new[] { 1, 4 }, guild.Members.Select(m => m.UserId));
-				Assert.Equal(GuildNotice.Accepted, guild.Notices[0].Status);
+				Assert.Equal(new[] { 1, 2 }, guild.Members.Select(m => m.UserId));
+				Assert.Contains(Listed + "/labelMemberName_: ミナ", ShowWhen(session, Listed + "/labelMemberName_: ミナ"));
+				session.Run("tap " + Listed);
+				session.Run("tap UI Root/MainPanel/Master/JoinedManage/BottomRequest/ApprovalButton");
+				TapInWindow(session, "GuildJoinedManageWindow", "DoneButton");
+				Assert.True(session.RunUntil(() => Commands.Show().Contains("UI Root/MainPanel/Master/JoinedManage/MemberNum/Value: 3"), 600));
+				Assert.Equal(new[] { 1, 2, 4 }, guild.Members.Select(m => m.UserId));
 
 				session.Run("tap UI Root/BackButton");
 				session.Run("frames 10");
 				session.Run("tap UI Root/MainPanel/Master/Top/EliminateButton");
 				const string Members = "UI Root/MainPanel/Master/SelectMember/Scroll View/Grid/MemberItem_";
-				ShowWhen(session, Members + "1/labelMemberName_");
+				ShowWhen(session, Members + "2/labelMemberName_");
 				session.Run("tap " + Members + "0");
 				TapInWindow(session, "GuildEliminateWindow", "EliminateButton");
 				Assert.Contains("メンバー除名 / ギルドマスターは除名できません。 [positive:OK]", ShowWhen(session, "dialog:"));
 				session.Run("tap UI Root/DialogParentSabs/Dialog(Clone)/positiveButton_");
 				session.Run("frames 30");
-				Assert.Equal(new[] { 1, 4 }, guild.Members.Select(m => m.UserId));
-				session.Run("tap " + Members + "1");
+				session.Run("tap " + Members + "2");
 				TapInWindow(session, "GuildEliminateWindow", "EliminateButton");
-				Assert.True(session.RunUntil(() => guild.Members.Count == 1, 600));
-				Assert.Equal(new[] { 1 }, guild.Members.Select(m => m.UserId));
+				Assert.True(session.RunUntil(() => guild.Members.Count == 2, 600));
+				Assert.Equal(new[] { 1, 2 }, guild.Members.Select(m => m.UserId));
+
+				session.Run("frames 30");
+				session.Run("tap UI Root/BackButton");
+				session.Run("frames 10");
+				session.Run("tap UI Root/MainPanel/Master/Top/ChangeMasterButton");
+				ShowWhen(session, Members + "1/labelMemberName_");
+				session.Run("tap " + Members + "1");
+				TapInWindow(session, "GuildChangeMasterWindow", "ChangeMasterButton");
+				ShowWhen(session, Top + "Affiliation/GuildName");
+				Assert.Contains(guild.Notices, n => n.Type == GuildNotice.ChangeMaster && n.ToUserId == 2 && n.Status == GuildNotice.Waiting);
+				Assert.Equal(1, guild.MasterUserId);
+
+				session.Run("frames " + 60 * SocialHandlers.AnswerSeconds);
+				EnterGuildScene(session);
+				shown = ShowWhen(session, Top + "Affiliation/GuildName");
+				Assert.DoesNotContain(Top + "Affiliation/SettingButton", shown);
+				Assert.Equal(2, guild.MasterUserId);
+				session.Run("tap " + Top + "Affiliation/WithdrawButton");
+				TapInWindow(session, "GuildWithdrawWindow", "WithdrawButton");
+				ShowWhen(session, Top + "NotAffiliation/SearchButton");
+				Assert.Equal(new[] { 2 }, guild.Members.Select(m => m.UserId));
 			}
 		}
 
