@@ -395,7 +395,7 @@ namespace GameServer
 
 		/// <summary>
 		/// The guild's master answers a join request, as guild/notification/respond does for the player's own guild: accepted,
-		/// the applicant becomes a member. (Also how a test stands for the master of another player's guild.)
+		/// the applicant becomes a member. (Also how a seeded guild's master answers, OthersAnswer.)
 		/// </summary>
 		public static void AnswerJoinRequest(ServerState _state, GuildState _guild, GuildNotice _notice, int _type)
 		{
