@@ -175,6 +175,8 @@ namespace Player
 			scene.objUIRoot_ = root;
 			scene.sprite_ready_ = new[] { new Sprite { name = "count3" }, new Sprite { name = "count2" }, new Sprite { name = "count1" }, new Sprite { name = "count0" } };
 			scene.playerNameLabel_ = playerName;
+			// the player's icon sits in its frame, which the war's tutorial hides
+			scene.spriteRendererPlayerIcon_ = Child<SpriteRenderer>(WarObject(defaultUi, "PlayerIconFrame"), "PlayerIcon");
 			scene.enemyNameLabel_ = enemyName;
 			scene.waveBar_ = wave;
 			wave.hit_friend_.scene_ = scene;

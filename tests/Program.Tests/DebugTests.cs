@@ -149,7 +149,8 @@ namespace Program.Tests
 				Assert.Contains("UI Root/DebugWarPartyScene/partyNum_: 合計　3 体", shown);
 				session.Run("tap CmpDebugWarPartyScene.OnTapBtnSubmit");
 				Assert.True(session.RunUntilScene("DebugScene", 300));
-				Assert.Equal("{\"2\":2,\"3\":1,\"4\":0,\"5\":0,\"6\":0,\"314\":0,\"315\":0,\"145\":0}", SaveDataManager.GetInstance().Get(SaveData.SD_STR.debug_war_party));
+				// every other unit (the tutorial's war deck, the debug defaults) at 0
+				Assert.Matches("^\\{\"2\":2,\"3\":1(,\"\\d+\":0){49}\\}$", SaveDataManager.GetInstance().Get(SaveData.SD_STR.debug_war_party));
 				Assert.Null(SaveDataManager.GetInstance().Get(SaveData.SD_STR.debug_war_party_enemy));
 
 				session.Run("frames 5");
@@ -194,6 +195,32 @@ namespace Program.Tests
 				session.Run("tap CmpDebugHuntingPartyScene.OnTapButtonSubmit");
 				Assert.True(session.RunUntilScene("DebugScene", 300));
 				Assert.Equal("{\"0\":{\"id\":\"2\",\"lv\":1},\"4\":{\"id\":\"1\",\"lv\":1}}", SaveDataManager.GetInstance().Get(SaveData.SD_STR.debug_hunting_party));
+			}
+		}
+
+		/// <summary>
+		/// On a device with nothing saved, the debug hunting party opens on its default party (units 2, 7, 0, 10 and 3) and
+		/// the debug hunting abilities on its default list (1–6, 25, 11, 23, 24), each editor holding its master.
+		/// </summary>
+		[Fact]
+		public void DebugHuntingScenesOpenOnTheirDefaults()
+		{
+			using (PlayerSession session = DebugMenuFromHome())
+			{
+				session.Run("tap CmpDebugScene.OnTapButtonHuntingParty");
+				Assert.True(session.RunUntilScene("DebugHuntingPartyScene", 300));
+				session.Run("frames 5");
+				int[] units = Enumerable.Range(0, 9).Select(i => Commands.FindByPath("UI Root/panel_base/edit/DebugHuntingPartyEditor(Clone)#" + i).GetComponent<CmpDebugHuntingPartyEditor>().GetUnit())
+					.Select(u => u == null ? -1 : u.id_).ToArray();
+				Assert.Equal(new[] { -1, 2, -1, 7, 0, 10, -1, 3, -1 }, units);
+
+				session.Run("tap CmpDebugHuntingPartyScene.OnTapButtonCancel");
+				Assert.True(session.RunUntilScene("DebugScene", 300));
+				session.Run("tap CmpDebugScene.OnTapButtonHuntingAbility");
+				Assert.True(session.RunUntilScene("DebugHuntingAbilityScene", 300));
+				session.Run("frames 5");
+				int[] abilities = Enumerable.Range(0, 10).Select(i => Commands.FindByPath("UI Root/panel_base/edit/DebugHuntingAbilityEditor(Clone)#" + i).GetComponent<CmpDebugHuntingAbilityEditor>().GetAbility().id_).ToArray();
+				Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 25, 11, 23, 24 }, abilities);
 			}
 		}
 

@@ -213,9 +213,9 @@ namespace Program.Tests
 			using (PlayerSession session = Open("UnitDictionaryScene"))
 			{
 				List<CmpUnitItem> items = Items();
-				Assert.Equal(8, items.Count);
-				// 聖騎士 and the tutorial's units (リアーネ, ウーダー, 見習い兵) never owned
-				Assert.Equal(new[] { "?", "?", "?", "?", "剣士", "剣豪", "弓兵", "魔術師" }, items.Select(i => i.label_.text).OrderBy(t => t));
+				Assert.Equal(51, items.Count);
+				// 聖騎士, the tutorial's units (リアーネ, ウーダー, 見習い兵, the war's deck) and the debug defaults never owned
+				Assert.Equal(new[] { "剣士", "剣豪", "弓兵", "魔術師" }, items.Select(i => i.label_.text).Where(t => t != "?").OrderBy(t => t));
 				Assert.False(items.Single(i => i.data_.master_.id_ == 6).OpenFlag);
 			}
 		}

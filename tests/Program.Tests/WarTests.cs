@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using GameServer;
@@ -13,21 +14,105 @@ namespace Program.Tests
 	public class WarTests
 	{
 		/// <summary>
-		/// The map of a returning player who has played the war's tutorial, reached from HomeScene's war button (tapped once
-		/// the home has loaded and enabled it), once its fields are up.
+		/// The map of a returning player, reached from HomeScene's war button (tapped once the home has loaded and enabled
+		/// it) after the war's tutorial is played through (PlayTutorial), once its fields are up.
 		/// </summary>
 		static PlayerSession AtTheMap()
 		{
 			PlayerSession session = PlayerSession.ReturningPlayer();
-			Game.Server.State.Player.TutorialFlag = TutorialManager.BitFlag(Game.Server.State.Player.TutorialFlag, TutorialManager.InGameType.War, true);
-			Assert.True(session.RunUntil(() =>
-			{
-				session.Run("tap CmpHomeScene.TapWarButton");
-				session.Run("frames 30");
-				return Application.loadedLevelName == "TerritoryScene";
-			}, 40), session.Run("show"));
+			PlayTutorial(session);
 			Assert.True(session.RunUntil(() => session.Run("show").Contains("WarInfo/labelTitle_:"), 1200), session.Run("show"));
 			return session;
+		}
+
+		/// <summary>
+		/// The war's tutorial (模擬戦), as a player plays it: the war button, the map's story, ミノ吉's field touched and
+		/// attacked; in its battle each story read, the unit the lesson points at thrown onto the field that takes it, the
+		/// first round's free play left to run out, the second round's played until ミノ吉 is down; back to the map.
+		/// Returns the stories read.
+		/// </summary>
+		static string PlayTutorial(PlayerSession _session)
+		{
+			Assert.True(_session.RunUntil(() =>
+			{
+				_session.Run("tap CmpHomeScene.TapWarButton");
+				_session.Run("frames 30");
+				return Application.loadedLevelName == "TerritoryScene";
+			}, 40), _session.Run("show"));
+			string read = ReadStory(_session);
+			_session.Run("touch TerritoryFields/TerritoryField(Clone)#0");
+			read += ReadStory(_session);
+			Assert.Contains("labelRivalName_: ミノ吉", _session.Run("show"));
+			_session.Run("tap CmpTerritoryAttackWindow.OnClickAttackBtn");
+			Assert.True(_session.RunUntil(() => Battle() != null, 600), _session.Run("show"));
+			for (int step = 0; step < 3000 && Application.loadedLevelName == "WarScene"; step++)
+			{
+				if (PlayerSession.StoryText() != "")
+				{
+					read += ReadStory(_session);
+				}
+				else if (Battle().state_ == CmpWarScene.STATE.TUTORIAL_FREE_PLAY1)
+				{
+					_session.Run("frames 60");
+				}
+				else
+				{
+					for (int stand = 0; stand < 3; stand++)
+					{
+						Throw(_session, "pos_unit" + stand);
+					}
+					_session.Run("frames 10");
+				}
+			}
+			Assert.True(_session.RunUntilScene("TerritoryScene", 600), _session.Run("show"));
+			return read;
+		}
+
+		/// <summary>Reads the story shown (its text in full, then the screen tapped); returns its text.</summary>
+		static string ReadStory(PlayerSession _session)
+		{
+			Assert.True(_session.RunUntil(() => PlayerSession.StoryText().EndsWith("）"), 900), _session.Run("show"));
+			string text = PlayerSession.StoryText();
+			_session.Run("frames 30");
+			_session.Run("tap UI Root/AdventurePanel/screenPanel_");
+			_session.Run("frames 10");
+			return text;
+		}
+
+		/// <summary>The unit (or ability) waiting on the stand dragged onto the battle fields, one after another until one takes it.</summary>
+		static void Throw(PlayerSession _session, string _stand)
+		{
+			for (int field = 0; field < 6; field++)
+			{
+				GameObject piece = Commands.FindByPath(_stand + "/WarUnit(Clone)") ?? Commands.FindByPath(_stand + "/WarAbilityIcon2(Clone)");
+				if (piece == null || Commands.FindByPath("BattleFields/pos_bf" + field + "/WarBattleField(Clone)/attribute") == null)
+				{
+					return;
+				}
+				_session.Run("drag " + _stand + "/" + piece.name + " to BattleFields/pos_bf" + field + "/WarBattleField(Clone)/attribute");
+				_session.Run("frames 5");
+				if (piece.transform.parent == null || piece.transform.parent.name != _stand)
+				{
+					return;
+				}
+			}
+		}
+
+		/// <summary>
+		/// A returning player without the war's tutorial plays it from the war button: the map's two stories, the battle's
+		/// eight lessons (throws, rounds, combos, the ability, the fever, free play) to ミノ吉's fall; the server takes the
+		/// tutorial on and the map of the real war opens (its battles: the tests below).
+		/// </summary>
+		[Fact]
+		public void TheWarsTutorialLeadsToTheRealWar()
+		{
+			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			{
+				Assert.False(TutorialManager.GetBitFlag(Game.Server.State.Player.TutorialFlag, TutorialManager.InGameType.War) != 0);
+				Assert.Equal(string.Concat(Enumerable.Range(9101, 10).Select(n => "（シナリオ" + n + "）")), PlayTutorial(session));
+				Assert.True(TutorialManager.GetBitFlag(Game.Server.State.Player.TutorialFlag, TutorialManager.InGameType.War) != 0);
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("WarInfo/labelTitle_: 第一次エストグラン戦役"), 1200), session.Run("show"));
+			}
 		}
 
 		/// <summary>The number a label shows ("PATH: 123").</summary>

@@ -59,6 +59,7 @@ public class CmpDebugWarPartyScene : CmpBaseScene
 				i++;
 			}
 		}
+		System.Array.Resize(ref unit_, i);
 		
 		Vector3 bottomPos = this.bottomView_.transform.localPosition;
 		bottomPos.y = unitBasePosition_.transform.localPosition.y - unit_.Length*130;
