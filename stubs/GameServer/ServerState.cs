@@ -99,6 +99,8 @@ namespace GameServer
 		public List<MissionStatus> Missions { get; set; } = new List<MissionStatus>();
 		/// <summary>unit/history: the unit ids (master) the player has owned.</summary>
 		public List<int> UnitHistory { get; set; } = new List<int>();
+		/// <summary>unit/list's class_log: the player character's classes (unit id) it has left, with the experience it had in each.</summary>
+		public Dictionary<int, int> ClassLog { get; set; } = new Dictionary<int, int>();
 		/// <summary>The store order ids whose purchase/exec granted stones (a receipt grants once).</summary>
 		public List<string> PurchaseOrders { get; set; } = new List<string>();
 		/// <summary>The base's facilities (facility/status), one per built or building type.</summary>

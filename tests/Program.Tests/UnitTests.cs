@@ -206,6 +206,41 @@ namespace Program.Tests
 			}
 		}
 
+		/// <summary>
+		/// The player character at level 100 with a hunt behind it (PlayerInformationScene's class button) takes on its class (unit 0) from its card,
+		/// for the class's gold and food, starting at level 1; the class left is logged, so its card offers the change back
+		/// (unit/classChange), which brings back its experience and level.
+		/// </summary>
+		[Fact]
+		public void PlayerCharacterChangesClassAndBack()
+		{
+			using (PlayerSession session = PlayerSession.ReturningPlayer(p => { p.Units[0].Lv = p.Units[0].LvCap = 100; p.Units[0].Exp = 495000; p.Units[0].CountHunting = 1; }))
+			{
+				session.Run("tap UI Root/Footer/child_Formation_/player");
+				Assert.True(session.RunUntilScene("PlayerInformationScene", 300));
+				foreach (int to in new[] { 0, 1 })
+				{
+					Shown(session, "player_war_area/total_atk/Value");
+					session.Run("tap UI Root/UnitInfoWindow/btn_class");
+					Assert.True(session.RunUntil(() => Cards().Count == 2 && Cards().Any(c => c.Item.targetUnit_.master_.id_ == to && c.type_ != Evolution.EvolutionType.Current), 600), Commands.Show());
+					Tap(session, Cards().Single(c => c.Item.targetUnit_.master_.id_ == to).gameObject);
+					Opened<CmpUIEvolutionCheckWindow>(session);
+					session.Run("tap UI Root/UnitEvolutionCheckWindow(Clone)/PositiveButton");
+					Opened<CmpUIEvolutionCompleteWindow>(session);
+					Assert.Equal(to, Player(1).UnitId);
+					Assert.Equal(to == 0 ? 4000 : 3000, Server().Money);
+					Assert.Equal(to == 0 ? 700 : 600, Server().Food);
+					CmpPlayerInfoScene shown = One<CmpPlayerInfoScene>();
+					session.Run("tap UI Root/UnitEvolutionCompleteWindow(Clone)/CloseButton");
+					// the player information comes again, the player character in its class
+					Assert.True(session.RunUntil(() => One<CmpPlayerInfoScene>() != shown, 600), Commands.Show());
+					Shown(session, "UI Root/UnitInfoWindow/box_name/box_lv/value: " + (to == 0 ? 1 : 100));
+				}
+				Assert.Equal(495000, Player(1).Exp);
+				Assert.Equal(new Dictionary<int, int> { [0] = 0 }, Server().ClassLog);
+			}
+		}
+
 		/// <summary>The dictionary lists every unit of the master data; those never owned (unit/history) show as "?".</summary>
 		[Fact]
 		public void DictionaryMarksTheUnitsEverOwned()

@@ -1,5 +1,5 @@
 // Stands in for the game's server: the player's units and what is done with them (unit/list, protect, sell, blend,
-// powerup, evolution), equipment put on a unit (equip/attach) and the parties that mark deck members (party/list).
+// powerup, evolution, the player character's classChange), equipment put on a unit (equip/attach) and the parties that mark deck members (party/list).
 // (unit/history and buy/gold are the gacha area's, equip/list and material/list the smithy's.)
 // Every change is applied to the player state with the master data's values (seed.json "masters").
 using System;
@@ -41,6 +41,7 @@ namespace GameServer
 			_server.Add("unit/blend", Blend);
 			_server.Add("unit/powerup", PowerUp);
 			_server.Add("unit/evolution", Evolution);
+			_server.Add("unit/classChange", ClassChange);
 			_server.Add("equip/attach", Attach);
 		}
 
@@ -68,13 +69,13 @@ namespace GameServer
 			};
 		}
 
-		/// <summary>{units, class_log}: every owned unit (class_log is the player character's classes, none kept here).</summary>
+		/// <summary>{units, class_log}: every owned unit; class_log [{id, exp}] the player character's classes left.</summary>
 		private static JsonObject List(Request _req)
 		{
 			return new JsonObject
 			{
 				["units"] = new JsonArray(_req.Player.Units.Select(u => (JsonNode)UnitJson(u)).ToArray()),
-				["class_log"] = new JsonArray(),
+				["class_log"] = new JsonArray(_req.Player.ClassLog.Select(c => (JsonNode)new JsonObject { ["id"] = c.Key, ["exp"] = c.Value }).ToArray()),
 			};
 		}
 
@@ -343,11 +344,49 @@ namespace GameServer
 			}
 			PayMoney(player, gold);
 			player.Food -= food;
+			// the player character's class left is kept in its class log (a change back is offered from it)
+			if ((int?)master["chara_id"] == 0)
+			{
+				player.ClassLog[unit.UnitId] = unit.Exp;
+			}
 			// the new form starts from its first level
 			unit.UnitId = toId;
 			unit.Lv = 1;
 			unit.Exp = 0;
 			AddHistory(player, toId);
+			return new JsonObject { ["cost_money"] = gold, ["cost_food"] = food };
+		}
+
+		/// <summary>
+		/// {ownunit_id, to_unit_id}: the player character changes to a class of its route that its class log holds, for that
+		/// class's gold and food; the class left is logged with its experience, the one taken on comes back with its own.
+		/// </summary>
+		private static JsonObject ClassChange(Request _req)
+		{
+			PlayerState player = _req.Player;
+			OwnUnit unit = Own(player, _req.Int("ownunit_id"));
+			int toId = _req.Int("to_unit_id");
+			JsonObject master = Master(_req.State, unit.UnitId);
+			JsonArray route = _req.State.Seed.Masters["unit_evolution_list"]?[((int?)master["evolution"] ?? 0).ToString()] as JsonArray;
+			JsonObject to = route?.OfType<JsonObject>().FirstOrDefault(e => (int?)e["id"] == toId);
+			int exp;
+			if ((int?)master["chara_id"] != 0 || to == null || !player.ClassLog.TryGetValue(toId, out exp))
+			{
+				throw Invalid("クラスチェンジできません。");
+			}
+			int gold = (int?)to["cost_gold"] ?? 0;
+			int food = (int?)to["cost_food"] ?? 0;
+			if (player.Food < food)
+			{
+				throw Invalid("食料が足りません。");
+			}
+			PayMoney(player, gold);
+			player.Food -= food;
+			player.ClassLog[unit.UnitId] = unit.Exp;
+			player.ClassLog.Remove(toId);
+			unit.UnitId = toId;
+			unit.Exp = exp;
+			unit.Lv = Level(_req.State, Master(_req.State, toId), exp, unit.LvCap);
 			return new JsonObject { ["cost_money"] = gold, ["cost_food"] = food };
 		}
 
