@@ -75,6 +75,18 @@ public class EventDelegate
 		Set(target, methodName);
 	}
 
+	/// <summary>The object whose method is called.</summary>
+	public MonoBehaviour target
+	{
+		get { return mTarget; }
+	}
+
+	/// <summary>The name of the method called.</summary>
+	public string methodName
+	{
+		get { return mMethodName; }
+	}
+
 	/// <summary>The arguments of the target's method, one per parameter it declares.</summary>
 	public Parameter[] parameters
 	{

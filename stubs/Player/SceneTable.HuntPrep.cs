@@ -40,6 +40,20 @@ namespace Player
 			return cmp;
 		}
 
+		/// <summary>
+		/// The cameras and touch manager of a scene whose items take touches through CmpTouchManager: the world's main
+		/// camera (a hundred pixels a unit, as the scenes' hit checks count), the UI's camera "Camera" (a unit a pixel, the
+		/// widgets' colliders are measured through it) and the touch manager.
+		/// </summary>
+		static void HuntTouch(GameObject _uiRoot)
+		{
+			GameObject camera = new GameObject("Main Camera");
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>().orthographicSize = Screen.height / 200f;
+			Child<UICamera>(_uiRoot, "Camera").gameObject.AddComponent<Camera>().orthographicSize = Screen.height / 2f;
+			new GameObject("TouchManager").AddComponent<CmpTouchManager>();
+		}
+
 		/// <summary>A child object with a button whose click calls _onClick (as a scene's button wired in the inspector).</summary>
 		static UIButton HuntButton(GameObject _parent, string _name, EventDelegate.Callback _onClick)
 		{
@@ -187,11 +201,12 @@ namespace Player
 		/// <summary>
 		/// HuntingPartyFormationScene: the deck's formation on the left (CmpHuntingPartyUnitFormationAll), the owned units'
 		/// scroll view whose items are dragged in (CmpHuntingPartyFormationMyUnit on it), the footer's OK and back, the
-		/// windows (all reset, formation error) and the tutorial's parts.
+		/// windows (all reset, formation error) and the tutorial's parts; the cameras and the touch manager.
 		/// </summary>
 		static void HuntingPartyFormationScene()
 		{
 			GameObject root = UiRoot();
+			HuntTouch(root);
 			CmpFooterMenu footer = Footer(root, CmpFooterMenu.STATUS.FORMATION);
 			HuntScene<CmpHuntingPartyFormationSceneMain>(root, main =>
 			{
@@ -254,11 +269,12 @@ namespace Player
 		/// <summary>
 		/// AbilityFormationScene: the ability list (CmpAbilityScrollView) whose items are dragged onto the deck's ten slots
 		/// (CmpAbilityMyFormation), the dragged icon ("Back/GetAbility"), the detail panel ("BG/Icon", "BG/BigText", "BG/Text",
-		/// its detail button), the footer's OK and back, and the tutorial's parts.
+		/// its detail button), the footer's OK and back, and the tutorial's parts; the cameras and the touch manager.
 		/// </summary>
 		static void AbilityFormationScene()
 		{
 			GameObject root = UiRoot();
+			HuntTouch(root);
 			CmpFooterMenu footer = Footer(root, CmpFooterMenu.STATUS.FORMATION);
 			HuntScene<CmpAbilityFormationScene>(root, main =>
 			{
@@ -312,7 +328,7 @@ namespace Player
 				Child<UIButton>(view.window_sort_, name).gameObject.AddComponent<UISprite>();
 			}
 			view.window_sort_.SetActive(false);
-			view.listItem_ = EnginePlayer.MakePrefab("AbilityListItem", p => p.AddComponent<CmpAbilityListItem>());
+			view.listItem_ = EnginePlayer.MakePrefab("AbilityListItem", p => p.AddComponent<CmpAbilityListItem>().gameObject.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 0f));
 		}
 
 		/// <summary>The deck's slots: the slot's prefab.</summary>
@@ -321,7 +337,7 @@ namespace Player
 			CmpAbilityMyFormation formation = _cmp as CmpAbilityMyFormation;
 			if (formation != null && formation.preAbilityMyFormation_ == null)
 			{
-				formation.preAbilityMyFormation_ = EnginePlayer.MakePrefab("AbilityMyFormation", p => p.AddComponent<CmpAbilityMyFormationItem>());
+				formation.preAbilityMyFormation_ = EnginePlayer.MakePrefab("AbilityMyFormation", p => p.AddComponent<CmpAbilityMyFormationItem>().gameObject.AddComponent<BoxCollider>().size = new Vector3(108f, 90f, 0f));
 			}
 		}
 
@@ -563,6 +579,7 @@ namespace Player
 			}
 			cell.sprite_ground_ = Child<UISprite>(cell.gameObject, "Ground");
 			GameObject ground = cell.sprite_ground_.gameObject;
+			ground.AddComponent<BoxCollider>().size = new Vector3(120f, 120f, 0f);
 			cell.sprite_unit_ = Child<UI2DSprite>(ground, "Unit");
 			Child<UIButton>(cell.sprite_unit_.gameObject, "ReleaseButton");
 			new GameObject("Select") { transform = { parent = ground.transform } }.SetActive(false);

@@ -273,6 +273,7 @@ namespace Player
 			item.obj_selectNumber2_ = UnitTree(go, "obj_selectNumber2_");
 			item.sprite_selectNumbers_ = UnitParts<UISprite>(item.obj_selectNumber2_, "Number", 2);
 			item.sprite_attributeIcons_ = UnitParts<UISprite>(go, "AttributeIcon", 2);
+			go.AddComponent<BoxCollider>();
 			UIEventTrigger trigger = go.AddComponent<UIEventTrigger>();
 			trigger.onPress.Add(new EventDelegate(item, "OnTouchDown"));
 			trigger.onRelease.Add(new EventDelegate(item, "OnTouchUp"));

@@ -65,7 +65,8 @@ namespace Player
 		static void ScenesStart(Dictionary<string, Action> _scenes)
 		{
 			_scenes["BootScene"] = BootScene;
-			_scenes["TitleScene"] = () => Scene<CmpTitleScene>("TitleScene");
+			// the title's start button, shown once everything has loaded
+			_scenes["TitleScene"] = () => Scene<CmpTitleScene>("TitleScene", title => Button(title.buttonObj_ = Child<UIButton>(title.gameObject, "buttonObj_").gameObject, title, "OnTapButtonHome"));
 		}
 
 		/// <summary>The scene names the table can build.</summary>

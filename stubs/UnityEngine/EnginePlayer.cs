@@ -65,6 +65,7 @@ namespace UnityEngine
 		public static void Touch(Vector2? screenPosition, TouchPhase phase = TouchPhase.Began)
 		{
 			Input.touch_ = screenPosition.HasValue ? new Touch { position = screenPosition.Value, phase = phase } : (Touch?)null;
+			if (screenPosition.HasValue) Input.lastPosition_ = screenPosition.Value;
 		}
 
 		// destroys every object (without callbacks) and clears the engine's static state
@@ -76,6 +77,7 @@ namespace UnityEngine
 			OpenedURLs.Clear();
 			QuitRequested = false;
 			Input.touch_ = null;
+			Input.lastPosition_ = Vector2.zero;
 		}
 		#endregion
 

@@ -1,6 +1,7 @@
 // Stands in for part of Unity's engine: UnityEngine.Input, Touch, TouchPhase and KeyCode.
 // The console player has no screen, mouse or keyboard: nothing is pressed (its taps go straight to the objects' click
-// handlers), but the one finger of its touch and drag commands is a touch (EnginePlayer.Touch).
+// handlers), but the one finger of its touch, drag and hold commands is a touch (EnginePlayer.Touch), and the pointer's
+// position follows it.
 using System;
 
 namespace UnityEngine
@@ -8,9 +9,11 @@ namespace UnityEngine
 	public static class Input
 	{
 		internal static Touch? touch_;
+		// where the finger was last (a mouse stays where it was left; a touch screen reports the last touch there)
+		internal static Vector2 lastPosition_;
 
 		public static int touchCount { get { return touch_.HasValue ? 1 : 0; } }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		public static Vector3 mousePosition { get { return new Vector3(lastPosition_.x, lastPosition_.y, 0f); } }
 
 		public static Touch GetTouch(int index)
 		{

@@ -203,6 +203,37 @@ namespace Program.Tests
 		}
 
 		/// <summary>
+		/// The first deck edited by drags: two units dragged from the list onto empty cells, one of them moved to another
+		/// cell, the other dragged back onto the list; saved with the footer's OK, the server holds the deck.
+		/// </summary>
+		[Fact]
+		public void EditUnitDeckByDragsAndSave()
+		{
+			const string Cell = Scene + "Left/UnitFormation";
+			const string List = Scene + "UnitScrollView/Scroll View";
+			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			{
+				session.Run("scene HuntingPartyScene");
+				session.Run("frames 300");
+				session.Run("tap CmpHuntingPartySceneMain.TapFomationButton");
+				Assert.True(session.RunUntilScene("HuntingPartyFormationScene", 600));
+				session.Run("frames 300");
+				Assert.Equal(new[] { 0, 2, 0, 0, 1, 0, 0, 3, 0 }, Server.Parties.Find(p => p.DeckId == 0).Cells.ConvertAll(c => c.Id));
+				// the list's third and fourth units (剣士 and 弓兵, party ids 4 and 5)
+				Assert.Equal("", session.Run("drag " + List + "/Grid/8 to " + Cell + "2/Ground"));
+				Assert.Equal("", session.Run("drag " + List + "/Grid/4 to " + Cell + "5/Ground"));
+				Assert.Equal("", session.Run("drag " + Cell + "2/Ground to " + Cell + "6/Ground"));
+				Assert.Equal("", session.Run("drag " + Cell + "5/Ground to " + List));
+				session.Run("tap CmpFooterMenu.OnClick_Ok");
+				Assert.True(session.RunUntilScene("HuntingPartyScene", 600), session.Run("show"));
+				session.Run("frames 300");
+
+				Assert.Equal(new[] { 0, 2, 0, 0, 1, 0, 4, 3, 0 }, Server.Parties.Find(p => p.DeckId == 0).Cells.ConvertAll(c => c.Id));
+				Assert.Contains("PartyUnit0/objRight_/UnitSmallState2/label_name_: 剣士", session.Run("show"));
+			}
+		}
+
+		/// <summary>
 		/// A deck the server holds without the leader (the second deck here) opened and saved: the formation scene's own
 		/// check refuses it in its window, and nothing is sent.
 		/// </summary>
@@ -235,9 +266,9 @@ namespace Program.Tests
 		}
 
 		/// <summary>
-		/// The second ability deck edited in AbilityFormationScene: "ヒール" dragged from the list onto the first slot (the
-		/// touches the touch manager hands its targets), saved with the footer's OK; the server keeps the deck and the deck
-		/// scene shows it.
+		/// The second ability deck edited in AbilityFormationScene by drags: "ファイア" and "ヒール" dragged from the list onto
+		/// the first two slots, the second dragged back onto the list; saved with the footer's OK, the server keeps the deck
+		/// and the deck scene shows it.
 		/// </summary>
 		[Fact]
 		public void SetAbilityDeck()
@@ -252,39 +283,19 @@ namespace Program.Tests
 				Assert.True(session.RunUntilScene("AbilityFormationScene", 600));
 				session.Run("frames 300");
 
-				CmpAbilityListItem heal = null;
-				foreach (GameObject obj in EnginePlayer.AllObjects())
-				{
-					CmpAbilityListItem item = obj.GetComponent<CmpAbilityListItem>();
-					if (item != null && item.data_.master_.name_ == "ヒール")
-					{
-						heal = item;
-					}
-				}
-				Transform slot = Commands.FindByPath(Scene + "cmpMyFormation_/Ability1").transform;
-				Drag(heal, heal.transform.localPosition / 100f, slot.localPosition / 100f);
+				const string Item = Scene + "scrollView_/Scroll View/AbilityListItem(Clone)#";
+				Assert.Contains("AbilityListItem(Clone)/label_: ファイア", session.Run("show"));
+				Assert.Equal("", session.Run("drag " + Item + "0 to " + Scene + "cmpMyFormation_/Ability1"));
+				Assert.Equal("", session.Run("drag " + Item + "1 to " + Scene + "cmpMyFormation_/Ability2"));
+				Assert.Equal("", session.Run("drag " + Scene + "cmpMyFormation_/Ability2 to " + Scene + "scrollView_/bg"));
 				session.Run("tap CmpFooterMenu.OnClick_Ok");
 				Assert.True(session.RunUntilScene("HuntingAbilityFormationScene", 600), session.Run("show"));
 				session.Run("frames 300");
 
-				Assert.Equal(new List<int> { 2 }, Server.AbilityDecks.Find(d => d.DeckId == 1).Abilities);
+				Assert.Equal(new List<int> { 1 }, Server.AbilityDecks.Find(d => d.DeckId == 1).Abilities);
 				Assert.Equal(new List<int> { 1, 2 }, Server.AbilityDecks.Find(d => d.DeckId == 0).Abilities);
-				Assert.Contains("Grid/AbilityFormation1/AbilityData0/label_Name_: ヒール", session.Run("show"));
+				Assert.Contains("Grid/AbilityFormation1/AbilityData0/label_Name_: ファイア", session.Run("show"));
 			}
-		}
-
-		/// <summary>
-		/// A touch pressed on a target at _from and lifted at _to: what CmpTouchManager hands the target it hit
-		/// (the console player has no touch screen to hit-test).
-		/// </summary>
-		static void Drag(CmpTouchManager.CmpTarget _target, Vector3 _from, Vector3 _to)
-		{
-			_target.OnTouchDown(_from);
-			EnginePlayer.Frame();
-			_target.OnTouchDrag(_to);
-			EnginePlayer.Frame();
-			_target.OnTouchUp(_to);
-			EnginePlayer.Frame();
 		}
 
 		#endregion
