@@ -283,6 +283,34 @@ namespace Player
 
 		#region unit windows
 
+		/// <summary>
+		/// The equipment item's info window (Prefabs/UnitCustom/FitmentInfoWindow): the name and icon at its top, the
+		/// rarity, type, the seven attributes' defences, the six statuses and the description CmpFitmentInfoWindow.SetData
+		/// finds by path, its lock button (objLock_, OnTap_ChangeLock) and its close button.
+		/// </summary>
+		static void PartsFitmentInfoWindow(Component _cmp)
+		{
+			CmpFitmentInfoWindow window = _cmp as CmpFitmentInfoWindow;
+			if (window == null || window.objLock_ != null)
+			{
+				return;
+			}
+			PartsWindow(window);
+			GameObject frame = window.windowUISprite_.gameObject;
+			UnitTree(frame, "Win_top/Name:UILabel", "Win_top/Icon:UISprite", "Rarity/value:UILabel", "Type/value:UILabel", "Datail/Value:UILabel");
+			for (int i = 1; i <= 7; i++)
+			{
+				UnitTree(frame, "att_def/att" + i + "/Label:UILabel");
+			}
+			foreach (string status in new[] { "hp", "atk", "def", "int", "eva", "hit" })
+			{
+				UnitTree(frame, "Status/param_" + status + "/value:UILabel");
+			}
+			window.objLock_ = UnitTree(frame, "Win_top/Lock:UISprite,BoxCollider");
+			UnitButton(window.objLock_, window, "OnTap_ChangeLock");
+			UnitButton(UnitTree(frame, "CloseButton:BoxCollider"), window, "TapClose");
+		}
+
 		/// <summary>The tabs of the unit info window (CmpUnitInfoWindow.Label_Tab): a button each and its "_area".</summary>
 		static readonly string[] unitInfoTabs_ = { "hunt", "war", "player_info", "player_war", "player_leader", "player_race", "player_ability", "profile", "profile_gallery" };
 

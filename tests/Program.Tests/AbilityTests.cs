@@ -147,6 +147,34 @@ namespace Program.Tests
 		}
 
 		/// <summary>
+		/// A press held on an equipment item opens its info window (CmpAbilityLearningFitmentItem's long tap); its lock
+		/// button locks the item: the server holds the lock, and the item shows it once the window is closed.
+		/// </summary>
+		[Fact]
+		public void HeldEquipmentItemOpensItsInfoAndItsLockButtonLocksIt()
+		{
+			const string Info = "UI Root/FitmentInfoWindow(Clone)/Window/";
+			using (PlayerSession session = PlayerSession.ReturningPlayer())
+			{
+				OpenFromFooter(session, "OnClick_Ability_Learning", "AbilityLearningScene", MaterialItem + "/name_: 鉄鉱石");
+				session.Run("tap UI Root/AbilityLearningPanel/Button/ChangeButton");
+				Assert.True(session.RunUntilScene("AbilityLearningFitmentScene", 1200));
+				Assert.True(session.RunUntil(() => session.Run("show").Contains(FitmentItem + "/name_: 魔装の欠片"), 600), session.Run("show"));
+				session.Run("frames 10");
+				// held two and a half seconds: the window opens after one, its lock button takes taps a second after that
+				Assert.Equal("", session.Run("hold " + FitmentItem + " 150"));
+				Assert.Contains(Info + "Win_top/Name: 魔装の欠片", session.Run("show"));
+				session.Run("tap " + Info + "Win_top/Lock");
+				PlayerState player = Player.Game.Server.State.Player;
+				Assert.True(session.RunUntil(() => Commands.FindByPath(Info + "Win_top/Lock").GetComponent<UISprite>().spriteName == "lock_on", 600), session.Run("show"));
+				Assert.Equal(1, player.Fitments.Single(f => f.Id == 11).Flag);
+				Assert.Equal("", session.Run("tap " + Info + "CloseButton"));
+				session.Run("frames 60");
+				Assert.True(Commands.FindByPath(FitmentItem + "/objLock_").activeInHierarchy, session.Run("show"));
+			}
+		}
+
+		/// <summary>
 		/// ブレイズヒール is fused from ファイア and ヒール: the ingredients are used up, 300 gold and 200 food are paid, the
 		/// result window shows it made from both, and it is the player's (the fusion list no longer offers it).
 		/// </summary>

@@ -156,7 +156,7 @@ namespace Program.Tests
 
 		/// <summary>
 		/// Presents: two of the three items are accepted with the page's button (the gold and the material land in the player's
-		/// belongings and leave the box); with nothing checked, accepting answers that there is nothing to receive.
+		/// belongings and leave the box); with nothing checked, the page's button is off and takes no click.
 		/// </summary>
 		[Fact]
 		public void PresentsAcceptTwoThenNothingChecked()
@@ -177,9 +177,9 @@ namespace Program.Tests
 				session.Run("tap CmpPresentBoxResultWindow.TapCloseButton");
 				session.Run("frames 30");
 				session.Run("tap " + Grid + "PresentItem0/MainFrame/Common/CheckBox");
-				session.Run("tap CmpPresentBoxSceneMain.TapPageAllGetItem");
-				shown = ShowWhen(session, "ありませんでした");
-				Assert.Contains("MainText: 受取れるアイテムは\\nありませんでした", shown);
+				// nothing checked: the page's button is off (its collider too) and takes no click; nothing is sent
+				Assert.StartsWith("not shown", session.Run("tap CmpPresentBoxSceneMain.TapPageAllGetItem"));
+				Assert.Equal("button1_off", Commands.FindByPath("UI Root/MainWindow/PageGetButton").GetComponent<UISprite>().spriteName);
 				Assert.Equal(800, player.Food);
 				Assert.Equal(2, player.Presents.Count);
 			}

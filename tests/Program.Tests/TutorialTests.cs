@@ -362,35 +362,20 @@ namespace Program.Tests
 		{
 			Assert.True(_session.RunUntil(() => Singleton<UserDataManager>.instance.CompareTutorial(TutorialState.State_11, 3), 600), _session.Run("show"));
 			_session.Run("frames 30");
-			GameObject item = Commands.FindByPath(FirstAbility);
-			UICamera.MouseOrTouch touch = new UICamera.MouseOrTouch();
-			UICamera.currentTouch = touch;
-			UICamera.currentTouchID = 0;
-			try
-			{
-				item.SendMessage("OnPress", true);
-				Assert.True(_session.RunUntil(() => Singleton<UserDataManager>.instance.CompareTutorial(TutorialState.State_11, 4), 600), _session.Run("show"));
-				item.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
-				EnginePlayer.Frame();
-				GameObject dragged = touch.dragged != null ? touch.dragged : item;
-				Vector3 move = Commands.FindByPath(EnemySquare(_session)).transform.position - dragged.transform.position;
-				touch.totalDelta = new Vector2(move.x, move.y);
-				dragged.SendMessage("OnDrag", touch.totalDelta);
-				EnginePlayer.Frame();
-				dragged.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
-				item.SendMessage("OnPress", false);
-				EnginePlayer.Frame();
-			}
-			finally
-			{
-				UICamera.currentTouch = null;
-				UICamera.currentTouchID = -1;
-			}
+			// dropped where the enemy stands once the charge is full (it may have moved meanwhile)
+			Assert.Equal("", _session.Run("hold " + FirstAbility + " 120 -> " + EnginePlayer.PathOf(Enemy(_session).gameObject)));
 			Assert.True(Singleton<UserDataManager>.instance.CompareTutorial(TutorialState.State_11, 5), _session.Run("show"));
 		}
 
 		/// <summary>The square the first enemy standing stands on.</summary>
 		static string EnemySquare(PlayerSession _session)
+		{
+			Battle.CmpBattleUnitBase enemy = Enemy(_session);
+			return "Field/Squares/New Game Object/square_" + enemy.currentPos_.y + "_" + enemy.currentPos_.x;
+		}
+
+		/// <summary>The first enemy standing.</summary>
+		static Battle.CmpBattleUnitBase Enemy(PlayerSession _session)
 		{
 			Battle.CmpBattleUnitBase enemy = null;
 			foreach (GameObject obj in EnginePlayer.AllObjects())
@@ -402,53 +387,27 @@ namespace Program.Tests
 				}
 			}
 			Assert.True(enemy != null, _session.Run("show"));
-			return "Field/Squares/New Game Object/square_" + enemy.currentPos_.y + "_" + enemy.currentPos_.x;
+			return enemy;
 		}
 
 		/// <summary>Drags the ability _name from the ability list onto the deck's first slot (AbilityFormationScene).</summary>
 		static void SetFirstAbility(PlayerSession _session, string _name)
 		{
-			CmpAbilityListItem item = null;
-			foreach (GameObject obj in EnginePlayer.AllObjects())
-			{
-				CmpAbilityListItem found = obj.GetComponent<CmpAbilityListItem>();
-				if (found != null && found.data_ != null && found.data_.master_.name_ == _name)
-				{
-					item = found;
-				}
-			}
-			Assert.True(item != null, _session.Run("show"));
-			Transform slot = Commands.FindByPath("UI Root/RootObject/Script/cmpMyFormation_/Ability1").transform;
-			item.OnTouchDown(item.transform.localPosition / 100f);
-			EnginePlayer.Frame();
-			item.OnTouchDrag(slot.localPosition / 100f);
-			EnginePlayer.Frame();
-			item.OnTouchUp(slot.localPosition / 100f);
-			EnginePlayer.Frame();
+			const string Item = "UI Root/RootObject/Script/scrollView_/Scroll View/AbilityListItem(Clone)";
+			int index = EnginePlayer.AllObjects().Where(o => o.activeInHierarchy && EnginePlayer.PathOf(o) == Item).ToList()
+				.FindIndex(o => o.GetComponent<CmpAbilityListItem>().data_.master_.name_ == _name);
+			Assert.True(index >= 0, _session.Run("show"));
+			Assert.Equal("", _session.Run("drag " + Item + "#" + index + " to UI Root/RootObject/Script/cmpMyFormation_/Ability1"));
 		}
 
 		/// <summary>Drags the player's unit (its party id) from the unit list onto the party's cell the tutorial points at.</summary>
 		static void PlaceUnit(PlayerSession _session, int _partyId)
 		{
-			CmpHuntingPartyFormationMyUnit list = (CmpHuntingPartyFormationMyUnit)Commands.FindComponent("CmpHuntingPartyFormationMyUnit");
-			CmpUnitItem item = null;
-			foreach (GameObject obj in EnginePlayer.AllObjects())
-			{
-				CmpUnitItem found = obj.GetComponent<CmpUnitItem>();
-				if (found != null && found.data_ != null && found.data_.partyId_ == _partyId && obj.activeInHierarchy)
-				{
-					item = found;
-				}
-			}
+			CmpUnitItem item = EnginePlayer.AllObjects().Select(o => o.GetComponent<CmpUnitItem>())
+				.FirstOrDefault(u => u != null && u.data_ != null && u.data_.partyId_ == _partyId && u.gameObject.activeInHierarchy);
 			Assert.True(item != null, _session.Run("show"));
-			CmpHuntingPartyUnitFormationAll cells = (CmpHuntingPartyUnitFormationAll)Commands.FindComponent("CmpHuntingPartyUnitFormationAll");
-			Vector3 cell = cells.unitFormation_[CmpHuntingPartyFormationSceneMain.tutorial_setItemIndex].transform.localPosition / 100f;
-			list.OnTouchDown(item.gameObject, item.transform.position);
-			EnginePlayer.Frame();
-			list.OnTouchDrag(item.gameObject, cell, true);
-			EnginePlayer.Frame();
-			list.OnTouchUp(item.gameObject, cell, true);
-			EnginePlayer.Frame();
+			string cell = "UI Root/RootObject/Script/Left/UnitFormation" + CmpHuntingPartyFormationSceneMain.tutorial_setItemIndex + "/Ground";
+			Assert.Equal("", _session.Run("drag " + EnginePlayer.PathOf(item.gameObject) + " to " + cell));
 		}
 
 		/// <summary>Taps the object at _path once it shows (a button, once it takes clicks) and the scene's fade has ended.</summary>
