@@ -1,6 +1,6 @@
 // Stand-in for part of the NGUI plug-in: UICenterOnChild, which scrolls its scroll view so that a chosen
 // child (or the one nearest the middle) sits at the panel's center, then reports it through onCenter.
-// The move is made at once (NGUI springs it over a few frames).
+// The move is made at once (NGUI springs it over a few frames); it centers again when a drag of the view ends.
 using UnityEngine;
 
 public class UICenterOnChild : MonoBehaviour
@@ -22,6 +22,12 @@ public class UICenterOnChild : MonoBehaviour
 
 	void Start()
 	{
+		// a drag of the scroll view that ends centers on the child nearest the middle
+		UIScrollView scroll = FindScrollView();
+		if (scroll != null)
+		{
+			scroll.onDragFinished = Recenter;
+		}
 		Recenter();
 	}
 

@@ -1,5 +1,5 @@
 // Stand-in for part of the NGUI plug-in: UIDragScrollView, put on items so that dragging them drags the
-// scroll view they belong to (found in their parents unless set).
+// scroll view they belong to (found in their parents unless set): their press and drag are handed on to it.
 using UnityEngine;
 
 public class UIDragScrollView : MonoBehaviour
@@ -20,6 +20,22 @@ public class UIDragScrollView : MonoBehaviour
 		set
 		{
 			mScroll = value;
+		}
+	}
+
+	void OnPress(bool pressed)
+	{
+		if (enabled && scrollView != null)
+		{
+			scrollView.Press(pressed);
+		}
+	}
+
+	void OnDrag(Vector2 delta)
+	{
+		if (enabled && scrollView != null)
+		{
+			scrollView.Drag(delta);
 		}
 	}
 }

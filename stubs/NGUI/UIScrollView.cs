@@ -1,5 +1,6 @@
 // Stand-in for part of the NGUI plug-in: UIScrollView, content moved inside a clipping panel. Moving it shifts
-// the object and the panel's clip offset the opposite way, as NGUI does; there is no dragging in the console.
+// the object and the panel's clip offset the opposite way, as NGUI does; a drag (of an item that hands it on) moves
+// it with the finger, and it stops where it is let go (no momentum).
 using UnityEngine;
 
 [RequireComponent(typeof(UIPanel))]
@@ -26,6 +27,7 @@ public class UIScrollView : MonoBehaviour
 	[System.NonSerialized] bool mStartKept = false;
 	[System.NonSerialized] Vector3 mStartPos;
 	[System.NonSerialized] Vector2 mStartOffset;
+	[System.NonSerialized] bool mDragging;
 
 	/// <summary>The clipping panel on the same object.</summary>
 	public UIPanel panel
@@ -99,5 +101,44 @@ public class UIScrollView : MonoBehaviour
 	/// <summary>Sets the scroll bars from the content's position: the stand-in's scroll views have no scroll bars.</summary>
 	public void UpdateScrollbars(bool recalculateBounds)
 	{
+	}
+
+	/// <summary>A press on the content (or an item on it): let go after a drag, the drag is finished and the content stops.</summary>
+	public void Press(bool pressed)
+	{
+		if (!pressed && mDragging)
+		{
+			mDragging = false;
+			if (onDragFinished != null)
+			{
+				onDragFinished();
+			}
+			if (onStoppedMoving != null)
+			{
+				onStoppedMoving();
+			}
+		}
+	}
+
+	/// <summary>A drag by a finger that moved delta pixels on the screen: the content follows it along the axes it may move on.</summary>
+	public void Drag(Vector2 delta)
+	{
+		if (!mDragging)
+		{
+			mDragging = true;
+			if (onDragStarted != null)
+			{
+				onDragStarted();
+			}
+		}
+		UICamera ui = UICamera.first;
+		Camera cam = ui != null && ui.GetComponent<Camera>() != null ? ui.GetComponent<Camera>() : Camera.main;
+		if (cam == null)
+		{
+			return;
+		}
+		Vector3 world = cam.ScreenToWorldPoint(new Vector3(delta.x, delta.y, 0f)) - cam.ScreenToWorldPoint(Vector3.zero);
+		Vector3 local = transform.parent != null ? transform.parent.InverseTransformPoint(world) - transform.parent.InverseTransformPoint(Vector3.zero) : world;
+		MoveRelative(new Vector3(canMoveHorizontally ? local.x : 0f, canMoveVertically ? local.y : 0f, 0f));
 	}
 }

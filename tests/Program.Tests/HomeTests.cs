@@ -264,6 +264,24 @@ namespace Program.Tests
 			}
 		}
 
+		/// <summary>
+		/// The home's party carousel, turned by dragging the player's own unit (the second) to the middle: the detail window
+		/// shows the player's name, and a tap on the unit opens PlayerInformationScene.
+		/// </summary>
+		[Fact]
+		public void PartyCarouselTurnedToThePlayerOpensPlayerInformation()
+		{
+			const string Wrap = "UI Root/Party/Scroll View/Wrap/";
+			using (PlayerSession session = AtHome())
+			{
+				Assert.Contains("UI Root/Party/Detail/Window/Name: 【剣士】", session.Run("show"));
+				Assert.Equal("", session.Run("drag " + Wrap + "HomePartyUnit1 to " + Wrap + "HomePartyUnit0"));
+				Assert.Contains("UI Root/Party/Detail/Window/Name: 【テストユーザー】", session.Run("show"));
+				session.Run("tap " + Wrap + "HomePartyUnit1");
+				Assert.True(session.RunUntilScene("PlayerInformationScene", 300), session.Run("show"));
+			}
+		}
+
 		/// <summary>The home's menu and the footer's buttons lead to their scenes (the class-less OtherMenuScene carries the footer on).</summary>
 		[Fact]
 		public void MenuAndFooterLeadToTheirScenes()
