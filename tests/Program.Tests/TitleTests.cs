@@ -10,7 +10,8 @@ namespace Program.Tests
 	{
 		/// <summary>
 		/// A new player agrees to the terms, signs up, logs in, downloads the master data into the local database,
-		/// and the title hands over to the first tutorial scene (State_1, step 0: HuntingStoryScene).
+		/// and the title's start button (hidden until then) hands over to the first tutorial scene (State_1, step 0:
+		/// HuntingStoryScene).
 		/// </summary>
 		[Fact]
 		public void NewPlayerReachesFirstTutorialScene()
@@ -22,6 +23,9 @@ namespace Program.Tests
 				session.Run("tap CmpTitleScene.OnTouchScreen");
 				session.Run("frames 30");
 				session.Run("tap CmpUITermsOfServiceWindow.OnClickConsentButton");
+				// the start button shows only once everything has loaded: before that a tap reaches nothing
+				Assert.StartsWith("not shown", session.Run("tap CmpTitleScene.OnTapButtonHome"));
+				Assert.Equal("TitleScene", Application.loadedLevelName);
 				Assert.True(session.RunUntilTitleStarts(6000), session.Run("show"));
 
 				// signed up: the server's player is a new one, and the device keeps its id and password
