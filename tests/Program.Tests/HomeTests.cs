@@ -184,7 +184,7 @@ namespace Program.Tests
 
 		/// <summary>
 		/// Presents: two of the three items are accepted with the page's button (the gold and the material land in the player's
-		/// belongings and leave the box); with nothing checked, accepting answers that there is nothing to receive.
+		/// belongings and leave the box); with nothing checked, the page's button is off and takes no click.
 		/// </summary>
 		[Fact]
 		public void PresentsAcceptTwoThenNothingChecked()
@@ -205,9 +205,9 @@ namespace Program.Tests
 				session.Run("tap CmpPresentBoxResultWindow.TapCloseButton");
 				session.Run("frames 30");
 				session.Run("tap " + Grid + "PresentItem0/MainFrame/Common/CheckBox");
-				session.Run("tap CmpPresentBoxSceneMain.TapPageAllGetItem");
-				shown = ShowWhen(session, "ありませんでした");
-				Assert.Contains("MainText: 受取れるアイテムは\\nありませんでした", shown);
+				// nothing checked: the page's button is off (its collider too) and takes no click; nothing is sent
+				Assert.StartsWith("not shown", session.Run("tap CmpPresentBoxSceneMain.TapPageAllGetItem"));
+				Assert.Equal("button1_off", Commands.FindByPath("UI Root/MainWindow/PageGetButton").GetComponent<UISprite>().spriteName);
 				Assert.Equal(800, player.Food);
 				Assert.Equal(2, player.Presents.Count);
 			}
@@ -289,6 +289,24 @@ namespace Program.Tests
 				string shown = session.Run("show");
 				Assert.Contains("UI Root/UnitInfoWindow/tab/player_leader_area/name/Value: 弓兵", shown);
 				Assert.Contains("UI Root/UnitInfoWindow/tab/player_leader_area/name/frame/Value: 2", shown);
+			}
+		}
+
+		/// <summary>
+		/// The home's party carousel, turned by dragging the player's own unit (the second) to the middle: the detail window
+		/// shows the player's name, and a tap on the unit opens PlayerInformationScene.
+		/// </summary>
+		[Fact]
+		public void PartyCarouselTurnedToThePlayerOpensPlayerInformation()
+		{
+			const string Wrap = "UI Root/Party/Scroll View/Wrap/";
+			using (PlayerSession session = AtHome())
+			{
+				Assert.Contains("UI Root/Party/Detail/Window/Name: 【剣士】", session.Run("show"));
+				Assert.Equal("", session.Run("drag " + Wrap + "HomePartyUnit1 to " + Wrap + "HomePartyUnit0"));
+				Assert.Contains("UI Root/Party/Detail/Window/Name: 【テストユーザー】", session.Run("show"));
+				session.Run("tap " + Wrap + "HomePartyUnit1");
+				Assert.True(session.RunUntilScene("PlayerInformationScene", 300), session.Run("show"));
 			}
 		}
 
