@@ -336,14 +336,7 @@ namespace GameServer
 					throw Invalid("進化の条件を満たしていません。");
 				}
 			}
-			int gold = (int?)to["cost_gold"] ?? 0;
-			int food = (int?)to["cost_food"] ?? 0;
-			if (player.Food < food)
-			{
-				throw Invalid("食料が足りません。");
-			}
-			PayMoney(player, gold);
-			player.Food -= food;
+			JsonObject paid = PayRouteCost(player, to);
 			// the player character's class left is kept in its class log (a change back is offered from it)
 			if ((int?)master["chara_id"] == 0)
 			{
@@ -354,7 +347,7 @@ namespace GameServer
 			unit.Lv = 1;
 			unit.Exp = 0;
 			AddHistory(player, toId);
-			return new JsonObject { ["cost_money"] = gold, ["cost_food"] = food };
+			return paid;
 		}
 
 		/// <summary>
@@ -374,19 +367,26 @@ namespace GameServer
 			{
 				throw Invalid("クラスチェンジできません。");
 			}
-			int gold = (int?)to["cost_gold"] ?? 0;
-			int food = (int?)to["cost_food"] ?? 0;
-			if (player.Food < food)
-			{
-				throw Invalid("食料が足りません。");
-			}
-			PayMoney(player, gold);
-			player.Food -= food;
+			JsonObject paid = PayRouteCost(player, to);
 			player.ClassLog[unit.UnitId] = unit.Exp;
 			player.ClassLog.Remove(toId);
 			unit.UnitId = toId;
 			unit.Exp = exp;
 			unit.Lv = Level(_req.State, Master(_req.State, toId), exp, unit.LvCap);
+			return paid;
+		}
+
+		/// <summary>A route's step (evolution or class change) paid for in gold and food; answers what was taken.</summary>
+		private static JsonObject PayRouteCost(PlayerState _player, JsonObject _to)
+		{
+			int gold = (int?)_to["cost_gold"] ?? 0;
+			int food = (int?)_to["cost_food"] ?? 0;
+			if (_player.Food < food)
+			{
+				throw Invalid("食料が足りません。");
+			}
+			PayMoney(_player, gold);
+			_player.Food -= food;
 			return new JsonObject { ["cost_money"] = gold, ["cost_food"] = food };
 		}
 
