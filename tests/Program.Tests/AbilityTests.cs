@@ -114,6 +114,19 @@ namespace Program.Tests
 		}
 
 		/// <summary>
+		/// The ability learning opened from the footer, and its change button tapped: the equipment list (AbilityLearningFitmentScene)
+		/// shown with its magic-gear shard.
+		/// </summary>
+		static void OpenEquipmentLearning(PlayerSession _session)
+		{
+			OpenFromFooter(_session, "OnClick_Ability_Learning", "AbilityLearningScene", MaterialItem + "/name_: 鉄鉱石");
+			_session.Run("tap UI Root/AbilityLearningPanel/Button/ChangeButton");
+			Assert.True(_session.RunUntilScene("AbilityLearningFitmentScene", 1200));
+			Assert.True(_session.RunUntil(() => _session.Run("show").Contains(FitmentItem + "/name_: 魔装の欠片"), 600), _session.Run("show"));
+			_session.Run("frames 10");
+		}
+
+		/// <summary>
 		/// From the materials the change button leads to the equipment: one magic-gear shard (技 10, 50 gold) is consumed,
 		/// 技 reaches クイックショット's threshold and it is learned; the change button leads back to the materials.
 		/// </summary>
@@ -122,11 +135,7 @@ namespace Program.Tests
 		{
 			using (PlayerSession session = PlayerSession.ReturningPlayer())
 			{
-				OpenFromFooter(session, "OnClick_Ability_Learning", "AbilityLearningScene", MaterialItem + "/name_: 鉄鉱石");
-				session.Run("tap UI Root/AbilityLearningPanel/Button/ChangeButton");
-				Assert.True(session.RunUntilScene("AbilityLearningFitmentScene", 1200));
-				Assert.True(session.RunUntil(() => session.Run("show").Contains(FitmentItem + "/name_: 魔装の欠片"), 600), session.Run("show"));
-				session.Run("frames 10");
+				OpenEquipmentLearning(session);
 				Assert.Contains(FitmentItem + "/value_: 2", session.Run("show"));
 				ChooseAndCount(session, FitmentItem, 1);
 				Assert.Contains(Window + "/label_text_: この装備品を消費しますか？", session.Run("show"));
@@ -156,11 +165,7 @@ namespace Program.Tests
 			const string Info = "UI Root/FitmentInfoWindow(Clone)/Window/";
 			using (PlayerSession session = PlayerSession.ReturningPlayer())
 			{
-				OpenFromFooter(session, "OnClick_Ability_Learning", "AbilityLearningScene", MaterialItem + "/name_: 鉄鉱石");
-				session.Run("tap UI Root/AbilityLearningPanel/Button/ChangeButton");
-				Assert.True(session.RunUntilScene("AbilityLearningFitmentScene", 1200));
-				Assert.True(session.RunUntil(() => session.Run("show").Contains(FitmentItem + "/name_: 魔装の欠片"), 600), session.Run("show"));
-				session.Run("frames 10");
+				OpenEquipmentLearning(session);
 				// held two and a half seconds: the window opens after one, its lock button takes taps a second after that
 				Assert.Equal("", session.Run("hold " + FitmentItem + " 150"));
 				Assert.Contains(Info + "Win_top/Name: 魔装の欠片", session.Run("show"));

@@ -202,6 +202,16 @@ namespace Program.Tests
 
 		#region decks
 
+		/// <summary>The deck scene opened and its formation button tapped: the first deck in HuntingPartyFormationScene.</summary>
+		static void OpenFirstDeckFormation(PlayerSession _session)
+		{
+			_session.Run("scene HuntingPartyScene");
+			_session.Run("frames 300");
+			_session.Run("tap CmpHuntingPartySceneMain.TapFomationButton");
+			Assert.True(_session.RunUntilScene("HuntingPartyFormationScene", 600));
+			_session.Run("frames 300");
+		}
+
 		/// <summary>
 		/// The first unit deck edited in HuntingPartyFormationScene: all members but the leader and the friend reset, saved
 		/// with the footer's OK; the server keeps the deck, and the deck scene shows the leader alone with the friend.
@@ -211,11 +221,7 @@ namespace Program.Tests
 		{
 			using (PlayerSession session = PlayerSession.ReturningPlayer())
 			{
-				session.Run("scene HuntingPartyScene");
-				session.Run("frames 300");
-				session.Run("tap CmpHuntingPartySceneMain.TapFomationButton");
-				Assert.True(session.RunUntilScene("HuntingPartyFormationScene", 600));
-				session.Run("frames 300");
+				OpenFirstDeckFormation(session);
 				session.Run("tap CmpHuntingPartyFormationSceneMain.TapAllResetButton");
 				session.Run("frames 30");
 				session.Run("tap " + Scene + "Window/ResetWindow/YesButton");
@@ -244,11 +250,7 @@ namespace Program.Tests
 			const string List = Scene + "UnitScrollView/Scroll View";
 			using (PlayerSession session = PlayerSession.ReturningPlayer())
 			{
-				session.Run("scene HuntingPartyScene");
-				session.Run("frames 300");
-				session.Run("tap CmpHuntingPartySceneMain.TapFomationButton");
-				Assert.True(session.RunUntilScene("HuntingPartyFormationScene", 600));
-				session.Run("frames 300");
+				OpenFirstDeckFormation(session);
 				Assert.Equal(new[] { 0, 2, 0, 0, 1, 0, 0, 3, 0 }, Server.Parties.Find(p => p.DeckId == 0).Cells.ConvertAll(c => c.Id));
 				// the list's third and fourth units (剣士 and 弓兵, party ids 4 and 5)
 				Assert.Equal("", session.Run("drag " + List + "/Grid/8 to " + Cell + "2/Ground"));

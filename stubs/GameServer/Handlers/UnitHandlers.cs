@@ -309,9 +309,8 @@ namespace GameServer
 			OwnUnit unit = Own(player, _req.Int("ownunit_id"));
 			int toId = _req.Int("to_unit_id");
 			JsonObject master = Master(_req.State, unit.UnitId);
-			JsonArray route = _req.State.Seed.Masters["unit_evolution_list"]?[((int?)master["evolution"] ?? 0).ToString()] as JsonArray;
-			JsonObject from = route?.OfType<JsonObject>().FirstOrDefault(e => (int?)e["id"] == unit.UnitId);
-			JsonObject to = route?.OfType<JsonObject>().FirstOrDefault(e => (int?)e["id"] == toId);
+			JsonObject from = RouteStep(_req.State, master, unit.UnitId);
+			JsonObject to = RouteStep(_req.State, master, toId);
 			if (from == null || to == null || !(from["next"] as JsonArray ?? new JsonArray()).Any(n => (int?)n == toId) || Master(_req.State, toId) == null)
 			{
 				throw Invalid("進化先が正しくありません。");
@@ -360,8 +359,7 @@ namespace GameServer
 			OwnUnit unit = Own(player, _req.Int("ownunit_id"));
 			int toId = _req.Int("to_unit_id");
 			JsonObject master = Master(_req.State, unit.UnitId);
-			JsonArray route = _req.State.Seed.Masters["unit_evolution_list"]?[((int?)master["evolution"] ?? 0).ToString()] as JsonArray;
-			JsonObject to = route?.OfType<JsonObject>().FirstOrDefault(e => (int?)e["id"] == toId);
+			JsonObject to = RouteStep(_req.State, master, toId);
 			int exp;
 			if ((int?)master["chara_id"] != 0 || to == null || !player.ClassLog.TryGetValue(toId, out exp))
 			{
@@ -374,6 +372,13 @@ namespace GameServer
 			unit.Exp = exp;
 			unit.Lv = Level(_req.State, Master(_req.State, toId), exp, unit.LvCap);
 			return paid;
+		}
+
+		/// <summary>The step of the unit master's evolution route (unit_evolution_list) that is the unit _id, or null.</summary>
+		private static JsonObject RouteStep(ServerState _state, JsonObject _master, int _id)
+		{
+			JsonArray route = _state.Seed.Masters["unit_evolution_list"]?[((int?)_master["evolution"] ?? 0).ToString()] as JsonArray;
+			return route?.OfType<JsonObject>().FirstOrDefault(e => (int?)e["id"] == _id);
 		}
 
 		/// <summary>A route's step (evolution or class change) paid for in gold and food; answers what was taken.</summary>
