@@ -181,7 +181,8 @@ namespace Program.Tests
 
 		/// <summary>
 		/// ブレイズヒール is fused from ファイア and ヒール: the ingredients are used up, 300 gold and 200 food are paid, the
-		/// result window shows it made from both, and it is the player's (the fusion list no longer offers it).
+		/// result window shows it made from both, and it is the player's (the fusion list no longer offers it). With メテオ's
+		/// ingredients learned and メテオ fused too, the list offers nothing and says so.
 		/// </summary>
 		[Fact]
 		public void FusingAnAbilityAddsItToTheAbilityList()
@@ -211,6 +212,22 @@ namespace Program.Tests
 				Assert.Contains(FusionList + "/label_name_: メテオ", shown);
 				Assert.Contains("UI Root/Gold/label_now: 4700", shown);
 				Assert.Contains("UI Root/Food/label_now: 600", shown);
+
+				// パワースラッシュ (力 15) and フレイム (魔 20) learned from materials, メテオ fused from them: no fusion is left
+				session.Run("tap CmpAbilityFusionResultWindow.TapCloseResultWindow");
+				OpenFromFooter(session, "OnClick_Ability_Learning", "AbilityLearningScene", MaterialItem + "/name_: 鉄鉱石");
+				Learn(session, MaterialItem, 3, "パワースラッシュ");
+				Learn(session, MaterialItem + "#1", 4, "フレイム");
+				OpenFromFooter(session, "OnClick_Ability_Fusion", "AbilityFusionScene", FusionList + "/label_name_: メテオ");
+				TapFusionItem(session, "メテオ");
+				session.Run("tap " + UseWindow + "/FusionButton");
+				session.Run("frames 30");
+				session.Run("tap UI Root/FusionConfimationWindow(Clone)/Window/FusionButton");
+				Assert.True(session.RunUntil(() => session.Run("show").Contains("UI Root/FusionResultWindow/Window/ResultItem/label_name_: メテオ"), 600), session.Run("show"));
+				Assert.Contains(player.Abilities, a => a.Id == 14 && a.Lost == 0);
+				shown = session.Run("show");
+				Assert.Contains("UI Root/NoneLabel: 合成できるアビリティがありません", shown);
+				Assert.DoesNotContain(FusionList + "/", shown);
 			}
 		}
 
@@ -274,18 +291,31 @@ namespace Program.Tests
 			_session.Run("frames 10");
 		}
 
-		/// <summary>Taps the first item at the path, decides, and once the consume window is open counts up _count with the plus button.</summary>
+		/// <summary>Taps the item at the path, decides, and once the consume window is open on it counts up _count with the plus button.</summary>
 		static void ChooseAndCount(PlayerSession _session, string _item, int _count)
 		{
+			string name = Commands.FindByPath(_item).transform.Find("name_").GetComponent<UILabel>().text;
 			_session.Run("tap " + _item);
 			_session.Run("tap UI Root/AbilityLearningPanel/Button/GoUnitStrengthenButton");
 			CmpAbilityLearningWindow window = Commands.FindByPath(Window).GetComponent<CmpAbilityLearningWindow>();
-			Assert.True(_session.RunUntil(() => window.gameObject.activeInHierarchy && window.state_ == CmpUIWindow.State.View, 600), _session.Run("show"));
+			Assert.True(_session.RunUntil(() => window.gameObject.activeInHierarchy && window.state_ == CmpUIWindow.State.View && window.label_itemName_.text == name, 600), _session.Run("show"));
 			for (int i = 0; i < _count; i++)
 			{
 				_session.Run("tap " + Window + "/Window/Plus");
 			}
 			_session.Run("frames 10");
+		}
+
+		/// <summary>The material at the path, _count of it, consumed for the ability named; its result window read and closed.</summary>
+		static void Learn(PlayerSession _session, string _item, int _count, string _ability)
+		{
+			ChooseAndCount(_session, _item, _count);
+			_session.Run("tap " + Window + "/Window/LearningButton");
+			Assert.True(_session.RunUntil(() => _session.Run("show").Contains("【" + _ability + "】のラーニング完了"), 6000), _session.Run("show"));
+			_session.Run("frames 30");
+			_session.Run("touch UI Root/ResultWindow");
+			_session.Run("touch UI Root/ResultWindow");
+			Assert.True(_session.RunUntil(() => !Commands.FindByPath("UI Root/ResultWindow").activeSelf, 3000));
 		}
 
 		/// <summary>A tap on the fusion list's item of that ability, then its window.</summary>

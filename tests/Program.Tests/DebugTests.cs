@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using GameServer;
 using Player;
 using UnityEngine;
@@ -120,9 +121,16 @@ namespace Program.Tests
 			}
 		}
 
+		/// <summary>Each of the list's rows (every unit of the master listed, _rows of them) shows its unit's name in its label.</summary>
+		static void EveryRowNamed(string _row, string _label, int _rows)
+		{
+			Assert.Equal(_rows, EnginePlayer.AllObjects().Count(o => o.activeInHierarchy && EnginePlayer.PathOf(o) == _row));
+			Assert.Equal(_rows, Regex.Matches(Commands.Show(), Regex.Escape(_row + "/" + _label + ": ")).Count);
+		}
+
 		/// <summary>
-		/// The debug war party lists every unit but the player's at 0 (the shipped default); counts raised and lowered add
-		/// up in the total; submit saves them and the party opens again with them; the enemy party is kept apart.
+		/// The debug war party lists every unit but the player's, each named, at 0 (the shipped default); counts raised and
+		/// lowered add up in the total; submit saves them and the party opens again with them; the enemy party is kept apart.
 		/// </summary>
 		[Fact]
 		public void DebugWarPartyEditedAndSaved()
@@ -136,6 +144,7 @@ namespace Program.Tests
 				string shown = session.Run("show");
 				Assert.Contains(Scroll + "/name: 剣士", shown);
 				Assert.DoesNotContain("/name: 主人公", shown);
+				EveryRowNamed(Scroll, "name", 51);
 				Assert.Contains("UI Root/DebugWarPartyScene/partyNum_: 合計　0 体", shown);
 
 				// 剣士 (the first) up twice, 弓兵 (the second) up, down, up
@@ -164,8 +173,9 @@ namespace Program.Tests
 		}
 
 		/// <summary>
-		/// The debug hunting party (a saved one naming the player at the centre): a cell's unit chosen from the list; without
-		/// the player the party is not saved and the scene stays; with the player again it is saved and the menu returns.
+		/// The debug hunting party (a saved one naming the player at the centre): a cell's unit chosen from the list (every
+		/// unit, each named); without the player the party is not saved and the scene stays; with the player again it is
+		/// saved and the menu returns.
 		/// </summary>
 		[Fact]
 		public void DebugHuntingPartySavedOnlyWithThePlayer()
@@ -183,6 +193,7 @@ namespace Program.Tests
 
 				session.Run("tap " + Editor + "unit#0");
 				Assert.Contains("pos_label/DebugHuntingUnitLabel(Clone)/text_name_: 剣士", session.Run("show"));
+				EveryRowNamed(Label.TrimEnd('#'), "text_name_", 53);
 				session.Run("tap " + Label + "1");
 				Assert.Equal("剣士", Commands.FindByPath(Editor + "unit/text_unit_#0").GetComponent<UILabel>().text);
 				session.Run("tap " + Editor + "remove#4");

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using GameServer;
 using Player;
 using UnityEngine;
@@ -474,8 +475,8 @@ namespace Program.Tests
 		/// <summary>
 		/// The master's menu: a minute after the guild is made, a seeded player in no guild who meets its join condition (リオ)
 		/// asks to join, and the master approves it from the join management; then another (ミナ) asks and is approved. The
-		/// master cannot remove itself (14012, the scene says so) but removes ミナ, and hands the master role to リオ, who takes
-		/// it a minute later: the player, now a member, withdraws.
+		/// master cannot remove itself (14012, the scene says so) but removes ミナ (the list then shows the two left, each once),
+		/// and hands the master role to リオ, who takes it a minute later: the player, now a member, withdraws.
 		/// </summary>
 		[Fact]
 		public void MasterApprovesRequestRemovesMemberAndHandsOver()
@@ -518,6 +519,15 @@ namespace Program.Tests
 				TapInWindow(session, "GuildEliminateWindow", "EliminateButton");
 				Assert.True(session.RunUntil(() => guild.Members.Count == 2, 600));
 				Assert.Equal(new[] { 1, 2 }, guild.Members.Select(m => m.UserId));
+				// the list shown again, once the three of before are gone from it, holds each remaining member once
+				string[] listed = null;
+				Assert.True(session.RunUntil(() =>
+				{
+					shown = Commands.Show();
+					listed = Regex.Matches(shown, Regex.Escape(Members) + @"\d+/labelMemberName_: (.*)").Select(m => m.Groups[1].Value.Trim()).ToArray();
+					return !shown.Contains("LoadingDialog") && listed.Length > 0 && listed.Length != 3;
+				}, 600), shown);
+				Assert.Equal(new[] { "テストユーザー", "リオ" }, listed);
 
 				session.Run("frames 30");
 				session.Run("tap UI Root/BackButton");

@@ -27,8 +27,9 @@ namespace Program.Tests
 
 		/// <summary>
 		/// The war's tutorial (模擬戦), as a player plays it: the war button, the map's story, ミノ吉's field touched and
-		/// attacked; in its battle each story read, the unit the lesson points at thrown onto the field that takes it, the
-		/// first round's free play left to run out, the second round's played until ミノ吉 is down; back to the map.
+		/// attacked; in its battle each story read, each lesson's piece thrown from the stand its cursor starts at onto the
+		/// field it points at, which must take it there, the first round's free play left to run out, the second round's
+		/// played until ミノ吉 is down; back to the map.
 		/// Returns the stories read.
 		/// </summary>
 		static string PlayTutorial(PlayerSession _session)
@@ -55,6 +56,13 @@ namespace Program.Tests
 				{
 					_session.Run("frames 60");
 				}
+				else if (Array.IndexOf(Pointed, Battle().state_) >= 0)
+				{
+					CmpWarScene.STATE lesson = Battle().state_;
+					CmpMoveCursorEffect cursor = Battle().cmpMoveCursorEffect_;
+					Assert.True(Drop(_session, cursor.objStart_.name, cursor.objTarget_.name), lesson + ": refused on " + cursor.objTarget_.name);
+					Assert.True(_session.RunUntil(() => Battle().state_ != lesson, 600), _session.Run("show"));
+				}
 				else
 				{
 					for (int stand = 0; stand < 3; stand++)
@@ -79,29 +87,44 @@ namespace Program.Tests
 			return text;
 		}
 
+		/// <summary>The lessons whose cursor points from a stand to the field that takes its piece.</summary>
+		static readonly CmpWarScene.STATE[] Pointed =
+		{
+			CmpWarScene.STATE.TUTORIAL_FIRST_TRHOW, CmpWarScene.STATE.TUTORIAL_SECOND_TRHOW, CmpWarScene.STATE.TUTORIAL_THIRD_TRHOW,
+			CmpWarScene.STATE.TUTORIAL_FIRST_COMBO, CmpWarScene.STATE.TUTORIAL_SECOND_COMBO, CmpWarScene.STATE.TUTORIAL_ABILITY_TRHOW,
+			CmpWarScene.STATE.TUTORIAL_FEVER_TRHOW
+		};
+
 		/// <summary>The unit (or ability) waiting on the stand dragged onto the battle fields, one after another until one takes it.</summary>
 		static void Throw(PlayerSession _session, string _stand)
 		{
 			for (int field = 0; field < 6; field++)
 			{
-				GameObject piece = Commands.FindByPath(_stand + "/WarUnit(Clone)") ?? Commands.FindByPath(_stand + "/WarAbilityIcon2(Clone)");
-				if (piece == null || Commands.FindByPath("BattleFields/pos_bf" + field + "/WarBattleField(Clone)/attribute") == null)
-				{
-					return;
-				}
-				_session.Run("drag " + _stand + "/" + piece.name + " to BattleFields/pos_bf" + field + "/WarBattleField(Clone)/attribute");
-				_session.Run("frames 5");
-				if (piece.transform.parent == null || piece.transform.parent.name != _stand)
+				if (Commands.FindByPath("BattleFields/pos_bf" + field + "/WarBattleField(Clone)/attribute") == null || Drop(_session, _stand, "pos_bf" + field))
 				{
 					return;
 				}
 			}
 		}
 
+		/// <summary>The unit (or ability) waiting on the stand dragged onto a battle field; whether it was taken (it left the stand, or none waited).</summary>
+		static bool Drop(PlayerSession _session, string _stand, string _field)
+		{
+			GameObject piece = Commands.FindByPath(_stand + "/WarUnit(Clone)") ?? Commands.FindByPath(_stand + "/WarAbilityIcon2(Clone)");
+			if (piece == null)
+			{
+				return true;
+			}
+			_session.Run("drag " + _stand + "/" + piece.name + " to BattleFields/" + _field + "/WarBattleField(Clone)/attribute");
+			_session.Run("frames 5");
+			return piece.transform.parent == null || piece.transform.parent.name != _stand;
+		}
+
 		/// <summary>
 		/// A returning player without the war's tutorial plays it from the war button: the map's two stories, the battle's
-		/// eight lessons (throws, rounds, combos, the ability, the fever, free play) to ミノ吉's fall; the server takes the
-		/// tutorial on and the map of the real war opens (its battles: the tests below).
+		/// eight lessons (throws, rounds, combos, the ability, the fever, free play; each pointed throw taken on the field the
+		/// cursor shows) to ミノ吉's fall; the server takes the tutorial on and the map of the real war opens (its battles:
+		/// the tests below).
 		/// </summary>
 		[Fact]
 		public void TheWarsTutorialLeadsToTheRealWar()

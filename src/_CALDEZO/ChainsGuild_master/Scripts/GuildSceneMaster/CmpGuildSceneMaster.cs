@@ -474,6 +474,7 @@ public class CmpGuildSceneMaster : MonoBehaviour, Dialog.DialogCallbackListener
 	
 	public void OnSuccessEliminate()
 	{
+		this.ClearMemberItems();
 		this.SetMenuType(MenuType.Eliminate);
 	}
 
