@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text.Json.Nodes;
 using GameServer;
 using Player;
 using UnityEngine;
@@ -64,6 +65,27 @@ namespace Program.Tests
 				Assert.Equal(GameServer.PlayStatus.NowHunting, Server.PlayStatus);
 				Assert.Equal(2, (int)Server.Hunt["friend"]["user_id"]);
 				Assert.Equal(101, (int)Server.Hunt["hunting_map"]["area_id"]);
+			}
+		}
+
+		/// <summary>The second ability deck, never saved, shows "---" in its slots; the hunt started with it holds no ability.</summary>
+		[Fact]
+		public void StartHuntWithNeverSavedAbilityDeck()
+		{
+			using (PlayerSession session = StageSelect())
+			{
+				ChooseArea(session, 101);
+				session.Run("tap " + FriendItem + "0");
+				session.Run("frames 120");
+				session.Run("tap CmpHuntingPartySceneMain.TapGoButton");
+				session.Run("frames 120");
+				session.Run("tap CmpAbilityFormationSceneMain.TapRightArrow");
+				session.Run("frames 30");
+				Assert.Contains("Grid/AbilityFormation1/AbilityData0/label_Name_: ---", session.Run("show"));
+				session.Run("tap CmpAbilityFormationSceneMain.TapGoButton");
+				Assert.True(session.RunUntilScene("HuntingScene", 1200), session.Run("show"));
+
+				Assert.Empty((JsonArray)Server.Hunt["abilities"]);
 			}
 		}
 

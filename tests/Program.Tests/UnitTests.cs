@@ -232,15 +232,20 @@ namespace Program.Tests
 		}
 
 		/// <summary>
-		/// The player character at level 100 with a hunt behind it (PlayerInformationScene's class button) takes on its class (unit 0) from its card,
-		/// for the class's gold and food, starting at level 1; the class left is logged, so its card offers the change back
-		/// (unit/classChange), which brings back its experience and level.
+		/// The player character (its cap 100 as the seed serves it), its exp a training hunt short of level 100, goes on that hunt:
+		/// it reaches level 100 with a hunt in its log, and from PlayerInformationScene's class button takes on its class (unit 0)
+		/// from its card, starting at level 1; the class left is logged, so its card offers the change back (unit/classChange),
+		/// which brings back its experience and level. Each change takes the gold and food its check window showed.
 		/// </summary>
 		[Fact]
 		public void PlayerCharacterChangesClassAndBack()
 		{
-			using (PlayerSession session = PlayerSession.ReturningPlayer(p => { p.Units[0].Lv = p.Units[0].LvCap = 100; p.Units[0].Exp = 495000; p.Units[0].CountHunting = 1; }))
+			using (PlayerSession session = PlayerSession.ReturningPlayer(p => { p.Units[0].Lv = 99; p.Units[0].Exp = 495000 - 50; }))
 			{
+				session.Run("frames 300");
+				session.HuntFromHome(9, 9001, 1);
+				session.LeaveHuntResult();
+				Assert.Equal(100, Player(1).Lv);
 				session.Run("tap UI Root/Footer/child_Formation_/player");
 				Assert.True(session.RunUntilScene("PlayerInformationScene", 300));
 				foreach (int to in new[] { 0, 1 })
@@ -250,11 +255,17 @@ namespace Program.Tests
 					Assert.True(session.RunUntil(() => Cards().Count == 2 && Cards().Any(c => c.Item.targetUnit_.master_.id_ == to && c.type_ != Evolution.EvolutionType.Current), 600), Commands.Show());
 					Tap(session, Cards().Single(c => c.Item.targetUnit_.master_.id_ == to).gameObject);
 					Opened<CmpUIEvolutionCheckWindow>(session);
+					// the class taken on costs its step's gold and food, the change back half of them
+					string check = session.Run("show");
+					Assert.Contains("UnitEvolutionCheckWindow(Clone)/costGoldLabel_: " + (to == 0 ? 1000 : 500), check);
+					Assert.Contains("UnitEvolutionCheckWindow(Clone)/costFoodLabel_: " + (to == 0 ? 100 : 50), check);
+					int money = Server().Money;
+					int food = Server().Food;
 					session.Run("tap UI Root/UnitEvolutionCheckWindow(Clone)/PositiveButton");
 					Opened<CmpUIEvolutionCompleteWindow>(session);
 					Assert.Equal(to, Player(1).UnitId);
-					Assert.Equal(to == 0 ? 4000 : 3000, Server().Money);
-					Assert.Equal(to == 0 ? 700 : 600, Server().Food);
+					Assert.Equal(money - (to == 0 ? 1000 : 500), Server().Money);
+					Assert.Equal(food - (to == 0 ? 100 : 50), Server().Food);
 					CmpPlayerInfoScene shown = One<CmpPlayerInfoScene>();
 					session.Run("tap UI Root/UnitEvolutionCompleteWindow(Clone)/CloseButton");
 					// the player information comes again, the player character in its class

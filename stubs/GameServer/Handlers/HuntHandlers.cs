@@ -55,7 +55,7 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// {wave_index, units, friend}: the area is cleared. Each unit of the party gets the area's exp, the player its
+		/// {wave_index, units, friend}: the area is cleared. Each unit of the party gets the area's exp and a hunt in its log, the player its
 		/// gold and mercenary exp, and each defeated enemy's drop box one of the area's drops. Answers drop, gamble, exp, gold, m_exp.
 		/// </summary>
 		private static JsonObject AreaClear(Request _req)
@@ -79,6 +79,7 @@ namespace GameServer
 				if (own != null)
 				{
 					GainExp(state, own, exp);
+					own.CountHunting++;
 				}
 			}
 			player.Money = Math.Min(player.MoneyMax, player.Money + gold);
@@ -601,8 +602,8 @@ namespace GameServer
 
 		internal static JsonArray AbilityDeck(PlayerState _player, int _deck)
 		{
-			AbilityDeck deck = _player.AbilityDecks.FirstOrDefault(d => d.DeckId == _deck)
-				?? (0 <= _deck && _deck < _player.AbilityDecks.Count ? _player.AbilityDecks[_deck] : _player.AbilityDecks.FirstOrDefault());
+			// a deck never saved holds no ability
+			AbilityDeck deck = _player.AbilityDecks.FirstOrDefault(d => d.DeckId == _deck);
 			return deck == null ? new JsonArray() : new JsonArray(deck.Abilities.Select(a => (JsonNode)a).ToArray());
 		}
 

@@ -335,7 +335,7 @@ namespace GameServer
 					throw Invalid("進化の条件を満たしていません。");
 				}
 			}
-			JsonObject paid = PayRouteCost(player, to);
+			JsonObject paid = PayRouteCost(player, to, 1);
 			// the player character's class left is kept in its class log (a change back is offered from it)
 			if ((int?)master["chara_id"] == 0)
 			{
@@ -350,8 +350,8 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// {ownunit_id, to_unit_id}: the player character changes to a class of its route that its class log holds, for that
-		/// class's gold and food; the class left is logged with its experience, the one taken on comes back with its own.
+		/// {ownunit_id, to_unit_id}: the player character changes to a class of its route that its class log holds, for half that
+		/// class's gold and food (as CmpUIEvolutionCheckWindow shows it); the class left is logged with its experience, the one taken on comes back with its own.
 		/// </summary>
 		private static JsonObject ClassChange(Request _req)
 		{
@@ -365,7 +365,7 @@ namespace GameServer
 			{
 				throw Invalid("クラスチェンジできません。");
 			}
-			JsonObject paid = PayRouteCost(player, to);
+			JsonObject paid = PayRouteCost(player, to, 2);
 			player.ClassLog[unit.UnitId] = unit.Exp;
 			player.ClassLog.Remove(toId);
 			unit.UnitId = toId;
@@ -381,11 +381,11 @@ namespace GameServer
 			return route?.OfType<JsonObject>().FirstOrDefault(e => (int?)e["id"] == _id);
 		}
 
-		/// <summary>A route's step (evolution or class change) paid for in gold and food; answers what was taken.</summary>
-		private static JsonObject PayRouteCost(PlayerState _player, JsonObject _to)
+		/// <summary>A route's step (evolution or class change) paid for in gold and food, divided by _part; answers what was taken.</summary>
+		private static JsonObject PayRouteCost(PlayerState _player, JsonObject _to, int _part)
 		{
-			int gold = (int?)_to["cost_gold"] ?? 0;
-			int food = (int?)_to["cost_food"] ?? 0;
+			int gold = ((int?)_to["cost_gold"] ?? 0) / _part;
+			int food = ((int?)_to["cost_food"] ?? 0) / _part;
 			if (_player.Food < food)
 			{
 				throw Invalid("食料が足りません。");
