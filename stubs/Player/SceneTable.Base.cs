@@ -302,6 +302,45 @@ namespace Player
 			EventDelegate.Add(item.gameObject.AddComponent<UIButton>().onClick, item.OnItemClick);
 		}
 
+		/// <summary>
+		/// The equipment number windows and their check windows: the +, − (the select windows'), create / sell / next, stop
+		/// (cancel) and close buttons, each with its collider, calling the window's handler.
+		/// </summary>
+		static void PartsSmithyNumWindows(Component _cmp)
+		{
+			CmpUIWindow window = _cmp as CmpUIWindow;
+			if (!(window is CmpUISelectCreateEquipNumWindow || window is CmpUISelectSellEquipNumWindow || window is CmpUICheckCreateEquipNumWindow
+				|| window is CmpUICheckSellEquipNumWindow) || window.transform.Find("StopButton") != null)
+			{
+				return;
+			}
+			GameObject go = window.gameObject;
+			Button(go, "StopButton", window, "OnClickStopButton");
+			Button(go, "CloseButton", window, "OnClickCloseButton");
+			CmpUISelectCreateEquipNumWindow create = window as CmpUISelectCreateEquipNumWindow;
+			CmpUISelectSellEquipNumWindow sell = window as CmpUISelectSellEquipNumWindow;
+			if (create != null)
+			{
+				create.buttonDone_ = Button(go, "buttonDone_", create, "OnClickCreateButton");
+				create.objPlusButton_ = Button(go, "objPlusButton_", create, "OnClickPlusButton").gameObject;
+				create.objMinusButton_ = Button(go, "objMinusButton_", create, "OnClickMinusButton").gameObject;
+			}
+			else if (sell != null)
+			{
+				Button(go, "NextButton", sell, "OnClickNextButton");
+				sell.objPlusButton_ = Button(go, "objPlusButton_", sell, "OnClickPlusButton").gameObject;
+				sell.objMinusButton_ = Button(go, "objMinusButton_", sell, "OnClickMinusButton").gameObject;
+			}
+			else if (window is CmpUICheckCreateEquipNumWindow)
+			{
+				((CmpUICheckCreateEquipNumWindow)window).buttonCreate_ = Button(go, "buttonCreate_", window, "OnClickCreateButton");
+			}
+			else
+			{
+				Button(go, "SellButton", window, "OnClickSellButton");
+			}
+		}
+
 		/// <summary>The sort window's switches, targets and orders: each a button with its sprite (its code swaps their sprite names).</summary>
 		static void PartsSmithySort(Component _cmp)
 		{

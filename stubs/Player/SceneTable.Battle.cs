@@ -139,13 +139,21 @@ namespace Player
 			squares.gameObject.AddComponent<CmpSquareColorManager>().prefab_ = PrefabTable.Get("Prefabs/Hunting/SquareColorItem");
 		}
 
-		/// <summary>The pause and menu buttons are sprites with a button (their Awake takes both from their own object).</summary>
+		/// <summary>
+		/// The pause and menu buttons are sprites with a button and its collider (their Awake takes both from their own
+		/// object); the menu button's click opens the menu.
+		/// </summary>
 		static void PartsBattleButtons(Component _cmp)
 		{
 			if ((_cmp is CmpPauseButton || _cmp is CmpHuntMenuButton || _cmp is CmpGameSpeedButton) && _cmp.GetComponent<UISprite>() == null)
 			{
 				_cmp.gameObject.AddComponent<UISprite>();
-				_cmp.gameObject.AddComponent<UIButton>();
+				_cmp.gameObject.AddComponent<BoxCollider>();
+				UIButton button = _cmp.gameObject.AddComponent<UIButton>();
+				if (_cmp is CmpHuntMenuButton)
+				{
+					button.onClick.Add(new EventDelegate((CmpHuntMenuButton)_cmp, "OnMenuButton"));
+				}
 			}
 		}
 
@@ -235,7 +243,7 @@ namespace Player
 			scene.cmpNewUnitControl_.cmpGetNewUnit_ = newUnit.GetComponent<CmpGetNewUnit>();
 		}
 
-		/// <summary>The EXP window holds a card for each cell of a party (nine), found by CmpHuntResultExpWindow.Awake.</summary>
+		/// <summary>The EXP window holds a card for each cell of a party (nine), found by CmpHuntResultExpWindow.Awake, and its next button.</summary>
 		static void PartsBattleExpWindow(Component _cmp)
 		{
 			CmpHuntResultExpWindow window = _cmp as CmpHuntResultExpWindow;
@@ -243,6 +251,7 @@ namespace Player
 			{
 				return;
 			}
+			window.nextButton_ = Button(window.gameObject, "nextButton_", window, "OnClickNextButton");
 			window.expCardParent_ = BattleNode(window.gameObject, "Cards");
 			for (int i = 0; i < 9; i++)
 			{
@@ -250,7 +259,7 @@ namespace Player
 			}
 		}
 
-		/// <summary>The item window holds a drop item for each of the result's drops (HuntingResultScene.DROP_ITEM_MAX).</summary>
+		/// <summary>The item window holds a drop item for each of the result's drops (HuntingResultScene.DROP_ITEM_MAX), its completion and gamble buttons.</summary>
 		static void PartsBattleItemWindow(Component _cmp)
 		{
 			CmpHuntResultItemWindow window = _cmp as CmpHuntResultItemWindow;
@@ -258,6 +267,8 @@ namespace Player
 			{
 				return;
 			}
+			window.completionButton_ = Button(window.gameObject, "completionButton_", window, "OnClickCompletionButton");
+			window.gambleButtonObj_ = Button(window.gameObject, "gambleButtonObj_", window, "OnClickGambleButton").gameObject;
 			window.dropItemParent_ = BattleNode(window.gameObject, "DropItems");
 			for (int i = 0; i < HuntingResultScene.DROP_ITEM_MAX; i++)
 			{

@@ -606,7 +606,10 @@ namespace Player
 			}
 		}
 
-		/// <summary>The area information window: dropItemPrefab_ is the drop item's prefab (its widget, and its drag moving the drops' scroll view).</summary>
+		/// <summary>
+		/// The area information window: its close button; dropItemPrefab_ is the drop item's prefab (its widget, and its drag
+		/// moving the drops' scroll view).
+		/// </summary>
 		static void PartsAreaInfoWindow(Component _cmp)
 		{
 			CmpAreaInfoWindow window = _cmp as CmpAreaInfoWindow;
@@ -614,12 +617,38 @@ namespace Player
 			{
 				return;
 			}
+			window.closeButton_ = Button(window.gameObject, "closeButton_", window, "OnCloseButton");
 			window.dropItemPrefab_ = EnginePlayer.MakePrefab("AreaDropItem", p =>
 			{
 				p.AddComponent<CmpAreaDropItem>();
 				p.AddComponent<UIWidget>();
 				p.AddComponent<UIDragScrollView>();
 			});
+		}
+
+		/// <summary>The endless dungeon window's challenge and back buttons.</summary>
+		static void PartsEndlessDungeonWindow(Component _cmp)
+		{
+			CmpEndlessDungeonWindow window = _cmp as CmpEndlessDungeonWindow;
+			if (window != null && window.transform.Find("ChallengeButton") == null)
+			{
+				Button(window.gameObject, "ChallengeButton", window, "OnChallengeButton");
+				Button(window.gameObject, "BackButton", window, "OnCloseBackButton");
+			}
+		}
+
+		/// <summary>A deck carousel's arrows: each a sprite with its collider (SetEnabledArrowTouch turns both off) and a button calling its touch.</summary>
+		static void PartsHuntingPartyArrow(Component _cmp)
+		{
+			CmpHuntingPartyArrow arrow = _cmp as CmpHuntingPartyArrow;
+			if (arrow == null || arrow.rightArrow_ != null)
+			{
+				return;
+			}
+			arrow.rightArrow_ = Button(arrow.gameObject, "rightArrow_", arrow, "Touch_RightArrow").gameObject;
+			arrow.rightArrow_.AddComponent<UISprite>();
+			arrow.leftArrow_ = Button(arrow.gameObject, "leftArrow_", arrow, "Touch_LeftArrow").gameObject;
+			arrow.leftArrow_.AddComponent<UISprite>();
 		}
 
 		#endregion

@@ -27,7 +27,10 @@ namespace Player
 					UnitMixIcon(UnitTree(mix.objUnitMixTop_, "BG/FrameUnit/FrameUnit" + i + "/UnitIcon"));
 				}
 				UnitButton(mix.objUnitMixTop_, mix, "TapUnitIcon");
+				UnitButton(UnitTree(mix.objUnitMixTop_, "MixButton:BoxCollider"), mix, "TapMix");
 				mix.objUnitMixSelect_ = UnitTree(mix.gameObject, "UnitMixSelect");
+				UnitButton(UnitTree(mix.objUnitMixSelect_, "SelectEndButton:BoxCollider"), mix, "TapSelectEnd");
+				UnitButton(UnitTree(mix.objUnitMixSelect_, "AllReleaseButton:BoxCollider"), mix, "TapAllRelease");
 				mix.unitScrollView_ = UnitPart<CmpUnitScrollView>(mix.objUnitMixSelect_, "UnitScrollView");
 				mix.cmpConfimationWindow_ = UnitPart<CmpUIUnitMixConfirmWindow>(mix.gameObject, "UnitMixConfirmWindow");
 				UnitButton(UnitTree(mix.gameObject, "BackButton:BoxCollider"), mix, "TapBackButton");

@@ -318,10 +318,39 @@ namespace Program.Tests
 		{
 			_session.Run("tap UI Root/MainPanel/EquipCreate/CreateButton");
 			_session.Run("frames 30");
-			_session.Run("tap CmpUISelectCreateEquipNumWindow.OnClickCreateButton");
+			_session.Run("tap UI Root/SelectCreateEquipNumWindow/buttonDone_");
 			ShowWhen(_session, "UI Root/CheckCreateEquipNumWindow/labelCostGold_");
-			_session.Run("tap CmpUICheckCreateEquipNumWindow.OnClickCreateButton");
+			_session.Run("tap UI Root/CheckCreateEquipNumWindow/buttonCreate_");
 			return ShowWhen(_session, "UI Root/Dialog(Clone)/textLabel_");
+		}
+
+		/// <summary>
+		/// The number window counts up and down; counted up past the materials in stock (two iron swords, three iron ores),
+		/// its create button is off and takes no tap, by its path or its handler; counted back down, it opens the check window.
+		/// </summary>
+		[Fact]
+		public void CreateButtonOffWithTooLittleMaterial()
+		{
+			const string Window = "UI Root/SelectCreateEquipNumWindow/";
+			using (PlayerSession session = InTheSmithy("EquipCreateButton"))
+			{
+				ShowWhen(session, "UI Root/MainPanel/EquipCreate/labelEquipName_");
+				session.Run("tap UI Root/MainPanel/EquipCreate/CreateButton");
+				session.Run("frames 30");
+				session.Run("tap " + Window + "objPlusButton_");
+				session.Run("frames 1");
+				Assert.Equal("2", Label(session.Run("show"), Window + "labelSelectValueName_"));
+				Assert.StartsWith("not shown", session.Run("tap CmpUISelectCreateEquipNumWindow.OnClickCreateButton"));
+				session.Run("tap " + Window + "buttonDone_");
+				session.Run("frames 30");
+				Assert.Null(Label(session.Run("show"), "UI Root/CheckCreateEquipNumWindow/labelCostGold_"));
+
+				session.Run("tap " + Window + "objMinusButton_");
+				session.Run("frames 1");
+				Assert.Equal("1", Label(session.Run("show"), Window + "labelSelectValueName_"));
+				session.Run("tap " + Window + "buttonDone_");
+				Assert.Equal("100", Label(ShowWhen(session, "UI Root/CheckCreateEquipNumWindow/labelCostGold_"), "UI Root/CheckCreateEquipNumWindow/labelCostGold_"));
+			}
 		}
 
 		/// <summary>
@@ -375,11 +404,11 @@ namespace Program.Tests
 				Assert.Equal("×1", Label(shown, item + "/labelNum_"));
 				session.Run("tap " + item);
 				session.Run("frames 30");
-				session.Run("tap CmpUISelectSellEquipNumWindow.OnClickPlusButton");
-				session.Run("tap CmpUISelectSellEquipNumWindow.OnClickNextButton");
+				session.Run("tap UI Root/SelectSellEquipNumWindow/objPlusButton_");
+				session.Run("tap UI Root/SelectSellEquipNumWindow/NextButton");
 				shown = ShowWhen(session, "UI Root/CheckSellEquipNumWindow/labelGetGold_");
 				Assert.Equal("50", Label(shown, "UI Root/CheckSellEquipNumWindow/labelGetGold_"));
-				session.Run("tap CmpUICheckSellEquipNumWindow.OnClickSellButton");
+				session.Run("tap UI Root/CheckSellEquipNumWindow/SellButton");
 				shown = ShowWhen(session, "UI Root/Dialog(Clone)/textLabel_");
 				out_.WriteLine(shown);
 				Assert.Equal("5050", Label(shown, "UI Root/Gold/label_now"));

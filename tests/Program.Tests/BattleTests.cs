@@ -47,14 +47,14 @@ namespace Program.Tests
 				Assert.Equal(money + 100, player.Money);
 				Assert.Equal(materials + 2, player.Materials.Sum(m => m.Num));
 
-				session.Run("tap CmpHuntResultExpWindow.OnClickNextButton");
+				session.Run("tap UI Root/Result/ExpWindow/nextButton_");
 				session.Run("frames 300");
 				shown = session.Run("show");
 				Assert.Contains("ItemWindow/goldLabel_: 100", shown);
 				Assert.Contains("ItemWindow/DropItems/Item1/countLabel_: ×1", shown);
 
 				// hunt/play/end: the area's first clear earns 500 gold, its completion 5 spirit stones
-				session.Run("tap CmpHuntResultItemWindow.OnClickCompletionButton");
+				session.Run("tap UI Root/Result/ItemWindow/completionButton_");
 				session.Run("frames 300");
 				Assert.Contains("cmpRewarDialog_/itemNameLabel_: ゴルド x500", session.Run("show"));
 				Assert.Equal(money + 100 + 500, player.Money);
@@ -96,9 +96,9 @@ namespace Program.Tests
 					int materials = player.Materials.Sum(m => m.Num);
 					session.HuntFromHome(9, 9001, 1);
 					session.Run("frames 300");
-					session.Run("tap CmpHuntResultExpWindow.OnClickNextButton");
+					session.Run("tap UI Root/Result/ExpWindow/nextButton_");
 					session.Run("frames 300");
-					session.Run("tap CmpHuntResultItemWindow.OnClickGambleButton");
+					session.Run("tap UI Root/Result/ItemWindow/gambleButtonObj_");
 					session.Run("frames 60");
 					session.Run("tap UI Root/Result/ItemWindow/cmpGambleDiceDialog_/positiveButton_");
 					Assert.True(session.RunUntil(() => Player.Commands.Show().Contains("ギャンブルダイス / "), 1200));
@@ -115,6 +115,30 @@ namespace Program.Tests
 				}
 				Assert.Contains(true, rolls);
 				Assert.Contains(false, rolls);
+			}
+		}
+
+		/// <summary>
+		/// On an area without the gamble (the training ground's map seeded so) the result hides its button: a tap on its
+		/// handler answers not shown, no dice is offered and the drops stay.
+		/// </summary>
+		[Fact]
+		public void GambleNotOfferedOnAreaWithoutIt()
+		{
+			using (PlayerSession session = PlayerSession.ReturningPlayer(p => HuntHandlers.HuntingMap(Player.Game.Server.State, 9001)["gamble"] = 0))
+			{
+				PlayerState player = Player.Game.Server.State.Player;
+				session.Run("frames 300");
+				int materials = player.Materials.Sum(m => m.Num);
+				session.HuntFromHome(9, 9001, 1);
+				session.Run("frames 300");
+				session.Run("tap UI Root/Result/ExpWindow/nextButton_");
+				session.Run("frames 300");
+				Assert.Contains("ItemWindow/goldLabel_: 100", session.Run("show"));
+				Assert.StartsWith("not shown", session.Run("tap CmpHuntResultItemWindow.OnClickGambleButton"));
+				session.Run("frames 60");
+				Assert.DoesNotContain("cmpGambleDiceDialog_", session.Run("show"));
+				Assert.True(player.Materials.Sum(m => m.Num) > materials);
 			}
 		}
 
@@ -191,7 +215,7 @@ namespace Program.Tests
 				Assert.True(session.RunUntil(() => Scene().sceneState_ == CmpHuntingScene.SceneState.Playing, 6000));
 				Assert.Contains("MenuWindow/areaLabel_: 地下2階", session.Run("show"));
 
-				session.Run("tap CmpHuntMenuButton.OnMenuButton");
+				session.Run("tap UI Root/Hunting/MenuButton");
 				session.Run("frames 60");
 				session.Run("tap CmpHuntMenuWindow.OnClickEscape");
 				Assert.True(session.RunUntilScene("HuntingEndlessResultScene", 3000));

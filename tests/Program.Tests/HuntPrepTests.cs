@@ -169,7 +169,7 @@ namespace Program.Tests
 			}
 		}
 	
-		/// <summary>An area's info button opens its window: the area's clear condition and its drops (森の入口: two materials).</summary>
+		/// <summary>An area's info button opens its window: the area's clear condition and its drops (森の入口: two materials); its close button closes it.</summary>
 		[Fact]
 		public void AreaInfoWindowListsItsDrops()
 		{
@@ -183,10 +183,13 @@ namespace Program.Tests
 				Assert.NotNull(Commands.FindByPath(Scene + "infoWindow_/gridContent_/DropItem_0"));
 				Assert.NotNull(Commands.FindByPath(Scene + "infoWindow_/gridContent_/DropItem_1"));
 				Assert.Null(Commands.FindByPath(Scene + "infoWindow_/gridContent_/DropItem_2"));
+				session.Run("tap " + Scene + "infoWindow_/closeButton_");
+				session.Run("frames 60");
+				Assert.DoesNotContain(Scene + "infoWindow_/completeConditionText1_", session.Run("show"));
 			}
 		}
 
-		/// <summary>The endless dungeon's gate, tapped, opens the dungeon's window (its floors played, play/status).</summary>
+		/// <summary>The endless dungeon's gate, tapped, opens the dungeon's window (its floors played, play/status); its back button closes it.</summary>
 		[Fact]
 		public void EndlessDungeonGateTappedOpensItsWindow()
 		{
@@ -197,6 +200,32 @@ namespace Program.Tests
 				session.Run("tap " + Scene + "EndlessDungeonGate");
 				Assert.True(session.RunUntil(() => window.isSetHistory_, 600), session.Run("show"));
 				Assert.Contains(Scene + "cmpEndlessDungeonWindow_/ReachingFloorCountLabel_: 地下---階", session.Run("show"));
+				Assert.True(window.isVisible_);
+				session.Run("frames 120");
+				session.Run("tap " + Scene + "cmpEndlessDungeonWindow_/BackButton");
+				Assert.True(session.RunUntil(() => !window.isVisible_, 600), session.Run("show"));
+			}
+		}
+
+		/// <summary>The endless dungeon window's challenge button leads to the decks; confirmed, the server starts the dungeon (hunt2/play/start).</summary>
+		[Fact]
+		public void EndlessDungeonChallengeStartsTheDungeon()
+		{
+			using (PlayerSession session = StageSelect())
+			{
+				CmpEndlessDungeonWindow window = Commands.FindByPath(Scene + "cmpEndlessDungeonWindow_").GetComponent<CmpEndlessDungeonWindow>();
+				session.Run("tap " + Scene + "EndlessDungeonGate");
+				Assert.True(session.RunUntil(() => window.isSetHistory_, 600), session.Run("show"));
+				session.Run("frames 60");
+				session.Run("tap " + Scene + "cmpEndlessDungeonWindow_/ChallengeButton");
+				session.Run("frames 120");
+				session.Run("tap CmpHuntingPartySceneMain.TapGoButton");
+				session.Run("frames 120");
+				session.Run("tap CmpAbilityFormationSceneMain.TapGoButton");
+				Assert.True(session.RunUntil(() => Application.loadedLevelName != "HuntingStageSelectScene", 1200), session.Run("show"));
+
+				Assert.Equal("HuntingScene", Application.loadedLevelName);
+				Assert.NotNull(Server.EndlessHunt);
 			}
 		}
 
@@ -283,7 +312,7 @@ namespace Program.Tests
 				Server.Parties.Add(new Party { DeckId = 1, Cells = cells });
 				session.Run("scene HuntingPartyScene");
 				session.Run("frames 300");
-				session.Run("tap CmpHuntingPartySceneMain.TapRightArrow");
+				session.Run("tap " + Scene + "cmpArrow_/rightArrow_");
 				session.Run("frames 30");
 				Assert.Contains("label_partyNumber_: 第2陣", session.Run("show"));
 				session.Run("tap CmpHuntingPartySceneMain.TapFomationButton");
@@ -310,7 +339,7 @@ namespace Program.Tests
 			{
 				session.Run("scene HuntingAbilityFormationScene");
 				session.Run("frames 300");
-				session.Run("tap CmpAbilityFormationSceneMain.TapRightArrow");
+				session.Run("tap " + Scene + "cmpArrow_/rightArrow_");
 				session.Run("frames 30");
 				session.Run("tap CmpAbilityFormationSceneMain.TapFomationButton");
 				Assert.True(session.RunUntilScene("AbilityFormationScene", 600));

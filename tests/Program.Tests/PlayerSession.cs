@@ -108,7 +108,7 @@ namespace Program.Tests
 		/// <summary>Closes the hunt result's windows in turn (EXP, items, rewards, area complete, the friend request declined) until the stage select is back.</summary>
 		public void LeaveHuntResult()
 		{
-			string[] closers = { "CmpHuntResultExpWindow.OnClickNextButton", "CmpHuntResultItemWindow.OnClickCompletionButton", "CmpRewardDialog.OnCloseButton", "CmpCmpleteWindow.OnTapScreen", "CmpFriendDialog.OnNegativeButton" };
+			string[] closers = { "UI Root/Result/ExpWindow/nextButton_", "UI Root/Result/ItemWindow/completionButton_", "CmpRewardDialog.OnCloseButton", "CmpCmpleteWindow.OnTapScreen", "CmpFriendDialog.OnNegativeButton" };
 			for (int i = 0; i < 30 && Application.loadedLevelName == "HuntingResultScene"; i++)
 			{
 				Run("frames 200");

@@ -289,14 +289,17 @@ namespace Program.Tests
 		{
 			Assert.True(_session.RunUntilScene("HuntingResultScene", 1200), _session.Run("show"));
 			// the windows in turn: EXP, items (a new unit's window and its info among them), rewards, area complete
-			string[] closers = { "CmpUnitInfoWindow.OnTap_Close", "CmpGetNewUnit.CreateUnitInfo_Hunt", "CmpHuntResultExpWindow.OnClickNextButton", "CmpHuntResultItemWindow.OnClickCompletionButton", "CmpRewardDialog.OnCloseButton", "CmpCmpleteWindow.OnTapScreen" };
+			// each window's component and what closes it (its button's path where it has one)
+			(string window, string tap)[] closers = { ("CmpUnitInfoWindow", "CmpUnitInfoWindow.OnTap_Close"), ("CmpGetNewUnit", "CmpGetNewUnit.CreateUnitInfo_Hunt"),
+				("CmpHuntResultExpWindow", "UI Root/Result/ExpWindow/nextButton_"), ("CmpHuntResultItemWindow", "UI Root/Result/ItemWindow/completionButton_"),
+				("CmpRewardDialog", "CmpRewardDialog.OnCloseButton"), ("CmpCmpleteWindow", "CmpCmpleteWindow.OnTapScreen") };
 			for (int i = 0; i < 30 && Application.loadedLevelName == "HuntingResultScene"; i++)
 			{
 				_session.Run("frames 200");
-				string closer = closers.FirstOrDefault(c => Shown(Commands.FindComponent(c.Substring(0, c.IndexOf('.')))));
-				if (closer != null)
+				var closer = closers.FirstOrDefault(c => Shown(Commands.FindComponent(c.window)));
+				if (closer.tap != null)
 				{
-					_session.Run("tap " + closer);
+					_session.Run("tap " + closer.tap);
 				}
 			}
 			Assert.True(_session.RunUntilScene("HuntingStoryScene", 1200), _session.Run("show"));

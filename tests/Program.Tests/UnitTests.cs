@@ -112,6 +112,22 @@ namespace Program.Tests
 			}
 		}
 
+		/// <summary>The blend's all-release button lets go of the two units chosen and their cost.</summary>
+		[Fact]
+		public void BlendAllReleaseLetsGoOfTheChoice()
+		{
+			using (PlayerSession session = Open("UnitMixScene"))
+			{
+				session.Run("tap UI Root/UnitMixTop");
+				Tap(session, Item(8));
+				Tap(session, Item(9));
+				Assert.Contains("label_Gold_: 1000", session.Run("show"));
+				session.Run("tap RootObject/Script/UnitMixSelect/AllReleaseButton");
+				Assert.Contains("label_Gold_: 0", session.Run("show"));
+				Assert.All(((CmpUnitMixSceneMain)UnityEngine.Object.FindObjectOfType(typeof(CmpUnitMixSceneMain))).selectUnitData, u => Assert.Null(u));
+			}
+		}
+
 		/// <summary>Two units of one rarity are blended (unit/blend) for gold into one new unit, shown by the gacha result scene.</summary>
 		[Fact]
 		public void BlendingTwoUnitsGivesANewOne()
@@ -415,9 +431,9 @@ namespace Program.Tests
 			_session.Run("tap UI Root/UnitMixTop");
 			Tap(_session, Item(8));
 			Tap(_session, Item(9));
-			_session.Run("tap CmpUnitMixSceneMain.TapSelectEnd");
+			_session.Run("tap RootObject/Script/UnitMixSelect/SelectEndButton");
 			Assert.Contains("label_Gold_: 1000", _session.Run("show"));
-			_session.Run("tap CmpUnitMixSceneMain.TapMix");
+			_session.Run("tap UI Root/UnitMixTop/MixButton");
 			Opened<CmpUIUnitMixConfirmWindow>(_session);
 			_session.Run("tap RootObject/Script/UnitMixConfirmWindow/Window/PositiveButton");
 		}
