@@ -34,7 +34,7 @@ namespace Program.Tests
 				int stones = player.SstoneFree;
 				int materials = player.Materials.Sum(m => m.Num);
 
-				StartHunt(session, 9, 9001, 3, 0);
+				StartHunt(session, 9, 9001, 1, 0);
 				Assert.True(session.RunUntilScene("HuntingResultScene", 30000));
 				session.Run("frames 300");
 				string shown = session.Run("show");
@@ -155,7 +155,7 @@ namespace Program.Tests
 				int money = player.Money;
 				int exp = player.Units.Sum(u => u.Exp);
 
-				StartHunt(session, 2, 201, 0, 0);
+				StartHunt(session, 2, 201, 2, 0);
 				Assert.True(session.RunUntil(() => ContinueOffered("精霊石所持数 10個"), 30000));
 				Assert.Equal(HuntHandlers.StatusDefeat, (int)player.Hunt["current_status"]);
 
@@ -186,7 +186,7 @@ namespace Program.Tests
 		{
 			using (PlayerSession session = PlayerSession.ReturningPlayer())
 			{
-				StartHunt(session, 9, 9001, 0, 4);
+				StartHunt(session, 9, 9001, 2, 4);
 				Assert.True(session.RunUntil(() => Scene() != null && Scene().sceneState_ == CmpHuntingScene.SceneState.Playing, 3000));
 				CmpPlayerManager player = Scene().playerManager_;
 				Assert.Equal(100f, player.MP);
@@ -210,7 +210,7 @@ namespace Program.Tests
 				PlayerState player = Player.Game.Server.State.Player;
 				int money = player.Money;
 
-				StartEndless(session, 90, 901);
+				StartEndless(session);
 				Assert.True(session.RunUntil(() => player.EndlessHunt != null && (int?)player.EndlessHunt["max_floor"] == 1, 30000));
 				Assert.True(session.RunUntil(() => Scene().sceneState_ == CmpHuntingScene.SceneState.Playing, 6000));
 				Assert.Contains("MenuWindow/areaLabel_: 地下2階", session.Run("show"));
@@ -246,7 +246,7 @@ namespace Program.Tests
 		{
 			using (PlayerSession session = PlayerSession.ReturningPlayer())
 			{
-				StartHunt(session, 9, 9002, 0, 0);
+				StartHunt(session, 9, 9002, 2, 0);
 				Assert.True(session.RunUntil(() => Scene() != null && Scene().sceneState_ == CmpHuntingScene.SceneState.Playing, 3000));
 				CmpBattleUnitManager units = Scene().unitManager_;
 				CmpBattlePartyUnit hero = units.playerUnit_;
@@ -302,7 +302,7 @@ namespace Program.Tests
 		{
 			using (PlayerSession session = PlayerSession.ReturningPlayer())
 			{
-				StartHunt(session, 9, 9001, 0, 0);
+				StartHunt(session, 9, 9001, 2, 0);
 				Assert.True(session.RunUntil(() => Scene() != null && Scene().sceneState_ == CmpHuntingScene.SceneState.Playing, 3000));
 				CmpBattleUnitManager units = Scene().unitManager_;
 				CmpBattleEnemyUnit slime = (CmpBattleEnemyUnit)units.enemyUnits_[0];
@@ -361,43 +361,31 @@ namespace Program.Tests
 			}));
 		}
 
-		/// <summary>Starts a hunt as the stage select does: hunt/play/start, its start data into the scene's intent, HuntingScene.</summary>
+		/// <summary>From the home, a hunt started by the player's taps (the _friend-th helper, the _abilityDeck-th ability deck), up to the hunting scene.</summary>
 		static void StartHunt(PlayerSession _session, int _stage, int _area, int _friend, int _abilityDeck)
 		{
-			HuntingNeedData need = null;
-			API.Connector connector = Singleton<API.Connector>.instance;
-			connector.StartHunting(res =>
-			{
-				Assert.True(res.isSuccess());
-				connector.StartCoroutine(CmpHuntingScene.StartConnectResult(res, (ok, story, data) => need = data));
-			}, _stage, _area, _friend, 0, _abilityDeck);
-			Assert.True(_session.RunUntil(() => need != null, 3000));
-			GoHunting(_session, need);
+			_session.Run("frames 300");
+			_session.StartHuntFromHome(_stage, _area, _friend, _abilityDeck);
 		}
 
-		/// <summary>Starts the endless dungeon as the stage select's endless gate does (hunt2/play/start).</summary>
-		static void StartEndless(PlayerSession _session, int _stage, int _area)
+		/// <summary>From the home, the endless dungeon started as the player starts it: the stage select's gate, its window's challenge button, the decks confirmed.</summary>
+		static void StartEndless(PlayerSession _session)
 		{
-			HuntingNeedData need = null;
-			API.Connector connector = Singleton<API.Connector>.instance;
-			connector.EndlessDungeonStart(res =>
-			{
-				Assert.True(res.isSuccess());
-				connector.StartCoroutine(CmpHuntingScene.StartConnectResult(res, (ok, story, data) => need = data));
-			}, _stage, _area, 0, 0, false, 0);
-			Assert.True(_session.RunUntil(() => need != null, 3000));
-			GoHunting(_session, need);
-		}
-
-		static void GoHunting(PlayerSession _session, HuntingNeedData _need)
-		{
-			IntentManager.Intent intent = new IntentManager.Intent();
-			intent.putObject(CmpHuntingStageSelectScene.INTENT_TAG_NEED_DATA, _need);
-			Singleton<IntentManager>.instance.putIntent(IntentManager.INTENT_REQUEST_SCENE, intent);
-			FadeManager fade = Singleton<FadeManager>.instance;
-			fade.sceneFadeOutOptional_ = true;
-			fade.LoadLevel("HuntingScene");
-			Assert.True(_session.RunUntilScene("HuntingScene", 600));
+			const string Stage = "UI Root/RootObject/Script/";
+			_session.Run("frames 300");
+			_session.Run("tap UI Root/Footer/child_hunting_");
+			Assert.True(_session.RunUntil(() => Player.Commands.FindByPath(Stage + "StageWindow0/uiGrid_/StageItem_1") != null, 2000), _session.Run("show"));
+			CmpEndlessDungeonWindow window = Player.Commands.FindByPath(Stage + "cmpEndlessDungeonWindow_").GetComponent<CmpEndlessDungeonWindow>();
+			_session.Run("frames 60");
+			_session.Run("tap " + Stage + "EndlessDungeonGate");
+			Assert.True(_session.RunUntil(() => window.isSetHistory_, 600), _session.Run("show"));
+			_session.Run("frames 60");
+			_session.Run("tap " + Stage + "cmpEndlessDungeonWindow_/ChallengeButton");
+			_session.Run("frames 120");
+			_session.Run("tap CmpHuntingPartySceneMain.TapGoButton");
+			_session.Run("frames 120");
+			_session.Run("tap CmpAbilityFormationSceneMain.TapGoButton");
+			Assert.True(_session.RunUntilScene("HuntingScene", 1200), _session.Run("show"));
 		}
 
 		static CmpHuntingScene Scene()

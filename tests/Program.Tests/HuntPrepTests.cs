@@ -79,7 +79,7 @@ namespace Program.Tests
 				session.Run("frames 120");
 				session.Run("tap CmpHuntingPartySceneMain.TapGoButton");
 				session.Run("frames 120");
-				session.Run("tap CmpAbilityFormationSceneMain.TapRightArrow");
+				session.Run("tap " + Scene + "AbilityPanel/AbilityWindow/AbilityFormationAll(Clone)/cmpArrow_/rightArrow_");
 				session.Run("frames 30");
 				Assert.Contains("Grid/AbilityFormation1/AbilityData0/label_Name_: ---", session.Run("show"));
 				session.Run("tap CmpAbilityFormationSceneMain.TapGoButton");
@@ -226,28 +226,6 @@ namespace Program.Tests
 				session.Run("frames 120");
 				session.Run("tap " + Scene + "cmpEndlessDungeonWindow_/BackButton");
 				Assert.True(session.RunUntil(() => !window.isVisible_, 600), session.Run("show"));
-			}
-		}
-
-		/// <summary>The endless dungeon window's challenge button leads to the decks; confirmed, the server starts the dungeon (hunt2/play/start).</summary>
-		[Fact]
-		public void EndlessDungeonChallengeStartsTheDungeon()
-		{
-			using (PlayerSession session = StageSelect())
-			{
-				CmpEndlessDungeonWindow window = Commands.FindByPath(Scene + "cmpEndlessDungeonWindow_").GetComponent<CmpEndlessDungeonWindow>();
-				session.Run("tap " + Scene + "EndlessDungeonGate");
-				Assert.True(session.RunUntil(() => window.isSetHistory_, 600), session.Run("show"));
-				session.Run("frames 60");
-				session.Run("tap " + Scene + "cmpEndlessDungeonWindow_/ChallengeButton");
-				session.Run("frames 120");
-				session.Run("tap CmpHuntingPartySceneMain.TapGoButton");
-				session.Run("frames 120");
-				session.Run("tap CmpAbilityFormationSceneMain.TapGoButton");
-				Assert.True(session.RunUntil(() => Application.loadedLevelName != "HuntingStageSelectScene", 1200), session.Run("show"));
-
-				Assert.Equal("HuntingScene", Application.loadedLevelName);
-				Assert.NotNull(Server.EndlessHunt);
 			}
 		}
 

@@ -77,11 +77,22 @@ namespace Program.Tests
 			return true;
 		}
 
+		/// <summary>From the home, a hunt started by <see cref="StartHuntFromHome"/> with the first ability deck; frames run until the hunt's result.</summary>
+		public void HuntFromHome(int _stage, int _area, int _friend)
+		{
+			StartHuntFromHome(_stage, _area, _friend, 0);
+			if (!RunUntilScene("HuntingResultScene", 30000))
+			{
+				throw new InvalidOperationException("the hunt did not reach its result:\n" + Commands.Show());
+			}
+		}
+
 		/// <summary>
 		/// From the home, a hunt started as the player starts it: the footer's hunt button, the stage, its area and the helper
-		/// (the _friend-th of the list) chosen, the first unit and ability decks confirmed; frames run until the hunt's result.
+		/// (the _friend-th of the list) chosen, the first unit deck confirmed, the ability deck's right arrow tapped _abilityDeck
+		/// times and that deck confirmed; frames run until the hunting scene.
 		/// </summary>
-		public void HuntFromHome(int _stage, int _area, int _friend)
+		public void StartHuntFromHome(int _stage, int _area, int _friend, int _abilityDeck)
 		{
 			const string Stage = "UI Root/RootObject/Script/";
 			Run("tap UI Root/Footer/child_hunting_");
@@ -98,10 +109,15 @@ namespace Program.Tests
 			Run("frames 120");
 			Run("tap CmpHuntingPartySceneMain.TapGoButton");
 			Run("frames 120");
-			Run("tap CmpAbilityFormationSceneMain.TapGoButton");
-			if (!RunUntilScene("HuntingResultScene", 30000))
+			for (int i = 0; i < _abilityDeck; i++)
 			{
-				throw new InvalidOperationException("the hunt did not reach its result:\n" + Commands.Show());
+				Run("tap " + Stage + "AbilityPanel/AbilityWindow/AbilityFormationAll(Clone)/cmpArrow_/rightArrow_");
+				Run("frames 30");
+			}
+			Run("tap CmpAbilityFormationSceneMain.TapGoButton");
+			if (!RunUntilScene("HuntingScene", 1200))
+			{
+				throw new InvalidOperationException("the hunt did not start:\n" + Commands.Show());
 			}
 		}
 
