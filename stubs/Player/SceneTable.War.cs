@@ -52,14 +52,16 @@ namespace Player
 
 		/// <summary>
 		/// The attack window (closed): the opponent, the rewards (food, gold, material panels, each an icon and a value),
-		/// the cost, and its attack button, found by name (btn_window_attack).
+		/// the cost, its attack button, found by name (btn_window_attack), and its back and close buttons.
 		/// </summary>
 		static CmpTerritoryAttackWindow WarAttackWindow(GameObject _root)
 		{
 			CmpTerritoryAttackWindow window = Child<CmpTerritoryAttackWindow>(_root, "AttackWindow");
 			GameObject button = WarObject(window.gameObject, "btn_window_attack");
 			button.AddComponent<UISprite>();
-			window.buttonAttack_ = button.AddComponent<UIButton>();
+			window.buttonAttack_ = Button(button, window, "OnClickAttackBtn");
+			window.buttonBack_ = Button(WarObject(window.gameObject, "buttonBack_"), window, "OnClickCloseBtn");
+			window.buttonClose_ = Button(WarObject(window.gameObject, "buttonClose_"), window, "OnClickCloseBtn");
 			CmpWindowAwardInfo award = Child<CmpWindowAwardInfo>(window.gameObject, "AwardInfo");
 			string[] kinds = { "Food", "Gold", "Material" };
 			for (int i = 0; i < kinds.Length; i++)
@@ -256,10 +258,11 @@ namespace Player
 			new GameObject("ball_target").transform.position = new Vector3(0f, 4f, 0f);
 		}
 
-		/// <summary>A window of the war scene, closed.</summary>
+		/// <summary>A window of the war scene, closed, with its OK button (OnTapBtnOK).</summary>
 		static T WarWindow<T>(GameObject _root, string _name) where T : CmpUIWindow
 		{
 			T window = Child<T>(_root, _name);
+			Button(WarObject(window.gameObject, "OKButton"), window, "OnTapBtnOK");
 			window.gameObject.SetActive(false);
 			return window;
 		}

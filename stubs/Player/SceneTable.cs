@@ -132,6 +132,19 @@ namespace Player
 			}
 		}
 
+		/// <summary>The game's items that take NGUI's touches themselves (their OnPress or OnClick), not through a button.</summary>
+		static readonly Type[] touched_ = { typeof(CmpSelectMaterialItem), typeof(CmpSelectSellEquipItem), typeof(CmpEvolutionUnitCard) };
+
+		static void PartsCollider(Component _cmp)
+		{
+			// a widget that takes clicks carries its collider in the files (the game may take it away)
+			bool clicked = _cmp is UIButton || _cmp is UIEventTrigger || _cmp is UIToggle || touched_.Contains(_cmp.GetType());
+			if (clicked && _cmp.GetComponent<Collider>() == null && _cmp.GetComponent<Collider2D>() == null)
+			{
+				_cmp.gameObject.AddComponent<BoxCollider>();
+			}
+		}
+
 		static void PartsWindow(Component _cmp)
 		{
 			// every window's frame sprite carries the tween that opens and closes it

@@ -226,9 +226,18 @@ namespace Program.Tests
 			return session;
 		}
 
-		/// <summary>To the base with the footer, then into the guild scene through its building.</summary>
+		/// <summary>
+		/// To the base with the footer, then into the guild scene through its building; from the guild scene, home first (its
+		/// footer's base button, the scene's own, takes no tap).
+		/// </summary>
 		static void EnterGuildScene(PlayerSession _session)
 		{
+			if (Application.loadedLevelName == "GuildScene")
+			{
+				_session.Run("tap UI Root/Footer/child_home_");
+				Assert.True(_session.RunUntilScene("HomeScene", 600));
+				_session.Run("frames 60");
+			}
 			_session.Run("tap UI Root/Footer/child_base_");
 			Assert.True(_session.RunUntilScene("FacilityScene", 600));
 			ShowWhen(_session, "UI Root/Facility/Guild/NameFrame/LevelFrame/Value");

@@ -32,7 +32,8 @@ namespace Program.Tests
 		/// (鉄鉱石 consumed, パワースラッシュ learned: the server takes the tutorial to 8), the first ability deck (the
 		/// server takes it to 9); the second hunt's lessons (the ability dropped on an enemy, then held until charged and
 		/// dropped), lost to the forest's lord; the third hunt, won (見習い兵 and 剣士 dropped); ウーダー strengthened with
-		/// 見習い兵 (the server takes the tutorial to 19), the first gacha (to 20), the party (to End), and home.
+		/// 見習い兵, the only unit the lesson lets a tap reach (one on 剣士 selects nothing; the server takes the tutorial
+		/// to 19), the first gacha (to 20), the party (to End), and home.
 		/// </summary>
 		[Fact]
 		public void NewPlayerRunsTheTutorialFromSignUpToHome()
@@ -137,6 +138,10 @@ namespace Program.Tests
 				TapWhenShown(session, "RootObject/Script/SelectWindow/Window/Button/UnitButton");
 				Assert.True(session.RunUntilScene("UnitStrengthenUnitSelectScene", 600), session.Run("show"));
 				ReadStory(session, "9036");
+				// only 見習い兵 takes a tap: the lesson took the other units' colliders, so a tap on 剣士 selects nothing
+				CmpUnitItem swordsman = EnginePlayer.AllObjects().Select(o => o.GetComponent<CmpUnitItem>()).First(u => u != null && u.data_ != null && u.data_.master_.name_ == "剣士" && u.gameObject.activeInHierarchy);
+				Assert.Contains("no collider", session.Run("tap " + EnginePlayer.PathOf(swordsman.gameObject)));
+				Assert.False(swordsman.sprite_select_.gameObject.activeSelf);
 				TapWhenShown(session, UnitGrid + "2");
 				TapWhenShown(session, "RootObject/Script/Panel/GoUnitStrengthenButton");
 				Assert.True(session.RunUntilScene("UnitStrengthenExeScene", 600), session.Run("show"));
@@ -144,6 +149,7 @@ namespace Program.Tests
 				ReadStory(session, "9037");
 				Assert.Equal(3, Server.Units.Find(u => u.Id == 3).Lv);
 				Assert.DoesNotContain(Server.Units, u => u.Id == 4);
+				Assert.Contains(Server.Units, u => u.Id == swordsman.data_.partyId_);
 				Assert.Equal((int)TutorialState.State_19, Server.TutorialStatus);
 
 				// the first gacha: one draw of the rare gacha with the five stones

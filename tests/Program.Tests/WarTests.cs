@@ -43,7 +43,7 @@ namespace Program.Tests
 			_session.Run("touch TerritoryFields/TerritoryField(Clone)#0");
 			read += ReadStory(_session);
 			Assert.Contains("labelRivalName_: ミノ吉", _session.Run("show"));
-			_session.Run("tap CmpTerritoryAttackWindow.OnClickAttackBtn");
+			_session.Run("tap UI Root/AttackWindow/btn_window_attack");
 			Assert.True(_session.RunUntil(() => Battle() != null, 600), _session.Run("show"));
 			for (int step = 0; step < 3000 && Application.loadedLevelName == "WarScene"; step++)
 			{
@@ -142,7 +142,7 @@ namespace Program.Tests
 				int costGold = Number(window, "cmpWindowCostInfo_/labelGoldValue_");
 				Assert.True(costFood > 0 && costFood <= food);
 
-				session.Run("tap CmpTerritoryAttackWindow.OnClickAttackBtn");
+				session.Run("tap UI Root/AttackWindow/btn_window_attack");
 				Assert.True(session.RunUntil(() => Application.loadedLevelName == "WarScene", 600), session.Run("show"));
 				PlayerState player = Game.Server.State.Player;
 				Assert.Equal(food - costFood, player.Food);
@@ -168,7 +168,7 @@ namespace Program.Tests
 				int costFood = Number(window, "cmpWindowCostInfo_/labelFoodValue_");
 				Assert.True(costFood > food);
 
-				session.Run("tap CmpTerritoryAttackWindow.OnClickAttackBtn");
+				session.Run("tap UI Root/AttackWindow/btn_window_attack");
 				session.Run("frames 60");
 				string lack = session.Run("show");
 				Assert.Contains("FoodLackWindow(Clone)/labelExplain_: 食糧が不足していますが", lack);
@@ -178,7 +178,7 @@ namespace Program.Tests
 				int stones = Game.Server.State.Player.Sstone;
 				int stonesToPay = Number(lack, "FoodLackWindow(Clone)/labelCostStoneNum_");
 				int bought = stonesToPay * int.Parse(Regex.Match(lack, @"精霊石1つを(\d+)食糧に変換").Groups[1].Value);
-				session.Run("tap CmpUIFoodLackWindow.OnClickBuyButton");
+				session.Run("tap UI Root/FoodLackWindow(Clone)/Window/BuyButton");
 				session.Run("frames 60");
 				string done = session.Run("show");
 				Assert.Contains("食糧への変換完了", done);
@@ -188,7 +188,7 @@ namespace Program.Tests
 				session.Run("tap CmpUIDialog.OnPositiveButton");
 				session.Run("touch TerritoryFields/TerritoryField(Clone)#2");
 				session.Run("frames 30");
-				session.Run("tap CmpTerritoryAttackWindow.OnClickAttackBtn");
+				session.Run("tap UI Root/AttackWindow/btn_window_attack");
 				Assert.True(session.RunUntil(() => Application.loadedLevelName == "WarScene", 600), session.Run("show"));
 				Assert.Equal(food + bought - costFood, Game.Server.State.Player.Food);
 			}
@@ -249,7 +249,7 @@ namespace Program.Tests
 			{
 				session.Run("touch TerritoryFields/TerritoryField(Clone)#0");
 				session.Run("frames 30");
-				session.Run("tap CmpTerritoryAttackWindow.OnClickAttackBtn");
+				session.Run("tap UI Root/AttackWindow/btn_window_attack");
 				Assert.True(session.RunUntil(() => Application.loadedLevelName == "WarScene", 600), session.Run("show"));
 				int food = Game.Server.State.Player.Food;
 
@@ -278,7 +278,7 @@ namespace Program.Tests
 				Assert.Equal(1, player.War.Matches[0].Status);
 				Assert.True(player.War.TotalPoint > 0);
 
-				session.Run("tap CmpWarResultWindow.OnTapBtnOK");
+				session.Run("tap UI Root/ResultWindow/OKButton");
 				Assert.True(session.RunUntil(() => session.Run("show").Contains("PhasePoints/labelPhasePoints_: " + player.War.PhasePoint), 6000), session.Run("show"));
 				session.Run("frames 300");
 				session.Run("touch TerritoryFields/TerritoryField(Clone)#0");
@@ -301,7 +301,7 @@ namespace Program.Tests
 			{
 				session.Run("touch TerritoryFields/TerritoryField(Clone)#0");
 				session.Run("frames 30");
-				session.Run("tap CmpTerritoryAttackWindow.OnClickAttackBtn");
+				session.Run("tap UI Root/AttackWindow/btn_window_attack");
 				Assert.True(session.RunUntil(() => Battle() != null && Battle().state_ == CmpWarScene.STATE.WAIT, 6000), session.Run("show"));
 				session.Run("touch btn_skip");
 				Assert.Equal(CmpWarScene.STATE.SKIP, Battle().state_);
@@ -344,18 +344,18 @@ namespace Program.Tests
 				session.Run("touch TerritoryFields/TerritoryField(Clone)#3");
 				session.Run("frames 30");
 				Assert.Contains("labelBossName_: 砦の守将ガルム", session.Run("show"));
-				session.Run("tap CmpTerritoryAttackWindow.OnClickAttackBtn");
+				session.Run("tap UI Root/AttackWindow/btn_window_attack");
 				Assert.True(session.RunUntil(() => Application.loadedLevelName == "WarScene", 600), session.Run("show"));
 
 				PlayRound(session, 0f);
 				Assert.True(session.RunUntil(() => session.Run("show").Contains("ResultWindow/textExp_:"), 20000), session.Run("show"));
-				session.Run("tap CmpWarResultWindow.OnTapBtnOK");
+				session.Run("tap UI Root/ResultWindow/OKButton");
 				Assert.True(session.RunUntil(() => session.Run("show").Contains("FirstResultWindow/gridReword_/WarRewardItem(Clone)/labelName_: 精霊石"), 600), session.Run("show"));
 				PlayerState player = Game.Server.State.Player;
 				Assert.Equal(2, player.War.ExtensionLevel);
 				Assert.Contains(player.Presents, p => p.FromType == 4 && p.Type == 6 && p.Volume == 5);
 
-				session.Run("tap CmpWarFarstResultWinodw.OnTapBtnOK");
+				session.Run("tap UI Root/FirstResultWindow/OKButton");
 				Assert.True(session.RunUntil(() => Application.loadedLevelName == "TerritoryScene", 600), session.Run("show"));
 				CmpTerritoryScene map = null;
 				FieldInfo state = typeof(CmpTerritoryScene).GetField("state_", BindingFlags.Instance | BindingFlags.NonPublic);
