@@ -275,14 +275,17 @@ namespace Program.Tests
 		}
 
 		/// <summary>
-		/// The ability menu (AbilityTopScene, the home footer's 術式), then the footer's entry to an ability scene (its formation
-		/// folder's button that calls _handler), until its list shows _shown.
+		/// The ability menu (AbilityTopScene, the home footer's 術式; from an ability scene its footer's own button takes no tap),
+		/// then the footer's entry to an ability scene (its formation folder's button that calls _handler), until its list shows _shown.
 		/// </summary>
 		static void OpenFromFooter(PlayerSession _session, string _handler, string _scene, string _shown)
 		{
 			_session.Run("frames 60");
-			_session.Run("tap UI Root/Footer/child_ability_");
-			Assert.True(_session.RunUntilScene("AbilityTopScene", 600));
+			if (!Application.loadedLevelName.StartsWith("Ability"))
+			{
+				_session.Run("tap UI Root/Footer/child_ability_");
+				Assert.True(_session.RunUntilScene("AbilityTopScene", 600));
+			}
 			_session.Run("frames 10");
 			_session.Run("tap UI Root/Footer/child_Formation_");
 			_session.Run("tap UI Root/Footer/child_Formation_/" + _handler.Substring("OnClick_".Length).ToLower());
