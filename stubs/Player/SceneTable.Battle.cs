@@ -140,15 +140,14 @@ namespace Player
 		}
 
 		/// <summary>
-		/// The pause and menu buttons are sprites with a button and its collider (their Awake takes both from their own
-		/// object); the menu button's click opens the menu.
+		/// The pause and menu buttons are sprites with a button (their Awake takes both from their own object; the button's
+		/// collider comes with it, PartsCollider); the menu button's click opens the menu.
 		/// </summary>
 		static void PartsBattleButtons(Component _cmp)
 		{
 			if ((_cmp is CmpPauseButton || _cmp is CmpHuntMenuButton || _cmp is CmpGameSpeedButton) && _cmp.GetComponent<UISprite>() == null)
 			{
 				_cmp.gameObject.AddComponent<UISprite>();
-				_cmp.gameObject.AddComponent<BoxCollider>();
 				UIButton button = _cmp.gameObject.AddComponent<UIButton>();
 				if (_cmp is CmpHuntMenuButton)
 				{
