@@ -94,10 +94,7 @@ namespace Program.Tests
 				{
 					session.Run("frames 300");
 					int materials = player.Materials.Sum(m => m.Num);
-					session.HuntFromHome(9, 9001, 1);
-					session.Run("frames 300");
-					session.Run("tap UI Root/Result/ExpWindow/nextButton_");
-					session.Run("frames 300");
+					HuntToItemWindow(session);
 					session.Run("tap UI Root/Result/ItemWindow/gambleButtonObj_");
 					session.Run("frames 60");
 					session.Run("tap UI Root/Result/ItemWindow/cmpGambleDiceDialog_/positiveButton_");
@@ -130,10 +127,7 @@ namespace Program.Tests
 				PlayerState player = Player.Game.Server.State.Player;
 				session.Run("frames 300");
 				int materials = player.Materials.Sum(m => m.Num);
-				session.HuntFromHome(9, 9001, 1);
-				session.Run("frames 300");
-				session.Run("tap UI Root/Result/ExpWindow/nextButton_");
-				session.Run("frames 300");
+				HuntToItemWindow(session);
 				Assert.Contains("ItemWindow/goldLabel_: 100", session.Run("show"));
 				Assert.StartsWith("not shown", session.Run("tap CmpHuntResultItemWindow.OnClickGambleButton"));
 				session.Run("frames 60");
@@ -373,19 +367,23 @@ namespace Program.Tests
 		{
 			const string Stage = "UI Root/RootObject/Script/";
 			_session.Run("frames 300");
-			_session.Run("tap UI Root/Footer/child_hunting_");
-			Assert.True(_session.RunUntil(() => Player.Commands.FindByPath(Stage + "StageWindow0/uiGrid_/StageItem_1") != null, 2000), _session.Run("show"));
+			_session.OpenStageSelect(1);
 			CmpEndlessDungeonWindow window = Player.Commands.FindByPath(Stage + "cmpEndlessDungeonWindow_").GetComponent<CmpEndlessDungeonWindow>();
-			_session.Run("frames 60");
 			_session.Run("tap " + Stage + "EndlessDungeonGate");
 			Assert.True(_session.RunUntil(() => window.isSetHistory_, 600), _session.Run("show"));
 			_session.Run("frames 60");
 			_session.Run("tap " + Stage + "cmpEndlessDungeonWindow_/ChallengeButton");
 			_session.Run("frames 120");
-			_session.Run("tap CmpHuntingPartySceneMain.TapGoButton");
-			_session.Run("frames 120");
-			_session.Run("tap CmpAbilityFormationSceneMain.TapGoButton");
-			Assert.True(_session.RunUntilScene("HuntingScene", 1200), _session.Run("show"));
+			_session.ConfirmDecks(0);
+		}
+
+		/// <summary>A training-ground hunt (カイ helping) won from the home, the result's EXP window read and its next button tapped: the item window shows.</summary>
+		static void HuntToItemWindow(PlayerSession _session)
+		{
+			_session.HuntFromHome(9, 9001, 1);
+			_session.Run("frames 300");
+			_session.Run("tap UI Root/Result/ExpWindow/nextButton_");
+			_session.Run("frames 300");
 		}
 
 		static CmpHuntingScene Scene()

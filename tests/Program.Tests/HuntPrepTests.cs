@@ -27,9 +27,7 @@ namespace Program.Tests
 			PlayerSession session = PlayerSession.ReturningPlayer();
 			Assert.Equal("HomeScene", Application.loadedLevelName);
 			session.Run("frames 300");
-			session.Run("tap UI Root/Footer/child_hunting_");
-			Assert.True(session.RunUntil(() => Commands.FindByPath(StageItem) != null, 2000), session.Run("show"));
-			session.Run("frames 60");
+			session.OpenStageSelect(1);
 			return session;
 		}
 

@@ -89,29 +89,43 @@ namespace Program.Tests
 
 		/// <summary>
 		/// From the home, a hunt started as the player starts it: the footer's hunt button, the stage, its area and the helper
-		/// (the _friend-th of the list) chosen, the first unit deck confirmed, the ability deck's right arrow tapped _abilityDeck
-		/// times and that deck confirmed; frames run until the hunting scene.
+		/// (the _friend-th of the list) chosen, then the decks confirmed (<see cref="ConfirmDecks"/>).
 		/// </summary>
 		public void StartHuntFromHome(int _stage, int _area, int _friend, int _abilityDeck)
 		{
 			const string Stage = "UI Root/RootObject/Script/";
-			Run("tap UI Root/Footer/child_hunting_");
-			if (!RunUntil(() => Commands.FindByPath(Stage + "StageWindow0/uiGrid_/StageItem_" + _stage) != null, 2000))
-			{
-				throw new InvalidOperationException("the stage select did not list the stage:\n" + Commands.Show());
-			}
-			Run("frames 60");
+			OpenStageSelect(_stage);
 			Run("tap " + Stage + "StageWindow0/uiGrid_/StageItem_" + _stage);
 			Run("frames 30");
 			Run("tap " + Stage + "AreaWindow/uiGrid_/AreaItem_" + _area);
 			Run("frames 30");
 			Run("tap " + Stage + "FriendWindow/uiGrid_/FriendItem_" + _friend);
 			Run("frames 120");
+			ConfirmDecks(_abilityDeck);
+		}
+
+		/// <summary>From the home, the footer's hunt button, until the stage select lists the stage.</summary>
+		public void OpenStageSelect(int _stage)
+		{
+			Run("tap UI Root/Footer/child_hunting_");
+			if (!RunUntil(() => Commands.FindByPath("UI Root/RootObject/Script/StageWindow0/uiGrid_/StageItem_" + _stage) != null, 2000))
+			{
+				throw new InvalidOperationException("the stage select did not list the stage:\n" + Commands.Show());
+			}
+			Run("frames 60");
+		}
+
+		/// <summary>
+		/// The stage select's decks: the first unit deck confirmed, the ability deck's right arrow tapped _abilityDeck times and
+		/// that deck confirmed; frames run until the hunting scene.
+		/// </summary>
+		public void ConfirmDecks(int _abilityDeck)
+		{
 			Run("tap CmpHuntingPartySceneMain.TapGoButton");
 			Run("frames 120");
 			for (int i = 0; i < _abilityDeck; i++)
 			{
-				Run("tap " + Stage + "AbilityPanel/AbilityWindow/AbilityFormationAll(Clone)/cmpArrow_/rightArrow_");
+				Run("tap UI Root/RootObject/Script/AbilityPanel/AbilityWindow/AbilityFormationAll(Clone)/cmpArrow_/rightArrow_");
 				Run("frames 30");
 			}
 			Run("tap CmpAbilityFormationSceneMain.TapGoButton");
