@@ -2,6 +2,8 @@
 // hands the engine stand-in its scene and prefab tables and loads the game's first scene.
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Http;
 using UnityEngine;
 
 namespace Player
@@ -32,12 +34,21 @@ namespace Player
 		/// </summary>
 		public static void Boot(string _dataDir, bool _paced)
 		{
+			// the server of a run still up in this process (one that a test left without its shutdown) stops first
+			if (Server != null)
+			{
+				Server.Stop();
+			}
 			Server = new GameServer.GameServer(Path.Combine(_dataDir, "server-state.json"));
 			// API.Connector reads GAME_SERVER_URL once (its static baseUrl_): a program started again in the
 			// same process (the tests) keeps the first server's address
 			Server.Start(port_);
 			port_ = Server.Port;
 			Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.BaseUrl);
+			// the server stand-in is on this machine: no proxy that the environment names (http_proxy) stands between
+			// it and the game's requests (API.Connector's HttpWebRequest, WWW's HttpClient)
+			WebRequest.DefaultWebProxy = null;
+			HttpClient.DefaultProxy = new WebProxy();
 
 			EnginePlayer.Reset();
 			EnginePlayer.Paced = _paced;

@@ -945,6 +945,7 @@ namespace UnityEngine
 
 		static void Pace()
 		{
+			WaitForRequests();
 			long frameTicks = (long)(Stopwatch.Frequency * (double)FrameTime);
 			long now = clock_.ElapsedTicks;
 			if (!EnginePlayer.Paced)
@@ -960,6 +961,43 @@ namespace UnityEngine
 			long wait = nextFrameTicks_ - clock_.ElapsedTicks;
 			if (wait > 0) System.Threading.Thread.Sleep(TimeSpan.FromTicks(wait * TimeSpan.TicksPerSecond / Stopwatch.Frequency));
 		}
+
+		#region requests in flight
+		// The game's HTTP requests (HttpWebRequest's and WWW's, both through HttpClient) counted by the runtime's
+		// HttpClient events: a frame ends only when none is in flight (for at most RequestWaitMs), as a device's frame
+		// outlasts the answer of a server on its own machine; so the game's time-outs, counted in game time, and a
+		// test's frame counts mean the same on a slow machine as on a fast one.
+		const int RequestWaitMs = 20000;
+		static int requestsInFlight_;
+		static readonly RequestWatch requestWatch_ = new RequestWatch();    // listens from the engine's start
+
+		sealed class RequestWatch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+		{
+			public RequestWatch() { DiagnosticListener.AllListeners.Subscribe(this); }
+
+			public void OnNext(DiagnosticListener _listener)
+			{
+				if (_listener.Name == "HttpHandlerDiagnosticListener") _listener.Subscribe(this);
+			}
+
+			public void OnNext(KeyValuePair<string, object> _event)
+			{
+				if (_event.Key == "System.Net.Http.HttpRequestOut.Start") System.Threading.Interlocked.Increment(ref requestsInFlight_);
+				else if (_event.Key == "System.Net.Http.HttpRequestOut.Stop") System.Threading.Interlocked.Decrement(ref requestsInFlight_);
+			}
+
+			public void OnCompleted() { }
+			public void OnError(Exception _error) { }
+		}
+
+		static void WaitForRequests()
+		{
+			if (System.Threading.Volatile.Read(ref requestsInFlight_) <= 0) return;
+			long until = clock_.ElapsedMilliseconds + RequestWaitMs;
+			while (System.Threading.Volatile.Read(ref requestsInFlight_) > 0 && clock_.ElapsedMilliseconds < until)
+				System.Threading.Thread.Sleep(1);
+		}
+		#endregion
 
 		internal static void Reset()
 		{
