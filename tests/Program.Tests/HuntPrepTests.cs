@@ -40,6 +40,16 @@ namespace Program.Tests
 			_session.Run("frames 30");
 		}
 
+		/// <summary>Chooses the first story stage's area, the _friend-th helper and the first unit deck: the ability decks are shown.</summary>
+		static void ToAbilityDecks(PlayerSession _session, int _areaId, int _friend)
+		{
+			ChooseArea(_session, _areaId);
+			_session.Run("tap " + FriendItem + _friend);
+			_session.Run("frames 120");
+			_session.Run("tap CmpHuntingPartySceneMain.TapGoButton");
+			_session.Run("frames 120");
+		}
+
 		/// <summary>
 		/// A stage, an area and a friend chosen, the first unit deck and the first ability deck confirmed: the server spends
 		/// the area's stamina, the hunt is on with that friend, and the game asks for the hunting scene.
@@ -72,11 +82,7 @@ namespace Program.Tests
 		{
 			using (PlayerSession session = StageSelect())
 			{
-				ChooseArea(session, 101);
-				session.Run("tap " + FriendItem + "0");
-				session.Run("frames 120");
-				session.Run("tap CmpHuntingPartySceneMain.TapGoButton");
-				session.Run("frames 120");
+				ToAbilityDecks(session, 101, 0);
 				session.Run("tap " + Scene + "AbilityPanel/AbilityWindow/AbilityFormationAll(Clone)/cmpArrow_/rightArrow_");
 				session.Run("frames 30");
 				Assert.Contains("Grid/AbilityFormation1/AbilityData0/label_Name_: ---", session.Run("show"));
@@ -116,11 +122,7 @@ namespace Program.Tests
 		{
 			using (PlayerSession session = StageSelect())
 			{
-				ChooseArea(session, 101);
-				session.Run("tap " + FriendItem + "1");
-				session.Run("frames 120");
-				session.Run("tap CmpHuntingPartySceneMain.TapGoButton");
-				session.Run("frames 120");
+				ToAbilityDecks(session, 101, 1);
 				Server.Stamina = 2;
 				session.Run("tap CmpAbilityFormationSceneMain.TapGoButton");
 				session.Run("frames 300");
@@ -371,11 +373,7 @@ namespace Program.Tests
 		{
 			using (PlayerSession session = StageSelect())
 			{
-				ChooseArea(session, 102);
-				session.Run("tap " + FriendItem + "2");
-				session.Run("frames 120");
-				session.Run("tap CmpHuntingPartySceneMain.TapGoButton");
-				session.Run("frames 120");
+				ToAbilityDecks(session, 102, 2);
 				session.Run("tap CmpAbilityFormationSceneMain.TapGoButton");
 				Assert.True(session.RunUntilScene("HuntingStoryScene", 1200), session.Run("show"));
 				Assert.Equal(22 - 6, Server.Stamina);
