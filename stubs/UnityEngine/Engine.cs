@@ -992,7 +992,6 @@ namespace UnityEngine
 
 		static void WaitForRequests()
 		{
-			if (System.Threading.Volatile.Read(ref requestsInFlight_) <= 0) return;
 			long until = clock_.ElapsedMilliseconds + RequestWaitMs;
 			while (System.Threading.Volatile.Read(ref requestsInFlight_) > 0 && clock_.ElapsedMilliseconds < until)
 				System.Threading.Thread.Sleep(1);
