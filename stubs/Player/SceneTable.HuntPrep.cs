@@ -362,7 +362,6 @@ namespace Player
 			}
 			main.screenPanel_ = Child<UIButton>(main.gameObject, "screenPanel_");
 			main.cmpSkip_ = Child<CmpAdventureSkipButton>(main.gameObject, "cmpSkip_");
-			main.cmpSkip_.gameObject.AddComponent<BoxCollider>();
 			main.cmpCharA_ = Child<CmpAdventureChar>(main.gameObject, "CharA");
 			main.cmpCharB_ = Child<CmpAdventureChar>(main.gameObject, "CharB");
 		}

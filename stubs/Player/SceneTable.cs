@@ -133,7 +133,11 @@ namespace Player
 		}
 
 		/// <summary>The game's items that take NGUI's touches themselves (their OnPress or OnClick), not through a button.</summary>
-		static readonly Type[] touched_ = { typeof(CmpSelectMaterialItem), typeof(CmpSelectSellEquipItem), typeof(CmpEvolutionUnitCard) };
+		static readonly Type[] touched_ =
+		{
+			typeof(CmpSelectMaterialItem), typeof(CmpSelectSellEquipItem), typeof(CmpEvolutionUnitCard), typeof(CmpAreaDropItem),
+			typeof(CmpDropItem), typeof(CmpUITouch), typeof(CmpWindowSkipFilter), typeof(CmpAdventureSkipButton),
+		};
 
 		static void PartsCollider(Component _cmp)
 		{

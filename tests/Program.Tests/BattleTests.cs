@@ -19,7 +19,7 @@ namespace Program.Tests
 
 		/// <summary>
 		/// A hunt on a small stage (a slime, then a small boss; another player's unit helping) played to a win: the result shows
-		/// each unit's EXP, then the gold and drops; the server has given the units their EXP, the gold and the drops.
+		/// each unit's EXP, then the gold and drops (a drop tapped is named); the server has given the units their EXP, the gold and the drops.
 		/// The hunt's end earns the area's first-clear reward, then its completion with its reward, and the friend
 		/// request offered at the end reaches the server.
 		/// </summary>
@@ -52,6 +52,9 @@ namespace Program.Tests
 				shown = session.Run("show");
 				Assert.Contains("ItemWindow/goldLabel_: 100", shown);
 				Assert.Contains("ItemWindow/DropItems/Item1/countLabel_: ×1", shown);
+				session.Run("tap UI Root/Result/ItemWindow/DropItems/Item0");
+				session.Run("frames 10");
+				Assert.Contains("ItemWindow/itemNameLabel_: 鉄鉱石", session.Run("show"));
 
 				// hunt/play/end: the area's first clear earns 500 gold, its completion 5 spirit stones
 				session.Run("tap UI Root/Result/ItemWindow/completionButton_");

@@ -191,7 +191,7 @@ namespace Program.Tests
 			}
 		}
 	
-		/// <summary>An area's info button opens its window: the area's clear condition and its drops (森の入口: two materials); its close button closes it.</summary>
+		/// <summary>An area's info button opens its window: the area's clear condition and its drops (森の入口: two materials), a drop held named; its close button closes it.</summary>
 		[Fact]
 		public void AreaInfoWindowListsItsDrops()
 		{
@@ -205,6 +205,8 @@ namespace Program.Tests
 				Assert.NotNull(Commands.FindByPath(Scene + "infoWindow_/gridContent_/DropItem_0"));
 				Assert.NotNull(Commands.FindByPath(Scene + "infoWindow_/gridContent_/DropItem_1"));
 				Assert.Null(Commands.FindByPath(Scene + "infoWindow_/gridContent_/DropItem_2"));
+				session.Run("hold " + Scene + "infoWindow_/gridContent_/DropItem_0 30");
+				Assert.Contains(Scene + "infoWindow_/dropItemLabel_: 鉄鉱石", session.Run("show"));
 				session.Run("tap " + Scene + "infoWindow_/closeButton_");
 				session.Run("frames 60");
 				Assert.DoesNotContain(Scene + "infoWindow_/completeConditionText1_", session.Run("show"));
