@@ -138,6 +138,10 @@ public class CmpUIWindow : MonoBehaviour {
         }
 
         state_ = State.Open;
+
+		if(!tweenControl_) {
+			OnAnimationFinish(null);
+		}
     }
 
 	/// <summary>
@@ -150,6 +154,10 @@ public class CmpUIWindow : MonoBehaviour {
 		}
 
 		state_ = State.Close;
+
+		if (!tweenControl_) {
+			OnAnimationFinish (null);
+		}
 	}
 	
 	/// <summary>
