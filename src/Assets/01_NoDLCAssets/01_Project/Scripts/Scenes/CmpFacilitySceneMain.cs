@@ -349,10 +349,12 @@ public class CmpFacilitySceneMain : CmpBaseScene ,Dialog.DialogCallbackListener
 
 					if( errCode == 19003 )
 					{
+						DismissLoadingDialgog( null );
 						CreateEndUpGradeWindow(_item);
 					}
 					else if(errCode == 6002)
 					{
+						DismissLoadingDialgog( null );
 						OpenShopWinodw();
 					}
 					else
@@ -420,6 +422,7 @@ public class CmpFacilitySceneMain : CmpBaseScene ,Dialog.DialogCallbackListener
 
 					if( errCode == 19003 )
 					{
+						DismissLoadingDialgog( null );
 						CreateEndUpGradeWindow(_item);
 					}
 					else
