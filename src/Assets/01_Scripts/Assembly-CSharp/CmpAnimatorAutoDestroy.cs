@@ -39,7 +39,7 @@ public class CmpAnimatorAutoDestroy : MonoBehaviour
                         this.loopCount_++;
                         if (this.loopCount_ < this.LOOP_NUM)
                         {
-                            this.anim_.Play(0);
+                            this.anim_.Play(currentAnimatorStateInfo.shortNameHash, 0, 0f);
                         }
                         else
                         {
