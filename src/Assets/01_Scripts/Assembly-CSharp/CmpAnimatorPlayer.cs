@@ -36,10 +36,11 @@ public class CmpAnimatorPlayer : MonoBehaviour
                         this.loopCount_++;
                         if (this.loopCount_ < this.LOOP_NUM)
                         {
-                            this.anim_.Play(0);
+                            this.anim_.Play(this.stateNameHash_, 0, 0f);
                         }
                         else
                         {
+                            this.isActive_ = false;
                             this.End();
                         }
                     }
