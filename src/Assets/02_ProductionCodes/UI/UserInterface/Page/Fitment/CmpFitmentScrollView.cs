@@ -641,6 +641,11 @@ public class CmpFitmentScrollView : MonoBehaviour
 			cmpBaseScene.ShowLoadingDialog();
 		}
 
+		if(cmpBaseScene == null)
+		{
+			yield break;
+		}
+
 		// 装備終了
 		bool isFin = false;
 		cmpBaseScene.TutorialInGameStatusUpdate(TutorialManager.InGameType.Equipment, true, (bool _result) => {
