@@ -205,7 +205,7 @@ public class CommonUtility
 	
 	static public bool IsMobilePlatform()
 	{
-		if( Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.IPhonePlayer )
+		if( Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer )
 		{
 			return true;
 		}	
