@@ -825,6 +825,10 @@ public class CmpTitleScene : CmpBaseScene, DialogCallbackListener {
 								TraceLogUtility.Log("EndlessDungeonRecoveryConnector OK");
 							}));
 						}
+						else
+						{
+							loadState_ = LoadState.End;
+						}
 					}
 					else
 					{
@@ -839,7 +843,7 @@ public class CmpTitleScene : CmpBaseScene, DialogCallbackListener {
 						{
 							Singleton<API.Connector>.instance.LaunchError(_res, GameObject.Find("UI Root"),
 								 (DialogButtonType _type) => {
-									 StartCoroutine(HuntingRecoveryConnector());
+									 StartCoroutine(EndlessDungeonRecoveryConnector());
 								 });
 						}
 						else
@@ -889,7 +893,7 @@ public class CmpTitleScene : CmpBaseScene, DialogCallbackListener {
 						{
 							Singleton<API.Connector>.instance.LaunchError(_res, GameObject.Find("UI Root"),
 								 (DialogButtonType _type) => {
-									 StartCoroutine(HuntingRecoveryConnector());
+									 StartCoroutine(EndlessDungeonFinishConnector(_huntNeedData));
 								 });
 						}
 						else
@@ -1530,8 +1534,8 @@ public class CmpTitleScene : CmpBaseScene, DialogCallbackListener {
 	            while(!seRet) {
 	                yield return 0;
 	            }
-	            seRetList.Add(seName, false);
-	            bool res = false;
+	            seRetList.Add(seName, seAsset == null);
+	            bool res = (seAsset == null);
 	            if(seAsset != null) {
 	                StartCoroutine(seAsset.ReadSound(RCATEGORY.Default, seName, (AudioClip _clip, string _name)=>{
 	                    Singleton<ResourceLoader>.instance.AddAudioClip(RCATEGORY.Default, _name, _clip);
@@ -1971,7 +1975,7 @@ public class CmpTitleScene : CmpBaseScene, DialogCallbackListener {
 	                    Singleton<API.Connector>.instance.LaunchError(_res, GameObject.Find("UI Root"),
 	                                                                 (DialogButtonType _type)=>{
 	                                                                     if(_type==DialogButtonType.Positive)
-	                                                                         StartCoroutine(Connect_loginDebug());
+	                                                                         StartCoroutine(Connect_FirstLogin());
 	                                                                });
 	                }
 	            });
@@ -1992,7 +1996,7 @@ public class CmpTitleScene : CmpBaseScene, DialogCallbackListener {
 	                    Singleton<API.Connector>.instance.LaunchError(_res, GameObject.Find("UI Root"),
 	                                                                 (DialogButtonType _type)=>{
 	                                                                     if(_type==DialogButtonType.Positive)
-	                                                                         StartCoroutine(Connect_Login());
+	                                                                         StartCoroutine(Connect_PreSignup());
 	                                                                });
 	                }
 	            });
@@ -2016,7 +2020,7 @@ public class CmpTitleScene : CmpBaseScene, DialogCallbackListener {
 	                    Singleton<API.Connector>.instance.LaunchError(_res, GameObject.Find("UI Root"),
 	                                                                 (DialogButtonType _type)=>{
 	                                                                     if(_type==DialogButtonType.Positive)
-	                                                                         StartCoroutine(Connect_Login());
+	                                                                         StartCoroutine(Connect_Sinup());
 	                                                                });
 	                }
 	            });
@@ -2041,7 +2045,7 @@ public class CmpTitleScene : CmpBaseScene, DialogCallbackListener {
 	                                                                 (DialogButtonType _type)=>{
 																				if (_type == DialogButtonType.Positive)
 																				{
-																					StartCoroutine(Connect_loginDebug());
+																					StartCoroutine(Connect_Login());
 																				}
 
 	                                                                });
