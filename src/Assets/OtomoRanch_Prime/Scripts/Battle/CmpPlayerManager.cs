@@ -246,7 +246,7 @@ namespace Battle {
 						loader.AddSprite(RCATEGORY.Hunting, iconName, iconSprite);
 					}
 				}
-				iconAsset_.CloseBundle();
+				if (iconAsset_ != null) { iconAsset_.CloseBundle(); }
 				iconAsset_ = null;
 
 				var releaseAssetList = new Dictionary<string, SoundAsset>();
