@@ -62,6 +62,9 @@ public class CmpAbilityMyFormation : MonoBehaviour
 		}
 		yield return 0;
 		bool res = false;
+		System.Action request = null;
+		request = delegate
+		{
 		Singleton<Connector>.instance.GetHuntingAbility_server(delegate(Response _res)
 		{
 			if (_res.isSuccess())
@@ -123,11 +126,13 @@ public class CmpAbilityMyFormation : MonoBehaviour
 					if (_type == Dialog.DialogButtonType.Positive)
 					{
 						_cmpBase.ShowLoadingDialog();
-						StartCoroutine(_SetHuntingAbility(_cmpBase, _abilityIconAssets, _abilityList));
+						request();
 					}
 				}, false);
 			}
 		});
+		};
+		request();
 		yield return 0;
 		while (!res)
 		{
