@@ -114,7 +114,7 @@ public class CmpUnitStrengthenUnitSelectSceneMain : CmpBaseScene
         while (res < 2) yield return 0;
 
         API.DeckData[] deck = response.ReadDeck(allUnits);
-        formationUnitData_ = new AllInOneUnitData[deck.Length][];
+        formationUnitData_ = new AllInOneUnitData[(deck != null) ? deck.Length : 0][];
         for (int i = 0; i < formationUnitData_.Length; ++i)
             formationUnitData_[i] = deck[i].allInOneUnits_;
 
@@ -282,7 +282,7 @@ public class CmpUnitStrengthenUnitSelectSceneMain : CmpBaseScene
                 PlusCost(CmpUnitStrengthenExeSceneMain.GetUnitCost(materialUnitData_[i]));
                 PlusExp(CmpUnitStrengthenExeSceneMain.GetUnitExp(materialUnitData_[i]));
 
-                if (baseUnitData_.master_.id_ == materialUnitData_[i].master_.id_)
+                if (baseUnitData_ != null && baseUnitData_.master_.id_ == materialUnitData_[i].master_.id_)
                     numSameUnit_++;
 
                 return Color.gray;
@@ -295,7 +295,7 @@ public class CmpUnitStrengthenUnitSelectSceneMain : CmpBaseScene
                 PlusCost(-CmpUnitStrengthenExeSceneMain.GetUnitCost(materialUnitData_[i]));
                 PlusExp(-CmpUnitStrengthenExeSceneMain.GetUnitExp(materialUnitData_[i]));
 
-                if (baseUnitData_.master_.id_ == materialUnitData_[i].master_.id_)
+                if (baseUnitData_ != null && baseUnitData_.master_.id_ == materialUnitData_[i].master_.id_)
                     numSameUnit_--;
 
                 materialUnitData_[i] = null;
@@ -422,7 +422,7 @@ public class CmpUnitStrengthenUnitSelectSceneMain : CmpBaseScene
                 PlusCost(CmpUnitStrengthenExeSceneMain.GetUnitCost(materialUnitData_[j]));
                 PlusExp(CmpUnitStrengthenExeSceneMain.GetUnitExp(materialUnitData_[j]));
 
-                if (baseUnitData_.master_.id_ == materialUnitData_[j].master_.id_)
+                if (baseUnitData_ != null && baseUnitData_.master_.id_ == materialUnitData_[j].master_.id_)
                     numSameUnit_++;
 
                 numMaterials++;
