@@ -386,6 +386,15 @@ public class CmpUIEvolutionCheckWindow : CmpUIWindow
 		if(_fronUnitSprite!=null && _toUnitSprite)
 		{
 			isUnitImage_ = true;
+			if(fromUnitSprite_)
+			{
+				fromUnitSprite_.sprite2D = _fronUnitSprite;
+			}
+			if(toUnitSprite_)
+			{
+				toUnitSprite_.sprite2D = _toUnitSprite;
+			}
+			toUnitImgSprite_ = _toUnitSprite;
 		}
 	}
 	private void SetUnitKoma( UnitParam.UNIT_RARITY _rarity,Sprite _komaSprite, ref UI2DSprite _koma1, ref UI2DSprite _koma2 )
