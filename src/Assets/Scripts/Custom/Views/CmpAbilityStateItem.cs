@@ -32,7 +32,7 @@ public class CmpAbilityStateItem : MonoBehaviour
 		{
 			base.transform.FindChild("BarBase/Max").GetComponent<UILabel>().text = _data.material_volume_.ToString();
 			base.transform.FindChild("BarBase/Value").GetComponent<UILabel>().text = _value.ToString();
-			base.transform.FindChild("BarBase/Bar").GetComponent<UISprite>().SetDimensions((int)(baraWidth_ * 0f / 30f), 50);
+			base.transform.FindChild("BarBase/Bar").GetComponent<UISprite>().SetDimensions((int)(baraWidth_ * (float)_value / (float)_data.material_volume_), 50);
 		}
 	}
 }
