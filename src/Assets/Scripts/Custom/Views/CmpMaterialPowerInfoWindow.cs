@@ -98,6 +98,10 @@ public class CmpMaterialPowerInfoWindow : CmpUIWindow, CmpMaterialDelegate
 						}));
 					}));
 				}
+				else
+				{
+					base.StartCoroutine(this._LoadInfoData(_load));
+				}
 			});
 		}));
 		yield return 0;
