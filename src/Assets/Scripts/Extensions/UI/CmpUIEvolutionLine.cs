@@ -171,6 +171,7 @@ public class CmpUIEvolutionLine : MonoBehaviour
 		lineLeftPos.x += diff.x / 2 / 2;
 		objLeft.transform.localPosition = lineLeftPos;
 		CmpUIEvolutionLine cmpLeftLine = objLeft.GetComponent<CmpUIEvolutionLine>();
+		lineList.Add(cmpLeftLine);
 		cmpLeftLine.SetType(CmpUIEvolutionLine.LineType.Left, _nextCard.type_);
 		UIWidget lineLeftWidget = cmpLeftLine.uiWidget_;
 		lineLeftWidget.width = Mathf.FloorToInt( diff.x / 2 );
@@ -181,6 +182,7 @@ public class CmpUIEvolutionLine : MonoBehaviour
 		{
 			GameObject objCenter = NGUITools.AddChild(_parent, _prefab);
 			CmpUIEvolutionLine cmpCenterLine = objCenter.GetComponent<CmpUIEvolutionLine>();
+			lineList.Add(cmpCenterLine);
 			cmpCenterLine.SetType(CmpUIEvolutionLine.LineType.Center, _nextCard.type_);
 			var lineCenterWidget = cmpCenterLine.uiWidget_;
 
@@ -200,6 +202,7 @@ public class CmpUIEvolutionLine : MonoBehaviour
 		lineRightPos.x -= diff.x / 2 - (diff.x / 2 / 2);
 		objRight.transform.localPosition = lineRightPos;
 		CmpUIEvolutionLine cmpRightLine = objRight.GetComponent<CmpUIEvolutionLine>();
+		lineList.Add(cmpRightLine);
 		cmpRightLine.SetType(CmpUIEvolutionLine.LineType.Right, _nextCard.type_);
 		cmpRightLine.SetKeepOout();
 		UIWidget lineRightWidget = cmpRightLine.uiWidget_;
