@@ -106,7 +106,7 @@ public class CmpPresentBoxEatResultWindow : CmpUIWindow
 				item.StartProduction();
 				item.productionEndDelegate_ = EndPowerProduction;
 			}
-			windowState_ = WindowState.Power;
+			windowState_ = itemList_.Length == 0 ? WindowState.PowerEnd : WindowState.Power;
 			break;
 		case WindowState.Power:
 			break;
@@ -245,6 +245,8 @@ public class CmpPresentBoxEatResultWindow : CmpUIWindow
             {
 				closeFinishDelegate_ = delegate
 				{
+					objUnitCard_.SetActive(false);
+					objGetAbility_.SetActive(true);
 					Open();
 				};
 				Close();
