@@ -142,7 +142,7 @@ namespace Battle
                         ArrayList removeEnemyList = new ArrayList();
                         foreach (ParserHuntingStage.Enemy enemy in waitEnemyList_)
                         {
-                            if (enemy.timer_ < gimmicTimer_)
+                            if (enemy.timer_ < Mathf.FloorToInt(gimmicTimer_ / 1000.0f))
                             {
                                 removeEnemyList.Add(enemy);
                             }
