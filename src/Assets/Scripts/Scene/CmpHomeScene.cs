@@ -718,7 +718,9 @@ public class CmpHomeScene : CmpBaseScene
                 Singleton<API.Connector>.instance.LaunchError(_res, objUIRoot_, delegate(DialogButtonType _type) {
                     if (_type == DialogButtonType.Positive) {
                         ShowLoadingDialog();
-                        StartCoroutine(_LoadUserStatus());
+                        StartCoroutine(_WaitCoroutine(_LoadUserStatus(), delegate {
+                            res = true;
+                        }));
                     }
                 }, false);
             }
@@ -726,6 +728,12 @@ public class CmpHomeScene : CmpBaseScene
         while (!res) {
             yield return 0;
         }
+    }
+
+    private IEnumerator _WaitCoroutine(IEnumerator _routine, System.Action _done)
+    {
+        yield return StartCoroutine(_routine);
+        _done();
     }
 
     /// <summary>
@@ -758,6 +766,9 @@ public class CmpHomeScene : CmpBaseScene
                         ret = true;
                         unitAssetList_.Add(imgName, _data);
                     }));
+                } else {
+                    ret = true;
+                    unitAssetList_.Add(imgName, _data);
                 }
             });
             while (!ret)
