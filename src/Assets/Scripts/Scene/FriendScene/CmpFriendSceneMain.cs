@@ -379,9 +379,9 @@ public class CmpFriendSceneMain : CmpBaseScene, Dialog.DialogCallbackListener
 						_data.ReadFrontSprite();
 						_data.ReadIconSprite();
 						_data.CloseBundle();
-						ret = true;
-						unitAssetList_.Add(imgName, _data);
 					}
+					ret = true;
+					unitAssetList_.Add(imgName, _data);
 				});
 				while (!ret)
 				{
@@ -871,7 +871,7 @@ public class CmpFriendSceneMain : CmpBaseScene, Dialog.DialogCallbackListener
 		{
 			API.FriendData[] friendList = _friends;
 			int friendIndex = -1;
-			for (int i = 0; i < friendList.Length; i++)
+			for (int i = 0; friendList != null && i < friendList.Length; i++)
 			{
 				if (friendList[i].userId_ == _friendId)
 				{
@@ -915,7 +915,7 @@ public class CmpFriendSceneMain : CmpBaseScene, Dialog.DialogCallbackListener
 			if (_data != null)
 			{
 				API.FriendData friendData = _data[0];
-				if (friendData == null)
+				if (friendData == null || friendData.unit_ == null)
 				{
 					return;
 				}
