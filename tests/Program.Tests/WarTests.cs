@@ -425,6 +425,7 @@ namespace Program.Tests
 				Assert.Contains("ScrollItemRanking_0/userNameLabel_: 豪傑クロウ", ranking);
 				Assert.Contains("ScrollItemRanking_0/infoValueLabel_: 120", ranking);
 				Assert.Contains("ScrollItemRanking_5/infoValueLabel_: 10", ranking);
+				Assert.Contains("RankingView/pageSelectView_/pageNowLabel_: 1", ranking);
 
 				session.Run("tap CmpTerritoryInfoScene.OnClickButtonReturn");
 				session.Run("tap CmpTerritoryInfoScene.OnClickButtonInfoReward");

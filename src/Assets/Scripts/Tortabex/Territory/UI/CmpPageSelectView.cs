@@ -83,6 +83,9 @@ public class CmpPageSelectView : MonoBehaviour
 
 		// ページを反映する
 		nowPage_ = nowPage;
+		pageBackLabel_.text	= nowPage.ToString();
+		pageNowLabel_.text	= (nowPage + 1).ToString();
+		pageNextLabel_.text	= (nowPage + 2).ToString();
 	}
 
 	/// <summary>
@@ -171,7 +174,7 @@ public class CmpPageSelectView : MonoBehaviour
 		// ハンドラ登録済み
 		if( delegateOnArrowTap_ != null ) {
 			if (isPageChangeAutoUpdate_)
-				SetNumber(maxPageNumber_);
+				SetNumber(maxPageNumber_ - 1);
 
 			// タップした旨を連絡
 			delegateOnArrowTap_(CmpPageSelectView.ARROW_TAP_STATE.ARROW_LAST);
