@@ -61,10 +61,10 @@ public class WarSound : Singleton<WarSound> {
         }
 
         TraceLogUtility.Log("3");
-        retList.Clear();
-        foreach (KeyValuePair<string, bool> k in retList)
+        List<string> keys = new List<string>(retList.Keys);
+        foreach (string key in keys)
         {
-            retList[k.Key] = false;
+            retList[key] = false;
         }
 
         TraceLogUtility.Log("4");
@@ -88,6 +88,7 @@ public class WarSound : Singleton<WarSound> {
         }
 
         TraceLogUtility.Log("5");
+        check = false;
         while (!check) {
 
             yield return 0;
