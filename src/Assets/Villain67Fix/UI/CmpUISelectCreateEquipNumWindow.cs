@@ -183,7 +183,7 @@ public class CmpUISelectCreateEquipNumWindow : CmpUIWindow {
 
 		string tmpValue = string.Empty;
 		Color tmpColor = CmpCreateEquipMaterialItem.NormalColor;
-		for (int i = 0; i < fitmentData_.makeMaterial_.Length; i++)
+		for (int i = 0; fitmentData_.makeMaterial_ != null && i < fitmentData_.makeMaterial_.Length; i++)
 		{
 			int tmpNum = materialNeedNum_[i] * selectNum_;
 			if (materialStockNum_[i] < tmpNum)
