@@ -6,7 +6,8 @@ public class TimeKeeper
 	public TimeKeeper()
 	{
 		SetTime();
-		list_.Add(this);
+		RemoveFromList(null);
+		list_.Add(new WeakReference(this));
 	}
 	
 	private double saveTime_ = 0.0;
@@ -39,7 +40,11 @@ public class TimeKeeper
 			double now = GetNowTime();
 			double deff = now - stopTime_;
 
-			foreach( TimeKeeper time in list_ ) {
+			foreach( WeakReference entry in list_ ) {
+				TimeKeeper time = entry.Target as TimeKeeper;
+				if (time == null) {
+					continue;
+				}
 				time.saveTime_ += deff;
 				time.saveScaleChangeTime_ += deff;
 			}
@@ -66,13 +71,18 @@ public class TimeKeeper
 	static public TimeKeeper MakeFreeLance()
 	{
 		TimeKeeper keeper = new TimeKeeper(); 
-		list_.Remove(keeper);
+		RemoveFromList(keeper);
 		return keeper; 
 	}
-	
-	~TimeKeeper()
+
+	static private void RemoveFromList( TimeKeeper _keeper )
 	{
-		list_.Remove(this);
+		for (int i = list_.Count - 1; i >= 0; --i) {
+			object target = ((WeakReference)list_[i]).Target;
+			if (target == null || target == _keeper) {
+				list_.RemoveAt(i);
+			}
+		}
 	}
 	
 	public void SetTime()
