@@ -541,7 +541,9 @@ public class SoundManager : Singleton<SoundManager> {
 					continue;
 				}
 				
-				return audio.isPlaying;
+				if (audio.isPlaying) {
+					return true;
+				}
 			}
 		}
 
