@@ -1142,6 +1142,7 @@ public partial class CmpWarScene : CmpBaseScene
         base.ShowLoadingDialog();
         this.isConnect_ = false;
         AllInOneUnitData[] allUnits = null;
+        bool retried = false;
         Singleton<Connector>.instance.GetUnitList_server(delegate(Response _res)
         {
             if (_res.isSuccess())
@@ -1156,6 +1157,7 @@ public partial class CmpWarScene : CmpBaseScene
                 {
                     if (_type == DialogButtonType.Positive)
                     {
+                        retried = true;
                         base.StartCoroutine(this.ConnectionGetUnitList(_callback));
                     }
                 }, false);
@@ -1166,7 +1168,10 @@ public partial class CmpWarScene : CmpBaseScene
         {
             yield return 0;
         }
-        _callback(allUnits);
+        if (!retried)
+        {
+            _callback(allUnits);
+        }
         yield break;
     }
 
@@ -1175,6 +1180,7 @@ public partial class CmpWarScene : CmpBaseScene
         base.ShowLoadingDialog();
         this.isConnect_ = false;
         JsonData mainDeck = null;
+        bool retried = false;
         Singleton<Connector>.instance.GetHuntingParty_server(delegate(Response _res)
         {
             if (_res.isSuccess())
@@ -1198,6 +1204,7 @@ public partial class CmpWarScene : CmpBaseScene
                 {
                     if (_type == DialogButtonType.Positive)
                     {
+                        retried = true;
                         base.StartCoroutine(this.ConnectionGetPartyData(_callback));
                     }
                 }, false);
@@ -1208,7 +1215,10 @@ public partial class CmpWarScene : CmpBaseScene
         {
             yield return 0;
         }
-        _callback(mainDeck);
+        if (!retried)
+        {
+            _callback(mainDeck);
+        }
         yield break;
     }
 
