@@ -44,7 +44,7 @@ public class SQLiteManager
     //******************************************
 
     //テーブル存在クエリ
-    private static readonly string TableCheckFormat = "select count(*) from {0} where type='table' and name='{1}'";
+    private static readonly string TableCheckFormat = "select name from {0} where type='table' and name='{1}'";
 
     //INSERT文(カラム指定なしパターン)
     private static readonly string InsertFormat1 = "insert into {0} values({1})";
