@@ -141,7 +141,7 @@ public class CmpUICheckCreateEquipNumWindow : CmpUIWindow , Dialog.DialogCallbac
 		
 		string numText = string.Empty;
 		Color color = CmpCheckCreateEquipMaterialItem.NormalColor;
-		for (int i=0; i<fitmentData_.makeMaterial_.Length; i++) {
+		for (int i=0; fitmentData_.makeMaterial_ != null && i<fitmentData_.makeMaterial_.Length; i++) {
 			int needNum = materialNeedNum_[i]*createNum_;
 			
 			if (materialStockNum_[i] < needNum) {
