@@ -144,6 +144,7 @@ public class CmpAbilityLearningFitmentItem : MonoBehaviour
     {
         longTap_ = false;
         delegate_.OnTouchUp(gameObject, GetTouchWorldPosition(), dragFlag_);
+        dragFlag_ = false;
     }
 
     public void OnTouchDragOver()
