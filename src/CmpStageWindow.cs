@@ -268,6 +268,7 @@ public class CmpStageWindow : MonoBehaviour
 	{
 		yield return 0;
 
+		int doneCount = 0;
 		spriteList_ = new Dictionary<string, HuntingStageItemAsset>();
 		foreach (HuntingStage.SubHuntStage stage in stageItems_)
 		{
@@ -287,6 +288,7 @@ public class CmpStageWindow : MonoBehaviour
 								spriteList_[_data.imgName_] = _data;
 									StartCoroutine(_data.ReadIcon((_sprite) =>
 																{
+																	doneCount++;
 																}
 																));
 								}
@@ -311,7 +313,7 @@ public class CmpStageWindow : MonoBehaviour
 					count++;
 				}
 			}
-			if(count == maxCount)
+			if(count == maxCount || doneCount >= maxCount)
 				ret = true;
 
 			yield return 0;
