@@ -169,6 +169,7 @@ public class CmpMaterialItem : MonoBehaviour
 	public void OnTouchUp()
 	{
 		delegate_.OnTouchUp(this.gameObject,GetTouchWorldPosition(),dragFlag_);
+		dragFlag_ = false;
 	}
 	
 	/// <summary>
