@@ -296,11 +296,13 @@ public class CmpAdventureMain : MonoBehaviour {
 		}
 
 		TraceLogUtility.Log("4");
+		_check=false;
 		foreach(KeyValuePair<string,SoundAsset> pair in assetList)
 		{
 			string seName = pair.Key;
 			SoundAsset asset = pair.Value;
 			TraceLogUtility.Log("--- seName="+seName);
+			retList[seName]=false;
 
 			StartCoroutine(asset.ReadSound(RCATEGORY.Adventure,seName,delegate(AudioClip _clip,string _name){
 						
