@@ -1731,6 +1731,7 @@ public class CmpBuffManager : MonoBehaviour
 					{
 						freeIcon.RequestBackSlide(buffControlList_[i]);
                         TraceLogUtility.Log("//////////////////////////// OK");
+						break;
                     }
 				}
 			}
