@@ -984,6 +984,10 @@ public class CmpUnitScrollView : MonoBehaviour {
 							}
 						}
 					}));
+				}else{
+					// ロード失敗
+					loadingUnitAssetList_.Remove(imgName);
+					ret=true;
 				}
 			});
 			while(ret==false){	// 読み込みが終了するまで待機
