@@ -353,6 +353,7 @@ public class CmpSmithyScene : CmpBaseScene
     public IEnumerator _LoadMyMaterial(LoadEnd _load)
     {
         bool res = false;
+        bool failed = false;
         ShowLoadingDialog();
         Singleton<API.Connector>.instance.GetMaterials(delegate(API.Response _res)
             {
@@ -377,6 +378,7 @@ public class CmpSmithyScene : CmpBaseScene
                     myMaterial_ = null;
                     if ( !DEBUG_CHECK_MODE )
                     {
+                        failed = true;
                         Singleton<API.Connector>.instance.LaunchError(_res, parentDialogSabs_,
                             delegate(Dialog.DialogButtonType _type)
                             {
@@ -400,12 +402,14 @@ public class CmpSmithyScene : CmpBaseScene
         }
         DismissLoadingDialgog();
 
-        _load.Invoke();
+        if (!failed)
+            _load.Invoke();
     }
 
     public IEnumerator _LoadMyFitment(LoadEnd _load)
     {
         bool res = false;
+        bool failed = false;
         ShowLoadingDialog();
         Singleton<API.Connector>.instance.GetFitments(delegate(API.Response _res)
             {
@@ -430,6 +434,7 @@ public class CmpSmithyScene : CmpBaseScene
                     myFitment_ = null;
                     if (!DEBUG_CHECK_MODE)
                     {
+                        failed = true;
                         Singleton<API.Connector>.instance.LaunchError(_res, parentDialogSabs_,
                             delegate(Dialog.DialogButtonType _type)
                             {
@@ -453,7 +458,8 @@ public class CmpSmithyScene : CmpBaseScene
         }
         DismissLoadingDialgog();
 
-        _load.Invoke();
+        if (!failed)
+            _load.Invoke();
     }
 
     /// <summary>
@@ -596,7 +602,7 @@ public class CmpSmithyScene : CmpBaseScene
     public void ReStartSmithyScene()
     {
         isConnect_ = false;
-        sceneState_ = SceneState.SceneLoading;
+        sceneState_ = SceneState.SceneIdle;
         ChangeDrawType(DrawType.Wait);
     }
 
@@ -634,7 +640,7 @@ public class CmpSmithyScene : CmpBaseScene
 
     public int GetFitmentNum(int _id)
     {
-        for (int idx = 0; idx < myFitment_.Length; ++idx)
+        for (int idx = 0; myFitment_ != null && idx < myFitment_.Length; ++idx)
         {
             if (myFitment_[idx].master_.id_ == _id)
             {
@@ -757,7 +763,7 @@ public class CmpSmithyScene : CmpBaseScene
 
     public int GetMaterialStockVolume(int _id)
     {
-        for (int idx = 0; idx < myMaterial_.Length; ++idx)
+        for (int idx = 0; myMaterial_ != null && idx < myMaterial_.Length; ++idx)
         {
             if (myMaterial_[idx] != null && myMaterial_[idx].master_ != null && myMaterial_[idx].master_.id_ == _id)
             {
@@ -770,7 +776,7 @@ public class CmpSmithyScene : CmpBaseScene
 
     public int GetMaterialSellVolume(int _id)
     {
-        for (int idx = 0; idx < myMaterial_.Length; ++idx)
+        for (int idx = 0; myMaterial_ != null && idx < myMaterial_.Length; ++idx)
         {
             if (myMaterial_[idx] != null && myMaterial_[idx].master_ != null && myMaterial_[idx].master_.id_ == _id)
             {
@@ -783,7 +789,7 @@ public class CmpSmithyScene : CmpBaseScene
 
     public int GetFitmentMakeFlag(int _id)
     {
-        for (int idx = 0; idx < myFitment_.Length; ++idx)
+        for (int idx = 0; myFitment_ != null && idx < myFitment_.Length; ++idx)
         {
             if (myFitment_[idx].master_.id_ == _id)
             {
@@ -918,7 +924,7 @@ public class CmpSmithyScene : CmpBaseScene
 
     public int GetFitmentVolume(int _id)
     {
-        for (int idx = 0; idx < myFitment_.Length; ++idx)
+        for (int idx = 0; myFitment_ != null && idx < myFitment_.Length; ++idx)
         {
             if (myFitment_[idx].master_.id_ == _id)
             {
