@@ -395,7 +395,7 @@ public class MasterAccess
     {
         if( _valueList != null) {
             for (int i = 0; i < _valueList.Length; ++i) {
-                InsertDB(_tableName, _valueList[i], null);
+                InsertDB(_tableName, _valueList[i], _uniqueKey);
                 if( _callback != null ){
                     _callback( i );
                 }
