@@ -182,6 +182,7 @@ public class CmpMissionItem : MonoBehaviour {
 
 								TraceLogUtility.Log("add unit image : " + name);
 							}
+							res = true;
 						});
 					}
 
