@@ -140,6 +140,10 @@ public class CmpPlayerInfoScene : CmpBaseScene
 				res++;
 			});
 		}
+		else
+		{
+			res++;
+		}
 		
 		bool sameImg = false;
 		if (leaderUnit_ != null)
@@ -164,6 +168,10 @@ public class CmpPlayerInfoScene : CmpBaseScene
 					res++;
 				});
 			}
+		}
+		else
+		{
+			res++;
 		}
 		UnitOptionAsset.Load( (UnitOptionAsset _data) => 
 		{

@@ -619,6 +619,7 @@ public class CmpUnitInfoWindow : MonoBehaviour {
 		tabWar.Find("title_dis/Value").GetComponent<UILabel>().text = titleName;
 
 		Transform tabLeader = transform.Find("tab/player_leader_area");
+		if (_leaderUnit != null) {
 		tabLeader.Find("leader/unit").GetComponent<UI2DSprite>().sprite2D = _leaderAsset.GetFrontSprite();
 		tabLeader.Find("leader/piece").GetComponent<UI2DSprite>().sprite2D = null;
 		tabLeader.Find("leader/piece2").GetComponent<UI2DSprite>().sprite2D = null;
@@ -634,6 +635,7 @@ public class CmpUnitInfoWindow : MonoBehaviour {
 		tabLeader.Find("int/Value").GetComponent<UILabel>().text = "" + _leaderUnit.int_;
 		tabLeader.Find("eva/Value").GetComponent<UILabel>().text = "" + _leaderUnit.eva_;
 		tabLeader.Find("hit/Value").GetComponent<UILabel>().text = "" + _leaderUnit.hit_;
+		}
 
 		Transform tabRace = transform.Find("tab/player_race_area");
 		string caption = string.Empty;
