@@ -94,6 +94,11 @@ public class CmpTestAdventureChara : MonoBehaviour
 
                 yield return 0;
 
+                if (!chara_)
+                {
+                    yield break;
+                }
+
                 Vector2 cameraSize = new Vector2(1280.0f, 720.0f);
                 Vector2 charPos = chara_.transform.localPosition;
 
@@ -121,7 +126,10 @@ public class CmpTestAdventureChara : MonoBehaviour
                 facePos.x += sarchDef.x;
                 facePos.y -= sarchDef.y;
                 
-                face_.transform.localPosition = facePos;
+                if (face_)
+                {
+                    face_.transform.localPosition = facePos;
+                }
             }
         }
     }
