@@ -274,7 +274,7 @@ public class CmpAbilityFusionSceneMain : CmpBaseScene, Dialog.DialogCallbackList
 					}
 				}
 
-				cmp.SetData(_notGetAbility[i], abilityIconAssets_.GetSprite (_notGetAbility [i].icon_img_), mixData, openData);
+				cmp.SetData(_notGetAbility[i], abilityIconAssets_ != null ? abilityIconAssets_.GetSprite (_notGetAbility [i].icon_img_) : null, mixData, openData);
 			}
 			obj_none_.SetActive(false);
 		}
