@@ -509,6 +509,7 @@ public class CmpAdventureMainWindowText : MonoBehaviour
 		if ( _text != null && _text.Length > 0 ) {
 			this.drawText_             = string.Empty;
 			this.temporarySaveText_    = string.Empty;
+			this.nowNumWord_           = 0;
 			this.mainText_.text        = string.Empty;
 			this.textFontSizeChanged_  = 0;
 			this.textFontColorChanged_ = 0;
