@@ -99,7 +99,9 @@ public class CmpTerritoryInfoRewardScrollItemExpedition : MonoBehaviour {
 	public void SetUnitIconData( int index, int unitId, UnitParam.UNIT_RARITY _rarity, UnitParam.UNIT_TYPE _type )
 	{
 		//とりあえずテキストデータセット
-		SetIconData( index, string.Empty, string.Empty, string.Empty );
+		if (index != -1) {
+			SetIconData( index, string.Empty, string.Empty, string.Empty );
+		}
 		
 		//ユニットアイコンスプライトの設定
 		if (iconUnitSprite_ != null && iconUnitSprite_.Length > index) {
@@ -236,8 +238,8 @@ public class CmpTerritoryInfoRewardScrollItemExpedition : MonoBehaviour {
 						
 						iconSprite = _data.GetIconSprite();
 						WarData.GetInstance().AddIconSprite(img, iconSprite);
-						WarData.GetInstance().SetLoadingIconSprite(_imgName, false);
 					}
+					WarData.GetInstance().SetLoadingIconSprite(_imgName, false);
 					res = true;
 				});
 				
