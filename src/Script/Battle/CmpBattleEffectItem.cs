@@ -95,6 +95,16 @@ namespace Battle
 				return;
 			}
 
+			//	表示用プレハブが無い時は効果だけ発揮して終了する
+			if (effectItem_ == null && isActive_)
+			{
+				AnimationCycleFinish();
+				isActive_ = false;
+				AbilityEffectFinish();
+				isUse_ = false;
+				return;
+			}
+
 			//	エフェクトのアニメーションが終了した時の動作
 			if (animator_ == null || !isActive_ ) return;
 
@@ -103,6 +113,11 @@ namespace Battle
 			//	アニメーションが最後まで再生されていたら終了処理を行う
 			if (info.normalizedTime >= 1.0f)
 			{
+				if( !isAction_ )
+				{
+					AnimationCycleFinish();
+					isAction_ = true;
+				}
 				isActive_ = false;
 				AbilityEffectFinish();
 				effectItem_.SetActive(false);
@@ -161,7 +176,7 @@ namespace Battle
 				animatorPrefab_ = _prefab;
 			}
 
-			if (effectItem_ == null)
+			if (effectItem_ == null && _prefab != null)
 			{
 				effectItem_ = Object.Instantiate(_prefab) as GameObject;
 				effectItem_.transform.parent = transform;
@@ -172,7 +187,10 @@ namespace Battle
 				stateNameHash_ = animator_.GetCurrentAnimatorStateInfo(0).shortNameHash;
 			}
 
-			effectItem_.SetActive(false);
+			if (effectItem_ != null)
+			{
+				effectItem_.SetActive(false);
+			}
 
 			isActive_ = false;
 			isAction_ = false;
@@ -182,7 +200,10 @@ namespace Battle
 		//	エフェクト再生
 		public void AnimationPlay()
 		{
-			effectItem_.SetActive(true);
+			if (effectItem_ != null)
+			{
+				effectItem_.SetActive(true);
+			}
 			requestPlay_ = true;
 		}
 
@@ -235,6 +256,10 @@ namespace Battle
 
 		private void SetEffectColor( UnitParam.ATTRIBUTE _attribute )
 		{
+			if (animator_ == null)
+			{
+				return;
+			}
 			string paramName = EffectColor.Param;
 			EffectColor.ColorType type = EffectColor.GetColorType( _attribute );
 
