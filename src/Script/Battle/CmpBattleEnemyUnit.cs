@@ -326,7 +326,7 @@ namespace Battle
 		public override UnitAbility[] GetUsableAbility()
 		{
 			UnitEnemyAbilitySlot slot = abilitySlot_ as UnitEnemyAbilitySlot;
-			int cnt = slot.abilityCount_;
+			int cnt = slot != null ? slot.abilityCount_ : 0;
 			UnitAbility[] abilities = new UnitAbility[cnt];
 			for (int n = 0; n < cnt; ++n)
 			{
