@@ -244,7 +244,7 @@ public class CmpHuntingPartyFormationSceneMain : CmpBaseScene
             this.SetTutorialNotFormationUnit();
             this.unitScrollView_.SetFirstRightToggle(this.unitScrollView_.GetUnitSpeSwitch(this.GetUnitMaterId(this.tutorial_selectItemIndex)));
         }
-        AllInOneUnitData[][] formation = new AllInOneUnitData[deck.Length][];
+        AllInOneUnitData[][] formation = new AllInOneUnitData[(deck != null) ? deck.Length : 0][];
         for (int i = 0; i < formation.Length; i++)
         {
             formation[i] = deck[i].allInOneUnits_;
@@ -334,9 +334,9 @@ public class CmpHuntingPartyFormationSceneMain : CmpBaseScene
                         _data.ReadFrontSprite();
                         _data.ReadLeftSprite();
                         _data.CloseBundle();
-                        ret = true;
-                        this.unitAssetList_.Add(imgName, _data);
                     }
+                    this.unitAssetList_.Add(imgName, _data);
+                    ret = true;
                 });
                 while (!ret)
                 {
