@@ -501,10 +501,11 @@ public class CmpTouchManager : MonoBehaviour
         
         if( box2d != null )
         {
-            float leftX = box2d.transform.position.x - box2d.size.x / 2f + box2d.offset.x;
-            float downY = box2d.transform.position.y - box2d.size.y / 2f + box2d.offset.y;
-            float rightX = box2d.transform.position.x + box2d.size.x / 2f + box2d.offset.x;
-            float upY = box2d.transform.position.y + box2d.size.y / 2f + box2d.offset.y;
+            Vector3 scale2d = box2d.transform.lossyScale;
+            float leftX = box2d.transform.position.x - Mathf.Abs( box2d.size.x * scale2d.x ) / 2f + box2d.offset.x * scale2d.x;
+            float downY = box2d.transform.position.y - Mathf.Abs( box2d.size.y * scale2d.y ) / 2f + box2d.offset.y * scale2d.y;
+            float rightX = box2d.transform.position.x + Mathf.Abs( box2d.size.x * scale2d.x ) / 2f + box2d.offset.x * scale2d.x;
+            float upY = box2d.transform.position.y + Mathf.Abs( box2d.size.y * scale2d.y ) / 2f + box2d.offset.y * scale2d.y;
             
             // ワールド座標からスクリーン座標に変更
             leftUpPos = Camera.main.WorldToScreenPoint( new Vector3(leftX,  downY, 1f ) );

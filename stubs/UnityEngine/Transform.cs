@@ -79,7 +79,7 @@ namespace UnityEngine
 			set { localRotation_ = parent_ == null ? value : Quaternion.Inverse(parent_.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		internal Vector3 lossyScale
+		public Vector3 lossyScale
 		{
 			get
 			{
