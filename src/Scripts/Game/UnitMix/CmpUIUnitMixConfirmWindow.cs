@@ -109,6 +109,12 @@ public class CmpUIUnitMixConfirmWindow : CmpUIWindow
 		}
 		res = false;
 		
+		if (present == null) {
+			cmpBase.DismissLoadingDialgog();
+			isOverlap_ = false;
+			yield break;
+		}
+
 		// 合成でGETユニットのアイコンを取得
 		Dictionary<string, Sprite> unitIconList = new Dictionary<string, Sprite>();
 		string imgName = (MasterUnitData.Load())[present.reward_.id_].imgName_;
@@ -160,6 +166,7 @@ public class CmpUIUnitMixConfirmWindow : CmpUIWindow
 				if (err == 7013) {
 					// 所持ゴールド足りなかった
 					OpenGoldLackWindow(totalGold_);	// ゴールド不足
+					_load(null);
 				}
 				else {
 					Singleton<Connector>.instance.LaunchError(_res, GameObject.Find("UI Root"), delegate(DialogButtonType _type) {
