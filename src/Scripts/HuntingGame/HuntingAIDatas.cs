@@ -329,7 +329,7 @@ public class HuntingAIDatas
 					// 当たり判定がある場合
 					if(temp.targets_.Count > 0)
 					{
-						_remainTargets.Add(_target[i]);
+						_remainTargets.Add(temp);
 					}
 				}
 				
