@@ -227,12 +227,21 @@ public class MasterEnemyData
 		jsonText += "\"" + MasterParam.luck.ToString()			+ "\":" + luck_ + ",";
 		jsonText += "\"" + MasterParam.size.ToString()			+ "\":" + (int)size_ + ",";
 		jsonText += "\"" + MasterParam.role.ToString()			+ "\":" + (int)role_ + ",";
-		jsonText += "\"" + MasterParam.ability_attack.ToString()	+ "\":" + action_[(int)UnitParam.ENEMY_ACTION.ATTACK].id_ + ",";
-		jsonText += "\"" + MasterParam.ability_cure.ToString()	+ "\":" + action_[(int)UnitParam.ENEMY_ACTION.CURE].id_ + ",";
-		jsonText += "\"" + MasterParam.ability_obstruct.ToString()	+ "\":" + action_[(int)UnitParam.ENEMY_ACTION.OBSTRUCT].id_ + ",";
-		jsonText += "\"" + MasterParam.ability_support.ToString()	+ "\":" + action_[(int)UnitParam.ENEMY_ACTION.SUPPORT].id_ + ",";
-		jsonText += "\"" + MasterParam.ability_special.ToString()	+ "\":" + action_[(int)UnitParam.ENEMY_ACTION.SPECIAL].id_ + "";
+		jsonText += "\"" + MasterParam.ability_attack.ToString()	+ "\":" + ActionIdText(UnitParam.ENEMY_ACTION.ATTACK, ability_attack_) + ",";
+		jsonText += "\"" + MasterParam.ability_cure.ToString()	+ "\":" + ActionIdText(UnitParam.ENEMY_ACTION.CURE, ability_cure_) + ",";
+		jsonText += "\"" + MasterParam.ability_obstruct.ToString()	+ "\":" + ActionIdText(UnitParam.ENEMY_ACTION.OBSTRUCT, ability_obstruct_) + ",";
+		jsonText += "\"" + MasterParam.ability_support.ToString()	+ "\":" + ActionIdText(UnitParam.ENEMY_ACTION.SUPPORT, ability_support_) + ",";
+		jsonText += "\"" + MasterParam.ability_special.ToString()	+ "\":" + ActionIdText(UnitParam.ENEMY_ACTION.SPECIAL, ability_special_) + "";
 		return jsonText;
+	}
+
+	// 行動データのID（未設定時はマスターのアビリティID）
+	private string ActionIdText(UnitParam.ENEMY_ACTION _action, int _abilityId)
+	{
+		if(action_ != null && action_[(int)_action] != null){
+			return action_[(int)_action].id_.ToString();
+		}
+		return _abilityId.ToString();
 	}
 
 }
