@@ -300,6 +300,9 @@ namespace Battle
 				return;
 			}
 
+			cmpColorManager_.ClearItem(1, CmpSquareColorManager.SquareOption.PartyArea_V);
+			cmpColorManager_.ClearItem(1, CmpSquareColorManager.SquareOption.PartyArea_M);
+			cmpColorManager_.ClearItem(1, CmpSquareColorManager.SquareOption.PartyArea_R);
 			cmpColorManager_.ClearItem(2, CmpSquareColorManager.SquareOption.PartyArea_V);
 			cmpColorManager_.ClearItem(3, CmpSquareColorManager.SquareOption.PartyArea_M);
 			cmpColorManager_.ClearItem(4, CmpSquareColorManager.SquareOption.PartyArea_R);
@@ -682,7 +685,7 @@ namespace Battle
 		{
 			int xx = _x;
 			int yy = _y;
-			if( 0 <= xx && 0 <= yy )
+			if( 0 <= xx && xx < squareWidth_ && 0 <= yy )
 			{
 				int size = squareWidth_;
 				if( (size*yy + xx) < squareList_.Count )
