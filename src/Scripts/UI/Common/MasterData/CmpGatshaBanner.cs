@@ -129,6 +129,11 @@ public class CmpGatshaBanner : MonoBehaviour
             cmpNumParty_.ChangeMode(true);
         }
 
+        if (uiSprites_.Length == 0)
+        {
+            uiSprites_ = null;
+            return;
+        }
         Vector3 basePos = uiSprites_[0].transform.localPosition;
         if (uiSprites_.Length >= 3)
         {
