@@ -160,7 +160,7 @@ public class CmpUnitStrengthenExeSceneMain : MonoBehaviour {
 		
 		baseUnit_ = baseUnitData;
 		
-		if (baseUnit_.lvCap_ < 100)
+		if (baseUnit_ != null && baseUnit_.lvCap_ < 100)
 		{
 			if(objHintLvCapPlus_ != null){
 				objHintLvCapPlus_.SetActive(true);
