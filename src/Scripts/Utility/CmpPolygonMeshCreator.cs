@@ -113,10 +113,10 @@ public class CmpPolygonMeshCreator : MonoBehaviour
 			radius_y = 1.0f;
 		}
 		
-		uv[0] = new Vector2(0, 0);
-		uv[1] = new Vector2(0, radius_y);
-		uv[2] = new Vector2(radius_x, radius_y);
-		uv[3] = new Vector3(radius_x, 0);
+		uv[0] = new Vector2(0, radius_y);
+		uv[1] = new Vector2(0, 0);
+		uv[2] = new Vector2(radius_x, 0);
+		uv[3] = new Vector3(radius_x, radius_y);
         
 		// 三角形を作る順番
 		tri[0] = 2;
