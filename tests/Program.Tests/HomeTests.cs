@@ -82,6 +82,7 @@ namespace Program.Tests
 				Assert.Contains("UI Root/status/Stone/label_now: 5", shown);
 				Assert.Equal(22, Game.Server.State.Player.Stamina);
 				Assert.Equal(5, Game.Server.State.Player.Sstone);
+				Assert.Equal(5, Singleton<UserDataManager>.instance.FreeSpiritStone);
 			}
 		}
 

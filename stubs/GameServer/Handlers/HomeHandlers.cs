@@ -145,8 +145,7 @@ namespace GameServer
 
 		/// <summary>
 		/// Fills the stamina for service_setting's sstone_count_stamina_recovery stones:
-		/// {recovery_result: {result, stamina, stamina_max, sstone, sstone_free_, sstone_paid}}
-		/// (StaminaRecovery reads the free stones as "sstone_free_").
+		/// {recovery_result: {result, stamina, stamina_max, sstone, sstone_free, sstone_paid}}
 		/// </summary>
 		private static JsonObject StaminaRecovery(Request _req)
 		{
@@ -170,7 +169,7 @@ namespace GameServer
 					["stamina"] = player.Stamina,
 					["stamina_max"] = player.StaminaMax,
 					["sstone"] = player.Sstone,
-					["sstone_free_"] = player.SstoneFree,
+					["sstone_free"] = player.SstoneFree,
 					["sstone_paid"] = player.SstonePaid,
 				},
 			};

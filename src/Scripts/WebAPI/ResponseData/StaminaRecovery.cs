@@ -20,7 +20,7 @@ namespace API
 			stamina_ = _json.GetInt("stamina");
 			stamina_max_ = _json.GetInt("stamina_max");
 			sstone_ = _json.GetInt("sstone");
-			sstone_free_ = _json.GetInt("sstone_free_");
+			sstone_free_ = _json.GetInt("sstone_free");
 			sstone_paid_ = _json.GetInt("sstone_paid");
 		}
 	}
