@@ -83,6 +83,10 @@ namespace Battle {
 			if(1.0f <= info.normalizedTime) {
 				//アニメーションが最終になったなら.
 				isActive_ = false;
+				if(!isAction_) {
+					AnimationCycleFinish();
+					isAction_ = true;
+				}
 				AbilityEffectFinish();
 				//プレハブ自身を消す.
 				GameObject.Destroy(this.gameObject);
