@@ -131,7 +131,7 @@ public class MasterMercenaryExp {
 					}
 					
 					
-					for( int i = begin; i < end; ++i )
+					for( int i = begin; i <= end; ++i )
 					{
 						if( table.ContainsKey(i) == false )
 						{
