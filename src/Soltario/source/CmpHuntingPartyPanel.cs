@@ -413,9 +413,9 @@ public class CmpHuntingPartySceneMain : CmpFormationConfirmation
 						_data.ReadLeftSprite();
 						_data.CloseBundle();
                         ret = true;
-
-                        this.unitAssetList_.Add(imgName_, _data);
                     }
+                    this.unitAssetList_.Add(imgName_, _data);
+                    ret = true;
                 });
 
                 while (!ret)
