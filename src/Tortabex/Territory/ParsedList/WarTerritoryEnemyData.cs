@@ -74,7 +74,7 @@ public class TerritoryData
 	{
 		Vector3 ret = Vector3.zero;
 		string[] vec2 = _pos.Split(',');
-		if(vec2.Length <= 3)
+		if(vec2.Length >= 2 && vec2.Length <= 3)
 		{
 			float x = 0.0f;
 			if( float.TryParse( vec2[0], out x ) )
