@@ -711,7 +711,7 @@ namespace API {
 		public int mercenary_level_;
 		public TakeOverCheckData(JsonData _json) {
 			user_name_ = _json.GetString("user_name");
-			leader_unit_id_ = _json.GetInt("leader_unit_id_");
+			leader_unit_id_ = _json.GetInt("leader_unit_id");
 			leader_level_ = _json.GetInt("leader_level");
 			leader_image_id_ = _json.GetString("leader_image_id");
 			mercenary_level_ = _json.GetInt("mercenary_level");

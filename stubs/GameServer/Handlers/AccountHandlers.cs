@@ -161,7 +161,7 @@ namespace GameServer
 			return new JsonObject
 			{
 				["user_name"] = player.Name,
-				["leader_unit_id_"] = leader?.UnitId ?? 0,
+				["leader_unit_id"] = leader?.UnitId ?? 0,
 				["leader_level"] = leader?.Lv ?? 0,
 				["leader_image_id"] = master == null ? string.Empty : (string)master["image_id"],
 				["mercenary_level"] = player.MercenaryLevel,
