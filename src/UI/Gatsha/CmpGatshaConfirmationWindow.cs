@@ -329,6 +329,7 @@ public class CmpGatshaConfirmationWindow : CmpUIWindow
 
                     unitIconList.Add(imgName, _data.GetIconSprite());
                 }
+                ret = true;
             });
 
             //ロードが終わるまで待機する.
