@@ -358,6 +358,7 @@ namespace UnitParam
             {
                 masterList_.Clear();
             }
+            masterList_ = null;
         }
 
         /// <summary>すべての進化情報のロード</summary>
