@@ -1307,6 +1307,11 @@ public class CmpUnitEvolutionWindow : CmpUIWindow
 			cmpBaseScene.ShowLoadingDialog();
 		}
 
+		if(cmpBaseScene == null)
+		{
+			yield break;
+		}
+
 		bool isFin = false;
 		cmpBaseScene.TutorialInGameStatusUpdate(TutorialManager.InGameType.Evolution, true, (bool _result) =>
 		{
