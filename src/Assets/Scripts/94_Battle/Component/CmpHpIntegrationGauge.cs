@@ -120,6 +120,7 @@ namespace Battle
             // 最大値を設定する.
             maxPoint_  = _maxPoint;
             point_     = maxPoint_;
+            magnification_ = 1.0f;
 
             barScaleMax_ = 1.0f;
 
