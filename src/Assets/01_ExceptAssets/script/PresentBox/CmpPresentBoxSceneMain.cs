@@ -244,6 +244,7 @@ public class CmpPresentBoxSceneMain : CmpBaseScene
     IEnumerator _LoadAbilityIcon(LoadEnd _load)
     {
         bool isConnectFin = false;  //通信が完了したか
+        bool isRetry = false;
 
         yield return 0;
 
@@ -256,14 +257,22 @@ public class CmpPresentBoxSceneMain : CmpBaseScene
                 abilityIconAsset_ = _data;
                 isConnectFin = true;
             }
+            else
+            {
+                isRetry = true;
+                StartCoroutine(_LoadAbilityIcon(_load));
+            }
         });
 
-        while (isConnectFin == false)
+        while (isConnectFin == false && isRetry == false)
         {
             yield return 0;
         }
 
-        _load();
+        if (isConnectFin)
+        {
+            _load();
+        }
     }
 
     //素材アイコンの取得開始位置
