@@ -270,6 +270,10 @@ public class CmpAbilityScrollView : MonoBehaviour
 					ScrollSeted();
 				}
 			}
+			else
+			{
+				MakeList(_units);
+			}
 		});
 	}
 
