@@ -1079,11 +1079,13 @@ public class CmpTerritoryScene : CmpBaseScene
 			retList[pair.Key] = false;
 		}
 		TraceLogUtility.Log("4");
+		check = false;
 		foreach(KeyValuePair<string, SoundAsset> pair in assetList)
 		{
 			string seName   = pair.Key;
 			SoundAsset data = pair.Value;
 			TraceLogUtility.Log("--- seName=" + seName);
+			retList[seName] = false;
 			StartCoroutine(data.ReadSound(RCATEGORY.Territory, seName, (AudioClip _clip, string _name)=>{
 				if(_clip != null) {
 					Singleton<SoundManager>.instance.SetData(SoundType.SE, RCATEGORY.Territory, _name, _clip);
