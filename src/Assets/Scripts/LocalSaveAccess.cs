@@ -130,7 +130,7 @@ public class LocalSaveAccess {
     {
         if( _valueList != null) {
             for (int i = 0; i < _valueList.Length; ++i) {
-                InsertDB(_tableName, _valueList[i], null);
+                InsertDB(_tableName, _valueList[i], _uniqueKey);
                 if( _callback != null ){
                     _callback( i );
                 }
