@@ -84,7 +84,7 @@ public class CmpAbilityFusionUseWindow : CmpUIWindow
                 {
                     SetBaseScene(GameObject.Find("RootObject/Script").GetComponent<CmpAbilityFusionSceneMain>());
                 }
-                abilityItem.SetData(abilitItemData_.mixAbilities[i], cmpBase_.abilityIconAssets.GetSprite(abilitItemData_.mixAbilities[i].icon_img_), null, null);
+                abilityItem.SetData(abilitItemData_.mixAbilities[i], cmpBase_.abilityIconAssets != null ? cmpBase_.abilityIconAssets.GetSprite(abilitItemData_.mixAbilities[i].icon_img_) : null, null, null);
 
                 if (abilitItemData_.mixAbilitiesOpen[i])
                 {
