@@ -241,8 +241,8 @@ public class CmpTerritoryInfoRewardScrollItem : CmpFriendItem {
 
 						iconSprite = _data.GetIconSprite();
 						WarData.GetInstance().AddIconSprite(img, iconSprite);
-						WarData.GetInstance().SetLoadingIconSprite(imageName, false);
 					}
+					WarData.GetInstance().SetLoadingIconSprite(imageName, false);
 					res = true;
 				});
 
