@@ -127,8 +127,8 @@ public class CmpTerritoryInfoRankingScrollItem : CmpFriendItem
 						_data.CloseBundle();
 						sprite = _data.GetIconSprite();
 						WarData.GetInstance().AddIconSprite(imgName2, sprite);
-						WarData.GetInstance().SetLoadingIconSprite(imgName, false);
 					}
+					WarData.GetInstance().SetLoadingIconSprite(imgName, false);
 					isDownloaded = true;
 				});
 				while (!isDownloaded)
