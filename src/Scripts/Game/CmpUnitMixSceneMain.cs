@@ -77,7 +77,7 @@ public class CmpUnitMixSceneMain : CmpBaseScene {
 			yield return 0;
 		
 		API.DeckData[] deck = response.ReadDeck (allUnits);
-		formationUnitData_ = new AllInOneUnitData[deck.Length][];
+		formationUnitData_ = new AllInOneUnitData[(deck != null) ? deck.Length : 0][];
 		for(int i = 0; i < formationUnitData_.Length; i++){
 			formationUnitData_[i] = deck[i].allInOneUnits_;
 		}
