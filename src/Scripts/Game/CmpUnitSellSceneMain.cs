@@ -56,7 +56,7 @@ public class CmpUnitSellSceneMain : CmpBaseScene {
 		
 		{
 			API.DeckData[] deck = response.ReadDeck(allUnits);
-			formationUnitData_ = new AllInOneUnitData[deck.Length][];
+			formationUnitData_ = new AllInOneUnitData[(deck != null) ? deck.Length : 0][];
 			for(int i = 0; i < formationUnitData_.Length; i++){
 				formationUnitData_[i] = deck[i].allInOneUnits_;
 			}
