@@ -703,9 +703,9 @@ public partial class MasterUnitData	{
 		json += "\"max_hitrate\":" + this.base_hit_[1] + ",";
 		json += "\"luck\":" + this.luck_ + ",";
 
-		json += "\"forward_action_id\":" + this.action_[UnitActionDataType.FORWARD].id_ + ",";
-		json += "\"middle_action_id\":" + this.action_[UnitActionDataType.MIDDLE].id_ + ",";
-		json += "\"rear_action_id\":" + this.action_[UnitActionDataType.REAR].id_;
+		json += "\"forward_action_id\":" + (this.action_.ContainsKey(UnitActionDataType.FORWARD) ? this.action_[UnitActionDataType.FORWARD].id_ : this.action_forward_) + ",";
+		json += "\"middle_action_id\":" + (this.action_.ContainsKey(UnitActionDataType.MIDDLE) ? this.action_[UnitActionDataType.MIDDLE].id_ : this.action_middle_) + ",";
+		json += "\"rear_action_id\":" + (this.action_.ContainsKey(UnitActionDataType.REAR) ? this.action_[UnitActionDataType.REAR].id_ : this.action_rear_);
 
 		return json;
 	}
