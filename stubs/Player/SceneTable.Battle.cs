@@ -29,7 +29,7 @@ namespace Player
 			{
 				GameObject ui = UiRoot();
 				CmpHuntingEndlessResultSceneMain main = BattleNode(new GameObject("RootObject"), "Script").AddComponent<CmpHuntingEndlessResultSceneMain>();
-				main.cmpResultWindow_ = Child<CmpHuntEndlessResulWindowt>(BattleNode(ui, "Result"), "ResultWindow");
+				main.cmpResultWindow_ = Child<CmpHuntEndlessResultWindow>(BattleNode(ui, "Result"), "ResultWindow");
 			};
 		}
 

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// 無限リザルトウィンドウ
 /// </summary>
-public class CmpHuntEndlessResulWindowt : CmpUIWindow
+public class CmpHuntEndlessResultWindow : CmpUIWindow
 {
 		public UILabel		label_reachingFloorCount_	= null;	// 到達階
 		public UILabel		label_enemyKillCount_		= null;	// 撃破数

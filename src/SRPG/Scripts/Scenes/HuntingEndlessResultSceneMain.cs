@@ -22,7 +22,7 @@ public class CmpHuntingEndlessResultSceneMain : CmpBaseScene
 
 	public	const   string          INTENT_TAG_NEED_DATA =  "Endless_Result_Need_Data";	// 遷移データ
 
-	public	CmpHuntEndlessResulWindowt	cmpResultWindow_ = null;	// リザルトウィンドウ
+	public	CmpHuntEndlessResultWindow	cmpResultWindow_ = null;	// リザルトウィンドウ
 
 	private FadeManager				fadeManager_ = null;    //フェードマネージャ
 
