@@ -1,5 +1,5 @@
 // Stands in for the game's server: the numbers it answers with.
-// Error codes are the ones the client compares (src/Assembly-CSharp/ErrorCode.cs, Connector.LaunchError, the scenes);
+// Error codes are the ones the client compares (src/API/ErrorCode.cs, Connector.LaunchError, the scenes);
 // where the client only names API.Error.ERROR_CODE, the number is picked here and says so.
 namespace GameServer
 {

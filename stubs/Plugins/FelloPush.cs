@@ -1,5 +1,5 @@
 // Stand-in for the Fello push-notification SDK for Unity: the `FelloPush` component that
-// src/Component/System/FelloManager.cs adds to its object and calls.
+// src/FelloManager.cs adds to its object and calls.
 // No push service is reached: the device has no token (GetDeviceToken() is empty), no overlay
 // permission is ever granted, and tags, local notifications, the enabled switch and permission
 // requests are recorded on the component (Tags, Notifications, NotificationsEnabled,

@@ -2,7 +2,7 @@
 // hit builders the game uses (`TransactionHitBuilder`, `ItemHitBuilder`).
 // Nothing is sent: each hit is recorded as one line in GoogleAnalyticsV4.Hits (e.g.
 // "event 行動検証/ガチャ画面/詳細/1") and logged with Debug.Log. Only the members the game calls
-// (src/Scenes/Base/GoogleAnalyticsManager.cs, which holds the component in its serialized field
+// (src/GoogleAnalyticsManager.cs, which holds the component in its serialized field
 // googleAnalyticsV4_ and activates its object once the bundle version is set).
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,5 @@
 // Stand-in for the native in-app billing plug-in (`InAppPurchaseBinding`, the store side of
-// src/RedstoneR/Assets/InAppPurchase/*). As the native plug-in does, it answers each request on a
+// src/InAppPurchase/IAPManager.cs, src/InAppPurchaseSingleton.cs). As the native plug-in does, it answers each request on a
 // later frame by sending a JSON message ({"response_code": n, "response_data": "…"}, written with
 // MiniJSON) to the game object named "InAppPurchase" (InAppPurchaseSingleton names its object so),
 // whose IAPManager component turns it into the IPA_CallbackListener calls.

@@ -1,5 +1,5 @@
 // Stand-in for the SimpleJSON library (namespace SimpleJSON).
-// One file imports it (src/Assets/Scripts/Scene/CmpHomeScene.cs: `using SimpleJSON;`) and uses none of
+// One file imports it (src/CmpHomeScene.cs: `using SimpleJSON;`) and uses none of
 // its members (no JSONNode, JSON.Parse, …), so the namespace is declared empty.
 namespace SimpleJSON
 {

@@ -17,7 +17,7 @@ namespace GameServer
 {
 	public static class GachaHandlers
 	{
-		// result_info.err_code numbers, as the client names them (src/Assembly-CSharp/ErrorCode.cs).
+		// result_info.err_code numbers, as the client names them (src/API/ErrorCode.cs).
 		/// <summary>ERR_USER_NOT_ENOUGH_SSTONE: buy/gold or buy/food with fewer stones than asked.</summary>
 		public const int UserNotEnoughSstone = 6002;
 		/// <summary>ERR_GACHA_OUT_OF_DATETIME: the gacha is not in its period (the gacha scene goes home).</summary>

@@ -11,7 +11,7 @@ namespace GameServer
 {
 	public static class UnitHandlers
 	{
-		/// <summary>GameParameter ids (src/Assembly-CSharp/GameDefine.cs): cost and price multipliers, val1 / val2 of game_param_list.</summary>
+		/// <summary>GameParameter ids (src/GameDefine.cs): cost and price multipliers, val1 / val2 of game_param_list.</summary>
 		private const int ParamUnitStrengtheningCostLevel = 101;
 		private const int ParamUnitStrengtheningCost = 102;
 		private const int ParamMaterialStrengtheningCost = 201;

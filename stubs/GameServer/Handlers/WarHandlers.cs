@@ -29,7 +29,7 @@ namespace GameServer
 		private const int PresentFromPoints = 11;
 		private const int PresentDays = 30;
 
-		/// <summary>GameParameter ids (src/Assembly-CSharp/GameDefine.cs).</summary>
+		/// <summary>GameParameter ids (src/GameDefine.cs).</summary>
 		private const int ParamCostGoldBase = 10001;
 		private const int ParamCostFoodBase = 10002;
 		private const int ParamCostGoldLv1 = 10101;
