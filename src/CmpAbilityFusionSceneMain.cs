@@ -163,8 +163,8 @@ public class CmpAbilityFusionSceneMain : CmpBaseScene, Dialog.DialogCallbackList
 						errCode = _res.resultInfo_.err_code_;
 					}
 
-					if(errCode == 7013
-						|| errCode == 22017)
+					if(errCode == (int)API.ErrorCode.ERR_UNIT_NOT_ENOUGH_MONEY
+						|| errCode == (int)API.ErrorCode.ERR_WAR_COST_SHORTAGE_FOOD)
 					{
 						Dialog.DialogItem item = Dialog.DialogManager.CreateDialog("アビリティ合成",string.Empty,
 							"コストが足りません。", null, "OK", 

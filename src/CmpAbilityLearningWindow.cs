@@ -437,7 +437,7 @@ public class CmpAbilityLearningWindow : CmpUIDialog
 							infoCode = _res.resultInfo_.err_code_;
 						}
 
-						if( infoCode == 7013 )
+						if( infoCode == (int)API.ErrorCode.ERR_UNIT_NOT_ENOUGH_MONEY )
 						{
 							//消費ゴールドウインドウを閉じる
 							cmpBaseMain_.CreateErrorWindow( cost_ );
@@ -477,7 +477,7 @@ public class CmpAbilityLearningWindow : CmpUIDialog
 							infoCode = _res.resultInfo_.err_code_;
 						}
 						
-						if( infoCode == 7013 )
+						if( infoCode == (int)API.ErrorCode.ERR_UNIT_NOT_ENOUGH_MONEY )
 						{
 							//消費ゴールドウインドウを閉じる
 							cmpBaseMain_.CreateErrorWindow( cost_ );

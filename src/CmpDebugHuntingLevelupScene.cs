@@ -102,7 +102,7 @@ public class CmpDebugHuntingLevelupScene : CmpBaseScene {
                 Singleton<TraceLogQue>.instance.SendMessage("開始API OK!");
                 this.waveCount_ = 0;
                 StartCoroutine(StartAPI_wave(this.waveCount_));
-            } else if (response.resultInfo_.err_code_ == 5004) {
+            } else if (response.resultInfo_.err_code_ == (int)ErrorCode.ERR_HUNT_NOT_ENOUGH_STAMINA) {
                 DismissLoadingDialgog(null);
                 Singleton<TraceLogQue>.instance.SendMessage("スタミナ不足!");
             } else if (response.resultInfo_.err_code_ == 5001) {

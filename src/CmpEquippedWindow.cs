@@ -176,7 +176,7 @@ public class CmpEquippedWindow : CmpUIWindow {
 					err = _res.resultInfo_.err_code_;
 				}
 
-				if (err == 6002) {
+				if (err == (int)API.ErrorCode.ERR_USER_NOT_ENOUGH_SSTONE) {
 					OpenShopWinodw();
 				} else {
 

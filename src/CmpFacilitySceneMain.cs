@@ -279,7 +279,7 @@ public class CmpFacilitySceneMain : CmpBaseScene ,Dialog.DialogCallbackListener
 						errCode = _res.resultInfo_.err_code_ ;
 					}
 
-					if( errCode == 19009 || errCode == 19003 )
+					if( errCode == (int)API.ErrorCode.ERR_FACILITY_ALREADY_BUILDING || errCode == (int)API.ErrorCode.ERR_FACILITY_INVALID_FACILITY_STATUS )
 					{
 						StartCoroutine(_LoadFacilityStatus(() => {}, true)) ;
 					}
@@ -347,12 +347,12 @@ public class CmpFacilitySceneMain : CmpBaseScene ,Dialog.DialogCallbackListener
 						errCode = _res.resultInfo_.err_code_ ;
 					}
 
-					if( errCode == 19003 )
+					if( errCode == (int)API.ErrorCode.ERR_FACILITY_INVALID_FACILITY_STATUS )
 					{
 						DismissLoadingDialgog( null );
 						CreateEndUpGradeWindow(_item);
 					}
-					else if(errCode == 6002)
+					else if(errCode == (int)API.ErrorCode.ERR_USER_NOT_ENOUGH_SSTONE)
 					{
 						DismissLoadingDialgog( null );
 						OpenShopWinodw();
@@ -420,7 +420,7 @@ public class CmpFacilitySceneMain : CmpBaseScene ,Dialog.DialogCallbackListener
 						errCode = _res.resultInfo_.err_code_ ;
 					}
 
-					if( errCode == 19003 )
+					if( errCode == (int)API.ErrorCode.ERR_FACILITY_INVALID_FACILITY_STATUS )
 					{
 						DismissLoadingDialgog( null );
 						CreateEndUpGradeWindow(_item);

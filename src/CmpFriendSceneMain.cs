@@ -651,7 +651,7 @@ public class CmpFriendSceneMain : CmpBaseScene, Dialog.DialogCallbackListener
 				{
 					errorCode = _res.resultInfo_.err_code_;
 				}
-				if (errorCode == 13001)
+				if (errorCode == (int)API.ErrorCode.ERR_OTHERS_USER_NOT_FOUND)
 				{
 					isConnectFin = true;
 					isConnectSuccess = true;
@@ -804,23 +804,23 @@ public class CmpFriendSceneMain : CmpBaseScene, Dialog.DialogCallbackListener
 			}
 		switch (_errorCode)
 		{
-		case 12001:
+		case (int)API.ErrorCode.ERR_FRIEND_REQUEST_ALREDY_EXIST:
 			message = "このプレイヤーはすでに\nフレンド申請を送信しています。";
 			break;
-		case 12002:
+		case (int)API.ErrorCode.ERR_FRIEND_INVALID_TARGET_ID:
 			break;
-			case 12003:
-			case 12005:
+			case (int)API.ErrorCode.ERR_FRIEND_NO_REQUEST:
+			case (int)API.ErrorCode.ERR_FRIEND_REQUEST_NOT_FOUND:
 			message = actionName + "に失敗しました。";
 			TapTab(objTopTab_.transform.Find(tab_.ToString()).gameObject);
 			break;
-			case 12004:
+			case (int)API.ErrorCode.ERR_FRIEND_ALREDY_FRIEND:
 			message = "このプレイヤーはすでにフレンドに\nなっています。";
 			break;
-			case 12007:
+			case (int)API.ErrorCode.ERR_FRIEND_MY_MAX_FRIEND:
 			message = "フレンド枠が\n上限に達しているため\n承認できませんでした。";
 			break;
-			case 12008:
+			case (int)API.ErrorCode.ERR_FRIEND_TARGET_MAX_FRIEND:
 			message = "相手のフレンド枠が\n上限に達しているため\n" + actionName + "できませんでした。";
 			break;
 		}
@@ -1039,7 +1039,7 @@ public class CmpFriendSceneMain : CmpBaseScene, Dialog.DialogCallbackListener
 
 	private bool CheckFriendErrorCode(int _errorCode)
 	{
-		if (_errorCode == 12001 || _errorCode == 12003 || _errorCode == 12005 || _errorCode == 12004 || _errorCode == 12007 || _errorCode == 12008)
+		if (_errorCode == (int)API.ErrorCode.ERR_FRIEND_REQUEST_ALREDY_EXIST || _errorCode == (int)API.ErrorCode.ERR_FRIEND_NO_REQUEST || _errorCode == (int)API.ErrorCode.ERR_FRIEND_REQUEST_NOT_FOUND || _errorCode == (int)API.ErrorCode.ERR_FRIEND_ALREDY_FRIEND || _errorCode == (int)API.ErrorCode.ERR_FRIEND_MY_MAX_FRIEND || _errorCode == (int)API.ErrorCode.ERR_FRIEND_TARGET_MAX_FRIEND)
 		{
 			return true;
 		}

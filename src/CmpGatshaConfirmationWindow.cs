@@ -208,18 +208,18 @@ public class CmpGatshaConfirmationWindow : CmpUIWindow
                 {
                     errorCode = _res.resultInfo_.err_code_;
                 }
-                if (errorCode == 8003 || errorCode == 8008)
+                if (errorCode == (int)API.ErrorCode.ERR_GACHA_OUT_OF_DATETIME || errorCode == (int)API.ErrorCode.ERR_GACHA_NOT_MATCH_FIRST_FLAG)
                 {
                     _delegate(errorCode);
                 }
                 else
                 {
-                    if (errorCode == 8006)//フレンド不足
+                    if (errorCode == (int)API.ErrorCode.ERR_GACHA_NOT_ENOUGH_FPOINT)//フレンド不足
                     {
                         cmpBaseScene_.DismissLoadingDialgog(null);
                         ErrorReOpen_Friend();
                     }
-                    else if (errorCode == 8007)//精霊石不足
+                    else if (errorCode == (int)API.ErrorCode.ERR_GACHA_NOT_ENOUGH_SSTONE)//精霊石不足
                     {
                         cmpBaseScene_.DismissLoadingDialgog(null);
                         ErrorReOpen_Stone();

@@ -501,12 +501,12 @@ public class CmpGatshaSceneMain : CmpBaseScene, Dialog.DialogCallbackListener {
 			                                                true, this, false,
 			                                                GameObject.Find("UI Root").transform);
 			break;
-		case 8003:
+		case (int)API.ErrorCode.ERR_GACHA_OUT_OF_DATETIME:
 			dialogItem_ = Dialog.DialogManager.CreateDialog("ガチャ", string.Empty, "現在このガチャの期間外です。", null, "OK",
 			                                                true, this, false,
 			                                                GameObject.Find("UI Root").transform);
 			break;
-		case 8008:
+		case (int)API.ErrorCode.ERR_GACHA_NOT_MATCH_FIRST_FLAG:
 			dialogItem_ = Dialog.DialogManager.CreateDialog("ガチャ", string.Empty, "初回状態が不正です。", null, "OK",
 			                                                true, this, false,
 			                                                GameObject.Find("UI Root").transform);
@@ -532,7 +532,7 @@ public class CmpGatshaSceneMain : CmpBaseScene, Dialog.DialogCallbackListener {
 				if (dialogItem_.id_ == _id)
 				{
 					// 期間外
-					if(errorCode_ == 8003)
+					if(errorCode_ == (int)API.ErrorCode.ERR_GACHA_OUT_OF_DATETIME)
 					{
 						// ホームに戻る処理.
 						Singleton<FadeManager>.instance.LoadLevel("HomeScene");

@@ -226,7 +226,7 @@ public class CmpGuildSceneMaster : MonoBehaviour, Dialog.DialogCallbackListener
 						errorCode = _res.resultInfo_.err_code_;
 					}
 
-					if(errorCode == 14007)
+					if(errorCode == (int)ErrorCode.ERR_GUILD_ALREADY_BREAKUP)
 					{
 						scene_.ReStartGuildScene();
 					}
@@ -435,7 +435,7 @@ public class CmpGuildSceneMaster : MonoBehaviour, Dialog.DialogCallbackListener
 
 				this.dialogItem_.Dismiss();
 
-				if (errorCode == 12004)
+				if (errorCode == (int)ErrorCode.ERR_FRIEND_ALREDY_FRIEND)
 				{
 					Dialog.DialogItem item = Dialog.DialogManager.CreateDialog("フレンド申請", "",
 					                                                           "このプレイヤーはすでにフレンドに\nなっています。",
@@ -443,7 +443,7 @@ public class CmpGuildSceneMaster : MonoBehaviour, Dialog.DialogCallbackListener
 					                                                           true, this, false, scene_.parentDialogSabs_.transform);
 					item.Show();
 				}
-				else if (errorCode == 12001)
+				else if (errorCode == (int)ErrorCode.ERR_FRIEND_REQUEST_ALREDY_EXIST)
 				{
 					Dialog.DialogItem item = Dialog.DialogManager.CreateDialog("フレンド申請", "",
 					                                                           "このプレイヤーはすでに\nフレンド申請を送信しています。",

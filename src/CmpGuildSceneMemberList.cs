@@ -152,7 +152,7 @@ public class CmpGuildSceneMemberList : MonoBehaviour, DialogCallbackListener
 					err_code = _res.resultInfo_.err_code_;
 				}
 				
-				if(err_code == 14007)
+				if(err_code == (int)ErrorCode.ERR_GUILD_ALREADY_BREAKUP)
 				{
 					scene_.ReStartGuildScene();
 				}
@@ -320,12 +320,12 @@ public class CmpGuildSceneMemberList : MonoBehaviour, DialogCallbackListener
 				}
 
 				dialogItem_.Dismiss();
-				if(err_code == 12004)
+				if(err_code == (int)ErrorCode.ERR_FRIEND_ALREDY_FRIEND)
 				{
 					DialogItem d = DialogManager.CreateDialog("フレンド申請", string.Empty, ("このプレイヤーはすでにフレンドに\nなっています。"), null, "OK", true, this, false, scene_.parentDialogSabs_.transform);
 					d.Show();
 				}
-				else if(err_code == 12001)
+				else if(err_code == (int)ErrorCode.ERR_FRIEND_REQUEST_ALREDY_EXIST)
 				{
 					DialogItem d = DialogManager.CreateDialog("フレンド申請", string.Empty, ("このプレイヤーはすでに\nフレンド申請を送信しています。"), null, "OK", true, this, false, scene_.parentDialogSabs_.transform);
 					d.Show();

@@ -236,7 +236,7 @@ public class CmpGuildSceneSearch : MonoBehaviour, DialogCallbackListener
 					err_code = _res.resultInfo_.err_code_;
 				}
 				
-				if(err_code == 14007)
+				if(err_code == (int)ErrorCode.ERR_GUILD_ALREADY_BREAKUP)
 				{
 					Dialog.DialogItem d = Dialog.DialogManager.CreateDialog("ギルド検索", string.Empty, ("すでに解散しているギルドです。"), null, "OK", true, this, false, scene_.parentDialogSabs_.transform);
 					d.Show();

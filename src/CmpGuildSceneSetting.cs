@@ -190,7 +190,7 @@ public class CmpGuildSceneSetting : MonoBehaviour
 					err_code = _res.resultInfo_.err_code_;
 				}
 				
-				if(err_code == 14001)
+				if(err_code == (int)ErrorCode.ERR_GUILD_ALREADY_MEMBER)
 				{
 					scene_.ReStartGuildScene();
 				}

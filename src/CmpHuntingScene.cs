@@ -2722,7 +2722,7 @@ public class CmpHuntingScene : CmpBaseScene , DialogCallbackListener
             else
             {
                 DismissLoadingDialgog();
-                if (_res.resultInfo_ != null && _res.resultInfo_.err_code_ == 5020)
+                if (_res.resultInfo_ != null && _res.resultInfo_.err_code_ == (int)ErrorCode.ERR_ENDLESS_HUNT_ALL_USE_DECK)
                 {
                     StopBGM();
                     cmpWaveNotice_.RequestNotice(NoticeEffectType.Escape);
@@ -3149,7 +3149,7 @@ public class CmpHuntingScene : CmpBaseScene , DialogCallbackListener
                         ConnectWaveFinish_forEndlessDungeon(false);
                     }
                 }
-                else if (_res.resultInfo_ != null && _res.resultInfo_.err_code_ == 5025)
+                else if (_res.resultInfo_ != null && _res.resultInfo_.err_code_ == (int)ErrorCode.ERR_ENDLESS_HUNT_MAX_FLOOR)
                 {
                     floorIndex_ = floorIndex_ + 1;
                     ConnectWaveFinish_forEndlessDungeon(true, true);
@@ -3270,14 +3270,14 @@ public class CmpHuntingScene : CmpBaseScene , DialogCallbackListener
         bool ret = false;
         switch (errorCode)
         {
-            case 1001:
-            case 1002:
-            case 1003:
-            case 1004:
-            case 1005:
-            case 1006:
-            case 1007:
-            case 1008:
+            case (int)ErrorCode.ERR_COMMON_INVALID_ACCESS_INFO:
+            case (int)ErrorCode.ERR_COMMON_INVALID_REQ_NUM:
+            case (int)ErrorCode.ERR_COMMON_NOT_SUPPORT_APP_VER:
+            case (int)ErrorCode.ERR_COMMON_NEW_REV_MASTER:
+            case (int)ErrorCode.ERR_COMMON_NEW_REV_NOTICE:
+            case (int)ErrorCode.ERR_COMMON_NEW_REV_RESOURCE:
+            case (int)ErrorCode.ERR_COMMON_NOW_MAINTENANCE:
+            case (int)ErrorCode.ERR_COMMON_INTERNAL_ERROR:
             case 0:
                 ret = false;
                 break;

@@ -868,21 +868,21 @@ public class CmpHuntingStageSelectScene : CmpBaseScene, DialogCallbackListener, 
 					}));
 			} else {
 				DismissLoadingDialgog(null);
-				if(_res.resultInfo_ != null && _res.resultInfo_.err_code_ == 5004) {
+				if(_res.resultInfo_ != null && _res.resultInfo_.err_code_ == (int)ErrorCode.ERR_HUNT_NOT_ENOUGH_STAMINA) {
 					ShowAbilityWindow();
 					ShowStaminaShortageDialog();
 					state_ = State.Main;
 					if(uiFooter_) {
 						uiFooter_.SetEnabledAll(true);
 					}
-				} else if(_res.resultInfo_ != null && _res.resultInfo_.err_code_ == 5012) {
+				} else if(_res.resultInfo_ != null && _res.resultInfo_.err_code_ == (int)ErrorCode.ERR_HUNT_STAGE_OUT_OF_DATETIME) {
 					ShowAbilityWindow();
 					ShowAreaPlayErrorDialog();
 					state_ = State.Main;
 					if(uiFooter_) {
 						uiFooter_.SetEnabledAll(true);
 					}
-				} else if(_res.resultInfo_ != null && _res.resultInfo_.err_code_ == 5015) {
+				} else if(_res.resultInfo_ != null && _res.resultInfo_.err_code_ == (int)ErrorCode.ERR_HUNT_STAGE_OUT_OF_DAYOFWEEK) {
 					ShowAbilityWindow();
 					ShowAreaPlayErrorDialog();
 					state_ = State.Main;
@@ -950,7 +950,7 @@ public class CmpHuntingStageSelectScene : CmpBaseScene, DialogCallbackListener, 
 					StartCoroutine(_DelegationComplete(_res));
 				} else {
 					DismissLoadingDialgog(null);
-					if(_res.resultInfo_ != null && _res.resultInfo_.err_code_ == 5004) {
+					if(_res.resultInfo_ != null && _res.resultInfo_.err_code_ == (int)ErrorCode.ERR_HUNT_NOT_ENOUGH_STAMINA) {
 						// パーティウィンドウを開く
 						ShowPartyWindow();
 
@@ -1090,14 +1090,14 @@ public class CmpHuntingStageSelectScene : CmpBaseScene, DialogCallbackListener, 
 				}));
 			} else {
 				DismissLoadingDialgog(null);
-				if(_res.resultInfo_ != null && _res.resultInfo_.err_code_ == 5004) {
+				if(_res.resultInfo_ != null && _res.resultInfo_.err_code_ == (int)ErrorCode.ERR_HUNT_NOT_ENOUGH_STAMINA) {
 					ShowAbilityWindow();
 					ShowStaminaShortageDialog();
 					state_ = State.Main;
 					if(uiFooter_) {
 						uiFooter_.SetEnabledAll(true);
 					}
-				} else if(_res.resultInfo_ != null && _res.resultInfo_.err_code_ == 5012) {
+				} else if(_res.resultInfo_ != null && _res.resultInfo_.err_code_ == (int)ErrorCode.ERR_HUNT_STAGE_OUT_OF_DATETIME) {
 					ShowAbilityWindow();
 					ShowAreaPlayErrorDialog();
 					state_ = State.Main;

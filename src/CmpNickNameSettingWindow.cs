@@ -314,7 +314,7 @@ public class CmpNickNameSettingWindow : CmpUIWindow , Dialog.DialogCallbackListe
 			{
 				resultCode = _res.resultInfo_.err_code_;
 			}
-			if (resultCode == 4011)
+			if (resultCode == (int)API.ErrorCode.ERR_CANT_REGIST_NAME)
 			{
 				Dialog.DialogItem errItem = Dialog.DialogManager.CreateDialog( "名前登録エラー", string.Empty, "登録できない名前です。\n他の名前で登録をお願いします。", null, "OK", true, this, false, GameObject.Find("UI Root").transform );
 						errItem.Show();

@@ -741,7 +741,7 @@ public class CmpPresentBoxSceneMain : CmpBaseScene
                 {
                     err_code = _res.resultInfo_.err_code_;
                 }
-                if(err_code == 7013)
+                if(err_code == (int)API.ErrorCode.ERR_UNIT_NOT_ENOUGH_MONEY)
                 { 
                     _load(new int[0], _ids, new Dictionary<int, int>(), 0, null, null, null, materialAtlas_);
                 }                
@@ -847,7 +847,7 @@ public class CmpPresentBoxSceneMain : CmpBaseScene
                 {
                     err_code = _res.resultInfo_.err_code_;
                 }
-                if (err_code == 7013)
+                if (err_code == (int)API.ErrorCode.ERR_UNIT_NOT_ENOUGH_MONEY)
                 { 
                     _load(new int[0], _ids, new Dictionary<int, int>(), 0, null, null, new int[0],materialAtlas_);
                 }

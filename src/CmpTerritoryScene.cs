@@ -817,7 +817,7 @@ public class CmpTerritoryScene : CmpBaseScene
 					err_code = _res.resultInfo_.err_code_;
 				}
 
-				if (err_code == 22010) {
+				if (err_code == (int)API.ErrorCode.ERR_WAR_NO_PHASE) {
 					Dialog.DialogManager.CreateDialog("エラー", string.Empty, WarData.ERROR_MSG_WAR_END_PHASE, null, "完了", false, new DialogListener_Common((Dialog.DialogButtonType _type) =>
 					{
 						//元の画面に戻ってもしかたないので、HOMEに戻る
@@ -869,7 +869,7 @@ public class CmpTerritoryScene : CmpBaseScene
 					err_code = _res.resultInfo_.err_code_;
 				}
 
-				if (err_code == 22010 || err_code == 22011) {
+				if (err_code == (int)API.ErrorCode.ERR_WAR_NO_PHASE || err_code == (int)API.ErrorCode.ERR_WAR_NOT_CLUB) {
 					Dialog.DialogManager.CreateDialog("エラー", string.Empty, WarData.ERROR_MSG_WAR_END_PHASE, null, "完了", false, new DialogListener_Common((Dialog.DialogButtonType _type) =>
 					{
 						//元の画面に戻ってもしかたないので、HOMEに戻る

@@ -237,7 +237,7 @@ public class CmpUIGuildChangeMasterWindow : CmpUIWindow
 				{
 					errorCode = _res.resultInfo_.err_code_; 
 				}
-				if(errorCode == 14008)
+				if(errorCode == (int)ErrorCode.ERR_GUILD_ALREADY_REQUEST)
 				{
 					DialogItem dialogItem = DialogManager.CreateDialog ( 
 						"ギルドマスター交代", 

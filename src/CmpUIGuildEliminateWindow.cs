@@ -245,7 +245,7 @@ public class CmpUIGuildEliminateWindow : CmpUIWindow
 				{
 					errorCode = _res.resultInfo_.err_code_; 
 				}
-				if(errorCode == 14012)
+				if(errorCode == (int)ErrorCode.ERR_GUILD_BECAUSE_MASTER)
 				{
 					DialogItem dialogItem = DialogManager.CreateDialog ( 
 						"メンバー除名", 
@@ -259,7 +259,7 @@ public class CmpUIGuildEliminateWindow : CmpUIWindow
 					dialogItem.Show();
 				}
 				// 既に脱退済みエラー
-				else if(errorCode == 14005)
+				else if(errorCode == (int)ErrorCode.ERR_GUILD_NOT_MEMBER)
 				{
 					DialogItem dialogItem = DialogManager.CreateDialog ( 
 					                                                    "メンバー除名", 

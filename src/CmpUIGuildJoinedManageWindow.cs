@@ -237,7 +237,7 @@ public class CmpUIGuildJoinedManageWindow : CmpUIWindow, Dialog.DialogCallbackLi
 				if(_res.resultInfo_ != null) {
 					errCode = _res.resultInfo_.err_code_;
 				}
-				if(errCode == 14010 &&
+				if(errCode == (int)API.ErrorCode.ERR_GUILD_MEMBER_COUNT_OVER &&
 				   windowMode_ == WindowMode.JoinedManageApproval) {
 					// ギルド人数制限エラー.
 					Dialog.DialogItem dialog = Dialog.DialogManager.CreateDialog("ギルド入団管理", string.Empty, "ギルドメンバーが上限一杯のため承認出来ません。",

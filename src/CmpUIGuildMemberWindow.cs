@@ -215,13 +215,13 @@ public class CmpUIGuildMemberWindow : CmpUIWindow, Dialog.DialogCallbackListener
 				if(_res.resultInfo_ != null) {
 					errCode = _res.resultInfo_.err_code_;
 				}
-				if(errCode == 14008) {
+				if(errCode == (int)API.ErrorCode.ERR_GUILD_ALREADY_REQUEST) {
 					// ギルド加入申請済みエラー.
 					Dialog.DialogItem dialog = Dialog.DialogManager.CreateDialog("ギルド加入申請", string.Empty, "すでに加入申請を送信済みです。",
 							null, "OK", true, this, false, baseScene_.parentDialogSabs_.transform);
 					dialog.Show();
 				}
-				else if(errCode == 14007) {
+				else if(errCode == (int)API.ErrorCode.ERR_GUILD_ALREADY_BREAKUP) {
 					// ギルド解散済みエラー.
 					Dialog.DialogItem dialog = Dialog.DialogManager.CreateDialog("ギルド加入申請", string.Empty, "すでに解散しているギルドです。",
 							null, "OK", true, this, false, baseScene_.parentDialogSabs_.transform);

@@ -109,7 +109,7 @@ public class CmpUIGuildWithdrawWindow : CmpUIWindow
 				if (_res.resultInfo_ != null)
 					error_code = _res.resultInfo_.err_code_;
 				
-				if (error_code == 14005)
+				if (error_code == (int)API.ErrorCode.ERR_GUILD_NOT_MEMBER)
 				{
 					// 傭兵団に所属していない場合、傭兵団画面は出せないので、安全の為に最初の画面に戻る
 					closeFinishDelegate_ = delegate()

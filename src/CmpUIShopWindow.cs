@@ -485,7 +485,7 @@ public class CmpUIShopWindow : CmpUIWindow, Dialog.DialogCallbackListener
 				{
 					errcode = _res.resultInfo_.err_code_;
 				}
-				if(errcode == 11005)
+				if(errcode == (int)API.ErrorCode.ERR_PURCHASE_EXEC_GRANT_ALREADY)
 				{
 					Singleton<InAppPurchaseSingleton>.instance.TransactionFinish(_receipt);
 				}

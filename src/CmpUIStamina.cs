@@ -659,13 +659,13 @@ public class CmpUIStamina : MonoBehaviour, DialogCallbackListener {
                         Charge(addStamina);
                     }
                     // スタミナ全回復
-                    else if (_res.resultInfo_ != null && _res.resultInfo_.err_code_ == 6001)
+                    else if (_res.resultInfo_ != null && _res.resultInfo_.err_code_ == (int)API.ErrorCode.ERR_USER_MAX_STAMINA)
                     {
                         ShowStaminaFullDialog();
                         state_ = State.Idle;
                     }
                     // 精霊石不足
-                    else if (_res.resultInfo_ != null && _res.resultInfo_.err_code_ == 6002)
+                    else if (_res.resultInfo_ != null && _res.resultInfo_.err_code_ == (int)API.ErrorCode.ERR_USER_NOT_ENOUGH_SSTONE)
                     {
                         ShowEnoughStoneDialog();
                         state_ = State.Update;

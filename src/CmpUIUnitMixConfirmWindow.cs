@@ -163,7 +163,7 @@ public class CmpUIUnitMixConfirmWindow : CmpUIWindow
 					err = _res.resultInfo_.err_code_;
 				}
 
-				if (err == 7013) {
+				if (err == (int)ErrorCode.ERR_UNIT_NOT_ENOUGH_MONEY) {
 					// 所持ゴールド足りなかった
 					OpenGoldLackWindow(totalGold_);	// ゴールド不足
 					_load(null);

@@ -838,7 +838,7 @@ public class CmpUnitEvolutionWindow : CmpUIWindow
 
 				// ダウンロードが必要な場合はエラー表示せずにシーケンスに遷移させる
 				if(_res.resultInfo_ != null
-					&& _res.resultInfo_.err_code_ == 7013)
+					&& _res.resultInfo_.err_code_ == (int)API.ErrorCode.ERR_UNIT_NOT_ENOUGH_MONEY)
 				{
 					StartCoroutine(ConnectEvolution(_ownUnitId, _toUnitId, true));
 					return;
@@ -882,7 +882,7 @@ public class CmpUnitEvolutionWindow : CmpUIWindow
 
                 // ダウンロードが必要な場合はエラー表示せずにシーケンスに遷移させる
                 if (_res.resultInfo_ != null
-                    && _res.resultInfo_.err_code_ == 7013)
+                    && _res.resultInfo_.err_code_ == (int)API.ErrorCode.ERR_UNIT_NOT_ENOUGH_MONEY)
                 {
                     StartCoroutine(ConnectEvolution(_ownUnitId, _toUnitId, false));
                     return;

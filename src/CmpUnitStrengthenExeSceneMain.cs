@@ -230,7 +230,7 @@ public class CmpUnitStrengthenExeSceneMain : MonoBehaviour {
 					code = _res.resultInfo_.err_code_;
 				}
 				
-				if(code == 7013)
+				if(code == (int)API.ErrorCode.ERR_UNIT_NOT_ENOUGH_MONEY)
 				{
 					OpenGoldLackWindow(cost_);
 				}

@@ -1101,13 +1101,13 @@ public class HuntingResultScene : CmpBaseScene, DialogCallbackListener {
 			//================================
 			if(_res.isSuccess()) {
 				StartCoroutine(ShowFriendRequestResultDialog());
-			} else if(_res.resultInfo_ != null && _res.resultInfo_.err_code_ == 12001) {
+			} else if(_res.resultInfo_ != null && _res.resultInfo_.err_code_ == (int)API.ErrorCode.ERR_FRIEND_REQUEST_ALREDY_EXIST) {
 				StartCoroutine(ShowFriendAlreadyExistDialog());
-			} else if(_res.resultInfo_ != null && _res.resultInfo_.err_code_ == 12004) {
+			} else if(_res.resultInfo_ != null && _res.resultInfo_.err_code_ == (int)API.ErrorCode.ERR_FRIEND_ALREDY_FRIEND) {
 				StartCoroutine(ShowFriendAlreadyFriendDialog());
-			} else if(_res.resultInfo_ != null && _res.resultInfo_.err_code_ == 12007) {
+			} else if(_res.resultInfo_ != null && _res.resultInfo_.err_code_ == (int)API.ErrorCode.ERR_FRIEND_MY_MAX_FRIEND) {
 				StartCoroutine(ShowFriendMyMaxDialog());
-			} else if(_res.resultInfo_ != null && _res.resultInfo_.err_code_ == 12008) {
+			} else if(_res.resultInfo_ != null && _res.resultInfo_.err_code_ == (int)API.ErrorCode.ERR_FRIEND_TARGET_MAX_FRIEND) {
 				StartCoroutine(ShowFriendTargetMaxDialog());
 			} else {
 				// コネクタ側にエラー処理を投げる

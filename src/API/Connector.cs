@@ -1737,7 +1737,7 @@ namespace API
 				int version_notice_server = SaveDataManager.GetInstance().Get(SaveData.SD_INT.version_notice_server);
 				int version_resource_server = SaveDataManager.GetInstance().Get(SaveData.SD_INT.version_resource_server);
 				// リソースダウンロード中はエラーコードが返却されても、そのまま継続
-				if (errorCode == 1004 || errorCode == 1005 || errorCode == 1006)
+				if (errorCode == (int)ErrorCode.ERR_COMMON_NEW_REV_MASTER || errorCode == (int)ErrorCode.ERR_COMMON_NEW_REV_NOTICE || errorCode == (int)ErrorCode.ERR_COMMON_NEW_REV_RESOURCE)
 				{
 					DismissLoading(baseScene);
 
@@ -1764,7 +1764,7 @@ namespace API
 			}
 			
 			// メンテナンス
-			if (errorCode == 1007)
+			if (errorCode == (int)ErrorCode.ERR_COMMON_NOW_MAINTENANCE)
 			{
 				DismissLoading(baseScene);
 				
@@ -1795,7 +1795,7 @@ namespace API
 			
 			// バージョンアップ
 			int version_app_server = SaveDataManager.GetInstance().Get(SaveData.SD_INT.version_app_server);
-			if (version_app_server > appVer_ || errorCode == 1003)
+			if (version_app_server > appVer_ || errorCode == (int)ErrorCode.ERR_COMMON_NOT_SUPPORT_APP_VER)
 			{
 				DismissLoading(baseScene);
 				
@@ -1821,7 +1821,7 @@ namespace API
 			}
 			
 			// エラー
-			if (errorCode == 1001 || errorCode == 1002 || errorCode == 1008)
+			if (errorCode == (int)ErrorCode.ERR_COMMON_INVALID_ACCESS_INFO || errorCode == (int)ErrorCode.ERR_COMMON_INVALID_REQ_NUM || errorCode == (int)ErrorCode.ERR_COMMON_INTERNAL_ERROR)
 			{
 				DismissLoading(baseScene);
 				
