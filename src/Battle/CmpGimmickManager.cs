@@ -160,7 +160,7 @@ namespace Battle
 
                     if (waitEnemyList_ != null)
                     {
-                        int timer = (int)Mathf.FloorToInt(gimmicTimer_ / 1000.0f);
+                        int timer = Mathf.FloorToInt(gimmicTimer_ / 1000.0f);
                         tempPopEnemyList_.Clear();
 
                         for (int i = 0; i < waitEnemyList_.Count; ++i)
