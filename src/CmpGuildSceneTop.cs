@@ -200,6 +200,7 @@ public class CmpGuildSceneTop : MonoBehaviour
 			}
 
 			this.guildItems_.Clear();
+			this.guildMembers_.Clear();
 		}
 	}
 
@@ -208,7 +209,6 @@ public class CmpGuildSceneTop : MonoBehaviour
 	/// </summary>
 	void ConnectionGetGuildInfo( int _createGuildMembersPos, GuildNotifySendJoin _notifyJoin )
 	{
-		if(this.scene_.isConnect_) { return; }
 		StartCoroutine(this._ConnectionGetGuildInfo(_createGuildMembersPos, _notifyJoin));
 	}
 
@@ -220,6 +220,8 @@ public class CmpGuildSceneTop : MonoBehaviour
 	/// <param name="_notifyJoin">Notify join.</param>
 	IEnumerator _ConnectionGetGuildInfo( int _createGuildMembersPos, GuildNotifySendJoin _notifyJoin )
 	{
+		// 申請済みギルドは1件ずつ順に取得する.
+		while(this.scene_.isConnect_) { yield return 0; }
 		TraceLogUtility.Log("ConnectionGetGuildInfo : start");
 
         this.scene_.ShowLoadingDialog();
@@ -394,6 +396,7 @@ public class CmpGuildSceneTop : MonoBehaviour
 					}
 
 					this.guildItems_.Add(guildItem);
+					this.gridGuildList_.Reposition();
 				}
 			}
 			else

@@ -390,6 +390,46 @@ namespace Program.Tests
 			}
 		}
 
+		/// <summary>
+		/// With join requests waiting at two guilds, the list of guilds asked shows both. The one taken back through its window
+		/// goes; the list shown again opens the other guild's window, with that guild's master.
+		/// </summary>
+		[Fact]
+		public void AppliedGuildsAreListedAndOneTakenBack()
+		{
+			using (PlayerSession session = InGuildScene(() =>
+			{
+				GuildState other = new GuildState { Id = 2, Name = "蒼の旅団", JoinCondition = 1, Policy = 1, MasterUserId = 2, Created = 1700000000 };
+				other.Members.Add(new GuildMemberState { UserId = 2, Created = 1700000000 });
+				Game.Server.State.Guilds.Add(other);
+				Game.Server.State.Guilds[0].Notices.Add(new GuildNotice { Id = 1, Type = GuildNotice.JoinRequest, FromUserId = 1, ToUserId = 3, Created = Game.Server.State.Now });
+				other.Notices.Add(new GuildNotice { Id = 2, Type = GuildNotice.JoinRequest, FromUserId = 1, ToUserId = 2, Created = Game.Server.State.Now });
+			}))
+			{
+				const string Claimed = Top + "ClaimedList/Scroll View/Grid/";
+				session.Run("tap " + Top + "Claimed/CheckButton");
+				string shown = ShowWhen(session, Claimed + "GuildItem_1/labelGuildName_");
+				Assert.Contains(Claimed + "GuildItem_0/labelGuildName_: 暁の傭兵団", shown);
+				Assert.Contains(Claimed + "GuildItem_1/labelGuildName_: 蒼の旅団", shown);
+
+				session.Run("tap " + Claimed + "GuildItem_0");
+				Assert.True(session.RunUntil(() => Opened("GuildMemberWindow"), 300), session.Run("show"));
+				Assert.Contains("UI Root/Windows/GuildMemberWindow/labelMemberName_: カイ", session.Run("show"));
+				TapInWindow(session, "GuildMemberWindow", "CancelButton");
+				TapInWindow(session, "GuildCancelRequestWindow", "CancelButton");
+				ShowWhen(session, Top + "Claimed/CheckButton");
+				Assert.Equal(GuildNotice.Cancelled, ServerGuild(1).Notices[0].Status);
+
+				session.Run("tap " + Top + "Claimed/CheckButton");
+				shown = ShowWhen(session, Claimed + "GuildItem_0/labelGuildName_");
+				Assert.Contains(Claimed + "GuildItem_0/labelGuildName_: 蒼の旅団", shown);
+				Assert.DoesNotContain("GuildItem_1", shown);
+				session.Run("tap " + Claimed + "GuildItem_0");
+				Assert.True(session.RunUntil(() => Opened("GuildMemberWindow"), 300), session.Run("show"));
+				Assert.Contains("UI Root/Windows/GuildMemberWindow/labelMemberName_: リオ", session.Run("show"));
+			}
+		}
+
 		/// <summary>The player creates its own guild (id 2) from the top menu, with the name typed in; the top shows it.</summary>
 		static GuildState CreateGuild(PlayerSession _session)
 		{
