@@ -126,7 +126,6 @@ public class CmpTerritoryScene : CmpBaseScene
 			break;
 
 		case STATE.TERRITORY_EXTENSION_FEAD_OUT:
-			StartCoroutine(TerritoryCompliteFadeOut());
 			break;
 
 		case STATE.NEW_TERRITORY_FIELD:
@@ -134,7 +133,6 @@ public class CmpTerritoryScene : CmpBaseScene
 			break;
 
 		case STATE.NEW_TERRITORY_FIELD_VISIABLE:
-			StartCoroutine(NewTerritoryFadeIn());
 			break;
 
 		case STATE.TO_HOME_WAIT:
@@ -323,6 +321,7 @@ public class CmpTerritoryScene : CmpBaseScene
 		case STATE.TERRITORY_EXTENSION_FEAD_OUT:
 			fieldFadeOutAlpha_ = 1;
 			timeKeeper_.SetTime();
+			StartCoroutine(TerritoryCompliteFadeOut());
 			break;
 
 		//--------------------------------
@@ -350,6 +349,7 @@ public class CmpTerritoryScene : CmpBaseScene
 		case STATE.NEW_TERRITORY_FIELD_VISIABLE:
 			newTerritoryStartCount_ = 0;
 			timeKeeper_.SetTime();
+			StartCoroutine(NewTerritoryFadeIn());
 			break;
 
 		//--------------------------------
