@@ -86,13 +86,17 @@ public class CmpAbilityFormationSceneMain : CmpFormationConfirmation {
 
 		bool res = false;
 		if (this.abilityIconAssets_ == null) {
-			SpriteAsset.Load (SpriteAsset.BUNDLE.abilityicon, delegate(SpriteAsset _data) {
+			SpriteAsset.Callback loaded = null;
+			loaded = delegate(SpriteAsset _data) {
 				if (_data.isSuccess ()) {
 					_data.ReadAllSprite (); _data.CloseBundle ();
 					this.abilityIconAssets_ = _data;
 					res = true;
+				} else {
+					SpriteAsset.Load (SpriteAsset.BUNDLE.abilityicon, loaded);
 				}
-			});
+			};
+			SpriteAsset.Load (SpriteAsset.BUNDLE.abilityicon, loaded);
 
 			while (!res) {
 				yield return 0;
