@@ -174,9 +174,9 @@ public class CmpUnitStrengthenExeUnitSceneMain : CmpBaseScene {
 						_data.ReadFrontSprite();
 						_data.ReadLeftSprite();
 						_data.CloseBundle();
-						ret = true;
-						this.cmpBase_.unitAssetList.Add(imgName,_data);
 					}
+					ret = true;
+					this.cmpBase_.unitAssetList.Add(imgName,_data);
 				});
 				while(ret == false) {
 					yield return 0;
