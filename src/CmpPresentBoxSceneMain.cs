@@ -802,9 +802,9 @@ public class CmpPresentBoxSceneMain : CmpBaseScene
             {
                 _data.ReadIconSprite();
                 _data.CloseBundle();
-                asset = _data;
-                isConnectFin = true;
             }
+            asset = _data;
+            isConnectFin = true;
         });
 
         while (isConnectFin == false)
