@@ -1509,9 +1509,11 @@ public class CmpHuntingStageSelectScene : CmpBaseScene, DialogCallbackListener, 
 		ShowLoadingDialog ();
 
 		if(_friend == null) {
+			DismissLoadingDialgog(null);
 			return;
 		}
 		if(_friend.unit_ == null) {
+			DismissLoadingDialgog(null);
 			return;
 		}
 
