@@ -522,6 +522,11 @@ public class SoundManager : Singleton<SoundManager> {
 	/// <param name="_label">Label.</param>
 	public bool isPlaying( SoundType _type, string _label ) {
 
+		// BGMは空いているAudioSourceを返すので、鳴っているものを探す.
+		if (_type == SoundType.BGM) {
+			return this.isPlayingBGM();
+		}
+
 		AudioSource audioSource = this.GetAudioSource(_type, _label);
 		
 		if (audioSource != null) {
