@@ -1506,17 +1506,14 @@ public class CmpHuntingStageSelectScene : CmpBaseScene, DialogCallbackListener, 
 
 	void ShowUserInfoWindow(API.FriendData _friend, Sprite _iconSprite, Sprite _komaSprite)
 	{
-		ShowLoadingDialog ();
-
 		if(_friend == null) {
-			DismissLoadingDialgog(null);
 			return;
 		}
 		if(_friend.unit_ == null) {
-			DismissLoadingDialgog(null);
 			return;
 		}
 
+		ShowLoadingDialog ();
 		UnitAsset.Load (_friend.unit_.master_.imgName_, (_data) => {
 			DismissLoadingDialgog(null);
 
